@@ -1,0 +1,7 @@
+/// <summary>
+/// Declares no behaviour of its own and relies only on the base Artifact.
+/// </summary>
+public class ArtifactFuryOnLowMana : Artifact
+{
+    
+}

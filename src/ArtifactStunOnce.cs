@@ -1,0 +1,7 @@
+using Combat;
+using UnityEngine;
+
+public class ArtifactStunOnce : Artifact
+{
+    [SerializeField] private Hit extraHit;
+}

@@ -1,0 +1,13 @@
+using UnityEngine;
+
+namespace Combat
+{
+	/// <summary>
+	/// How strong a stun is.
+	/// </summary>
+	public enum StunType
+	{
+		Default,
+		Heavy
+	}
+}
