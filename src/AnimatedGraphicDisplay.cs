@@ -53,7 +53,7 @@ public class AnimatedGraphicDisplay : MonoBehaviour {
 		_scaleTween?.Stop();
 		_colorTween?.Stop();
 
-		_colorTween = Tween.From(Color.white).To(_originColor).ForTime(scaleAnimTime).ForValue(x => {
+		_colorTween = Tween<Color>.From(Color.white).To(_originColor).ForTime(scaleAnimTime).ForValue(x => {
 			foreach (var g in graphics) {
 				// Only RGB is tweened from white to the origin colour; each graphic keeps its own
 				// alpha.

@@ -4,7 +4,6 @@ using System.Collections.Generic;
 using System.Linq;
 using Audio;
 using Zalvavia;
-using Zalvavia.Extensions;
 using UnityEngine;
 using UnityEngine.EventSystems;
 using UnityEngine.UI;

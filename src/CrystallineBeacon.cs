@@ -1,4 +1,3 @@
-using CombatAbilities;
 using UnityEngine;
 using UnityEngine.Serialization;
 

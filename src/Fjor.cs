@@ -3,11 +3,9 @@ using System.Collections;
 using System.Collections.Generic;
 using Audio;
 using Combat;
-using Combat.FSM.Feedbacks_and_Ult;
 using Zalvavia;
 using Zalvavia.Input;
 using Zalvavia.Physics;
-using Zalvavia.Systems.SkillTree;
 using JetBrains.Annotations;
 using NodeCanvas.Framework;
 using UltEvents;
@@ -347,7 +345,7 @@ public sealed class Fjor : Combatant
         if (IsDead) return HitResult.Ignored;
         
         //Perform perfect block?
-        if (IsPerfectBlockWindow && (hit.type is HitSourceType.Normal || hit.type is HitSourceType.BypassBlock))
+        if (IsPerfectBlockWindow && (hit.type is HitSourceType.Default || hit.type is HitSourceType.BypassBlock))
         {
             PerfectBlockSuccess(hit);
             // Compares against the stored hit so that a hit already recorded as received reports
@@ -377,7 +375,7 @@ public sealed class Fjor : Combatant
         }
         
         //Perform block?
-        if (!inGracePeriod && IsBlockWindow && (hit.type is HitSourceType.Normal))
+        if (!inGracePeriod && IsBlockWindow && (hit.type is HitSourceType.Default))
         {
             BlockSuccess(hit);
             return HitResult.Blocked;
@@ -388,7 +386,7 @@ public sealed class Fjor : Combatant
         // Poison is only rolled when no Ward is left and the hit actually landed.
         if (!Ward || Ward <= 0)
         {
-            if (hit.poisonous && hitResult == HitResult.Hit)
+            if (hit.poisonous && hitResult == HitResult.Success)
             {
                 // poisonChance is on the 0..1 scale; 1 always poisons and 0 still poisons on the
                 // rare exact roll of 0.
@@ -558,7 +556,7 @@ public sealed class Fjor : Combatant
         }
 
         var damageResult = base.DealHit(hit, target);
-        if (damageResult != HitResult.Hit)
+        if (damageResult != HitResult.Success)
         {
             return damageResult;
         }

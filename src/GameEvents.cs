@@ -401,7 +401,7 @@ public class RuneSetEquippedEvent : GameEvent
 
 	public readonly int Slot;
 
-	public RuneSetEquippedEvent(string id, bool equipped, int slot)
+	public RuneSetEquippedEvent(string id, bool equipped, int slot = -1)
 	{
 		this.id = id;
 		Equipped = equipped;
@@ -473,4 +473,74 @@ public class ChaosBindCompleteEvent : GameEvent
 
 public class DashUnlocked : GameEvent
 {
+}
+
+public class SkillAllocatedEvent : GameEvent
+{
+	public readonly string id;
+
+	public SkillAllocatedEvent(string id)
+	{
+		this.id = id;
+	}
+}
+
+public class SkillUnallocatedEvent : GameEvent
+{
+	public readonly string id;
+
+	public SkillUnallocatedEvent(string id)
+	{
+		this.id = id;
+	}
+}
+
+public class SkillLearnedThroughUltEvent : GameEvent
+{
+	public readonly string id;
+
+	public SkillLearnedThroughUltEvent(string id)
+	{
+		this.id = id;
+	}
+}
+
+public class RuneCollectedEvent : GameEvent
+{
+	public readonly string id;
+
+	public RuneCollectedEvent(string id)
+	{
+		this.id = id;
+	}
+}
+
+public class PlayerSwitchedWeaponEvent : GameEvent
+{
+	public readonly int id;
+
+	public PlayerSwitchedWeaponEvent(int id)
+	{
+		this.id = id;
+	}
+}
+
+public class TrialGroupSubmittedTrialStartEvent : GameEvent
+{
+	public readonly int id;
+
+	public TrialGroupSubmittedTrialStartEvent(int id)
+	{
+		this.id = id;
+	}
+}
+
+public class FlagAddedEvent : GameEvent
+{
+	public readonly string id;
+
+	public FlagAddedEvent(string id)
+	{
+		this.id = id;
+	}
 }

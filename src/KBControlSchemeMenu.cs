@@ -20,7 +20,7 @@ public class KBControlSchemeMenu : UIMenu
     {
         base.Open();
         
-        if (InputProvider.InputSource != InputSource.Keyboard)
+        if (InputProvider.InputSource != InputProvider.InputSources.Keyboard)
         {
             if (fromIngameOrMainMenu)
             {

@@ -3,8 +3,6 @@ using System.Linq;
 using Zalvavia.Input;
 using JetBrains.Annotations;
 using TMPro;
-using UI;
-using UI.Navigation;
 using UnityEngine;
 using UnityEngine.EventSystems;
 using UnityEngine.Localization;

@@ -5,7 +5,6 @@ using UnityEngine;
 using UnityEngine.UI;
 using UltEvents;
 using UnityEngine.Serialization;
-using UnityEngine.SocialPlatforms;
 using Random = UnityEngine.Random;
 
 /// <summary>

@@ -112,7 +112,7 @@ public class PlayerFuryUI : Singleton<PlayerFuryUI>
     private void UpdateFuryUI(float f)
     {
         // With both fury mode effects disabled the meter never updates and stays hidden.
-        if (PlayerProfile.Current.FuryModeEffectA == FuryModeEffectA.Disabled && PlayerProfile.Current.FuryModeEffectB == FuryModeEffectB.Disabled)
+        if (PlayerProfile.Current.FuryModeEffectA == Combat.FuryModeEffect.None && PlayerProfile.Current.FuryModeEffectB == Combat.FuryModeEffect.None)
         {
             return;
         }

@@ -8,10 +8,7 @@ using System;
 using Newtonsoft.Json.Linq;
 using System.Globalization;
 using Debug = UnityEngine.Debug;
-using Scripts.Front.Util.SaveSystem;
-using Scripts.Object.Player.Component.Magic.Presets;
 using UnityEngine.Localization.Settings;
-using UnityExtensions;
 
 public static class SaveSystem
 {

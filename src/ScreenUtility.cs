@@ -708,8 +708,8 @@ public class ScreenUtility : Singleton<ScreenUtility>
 		var topTween = Tween.From(PILLAR_BOX_HIDDEN_HEIGHT).To(PILLAR_BOX_SHOWN_HEIGHT).ForTime(PILLAR_BOX_IN_DURATION).WithType(TweenType.EaseInOut).UnscaledTime();
 		var botTween = Tween.From(-PILLAR_BOX_HIDDEN_HEIGHT).To(-PILLAR_BOX_SHOWN_HEIGHT).ForTime(PILLAR_BOX_IN_DURATION).WithType(TweenType.EaseInOut).UnscaledTime();
 
-		TweenUtility.TweenLocalPosition(Instance.pillarBoxTop, y: topTween);
-		TweenUtility.TweenLocalPosition(Instance.pillarBoxBot, y: botTween);
+		TweenUtility.TweenLocalPosition(Instance.pillarBoxTop, null, topTween);
+		TweenUtility.TweenLocalPosition(Instance.pillarBoxBot, null, botTween);
 	}
 
 	public static void PillarBoxOut()
@@ -725,8 +725,8 @@ public class ScreenUtility : Singleton<ScreenUtility>
 		// the top one ends at the same time.
 		var botTween = Tween.From(-PILLAR_BOX_SHOWN_HEIGHT).To(-PILLAR_BOX_HIDDEN_HEIGHT).ForTime(PILLAR_BOX_OUT_DURATION).WithType(TweenType.EaseInOut).UnscaledTime().Callback(SetInactive);
 
-		TweenUtility.TweenLocalPosition(Instance.pillarBoxTop, y: topTween);
-		TweenUtility.TweenLocalPosition(Instance.pillarBoxBot, y: botTween);
+		TweenUtility.TweenLocalPosition(Instance.pillarBoxTop, null, topTween);
+		TweenUtility.TweenLocalPosition(Instance.pillarBoxBot, null, botTween);
 	}
 
 	public static void StopScreenShake()

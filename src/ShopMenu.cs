@@ -1,18 +1,13 @@
 using System.Collections.Generic;
 using System.Linq;
-using Zalvavia.Audio;
 using Zalvavia.UI;
-using DungeonBuilder;
 using TMPro;
 using UnityEngine;
 using UnityEngine.EventSystems;
 using UnityEngine.Localization;
 using UnityEngine.Serialization;
 using UnityEngine.UI;
-using AudioController = Zalvavia.Audio.AudioController;
 using AudioEffect = Audio.AudioEffect;
-using AudioEvent = Zalvavia.Audio.AudioEvent;
-using UIMenu = Zalvavia.UI.Menu.MenuWithEvents;
 
 public class ShopMenu : InteractionMenu<Shopkeeper>
 {

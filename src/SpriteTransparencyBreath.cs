@@ -49,7 +49,7 @@ public class SpriteTransparencyBreath : MonoBehaviour
         // The tween calls back into this method on completion, so breathing runs until Stop or
         // OnDisable.
         _tween = Tween<float>.From(_ren.color.a).To(targetAlpha).WithType(TweenType.EaseInOut).Callback(DoNextTween).ForTime(time);
-        _tween.TweenAlpha(_ren);
+        _ren.TweenAlpha(_tween);
     }
 
     public void Stop()

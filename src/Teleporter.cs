@@ -1,5 +1,4 @@
 using Combat;
-using DG.Tweening;
 using UltEvents;
 using UnityEngine;
 using UnityEngine.Serialization;

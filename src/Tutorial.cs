@@ -1,6 +1,5 @@
 using System.Collections.Generic;
 using Combat;
-using Combat.Components;
 using Zalvavia.Input;
 using UnityEngine;
 using UnityEngine.Serialization;

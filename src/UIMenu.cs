@@ -252,7 +252,7 @@ public class UIMenu : MonoBehaviour, IInputHandler {
 
         // The menu slides 8 pixels in from the left over 0.1 s of unscaled time, so it also
         // animates while the game is paused.
-        _positionTween = Tween.From(_originalPos.PlusX(-_animationDistance))
+        _positionTween = Tween<Vector2>.From(_originalPos.PlusX(-_animationDistance))
             .To(_originalPos).ForTime(_animationTime).WithType(TweenType.EaseOutOvershoot).UnscaledTime();
         TweenUtility.TweenLocalPosition(transform, _positionTween);
 

@@ -42,7 +42,7 @@ public class VolumeEffect : EffectBase
             _wghtTween.progress = UnityEngine.Random.Range(0f, 1f);
         if (loop)
             _wghtTween.Loop(true);
-        _wghtTween.TweenVolumeWeight(_vol);
+        _vol.TweenVolumeWeight(_wghtTween);
     }
 
     protected override void OnStop()

@@ -35,7 +35,7 @@ public class WorldspaceHint : MonoBehaviour
 
         // At starts the tween part way in, so fading from alpha 0.4 begins at 40 percent progress.
         _currentAlphaTween = Tween.From(0f).To(1f).ForTime(fadeDuration).At(_canvasGroup.alpha).WithType(fadeInType);
-        _currentAlphaTween.TweenAlpha(_canvasGroup);
+        _canvasGroup.TweenAlpha(_currentAlphaTween);
         
     }
 
@@ -45,6 +45,6 @@ public class WorldspaceHint : MonoBehaviour
             _currentAlphaTween.Stop();
         // Starts at 1 minus alpha so the fade out continues from the current alpha.
         _currentAlphaTween = Tween.From(1f).To(0f).ForTime(fadeDuration).At(1 - _canvasGroup.alpha).WithType(fadeOutType);
-        _currentAlphaTween.TweenAlpha(_canvasGroup);
+        _canvasGroup.TweenAlpha(_currentAlphaTween);
     }
 }

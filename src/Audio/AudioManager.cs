@@ -4,7 +4,6 @@ using UltEvents;
 using UnityEngine;
 using UnityEngine.Audio;
 using UnityEngine.Events;
-using Utility.SaveData.Event;
 #if UNITY_EDITOR
 using UnityEditor;
 #endif

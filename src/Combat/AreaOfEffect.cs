@@ -252,7 +252,7 @@ namespace Combat
         private void OnDetected(Collider2D col)
         {
             if (col == null || !Active) return;
-            if (!targetLayers.ContainsLayer(col.gameObject.layer)) return;
+            if (!targetLayers.HasLayer(col.gameObject.layer)) return;
             
             var target = col.GetComponent<IHittable>();
             HitResult result = HitResult.Ignored;

@@ -354,7 +354,7 @@ namespace Combat
             spawnFX.Play();
         }
 
-        public void InitOnArena(float delay)
+        public void InitOnArena(float delay = 0)
         {
             CanDropMoney = false;
             IsArenaEnemy = true;
@@ -499,16 +499,16 @@ namespace Combat
             // Grace and phasing only block Hit and BypassBlock types, so hazards and other types
             // still land.
             if (inGracePeriod && !hit.bypassGracePeriod)
-                if (hit.type is HitSourceType.Hit or HitSourceType.BypassBlock)
+                if (hit.type is HitSourceType.Default or HitSourceType.BypassBlock)
                     return HitResult.Ignored;
 
             if (IsPhasing)
-                if (hit.type is HitSourceType.Hit or HitSourceType.BypassBlock)
+                if (hit.type is HitSourceType.Default or HitSourceType.BypassBlock)
                     return HitResult.Ignored;
 
             // A parry needs a melee Hit from another combatant during the parry window, and, when
             // required, facing the attacker.
-            if (!(hit.IsProjectile && this is Fjor) && hit.type is HitSourceType.Hit &&
+            if (!(hit.IsProjectile && this is Fjor) && hit.type is HitSourceType.Default &&
                 hit.Source.GetComponent<Combatant>() && _anticipatingParry)
                 if (!parryOnlyIfFacingTarget || Flippable.IsFacingTransform(hit.SourceCenter))
                 {
@@ -1209,7 +1209,7 @@ namespace Combat
                 }
 
                 //no damage dealth, halt the knockback
-                if (dmgAfterAbsorption == 0 && hit.stunType == StunType.None)
+                if (dmgAfterAbsorption == 0 && hit.stunType == StunType.Default)
                 {
                     knockback.x *= 0.5f;
                     knockback.y *= 0.25f;

@@ -1,5 +1,4 @@
 using System.Collections;
-using Core.Props;
 using UnityEngine;
 
 namespace Combat

@@ -1,5 +1,4 @@
 using Combat;
-using Core.Stardust;
 using UnityEngine;
 
 namespace Combat

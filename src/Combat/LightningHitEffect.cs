@@ -1,6 +1,5 @@
 using System.Collections.Generic;
 using Combat;
-using Core.Stardust;
 using UnityEngine;
 
 namespace Combat

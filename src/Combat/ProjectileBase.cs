@@ -1,5 +1,4 @@
 using System.Collections;
-using Core.Physics;
 using UltEvents;
 using UnityEngine;
 using UnityEngine.Serialization;
@@ -247,7 +246,7 @@ namespace Combat
 			StartCoroutine(ClearReachTargetNextFrame());
 		}
 		
-		public void DeactivateAndOverrideVelocity(float newVel)
+		public void DeactivateAndOverrideVelocity(float newVel = 0)
 		{
 			Deactivate();
 			// Uses the last direction to the target, not the current velocity.

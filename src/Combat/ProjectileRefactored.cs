@@ -1,7 +1,6 @@
 using UnityEngine;
 using System.Collections;
 
-using RNG;
 using UltEvents;
 using UnityEngine.Serialization;
 

@@ -1,7 +1,6 @@
 using Zalvavia.Input;
 using NodeCanvas.Framework;
 using ParadoxNotion.Design;
-using Name = ParadoxNotion.Design.NameAttribute;
 
 namespace NodeCanvas.Tasks
 {

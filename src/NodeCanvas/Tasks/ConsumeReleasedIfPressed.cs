@@ -2,7 +2,6 @@ using System;
 using Zalvavia.Input;
 using NodeCanvas.Framework;
 using ParadoxNotion.Design;
-using Name = ParadoxNotion.Design.NameAttribute;
 
 namespace NodeCanvas.Tasks
 {

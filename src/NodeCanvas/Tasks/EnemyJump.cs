@@ -83,8 +83,8 @@ namespace NodeCanvas.Tasks
 			
 			// Upward force grows with the square of the horizontal distance. A dx of 100 gives
 			// 250+84 = 334, which is then clamped to 200*maxDistanceMulti.
-			float _y = (_px*_px * 0.025f) + 84;
-			Vector2 _force2 = new Vector2(_x2, _y);
+			float _y3 = (_px*_px * 0.025f) + 84;
+			Vector2 _force2 = new Vector2(_x2, _y3);
 			
 			_force2 = new Vector2(Mathf.Clamp(_force2.x, -440 * maxDistanceMulti, 440 * maxDistanceMulti), Mathf.Clamp(_force2.y, 110 * maxDistanceMulti, 200 * maxDistanceMulti));
 			// The height bonus is added after clamping, so it can push Y above the clamp.

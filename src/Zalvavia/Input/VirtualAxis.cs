@@ -159,8 +159,6 @@ namespace Zalvavia.Input
                 switch (InputProvider.InputSource)
                 {
                     case InputProvider.InputSources.Keyboard:
-                    case InputProvider.InputSources.Mouse:
-                    case InputProvider.InputSources.KeyboardMouse:
                     // Any input source without its own case falls back to the keyboard binding
                     // layout.
                     default:
@@ -171,7 +169,8 @@ namespace Zalvavia.Input
                         }
 
                         return 0;
-                    case InputProvider.InputSources.Gamepad:
+                    case InputProvider.InputSources.XBOXController:
+                    case InputProvider.InputSources.PSController:
                         if (InputAction.bindings[0].isComposite)
                         {
                             return positiveAxis ? 4 : 5;

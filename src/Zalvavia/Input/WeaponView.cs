@@ -1,5 +1,4 @@
 using Audio;
-using Navigation;
 using TMPro;
 using UnityEngine;
 using UnityEngine.Localization.Settings;

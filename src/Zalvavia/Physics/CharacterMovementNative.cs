@@ -1,4 +1,5 @@
 using System;
+using System.Collections;
 using UnityEngine;
 
 namespace Zalvavia.Physics {
@@ -10,6 +11,9 @@ namespace Zalvavia.Physics {
     [SerializeField] private Transform groundedPoint;
     [SerializeField] private float     groundedRadius = 1;
     [SerializeField] private bool      nonCharacterMode;
+
+    private const float ONE_WAY_JUMP_OFF_DELAY = 0.2f;
+    private float _gravityScaleBeforeDisable;
 
     /// <summary>
     /// Force and velocity are the same value here, so callers reading either get the body's current
@@ -131,6 +135,44 @@ namespace Zalvavia.Physics {
     public override void StopAddingForceOverTicks() {
       _forceToAddOverTime   = Vector2.zero;
       _framesLeftToAddForce = 0;
+    }
+
+    /// <summary>
+    /// Gravity is the body's gravity scale here: it is zeroed for the given number of fixed ticks, then the scale in
+    /// use before comes back.
+    /// </summary>
+    public override void DisableGravityForTicks(int minTicks) {
+      if (TicksLeftUntilGravityRestores <= 0) _gravityScaleBeforeDisable = Body.gravityScale;
+      Body.gravityScale             = 0;
+      TicksLeftUntilGravityRestores = minTicks;
+    }
+
+    public override void RestoreDisabledGravity() {
+      if (MovementForcesAndGravityLocked || TicksLeftUntilGravityRestores <= 0) return;
+      Body.gravityScale             = _gravityScaleBeforeDisable;
+      TicksLeftUntilGravityRestores = 0;
+    }
+
+    void FixedUpdate() {
+      if (TicksLeftUntilGravityRestores > 0 && --TicksLeftUntilGravityRestores <= 0)
+        Body.gravityScale = _gravityScaleBeforeDisable;
+    }
+
+    public override void MoveNextPosition(Vector2 translation) {
+      Body.MovePosition(Body.position + translation);
+    }
+
+    /// <summary>
+    /// Drop-through only starts from the ground; one-way collision is ignored for 0.2 seconds.
+    /// </summary>
+    public override void JumpDownFromOneWay() {
+      if (IsGrounded) StartCoroutine(DisableOneWayCollision(ONE_WAY_JUMP_OFF_DELAY));
+    }
+
+    private IEnumerator DisableOneWayCollision(float duration) {
+      Collision.IgnoreOneWay = true;
+      yield return new WaitForSeconds(duration);
+      Collision.IgnoreOneWay = false;
     }
   }
 }

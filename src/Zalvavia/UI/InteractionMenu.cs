@@ -1,4 +1,4 @@
-using Zalvavia.Audio;
+using Audio;
 using UnityEngine;
 using UnityEngine.EventSystems;
 

@@ -21,7 +21,7 @@ namespace Zalvavia.UI
 			conditionalObjectA.SetActive(ItemSubmitInteractable.Current.ItemAAvailable);
 			conditionalObjectB.SetActive(ItemSubmitInteractable.Current.ItemBAvailable);
 			// With only one item there is nothing to submit, so the selection indicator is hidden.
-			selectionType = hasBothItems ? SelectionUI.IndicatorType.PointerToUI : SelectionUI.IndicatorType.None;
+			selectionType = hasBothItems ? SelectionUI.IndicatorType.Marker : SelectionUI.IndicatorType.None;
 
 			// The selection type must be set before base.Open.
 			base.Open();

@@ -3,7 +3,7 @@ using TMPro;
 using System.Collections.Generic;
 using System;
 using UnityEngine.UI;
-using Zalvavia.Audio;
+using Audio;
 using Zalvavia.Input;
 using UnityEngine.Localization;
 

@@ -121,13 +121,13 @@ public class Aim : ActionTask<Transform>
             return;
         }
 
-        if (obstaclesMask.ContainsLayer(hit.transform.gameObject.layer))
+        if (obstaclesMask.HasLayer(hit.transform.gameObject.layer))
         {
             _timeRayIsHitting = 0;
             return;
         }
 
-        if (targetMask.ContainsLayer(hit.transform.gameObject.layer))
+        if (targetMask.HasLayer(hit.transform.gameObject.layer))
         {
             _timeRayIsHitting += Time.deltaTime;
 

@@ -1,7 +1,6 @@
 using Combat;
 using NodeCanvas.Framework;
 using ParadoxNotion.Design;
-using Name = ParadoxNotion.Design.NameAttribute;
 
 // ReSharper disable once CheckNamespace
 namespace NodeCanvas.Tasks.Actions

@@ -1,6 +1,5 @@
 using NodeCanvas.Framework;
 using ParadoxNotion.Design;
-using Name = ParadoxNotion.Design.NameAttribute;
 
 // ReSharper disable once CheckNamespace
 namespace NodeCanvas.Tasks.Actions

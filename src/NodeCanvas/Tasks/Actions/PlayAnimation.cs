@@ -1,6 +1,5 @@
 using ParadoxNotion.Design;
 using UnityEngine;
-using Name = ParadoxNotion.Design.NameAttribute;
 
 namespace NodeCanvas.Tasks.Actions
 {

@@ -1,7 +1,6 @@
 using System;
 using Combat;
 using Zalvavia.Input;
-using GameCore;
 using ParadoxNotion;
 using ParadoxNotion.Design;
 using UnityEngine;

@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using Boss;
 using Combat;
 using NodeCanvas.Framework;
 using ParadoxNotion.Design;

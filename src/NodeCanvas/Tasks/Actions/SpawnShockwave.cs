@@ -1,5 +1,4 @@
 using Combat;
-using GameCore;
 using NodeCanvas.Framework;
 using ParadoxNotion.Design;
 using UnityEngine;

@@ -3,7 +3,6 @@ using Zalvavia;
 using NodeCanvas.Framework;
 using NodeCanvas.Tasks.Actions;
 using ParadoxNotion.Design;
-using Abilities;
 using UnityEngine;
 
 namespace NodeCanvas.Tasks.Actions

@@ -2,7 +2,6 @@ using System.Collections.Generic;
 using Combat;
 using NodeCanvas.Framework;
 using ParadoxNotion.Design;
-using Unity.Mathematics;
 using UnityEngine;
 using Random = UnityEngine.Random;
 

@@ -1,0 +1,104 @@
+// The start: does the engine's part. It registers the game's scenes (built from code as the scene files would be),
+// loads the first one and runs the frame loop; each line of standard input presses, holds or releases keys for some
+// frames, and after each line it prints what a player would see.
+using System;
+using System.Collections.Generic;
+using System.Globalization;
+using System.Linq;
+using System.Text;
+using StandIn;
+using TMPro;
+using UnityEngine;
+using UnityEngine.EventSystems;
+using UnityEngine.SceneManagement;
+
+namespace Host
+{
+    public static class Program
+    {
+        public static int Main(string[] args)
+        {
+            Scenes.Register();
+            SceneManager.LoadScene(Scenes.First);
+            Engine.Step(2);
+            Console.WriteLine(Screen());
+            string line;
+            while ((line = Console.ReadLine()) != null)
+            {
+                string error = Run(line);
+                Console.WriteLine(error ?? Screen());
+            }
+            return 0;
+        }
+
+        /// <summary>
+        /// Runs one input line: "wait N", "press KEY [N]", "hold KEY N", "release KEY"; an empty line runs one frame.
+        /// A key is a keyboard key name ("space", "enter", "leftArrow", "a") or a control path ("&lt;Gamepad&gt;/buttonSouth").
+        /// </summary>
+        public static string Run(string line)
+        {
+            string[] words = line.Split(' ', StringSplitOptions.RemoveEmptyEntries);
+            if (words.Length == 0)
+            {
+                Engine.Step(1);
+                return null;
+            }
+            int Frames(int index, int fallback) =>
+                words.Length > index ? int.Parse(words[index], CultureInfo.InvariantCulture) : fallback;
+            switch (words[0])
+            {
+                case "wait":
+                    Engine.Step(Frames(1, 1));
+                    return null;
+                case "press":
+                    Engine.Press(Path(words[1]));
+                    Engine.Step(1);
+                    Engine.Release(Path(words[1]));
+                    Engine.Step(Math.Max(1, Frames(2, 1)));
+                    return null;
+                case "hold":
+                    Engine.Press(Path(words[1]));
+                    Engine.Step(Frames(2, 1));
+                    Engine.Release(Path(words[1]));
+                    Engine.Step(1);
+                    return null;
+                case "release":
+                    Engine.Release(Path(words[1]));
+                    Engine.Step(1);
+                    return null;
+                default:
+                    return $"? unknown input \"{line}\": use wait N, press KEY [N], hold KEY N, release KEY";
+            }
+        }
+
+        private static string Path(string key) => key.StartsWith("<") ? key : "<Keyboard>/" + key;
+
+        /// <summary>
+        /// What a player would see: the scene, the texts on screen, the selected menu entry, and the player.
+        /// </summary>
+        public static string Screen()
+        {
+            var sb = new StringBuilder();
+            sb.Append("scene: ").Append(SceneManager.GetActiveScene().name).AppendLine();
+            var texts = UnityEngine.Object.FindObjectsOfType<TMP_Text>()
+                .Where(t => t.isActiveAndEnabled && !string.IsNullOrWhiteSpace(t.text))
+                .Select(t => t.text.Trim().Replace('\n', ' '));
+            sb.Append("texts: ").Append(string.Join(" | ", texts)).AppendLine();
+            var selected = EventSystem.current ? EventSystem.current.currentSelectedGameObject : null;
+            if (selected)
+            {
+                var label = selected.GetComponentInChildren<TMP_Text>();
+                sb.Append("selected: ").Append(label ? label.text : selected.name).AppendLine();
+            }
+            var player = LevelManager.Player;
+            if (player)
+            {
+                Vector3 p = player.transform.position;
+                sb.Append(FormattableString.Invariant(
+                    $"player: x={p.x:0.#} y={p.y:0.#} hp={player.Health.CurrentValue}/{player.Health.MaxValue} mana={player.Rage.CurrentValue}/{player.Rage.MaxValue} fury={player.Fury.CurrentValue}/{player.Fury.MaxValue} money={PlayerProfile.Current?.currency ?? 0}"))
+                    .AppendLine();
+            }
+            return sb.ToString().TrimEnd();
+        }
+    }
+}

@@ -1,0 +1,17 @@
+using System;
+
+/// <summary>
+/// A pair of integer coordinates.
+/// </summary>
+[Serializable]
+public struct IntVector2
+{
+    public int x;
+    public int y;
+
+    public IntVector2(int x, int y)
+    {
+        this.x = x;
+        this.y = y;
+    }
+}

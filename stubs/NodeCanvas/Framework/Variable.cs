@@ -1,0 +1,65 @@
+// Stand-in for NodeCanvas.Framework.Variable and Variable<T> (NodeCanvas library): a named value kept on a
+// blackboard.
+using System;
+
+namespace NodeCanvas.Framework
+{
+    public abstract class Variable
+    {
+        public string name { get; set; }
+
+        public abstract Type varType { get; }
+
+        /// <summary>
+        /// The value as an object; setting it converts to the variable's type where it can.
+        /// </summary>
+        public abstract object objectValue { get; set; }
+
+        public object value
+        {
+            get => objectValue;
+            set => objectValue = value;
+        }
+
+        internal abstract Variable Copy();
+
+        public override string ToString()
+        {
+            return name;
+        }
+    }
+
+    public class Variable<T> : Variable
+    {
+        private T _value;
+
+        public Variable()
+        {
+        }
+
+        public Variable(string name, T value)
+        {
+            this.name = name;
+            _value = value;
+        }
+
+        public new T value
+        {
+            get => _value;
+            set => _value = value;
+        }
+
+        public override Type varType => typeof(T);
+
+        public override object objectValue
+        {
+            get => _value;
+            set => _value = ValueConversion.To<T>(value);
+        }
+
+        internal override Variable Copy()
+        {
+            return new Variable<T>(name, _value);
+        }
+    }
+}

@@ -1,0 +1,385 @@
+// Stand-in for NodeCanvas.StateMachines.FSM (NodeCanvas library): a state machine built by code. Started, it
+// enters its start state (whose actions execute); each update the current state's actions update, then the
+// transitions from any state and from the current state are checked in order and the first one that holds
+// is taken. A sent event takes the first transition that waits for it (a CheckEvent condition).
+using System.Collections.Generic;
+using NodeCanvas.Framework;
+using NodeCanvas.Tasks.Conditions;
+using UnityEngine;
+using Event = NodeCanvas.Framework.Event;
+
+namespace NodeCanvas.StateMachines
+{
+    public class FSM : ITaskSystem
+    {
+        private const int MaxEventsPerBatch = 64;
+
+        private List<FSMState> _states = new List<FSMState>();
+        private List<FSMConnection> _anyStateConnections = new List<FSMConnection>();
+        private readonly Queue<Event> _pendingEvents = new Queue<Event>();
+        private FSMState _startState;
+        private Component _agent;
+        private IBlackboard _blackboard;
+        private bool _busy;
+
+        public string name { get; set; }
+
+        public Component agent => _agent;
+
+        public IBlackboard blackboard => _blackboard;
+
+        public IReadOnlyList<FSMState> states => _states;
+
+        /// <summary>
+        /// Transitions checked whatever the current state, before its own; one into the current state
+        /// is not taken.
+        /// </summary>
+        public IReadOnlyList<FSMConnection> anyStateConnections => _anyStateConnections;
+
+        public FSMState startState => _startState;
+
+        public FSMState currentState { get; private set; }
+
+        public FSMState previousState { get; private set; }
+
+        public string currentStateName => currentState?.name;
+
+        public string currentStateTag => currentState?.tag;
+
+        public string previousStateName => previousState?.name;
+
+        public bool isRunning { get; private set; }
+
+        /// <summary>
+        /// The event being handled right now, for CheckEvent; null otherwise.
+        /// </summary>
+        public Event handledEvent { get; private set; }
+
+        /// <summary>
+        /// Adds an action state; the first state added is the start state until SetStartState.
+        /// </summary>
+        public ActionState AddState(string stateName, string stateTag = null)
+        {
+            var state = new ActionState { name = stateName, tag = stateTag };
+            return AddState(state);
+        }
+
+        public T AddState<T>(T state) where T : FSMState
+        {
+            state.FSM = this;
+            _states.Add(state);
+            if (_startState == null)
+            {
+                _startState = state;
+            }
+            if (state is ActionState actionState)
+            {
+                foreach (ActionTask action in actionState.actions)
+                {
+                    action.SetOwnerSystem(this);
+                }
+            }
+            return state;
+        }
+
+        public FSMState GetState(string stateName)
+        {
+            return _states.Find(s => s.name == stateName);
+        }
+
+        public void SetStartState(FSMState state)
+        {
+            _startState = state;
+        }
+
+        public void SetStartState(string stateName)
+        {
+            _startState = GetState(stateName);
+        }
+
+        /// <summary>
+        /// Adds an action to an action state of this graph.
+        /// </summary>
+        public ActionTask AddAction(ActionState state, ActionTask action)
+        {
+            return state.AddAction(action);
+        }
+
+        /// <summary>
+        /// A transition taken when the condition holds; with no condition, when the state finishes.
+        /// </summary>
+        public FSMConnection AddTransition(FSMState from, FSMState to, ConditionTask condition)
+        {
+            var connection = new FSMConnection { sourceNode = from, targetNode = to, condition = condition };
+            condition?.SetOwnerSystem(this);
+            from.outConnections.Add(connection);
+            return connection;
+        }
+
+        /// <summary>
+        /// A transition taken when the state's actions have all ended.
+        /// </summary>
+        public FSMConnection AddFinishTransition(FSMState from, FSMState to)
+        {
+            return AddTransition(from, to, null);
+        }
+
+        public FSMConnection AddEventTransition(FSMState from, FSMState to, string eventName)
+        {
+            return AddTransition(from, to, new CheckEvent(eventName));
+        }
+
+        public FSMConnection AddAnyStateTransition(FSMState to, ConditionTask condition)
+        {
+            var connection = new FSMConnection { sourceNode = null, targetNode = to, condition = condition };
+            condition?.SetOwnerSystem(this);
+            _anyStateConnections.Add(connection);
+            return connection;
+        }
+
+        public FSMConnection AddAnyStateEventTransition(FSMState to, string eventName)
+        {
+            return AddAnyStateTransition(to, new CheckEvent(eventName));
+        }
+
+        /// <summary>
+        /// Starts the graph with the owner's agent and blackboard and enters the start state.
+        /// </summary>
+        public void StartGraph(Component ownerAgent, IBlackboard bb)
+        {
+            if (isRunning)
+            {
+                return;
+            }
+            _agent = ownerAgent;
+            _blackboard = bb;
+            isRunning = true;
+            previousState = null;
+            currentState = null;
+            if (_startState != null)
+            {
+                RunBusy(() => EnterState(_startState));
+            }
+        }
+
+        /// <summary>
+        /// Leaves the current state (its running actions stop) and stops the graph.
+        /// </summary>
+        public void Stop()
+        {
+            if (!isRunning)
+            {
+                return;
+            }
+            isRunning = false;
+            FSMState state = currentState;
+            currentState = null;
+            _pendingEvents.Clear();
+            state?.Exit();
+        }
+
+        /// <summary>
+        /// One frame: the current state's actions update, then its transitions are checked.
+        /// </summary>
+        public void UpdateGraph()
+        {
+            if (!isRunning || currentState == null)
+            {
+                return;
+            }
+            RunBusy(() =>
+            {
+                FSMState state = currentState;
+                state.Update();
+                if (isRunning && currentState == state)
+                {
+                    CheckTransitions(null);
+                }
+            });
+        }
+
+        /// <summary>
+        /// Leaves the current state and enters the named one at once.
+        /// </summary>
+        public bool TriggerState(string stateName)
+        {
+            FSMState state = GetState(stateName);
+            if (!isRunning || state == null)
+            {
+                return false;
+            }
+            RunBusy(() => EnterState(state));
+            return true;
+        }
+
+        public void SendEvent(string eventName)
+        {
+            SendEvent(eventName, null);
+        }
+
+        /// <summary>
+        /// Takes the first transition, from any state or from the current one, that waits for this
+        /// event. Sent while the graph is busy (inside an update), it is handled right after.
+        /// </summary>
+        public void SendEvent(string eventName, object value)
+        {
+            if (!isRunning || string.IsNullOrEmpty(eventName))
+            {
+                return;
+            }
+            _pendingEvents.Enqueue(new Event(eventName, value));
+            if (!_busy)
+            {
+                RunBusy(null);
+            }
+        }
+
+        public void SendEvent<T>(string eventName, T value)
+        {
+            SendEvent(eventName, (object)value);
+        }
+
+        private void RunBusy(System.Action work)
+        {
+            if (_busy)
+            {
+                work?.Invoke();
+                return;
+            }
+            _busy = true;
+            try
+            {
+                work?.Invoke();
+                int handled = 0;
+                while (_pendingEvents.Count > 0 && handled < MaxEventsPerBatch)
+                {
+                    Event e = _pendingEvents.Dequeue();
+                    handled++;
+                    if (isRunning && currentState != null)
+                    {
+                        CheckTransitions(e);
+                    }
+                }
+                _pendingEvents.Clear();
+            }
+            finally
+            {
+                _busy = false;
+            }
+        }
+
+        /// <summary>
+        /// With no event: condition transitions and, once the state has finished, "on finish" ones.
+        /// With an event: only the event transitions, which hold when they wait for it.
+        /// </summary>
+        private void CheckTransitions(Event e)
+        {
+            FSMState state = currentState;
+            handledEvent = e;
+            try
+            {
+                foreach (FSMConnection connection in _anyStateConnections.ToArray())
+                {
+                    if (connection.targetNode != state && Holds(connection, state, e))
+                    {
+                        EnterState(connection.targetNode);
+                        return;
+                    }
+                }
+                foreach (FSMConnection connection in state.outConnections.ToArray())
+                {
+                    if (Holds(connection, state, e))
+                    {
+                        EnterState(connection.targetNode);
+                        return;
+                    }
+                }
+            }
+            finally
+            {
+                handledEvent = null;
+            }
+        }
+
+        private bool Holds(FSMConnection connection, FSMState state, Event e)
+        {
+            bool isEventTransition = connection.condition is CheckEvent;
+            if (e != null)
+            {
+                return isEventTransition && connection.condition.Check(_agent, _blackboard);
+            }
+            if (connection.condition == null)
+            {
+                return state.isFinished;
+            }
+            return !isEventTransition && connection.condition.Check(_agent, _blackboard);
+        }
+
+        private void EnterState(FSMState state)
+        {
+            FSMState old = currentState;
+            handledEvent = null;
+            if (old != null)
+            {
+                previousState = old;
+                currentState = null;
+                old.Exit();
+            }
+            if (!isRunning)
+            {
+                return;
+            }
+            currentState = state;
+            state.Enter();
+        }
+
+        /// <summary>
+        /// A fresh copy for another owner: same states, transitions and tasks, each task its own copy,
+        /// references into the original object's hierarchy pointed at the copy's.
+        /// </summary>
+        internal FSM Clone(GameObject original, GameObject copy)
+        {
+            var clone = new FSM { name = name };
+            var map = new Dictionary<FSMState, FSMState>();
+            foreach (FSMState state in _states)
+            {
+                FSMState stateCopy = state.CloneState(original, copy);
+                stateCopy.FSM = clone;
+                if (stateCopy is ActionState actionState)
+                {
+                    foreach (ActionTask action in actionState.actions)
+                    {
+                        action.SetOwnerSystem(clone, false);
+                    }
+                }
+                map[state] = stateCopy;
+                clone._states.Add(stateCopy);
+            }
+            clone._startState = _startState != null ? map[_startState] : null;
+            foreach (FSMState state in _states)
+            {
+                foreach (FSMConnection connection in state.outConnections)
+                {
+                    map[state].outConnections.Add(CloneConnection(connection, map[state], map[connection.targetNode], clone, original, copy));
+                }
+            }
+            foreach (FSMConnection connection in _anyStateConnections)
+            {
+                clone._anyStateConnections.Add(CloneConnection(connection, null, map[connection.targetNode], clone, original, copy));
+            }
+            return clone;
+        }
+
+        private static FSMConnection CloneConnection(FSMConnection connection, FSMState from, FSMState to, FSM clone, GameObject original, GameObject copy)
+        {
+            ConditionTask condition = connection.condition != null ? (ConditionTask)connection.condition.Clone(original, copy) : null;
+            condition?.SetOwnerSystem(clone, false);
+            return new FSMConnection { sourceNode = from, targetNode = to, condition = condition };
+        }
+
+        public override string ToString()
+        {
+            return name ?? "FSM";
+        }
+    }
+}

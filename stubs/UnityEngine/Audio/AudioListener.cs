@@ -1,0 +1,10 @@
+// Stand-in for UnityEngine.AudioListener (Unity engine): keeps the global volume and pause; hears nothing.
+namespace UnityEngine
+{
+    public class AudioListener : Behaviour
+    {
+        public static float volume { get; set; } = 1f;
+
+        public static bool pause { get; set; }
+    }
+}

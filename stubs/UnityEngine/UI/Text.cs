@@ -1,0 +1,14 @@
+// Stand-in for UnityEngine.UI.Text (Unity UI, legacy text): keeps its string.
+namespace UnityEngine.UI
+{
+    public class Text : MaskableGraphic
+    {
+        [SerializeField] protected string m_Text = string.Empty;
+
+        public virtual string text
+        {
+            get => m_Text;
+            set => m_Text = value ?? string.Empty;
+        }
+    }
+}
