@@ -2,7 +2,7 @@ using UnityEngine;
 
 /// <summary>
 /// A volume setting shared by a group of sounds: sound, music, ambience or UI. The options menu shows
-/// and saves RawVolume; every AudioEffect of the group plays at Volume, following it while it sounds.
+/// and saves RawVolume; every AudioEffect of the group plays at that volume, following it while it sounds.
 /// </summary>
 public class AudioGroup : ScriptableObject
 {
@@ -16,10 +16,4 @@ public class AudioGroup : ScriptableObject
         get => rawVolume;
         set => rawVolume = Mathf.Clamp01(value);
     }
-
-    /// <summary>
-    /// The gain given to the group's sounds: the square of RawVolume, so equal steps of the setting
-    /// sound like equal steps in loudness.
-    /// </summary>
-    public float Volume => rawVolume * rawVolume;
 }

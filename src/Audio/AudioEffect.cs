@@ -152,7 +152,7 @@ namespace Audio
 
         private void ApplyVolume()
         {
-            Source.volume = volume * _fade * (group ? group.Volume : 1f);
+            Source.volume = volume * _fade * (group ? group.RawVolume : 1f);
         }
     }
 }
