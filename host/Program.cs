@@ -20,7 +20,7 @@ namespace Host
         {
             Scenes.Register();
             SceneManager.LoadScene(Scenes.First);
-            Engine.Step(2);
+            Engine.Step(10);
             Console.WriteLine(Screen());
             string line;
             while ((line = Console.ReadLine()) != null)
@@ -32,7 +32,8 @@ namespace Host
         }
 
         /// <summary>
-        /// Runs one input line: "wait N", "press KEY [N]", "hold KEY N", "release KEY"; an empty line runs one frame.
+        /// Runs one input line: "wait N", "press KEY [N]" (pressed for one frame, then N frames, 5 if not given), "hold KEY N",
+        /// "release KEY"; an empty line runs one frame.
         /// A key is a keyboard key name ("space", "enter", "leftArrow", "a") or a control path ("&lt;Gamepad&gt;/buttonSouth").
         /// </summary>
         public static string Run(string line)
@@ -54,7 +55,7 @@ namespace Host
                     Engine.Press(Path(words[1]));
                     Engine.Step(1);
                     Engine.Release(Path(words[1]));
-                    Engine.Step(Math.Max(1, Frames(2, 1)));
+                    Engine.Step(Math.Max(1, Frames(2, 5)));
                     return null;
                 case "hold":
                     Engine.Press(Path(words[1]));

@@ -3,7 +3,8 @@ using System.Collections.Generic;
 
 /// <summary>
 /// The game's message hub: listeners subscribe to a concrete <see cref="GameEvent"/> type and are called, in the order
-/// they were added, each time an event of that type is invoked.
+/// they were added, each time an event of that type is invoked. A listener whose object has been destroyed is dropped
+/// instead of called, so components that never remove their listeners stop hearing once their scene is gone.
 /// </summary>
 public static class EventCenter
 {
@@ -51,6 +52,12 @@ public static class EventCenter
         }
         foreach (Delegate listener in list.ToArray())
         {
+            if (listener.Target is UnityEngine.Object owner && owner == null)
+            {
+                list.Remove(listener);
+                _once.Remove(listener);
+                continue;
+            }
             if (_once.Remove(listener))
             {
                 list.Remove(listener);

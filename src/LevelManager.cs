@@ -6,6 +6,8 @@ using Combat;
 using SceneGraph;
 using UnityEngine;
 using UnityEngine.SceneManagement;
+using Zalvavia.Input;
+using Zalvavia.Physics;
 
 /// <summary>
 /// One per level scene: holds the player, the virtual camera and the shared hits, and loads scenes. A load names the
@@ -31,6 +33,7 @@ public class LevelManager : Singleton<LevelManager>
     [SerializeField] private SceneCollection sceneCollection;
     [SerializeField] private List<Combatant> enemyPrefabs = new List<Combatant>();
     [SerializeField] private LayerMask layerDamageable;
+    [SerializeField] private LayerMask ground;
     [SerializeField] private Hit wallHit;
     [SerializeField] private Hit poisonHit;
 
@@ -151,14 +154,24 @@ public class LevelManager : Singleton<LevelManager>
         SceneManager.LoadScene(sceneID);
     }
 
+    /// <summary>
+    /// The characters of this scene collide with its ground layers.
+    /// </summary>
+    private void Awake()
+    {
+        CharacterMovement.Ground = ground;
+    }
+
     private void Start()
     {
         if (player && PlayerProfile.Current != null)
         {
+            PlayerProfile.Current.visitedScenes.Add(ActiveSceneID);
             PlacePlayer();
             LoadPlayerStats();
             player.Init();
         }
+        InputProvider.Init();
         IsTransitioning = false;
     }
 

@@ -242,10 +242,18 @@ namespace NodeCanvas.Framework
                 }
             }
             clone.ResetRuntimeState();
+            clone.CloneParts(original, copy);
             return clone;
         }
 
         internal virtual void ResetRuntimeState()
+        {
+        }
+
+        /// <summary>
+        /// A task made of other tasks gives its copy its own copies of them.
+        /// </summary>
+        internal virtual void CloneParts(GameObject original, GameObject copy)
         {
         }
 

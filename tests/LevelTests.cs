@@ -1,0 +1,79 @@
+using System.IO;
+using Host;
+using NUnit.Framework;
+using StandIn;
+using UnityEngine;
+
+namespace Game.Tests
+{
+    /// <summary>
+    /// The first level: a new profile starts it at its checkpoint with the profile's stats, and the player runs and
+    /// jumps under the keys.
+    /// </summary>
+    public class LevelTests
+    {
+        // A slot no other test uses; DeleteProfile also clears slot + 10.
+        private const int Slot = 43;
+
+        [SetUp]
+        public void SetUp()
+        {
+            Engine.Reset();
+            Engine.RethrowExceptions = true;
+            SaveSystem.DeleteProfile(Slot);
+            Scenes.Register();
+        }
+
+        [TearDown]
+        public void TearDown()
+        {
+            Engine.RethrowExceptions = false;
+            Engine.Reset();
+            SaveSystem.DeleteProfile(Slot);
+        }
+
+        private static Fjor StartNewGame()
+        {
+            SaveSystem.SetCurrentProfile(Slot);
+            LevelManager.LoadAtLastCheckpoint();
+            Engine.Step(10);
+            return LevelManager.Player;
+        }
+
+        [Test]
+        public void NewGameStartsAtTheCheckpointWithTheProfileStats()
+        {
+            var player = StartNewGame();
+
+            Assert.That(LevelManager.ActiveSceneID, Is.EqualTo(LevelManager.NewGameSceneID));
+            Assert.That(player, Is.Not.Null);
+            Assert.That(player.transform.position.x, Is.EqualTo(LevelScene.CheckpointPosition.x).Within(.01f));
+            Assert.That(player.transform.position.y, Is.EqualTo(LevelScene.CheckpointPosition.y).Within(.01f));
+            Assert.That(player.IsGrounded, Is.True);
+            Assert.That(player.Health.MaxValue, Is.EqualTo(Fjor.BASE_MAX_HP));
+            Assert.That(player.Health.CurrentValue, Is.EqualTo(Fjor.BASE_MAX_HP));
+            Assert.That(player.Rage.MaxValue, Is.EqualTo(Fjor.BASE_MAX_MANA));
+            Assert.That(player.Rage.CurrentValue, Is.EqualTo(Fjor.BASE_MAX_MANA));
+            Assert.That(PlayerProfile.Current.visitedScenes, Does.Contain(LevelManager.NewGameSceneID));
+        }
+
+        [Test]
+        public void PlayerRunsAndJumpsUnderTheKeys()
+        {
+            var player = StartNewGame();
+            float startX = player.transform.position.x;
+
+            Program.Run("hold rightArrow 30");
+            Assert.That(player.transform.position.x, Is.GreaterThan(startX + 30));
+            Assert.That(player.transform.position.y, Is.EqualTo(0).Within(.01f));
+
+            float groundY = player.transform.position.y;
+            Program.Run("press space 8");
+            Assert.That(player.IsGrounded, Is.False);
+            Assert.That(player.transform.position.y, Is.GreaterThan(groundY + 10));
+            Program.Run("wait 60");
+            Assert.That(player.IsGrounded, Is.True);
+            Assert.That(player.transform.position.y, Is.EqualTo(groundY).Within(.01f));
+        }
+    }
+}
