@@ -1,14 +1,23 @@
 // The first level, built from code as its scene file would be: the LevelManager with its player, the ground and the
-// walls, the camera rig, the HUD, the game state and in-game menu, the input objects, and one each of an enemy, a
-// collectible, a money pickup, a checkpoint and a character to talk to. The game works in pixels: the player's box is
-// 20x40 and stands on the floor's top at y = 0.
+// walls, the camera rig, the HUD (health pips, mana bar, fury meter, money counter, hints, the dialogue box, the
+// interaction prompt and the checkpoint menu), the game state and in-game menu, the input objects, and one each of an
+// enemy, a collectible, a money pickup, a checkpoint and a character to talk to. The game works in pixels: the
+// player's box is 20x40 and stands on the floor's top at y = 0. The level's words come from the "Level" string table
+// (src/Data/Strings/Level.*.json).
+using System.Collections.Generic;
+using Audio;
 using Cinemachine;
 using Combat;
 using NodeCanvas.StateMachines;
 using StandIn;
+using TMPro;
+using UltEvents;
 using UnityEngine;
+using UnityEngine.Localization;
+using UnityEngine.UI;
 using Zalvavia.Input;
 using Zalvavia.Physics;
+using Zalvavia.UI;
 
 namespace Host
 {
@@ -20,10 +29,25 @@ namespace Host
         public static readonly Vector2 CheckpointPosition = new Vector2(0, 0);
         public static readonly Vector2 EnemyPosition = new Vector2(600, 0);
 
+        /// <summary>
+        /// The player's jump force as the scene sets it (under the code's default gravity): a held jump clears about
+        /// 60 px, a tapped one about 35.
+        /// </summary>
+        public const float JumpForce = 180;
+
+        /// <summary>The string table of the level's words (src/Data/Strings/Level.*.json).</summary>
+        public const string Table = "Level";
+
+        /// <summary>What the villager says, one string table entry a line.</summary>
+        public static readonly string[] VillagerLines = { "villager_line_1", "villager_line_2" };
+
         private static int Layer(string name) => LayerMask.NameToLayer(name);
+
+        private static LocalizedString Words(string entry) => new LocalizedString(Table, entry);
 
         public static void Build()
         {
+            StringTables.Load();
             Engine.Build(() =>
             {
                 var levelManager = new GameObject("LevelManager").AddComponent<LevelManager>();
@@ -38,6 +62,9 @@ namespace Host
                 new GameObject("GameStateManager").AddComponent<GameStateManager>();
                 new GameObject("ArtifactInventory").AddComponent<ArtifactInventory>();
                 new GameObject("SkillTree").AddComponent<SkillTree>();
+                new GameObject("Interactor").AddComponent<Interactor>();
+                BuildAudioManager();
+                BuildItemDatabase();
                 BuildInventory();
                 BuildIngameMenu();
 
@@ -46,6 +73,7 @@ namespace Host
                 var player = BuildPlayer(new Vector2(-200, 0));
                 Engine.SetField(levelManager, "player", player);
                 Engine.SetField(levelManager, "vCam", BuildCamera(player));
+                BuildHud();
 
                 var enemyPrefab = EnemyPrefab();
                 Engine.SetField(levelManager, "enemyPrefabs", new[] { enemyPrefab });
@@ -98,6 +126,7 @@ namespace Host
             var checkpoint = go.AddComponent<Checkpoint>();
             var trigger = PlayerTrigger(go.transform, new Vector2(60, 60), checkpoint.OnPlayerEntered, checkpoint.OnPlayerExited);
             Engine.SetField(checkpoint, "activeInteractTrigger", trigger.GetComponent<Collider2D>());
+            Engine.SetField(checkpoint, "promptText", Words("checkpoint_prompt"));
         }
 
         // ---------------------------------------------------------------- player
@@ -113,7 +142,7 @@ namespace Host
             AddCharacterBody(go, new Vector2(20, 40), isPlayer: true);
             go.AddComponent<Health>();
             go.AddComponent<Rage>();
-            go.AddComponent<Fury>();
+            BuildFury(go);
             go.AddComponent<Poise>();
             go.AddComponent<Ward>();
             go.AddComponent<WallClingDetector>();
@@ -121,7 +150,12 @@ namespace Host
             var axes = InputSetup.Axes;
             fsmOwner.graph = PlayerGraph.Create(axes["horizontal"], axes["vertical"], axes["jump"]);
 
+            var actor = go.AddComponent<DialogueActor>();
+            Engine.SetField(actor, "displayName", Words("player_name"));
+            Engine.SetField(actor, "typingSound", Child<AudioEffect>(go.transform, "TypingSound"));
+
             var fjor = go.AddComponent<Fjor>();
+            Engine.SetField(fjor, "jumpForce", JumpForce);
             Engine.SetField(fjor, "center", center);
             Engine.SetField(fjor, "faction", Faction.Player);
             Engine.SetField(fjor, "speed", (float)PlayerGraph.RunSpeed);
@@ -133,6 +167,22 @@ namespace Host
             Engine.SetField(fjor, "_screenShakeOnHitLow", Child<ScreenShakeEffect>(go.transform, "ScreenShakeLow"));
             Engine.SetField(fjor, "_screenShakeOnHitMedium", Child<ScreenShakeEffect>(go.transform, "ScreenShakeMedium"));
             return fjor;
+        }
+
+        /// <summary>
+        /// The fury meter: it fills from hits dealt and taken up to its max, drains once a combo drops, and runs fury
+        /// mode with the effects the profile has chosen.
+        /// </summary>
+        private static void BuildFury(GameObject player)
+        {
+            var fury = player.AddComponent<Fury>();
+            Engine.SetField(fury, "maxValue", 1000);
+            Engine.SetField(fury, "startWithFull", false);
+            Engine.SetField(fury, "comboEffectiveCap", 20f);
+            Engine.SetField(fury, "comboMultiplierCurve", AnimationCurve.Linear(0, 1, 1, 2));
+            Engine.SetField(fury, "drain", new StatChangeOverTimeSettings(true, -25, .1f));
+            Engine.SetField(fury, "furyModeManaRegen", new StatChangeOverTimeSettings(true, 10, .1f));
+            Engine.SetField(fury, "furyModeWardRegen", new StatChangeOverTimeSettings(true, 1, 2f));
         }
 
         /// <summary>
@@ -213,8 +263,23 @@ namespace Host
             var go = new GameObject("LifeShard");
             go.transform.position = position;
             var collectible = go.AddComponent<CollectibleMaxHP>();
+            Engine.SetField(collectible, "displayName", Words("item_life_shard"));
+            Engine.SetField(collectible, "description", Words("item_life_shard_description"));
+            Engine.SetField(collectible, "type", RewardKind.MaxHP);
             var trigger = PlayerTrigger(go.transform, new Vector2(20, 20), null, null);
             trigger.onFirstEnter.AddPersistentCall((System.Action)collectible.Collect);
+        }
+
+        /// <summary>The generic entries of the item kinds that a pickup names in its hint.</summary>
+        private static void BuildItemDatabase()
+        {
+            var database = new GameObject("ItemDatabase").AddComponent<ItemDatabase>();
+            Engine.SetField(database, "items", new List<ItemData>
+            {
+                new ItemData(RewardKind.MaxHP, null, Words("item_life_shard"), Words("item_life_shard_description"), null),
+                new ItemData(RewardKind.MaxMana, null, Words("item_mana_shard"), Words("item_mana_shard_description"), null),
+                new ItemData(RewardKind.Money, null, Words("item_money"), Words("item_money_description"), null),
+            });
         }
 
         private static void BuildMoney(Vector2 position, int amount)
@@ -234,10 +299,26 @@ namespace Host
         {
             var go = new GameObject("Villager");
             go.transform.position = position;
+            var actor = go.AddComponent<DialogueActor>();
+            Engine.SetField(actor, "displayName", Words("villager_name"));
+            Engine.SetField(actor, "typingSound", Child<AudioEffect>(go.transform, "TypingSound"));
+            var inputHandler = go.AddComponent<ScenarioInputHandler>();
             var talker = go.AddComponent<InteractableWithDialogue>();
             var trigger = PlayerTrigger(go.transform, new Vector2(50, 40), talker.OnPlayerEntered, talker.OnPlayerExited);
             Engine.SetField(talker, "interactionTrigger", trigger.gameObject);
             Engine.SetField(talker, "setCam", false);
+            Engine.SetField(talker, "promptText", Words("villager_prompt"));
+
+            var dialogue = Child<Dialogue>(go.transform, "Dialogue");
+            var statements = new List<DialogueStatement>();
+            foreach (string line in VillagerLines)
+            {
+                statements.Add(new DialogueStatement { text = Words(line), onStatementShown = new UltEvent() });
+            }
+            Engine.SetField(dialogue, "dialogueStatements", statements);
+            Engine.SetField(dialogue, "inputHandler", inputHandler);
+            Engine.SetField(dialogue, "forcePlayerFaceTowards", true);
+            Engine.SetField(talker, "dialogueToStartOnInteract", dialogue);
         }
 
         // ---------------------------------------------------------------- camera
@@ -255,8 +336,270 @@ namespace Host
             var cameraGo = new GameObject("Main Camera") { tag = "MainCamera" };
             cameraGo.AddComponent<Camera>();
             cameraGo.AddComponent<CinemachineBrain>();
+            BuildScreenEffects(cameraGo.transform);
             return vcam;
         }
+
+        /// <summary>
+        /// The screen effects under the camera: the post-process volume (vignette, exposure) and the effect volumes
+        /// that damage, poison, low life and death blend in, the cross-fade and overlay images, the pillar-box bars.
+        /// </summary>
+        private static void BuildScreenEffects(Transform camera)
+        {
+            var go = new GameObject("ScreenUtility");
+            go.transform.SetParent(camera, false);
+            var screen = go.AddComponent<ScreenUtility>();
+            var postProcess = Child<UnityEngine.Rendering.Volume>(go.transform, "PostProcess");
+            var effects = postProcess.profile.components;
+            effects.Add(ScriptableObject.CreateInstance<UnityEngine.Rendering.Universal.Vignette>());
+            effects.Add(ScriptableObject.CreateInstance<UnityEngine.Rendering.Universal.ColorAdjustments>());
+            Engine.SetField(screen, "postProcess", postProcess);
+            foreach (string volume in new[] { "damageTakenEffects", "poisonFX", "lowlifeEffects", "deathFX" })
+            {
+                Engine.SetField(screen, volume, Child<UnityEngine.Rendering.Volume>(go.transform, volume));
+            }
+            Engine.SetField(screen, "damageTakenEffectsCurve", AnimationCurve.EaseInOut(0, 1, 1, 0));
+            Engine.SetField(screen, "crossfadeImage", Child<Image>(go.transform, "Crossfade"));
+            Engine.SetField(screen, "customOverlayImage", Child<Image>(go.transform, "CustomOverlay"));
+            Engine.SetField(screen, "pillarBoxTop", Rect("PillarBoxTop", go.transform, Vector2.zero, new Vector2(480f, 40f)));
+            Engine.SetField(screen, "pillarBoxBot", Rect("PillarBoxBottom", go.transform, Vector2.zero, new Vector2(480f, 40f)));
+            Engine.SetField(screen, "furyFX", Child<SpriteRenderer>(go.transform, "FuryFX"));
+        }
+
+        // ---------------------------------------------------------------- HUD
+
+        /// <summary>
+        /// The HUD canvas: health pips and mana bar at the top left, the fury meter under them, the money counter at
+        /// the top right, the hint at the bottom, the dialogue box, the interaction prompt and the checkpoint menu.
+        /// </summary>
+        private static void BuildHud()
+        {
+            var canvas = new GameObject("HUD", typeof(RectTransform), typeof(Canvas), typeof(CanvasUtility));
+            ((RectTransform)canvas.transform).sizeDelta = new Vector2(480f, 270f);
+            Transform hud = canvas.transform;
+            TitleScene.BuildSelectionUI(hud);
+
+            var hpBar = Rect("PlayerHPBar", hud, new Vector2(-200f, 120f), new Vector2(120f, 12f)).gameObject.AddComponent<PlayerHPBar>();
+            Engine.SetField(hpBar, "healthPointPrefab", HealthPointPrefab("HealthPoint"));
+            Engine.SetField(hpBar, "wardPointPrefab", HealthPointPrefab("WardPoint"));
+            BuildManaBar(hud);
+            BuildFuryUI(hud);
+            BuildMoneyDisplay(hud);
+            BuildHintPresenter(hud);
+            BuildDialogueMenu(hud);
+            BuildInteractionPrompt(hud);
+            BuildCheckpointMenu(hud);
+        }
+
+        /// <summary>A health (or ward) pip prefab: its image with the base animation, and the glow, heal and damage overlays.</summary>
+        private static PlayerHealthPointUI HealthPointPrefab(string name)
+        {
+            var rect = Rect(name, null, Vector2.zero, new Vector2(10f, 10f));
+            var point = rect.gameObject.AddComponent<PlayerHealthPointUI>();
+            Engine.SetField(point, "img", rect.gameObject.AddComponent<Image>());
+            Engine.SetField(point, "baseAnim", rect.gameObject.AddComponent<MinimalAnimation>());
+            Engine.SetField(point, "glowImg", Graphic<Image>("Glow", rect, Vector2.zero, new Vector2(14f, 14f)));
+            var heal = Graphic<Image>("Heal", rect, Vector2.zero, new Vector2(10f, 10f));
+            var damage = Graphic<Image>("Damage", rect, Vector2.zero, new Vector2(10f, 10f));
+            heal.gameObject.SetActive(false);
+            damage.gameObject.SetActive(false);
+            Engine.SetField(point, "healImg", heal);
+            Engine.SetField(point, "dmgImg", damage);
+            Engine.MakePrefab(rect.gameObject);
+            return point;
+        }
+
+        /// <summary>The mana bar: the fill over its background, the section pieces it copies per mana orb, the ready effects.</summary>
+        private static void BuildManaBar(Transform hud)
+        {
+            var root = Rect("PlayerManaBar", hud, new Vector2(-200f, 104f), new Vector2(120f, 8f));
+            var bar = root.gameObject.AddComponent<PlayerManaBar>();
+            Engine.SetField(bar, "fillBackground", Rect("FillBackground", root, Vector2.zero, new Vector2(100f, 8f)));
+            Engine.SetField(bar, "barFill", Graphic<Image>("Fill", root, Vector2.zero, new Vector2(100f, 8f)));
+            Engine.SetField(bar, "barGlow", Rect("Glow", root, Vector2.zero, new Vector2(20f, 8f)));
+            Engine.SetField(bar, "midSection", Rect("MidSection", root, new Vector2(0f, 0f), new Vector2(10f, 8f)));
+            Engine.SetField(bar, "endSection", Rect("EndSection", root, new Vector2(100f, 0f), new Vector2(4f, 8f)));
+            Engine.SetField(bar, "cooldownGroup", Rect("Cooldowns", root, new Vector2(110f, 0f), new Vector2(40f, 8f)));
+            var separator = Rect("Separator", root, new Vector2(100f, 0f), new Vector2(3f, 8f)).gameObject;
+            separator.SetActive(false);
+            Engine.SetField(bar, "baseMaxManaSeparators", new List<GameObject> { separator });
+            Engine.SetField(bar, "manaFullParticles", Child<ParticleSystem>(root, "ManaFullParticles"));
+            Engine.SetField(bar, "outOfManaFX", Effect(root, "OutOfManaFX"));
+            Engine.SetField(bar, "activeWhenReady", new[] { Rect("ReadyGlow", root, Vector2.zero, new Vector2(120f, 12f)).gameObject });
+        }
+
+        /// <summary>The fury meter and the combo counter beside it ("x" and the count).</summary>
+        private static void BuildFuryUI(Transform hud)
+        {
+            var root = Rect("PlayerFuryUI", hud, new Vector2(-200f, 90f), new Vector2(60f, 8f));
+            var fury = root.gameObject.AddComponent<PlayerFuryUI>();
+            var meter = Rect("Fury", root, Vector2.zero, new Vector2(60f, 8f));
+            Engine.SetField(fury, "canvasGroupFury", meter.gameObject.AddComponent<CanvasGroup>());
+            Engine.SetField(fury, "barFill", Graphic<Image>("Fill", meter, Vector2.zero, new Vector2(50f, 6f)));
+            Engine.SetField(fury, "mask", Graphic<Image>("Mask", meter, Vector2.zero, new Vector2(50f, 6f)));
+            Engine.SetField(fury, "barFullParticles", Child<ParticleSystem>(meter, "BarFullParticles"));
+            Engine.SetField(fury, "furyFullFX", Effect(meter, "FuryFullFX"));
+            var combo = Rect("Combo", root, new Vector2(0f, -14f), new Vector2(40f, 12f));
+            Engine.SetField(fury, "canvasGroupCombo", combo.gameObject.AddComponent<CanvasGroup>());
+            var scalable = Rect("Scalable", combo, Vector2.zero, new Vector2(40f, 12f));
+            Engine.SetField(fury, "scalableRoot", scalable);
+            var textX = Graphic<TextMeshProUGUI>("X", scalable, new Vector2(-8f, 0f), new Vector2(8f, 12f));
+            textX.text = "x";
+            Engine.SetField(fury, "textX", textX);
+            Engine.SetField(fury, "text", Graphic<TextMeshProUGUI>("Count", scalable, new Vector2(8f, 0f), new Vector2(24f, 12f)));
+            Engine.SetField(fury, "scaleAnimCurve", AnimationCurve.EaseInOut(0, 1.3f, 1, 1));
+            Engine.SetField(fury, "minFuryColor", new Color(.6f, .3f, .1f));
+            Engine.SetField(fury, "maxFuryColor", new Color(1f, .6f, .2f));
+            var glow = new GameObject("FuryModeCornerGlow").AddComponent<SpriteRenderer>();
+            glow.transform.SetParent(root, false);
+            glow.color = new Color(1f, .6f, .2f, 0f);
+            Engine.SetField(fury, "furyModeCornerGlow", glow);
+        }
+
+        /// <summary>The money counter: the total, the coin icon beside it, and the amount just added above it.</summary>
+        private static void BuildMoneyDisplay(Transform hud)
+        {
+            var total = Graphic<TextMeshProUGUI>("MoneyDisplay", hud, new Vector2(200f, 120f), new Vector2(60f, 12f));
+            var display = total.gameObject.AddComponent<MoneyDisplay>();
+            var icon = Graphic<Image>("Icon", total.transform, new Vector2(-36f, 0f), new Vector2(10f, 10f));
+            var added = Graphic<TextMeshProUGUI>("NewlyAdded", total.transform, new Vector2(0f, -12f), new Vector2(60f, 12f));
+            Engine.SetField(display, "icon", icon.gameObject.AddComponent<AnimatedGraphicDisplay>());
+            Engine.SetField(display, "newlyAddedAmountField", added.gameObject.AddComponent<AnimatedGraphicDisplay>());
+        }
+
+        /// <summary>
+        /// The hint at the bottom of the screen (up to two key icons, two lines and an item icon) and the hints the
+        /// presenter shows itself.
+        /// </summary>
+        private static void BuildHintPresenter(Transform hud)
+        {
+            var root = Rect("HintView", hud, new Vector2(0f, -100f), new Vector2(200f, 40f));
+            var view = root.gameObject.AddComponent<HintView>();
+            var group = root.gameObject.AddComponent<CanvasGroup>();
+            group.alpha = 0f;
+            Engine.SetField(view, "canvasGroup", group);
+            var plus = Graphic<TextMeshProUGUI>("Plus", root, new Vector2(-60f, 0f), new Vector2(8f, 12f));
+            plus.text = "+";
+            plus.gameObject.SetActive(false);
+            Engine.SetField(view, "plusSign", plus.gameObject);
+            Engine.SetField(view, "view1", AxisView("Axis1", root, new Vector2(-80f, 0f)));
+            Engine.SetField(view, "view2", AxisView("Axis2", root, new Vector2(-40f, 0f)));
+            Engine.SetField(view, "description", Graphic<TextMeshProUGUI>("Description", root, new Vector2(20f, 8f), new Vector2(160f, 12f)));
+            Engine.SetField(view, "description2", Graphic<TextMeshProUGUI>("Description2", root, new Vector2(20f, -8f), new Vector2(160f, 12f)));
+            Engine.SetField(view, "iconField", Graphic<Image>("Icon", root, new Vector2(-90f, 0f), new Vector2(16f, 16f)));
+            Engine.SetField(view, "fadeInDuration", .2f);
+            Engine.SetField(view, "fadeOutDuration", .5f);
+            Engine.SetField(view, "onShow", Effect(root, "OnShowFX"));
+            Engine.SetField(view, "soundOnShow", Effect(root, "OnShowSound"));
+
+            var presenter = new GameObject("HintPresenter").AddComponent<HintPresenter>();
+            presenter.transform.SetParent(hud, false);
+            Engine.SetField(presenter, "hintView", view);
+            Engine.SetField(presenter, "newSkillString", Words("hint_new_skill"));
+            Engine.SetField(presenter, "newRuneString", Words("hint_new_rune"));
+            Engine.SetField(presenter, "interactHint", MakeHint("InteractHint", "hint_interact", InputSetup.Axes["block"]));
+            Engine.SetField(presenter, "collectHint", MakeHint("CollectHint", null, null, playSound: true, playVFX: true));
+            Engine.SetField(presenter, "mapUnavailabelHint", MakeHint("MapUnavailableHint", "hint_map_unavailable", null));
+            Engine.SetField(presenter, "noWeaponHint", MakeHint("NoWeaponHint", "hint_no_weapon", null));
+        }
+
+        private static VirtualAxisView AxisView(string name, Transform parent, Vector2 position)
+        {
+            var image = Graphic<Image>(name, parent, position, new Vector2(16f, 16f));
+            var view = image.gameObject.AddComponent<VirtualAxisView>();
+            Engine.SetField(view, "img", image);
+            var hold = Rect("Hold", image.transform, new Vector2(0f, -10f), new Vector2(16f, 4f)).gameObject;
+            hold.SetActive(false);
+            Engine.SetField(view, "holdIndicator", hold);
+            return view;
+        }
+
+        /// <summary>A hint asset: its first line from the string table (none: the presenter writes it), its key.</summary>
+        private static Hint MakeHint(string name, string entry, VirtualAxis axis, bool playSound = false, bool playVFX = false)
+        {
+            var hint = ScriptableObject.CreateInstance<Hint>();
+            hint.name = name;
+            if (entry != null)
+            {
+                Engine.SetField(hint, "localizedString1", Words(entry));
+            }
+            Engine.SetField(hint, "axis1", axis);
+            Engine.SetField(hint, "playSound", playSound);
+            Engine.SetField(hint, "playVFX", playVFX);
+            return hint;
+        }
+
+        /// <summary>The dialogue box: its background, the text, and a name tag on each side.</summary>
+        private static void BuildDialogueMenu(Transform hud)
+        {
+            var root = Rect("DialogueMenu", hud, new Vector2(0f, 60f), new Vector2(207f, 50f));
+            var menu = root.gameObject.AddComponent<DialogueMenu>();
+            Engine.SetField(menu, "canvasGroup", root.gameObject.AddComponent<CanvasGroup>());
+            Engine.SetField(menu, "bgImage", Graphic<Image>("Background", root, Vector2.zero, new Vector2(207f, 50f)));
+            Engine.SetField(menu, "textField", Graphic<TextMeshProUGUI>("Text", root, Vector2.zero, new Vector2(170f, 40f)));
+            NameTag(menu, "left", root, new Vector2(-80f, 30f));
+            NameTag(menu, "right", root, new Vector2(80f, 30f));
+        }
+
+        private static void NameTag(DialogueMenu menu, string side, Transform parent, Vector2 position)
+        {
+            var group = Rect(side == "left" ? "LeftName" : "RightName", parent, position, new Vector2(60f, 12f));
+            Engine.SetField(menu, side + "NameGroup", group.gameObject.AddComponent<CanvasGroup>());
+            Engine.SetField(menu, side + "NameField", Graphic<TextMeshProUGUI>("Name", group, Vector2.zero, new Vector2(60f, 12f)));
+        }
+
+        /// <summary>The prompt shown above the interactable in range ("Talk", "Rest").</summary>
+        private static void BuildInteractionPrompt(Transform hud)
+        {
+            var root = Rect("InteractionPrompt", hud, Vector2.zero, new Vector2(60f, 16f));
+            var prompt = root.gameObject.AddComponent<InteractionPrompt>();
+            Engine.SetField(prompt, "canvasGroup", root.gameObject.AddComponent<CanvasGroup>());
+            Engine.SetField(prompt, "txt", Graphic<TextMeshProUGUI>("Text", root, new Vector2(8f, 0f), new Vector2(44f, 16f)));
+            Engine.SetField(prompt, "img", Graphic<Image>("Key", root, new Vector2(-22f, 0f), new Vector2(12f, 12f)));
+        }
+
+        /// <summary>
+        /// The checkpoint's menu: it opens when a checkpoint is interacted with (InteractionMenu hides itself in its
+        /// Awake, so it is built active), and escape closes it.
+        /// </summary>
+        private static void BuildCheckpointMenu(Transform hud)
+        {
+            var root = Rect("CheckpointMenu", hud, Vector2.zero, new Vector2(200f, 120f));
+            var menu = root.gameObject.AddComponent<CheckpointMenu>();
+            Engine.SetField(menu, "canvasGroup", root.gameObject.AddComponent<CanvasGroup>());
+            Engine.SetField(menu, "selectionType", SelectionUI.IndicatorType.Marker);
+            TitleScene.Label("Title", root, new Vector2(0f, 50f), Table, "checkpoint_title");
+            var mastery = MenuItem("MasteryBTN", root, new Vector2(0f, 20f), "checkpoint_masteries");
+            var skills = MenuItem("SkillsBTN", root, new Vector2(0f, 0f), "checkpoint_skills");
+            var runes = MenuItem("RunesBTN", root, new Vector2(0f, -20f), "checkpoint_runes");
+            Engine.SetField(menu, "masteryBtn", mastery);
+            Engine.SetField(menu, "skillsBtn", skills);
+            Engine.SetField(menu, "runesBtn", runes);
+            Engine.SetField(menu, "defaultButton", mastery);
+            menu.onCancelPressed.AddListener(menu.Close);
+        }
+
+        /// <summary>A checkpoint menu entry: its label and the exclaim mark of what is new behind it.</summary>
+        private static ItemUI MenuItem(string name, Transform parent, Vector2 position, string entry)
+        {
+            var rect = Rect(name, parent, position, new Vector2(160f, 16f));
+            var image = rect.gameObject.AddComponent<Image>();
+            var item = rect.gameObject.AddComponent<ItemUI>();
+            item.targetGraphic = image;
+            var label = TitleScene.Label("Label", rect, Vector2.zero, Table, entry);
+            Engine.SetField(item, "_imageComponent", image);
+            Engine.SetField(item, "_tmpTextComponent", label);
+            Engine.SetField(item, "nameField", label);
+            var exclaim = Graphic<Image>("Exclaim", item.transform, new Vector2(90f, 0f), new Vector2(6f, 12f));
+            Engine.SetField(item, "exclaimIndicator", exclaim);
+            return item;
+        }
+
+        private static RectTransform Rect(string name, Transform parent, Vector2 position, Vector2 size) =>
+            TitleScene.Rect(name, parent, position, size);
+
+        private static T Graphic<T>(string name, Transform parent, Vector2 position, Vector2 size) where T : Graphic =>
+            Rect(name, parent, position, size).gameObject.AddComponent<T>();
 
         // ---------------------------------------------------------------- menus
 
@@ -268,6 +611,17 @@ namespace Host
             Engine.SetField(inventory, "maxManaAddedFX", Effect(go.transform, "MaxManaAddedFX"));
         }
 
+        /// <summary>The audio manager with its mixer and the menu sounds (the level has no music of its own).</summary>
+        private static void BuildAudioManager()
+        {
+            var go = new GameObject("AudioManager");
+            var audio = go.AddComponent<AudioManager>();
+            Engine.SetField(audio, "foleyMixer", new UnityEngine.Audio.AudioMixer { name = "Foley" });
+            Engine.SetField(audio, "submitSound", Child<AudioEffect>(go.transform, "SubmitSound"));
+            Engine.SetField(audio, "submitFailSound", Child<AudioEffect>(go.transform, "SubmitFailSound"));
+            Engine.SetField(audio, "deathSound", Child<AudioEffect>(go.transform, "DeathSound"));
+        }
+
         private static GenericEffect Effect(Transform parent, string name) => Child<GenericEffect>(parent, name);
 
         private static T Child<T>(Transform parent, string name) where T : Component
@@ -277,11 +631,27 @@ namespace Host
             return go.AddComponent<T>();
         }
 
+        /// <summary>
+        /// The map page of the in-game menu (hidden until opened): its content holds one room per mapped scene, named
+        /// after the scene; this level has none, so the map key shows the "no map" hint.
+        /// </summary>
+        private static void BuildMap(Transform menu)
+        {
+            var map = Rect("Map", menu, Vector2.zero, new Vector2(400f, 220f));
+            map.gameObject.SetActive(false);
+            map.gameObject.AddComponent<ScrollRect>();
+            var handler = map.gameObject.AddComponent<MapScrollHandler>();
+            var viewport = Rect("Viewport", map, Vector2.zero, new Vector2(400f, 220f));
+            Engine.SetField(handler, "viewport", viewport);
+            Engine.SetField(handler, "content", Rect("Content", viewport, Vector2.zero, new Vector2(1600f, 900f)));
+        }
+
         private static void BuildIngameMenu()
         {
             var go = new GameObject("IngameMenu");
             go.AddComponent<CanvasGroup>();
             var menu = go.AddComponent<IngameMenuManager>();
+            BuildMap(go.transform);
             var abandon = new GameObject("AbandonButton");
             abandon.transform.SetParent(go.transform, false);
             abandon.SetActive(false);

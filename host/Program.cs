@@ -72,6 +72,26 @@ namespace Host
             }
         }
 
+        /// <summary>
+        /// A text shows unless its colour or a canvas group above it is fully transparent.
+        /// </summary>
+        private static bool Visible(TMP_Text text)
+        {
+            if (text.color.a <= 0f)
+            {
+                return false;
+            }
+            for (Transform t = text.transform; t; t = t.parent)
+            {
+                var group = t.GetComponent<CanvasGroup>();
+                if (group && group.alpha <= 0f)
+                {
+                    return false;
+                }
+            }
+            return true;
+        }
+
         private static string Path(string key) => key.StartsWith("<") ? key : "<Keyboard>/" + key;
 
         /// <summary>
@@ -82,7 +102,7 @@ namespace Host
             var sb = new StringBuilder();
             sb.Append("scene: ").Append(SceneManager.GetActiveScene().name).AppendLine();
             var texts = UnityEngine.Object.FindObjectsOfType<TMP_Text>()
-                .Where(t => t.isActiveAndEnabled && !string.IsNullOrWhiteSpace(t.text))
+                .Where(t => t.isActiveAndEnabled && !string.IsNullOrWhiteSpace(t.text) && Visible(t))
                 .Select(t => t.text.Trim().Replace('\n', ' '));
             sb.Append("texts: ").Append(string.Join(" | ", texts)).AppendLine();
             var selected = EventSystem.current ? EventSystem.current.currentSelectedGameObject : null;

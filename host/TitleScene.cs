@@ -83,7 +83,7 @@ namespace Host
             }
         }
 
-        private static void BuildSelectionUI(Transform canvas)
+        internal static void BuildSelectionUI(Transform canvas)
         {
             var selection = new GameObject("SelectionUI", typeof(RectTransform)).AddComponent<SelectionUI>();
             selection.transform.SetParent(canvas, false);

@@ -3,12 +3,14 @@ using Host;
 using NUnit.Framework;
 using StandIn;
 using UnityEngine;
+using UnityEngine.Localization;
+using Zalvavia.UI;
 
 namespace Game.Tests
 {
     /// <summary>
-    /// The first level: a new profile starts it at its checkpoint with the profile's stats, and the player runs and
-    /// jumps under the keys.
+    /// The first level: a new profile starts it at its checkpoint with the profile's stats, the player runs and jumps
+    /// under the keys, rests at the checkpoint and talks to the villager (the interact key is the Block action's, k).
     /// </summary>
     public class LevelTests
     {
@@ -54,6 +56,8 @@ namespace Game.Tests
             Assert.That(player.Health.CurrentValue, Is.EqualTo(Fjor.BASE_MAX_HP));
             Assert.That(player.Rage.MaxValue, Is.EqualTo(Fjor.BASE_MAX_MANA));
             Assert.That(player.Rage.CurrentValue, Is.EqualTo(Fjor.BASE_MAX_MANA));
+            Assert.That(player.Fury.MaxValue, Is.GreaterThan(0));
+            Assert.That(player.Fury.CurrentValue, Is.EqualTo(0));
             Assert.That(PlayerProfile.Current.visitedScenes, Does.Contain(LevelManager.NewGameSceneID));
         }
 
@@ -70,10 +74,37 @@ namespace Game.Tests
             float groundY = player.transform.position.y;
             Program.Run("press space 8");
             Assert.That(player.IsGrounded, Is.False);
-            Assert.That(player.transform.position.y, Is.GreaterThan(groundY + 10));
+            Assert.That(player.transform.position.y, Is.GreaterThan(groundY + 30));
             Program.Run("wait 60");
             Assert.That(player.IsGrounded, Is.True);
             Assert.That(player.transform.position.y, Is.EqualTo(groundY).Within(.01f));
+        }
+
+        [Test]
+        public void InteractingWithTheCheckpointSavesAndOpensItsMenuUntilEscape()
+        {
+            StartNewGame();
+
+            Program.Run("press k 10");
+            Assert.That(PlayerProfile.Current.visitedCheckpoints, Does.Contain(LevelManager.NewGameSceneID));
+            Assert.That(PlayerProfile.Current.sceneOfLatestCheckpoint, Is.EqualTo(LevelManager.NewGameSceneID));
+            Assert.That(Object.FindObjectOfType<CheckpointMenu>(), Is.Not.Null);
+
+            Program.Run("press escape 10");
+            Assert.That(Object.FindObjectOfType<CheckpointMenu>(), Is.Null);
+        }
+
+        [Test]
+        public void TalkingShowsTheVillagersLinesOneAfterAnother()
+        {
+            StartNewGame();
+            string Line(int i) => new LocalizedString(LevelScene.Table, LevelScene.VillagerLines[i]).GetLocalizedString();
+
+            Program.Run("hold leftArrow 50");
+            Program.Run("press k 120");
+            Assert.That(Program.Screen(), Does.Contain(Line(0)));
+            Program.Run("press enter 120");
+            Assert.That(Program.Screen(), Does.Contain(Line(1)));
         }
     }
 }

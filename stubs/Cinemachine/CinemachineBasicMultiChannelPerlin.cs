@@ -1,7 +1,5 @@
 // Stand-in for Cinemachine.CinemachineBasicMultiChannelPerlin (Cinemachine package): the noise stage of a virtual
 // camera; keeps its gains (no noise is added, so runs stay deterministic).
-using UnityEngine;
-
 namespace Cinemachine
 {
     public class CinemachineBasicMultiChannelPerlin : CinemachineComponentBase

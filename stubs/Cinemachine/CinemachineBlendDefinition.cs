@@ -11,12 +11,6 @@ namespace Cinemachine
         {
             Cut,
             EaseInOut,
-            EaseIn,
-            EaseOut,
-            HardIn,
-            HardOut,
-            Linear,
-            Custom,
         }
 
         public Style m_Style;

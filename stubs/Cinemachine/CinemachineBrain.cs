@@ -20,8 +20,6 @@ namespace Cinemachine
 
             public void RemoveListener(UnityAction<ICinemachineCamera, ICinemachineCamera> call) => _listeners -= call;
 
-            public void RemoveAllListeners() => _listeners = null;
-
             public void Invoke(ICinemachineCamera incoming, ICinemachineCamera outgoing) => _listeners?.Invoke(incoming, outgoing);
         }
 
@@ -31,9 +29,6 @@ namespace Cinemachine
         public VcamActivatedEvent m_CameraActivatedEvent = new VcamActivatedEvent();
 
         private CinemachineVirtualCameraBase _active;
-
-        /// <summary>The live virtual camera as of the last LateUpdate.</summary>
-        public ICinemachineCamera ActiveVirtualCamera => _active ? _active : null;
 
         public Camera OutputCamera => GetComponent<Camera>();
 

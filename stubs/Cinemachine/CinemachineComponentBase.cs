@@ -5,7 +5,5 @@ namespace Cinemachine
 {
     public abstract class CinemachineComponentBase : MonoBehaviour
     {
-        /// <summary>The virtual camera this component belongs to.</summary>
-        public CinemachineVirtualCameraBase VirtualCamera => GetComponentInParent<CinemachineVirtualCameraBase>(true);
     }
 }

@@ -7,7 +7,6 @@ namespace Cinemachine
 {
     public class CinemachineMixingCamera : CinemachineVirtualCameraBase
     {
-        public Transform m_LookAt;
         public Transform m_Follow;
         public float m_Weight0 = 0.5f;
         public float m_Weight1 = 0.5f;
@@ -22,12 +21,6 @@ namespace Cinemachine
         {
             get => m_Follow;
             set => m_Follow = value;
-        }
-
-        public override Transform LookAt
-        {
-            get => m_LookAt;
-            set => m_LookAt = value;
         }
 
         /// <summary>The virtual cameras that are direct children of this one, in child order.</summary>

@@ -6,7 +6,6 @@ namespace Cinemachine
 {
     public class CinemachineVirtualCamera : CinemachineVirtualCameraBase
     {
-        public Transform m_LookAt;
         public Transform m_Follow;
         public LensSettings m_Lens = LensSettings.Default;
 
@@ -16,22 +15,10 @@ namespace Cinemachine
             set => m_Follow = value;
         }
 
-        public override Transform LookAt
-        {
-            get => m_LookAt;
-            set => m_LookAt = value;
-        }
-
         public T GetCinemachineComponent<T>() where T : CinemachineComponentBase
         {
             T component = GetComponent<T>();
             return component ? component : GetComponentInChildren<T>(true);
-        }
-
-        public T AddCinemachineComponent<T>() where T : CinemachineComponentBase
-        {
-            T component = GetCinemachineComponent<T>();
-            return component ? component : gameObject.AddComponent<T>();
         }
 
         internal override bool TryGetView(out Vector2 position, out float orthographicSize)

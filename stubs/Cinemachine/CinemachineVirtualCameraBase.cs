@@ -12,8 +12,6 @@ namespace Cinemachine
 
         public int m_Priority = 10;
 
-        public string Name => name;
-
         public int Priority
         {
             get => m_Priority;
@@ -21,8 +19,6 @@ namespace Cinemachine
         }
 
         public abstract Transform Follow { get; set; }
-
-        public abstract Transform LookAt { get; set; }
 
         /// <summary>False makes the next update a cut; no damping is simulated, so it is only kept.</summary>
         public virtual bool PreviousStateIsValid { get; set; }

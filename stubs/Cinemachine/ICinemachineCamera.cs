@@ -1,16 +1,7 @@
-// Stand-in for Cinemachine.ICinemachineCamera (Cinemachine package): what the brain knows of a virtual camera.
-using UnityEngine;
-
+// Stand-in for Cinemachine.ICinemachineCamera (Cinemachine package): a virtual camera as the brain passes it on.
 namespace Cinemachine
 {
     public interface ICinemachineCamera
     {
-        string Name { get; }
-
-        int Priority { get; set; }
-
-        Transform Follow { get; set; }
-
-        Transform LookAt { get; set; }
     }
 }

@@ -41,10 +41,6 @@ namespace UltEvents
             _parameterTypes = info.GetParameters().Select(p => p.ParameterType.AssemblyQualifiedName).ToArray();
         }
 
-        public Object Target => _target;
-
-        public string MethodName => _methodName;
-
         internal void Invoke(object[] eventArgs)
         {
             bool isStatic = _staticType != null;

@@ -59,22 +59,6 @@ namespace UltEvents
             remove => _dynamicCalls -= value;
         }
 
-        public static UltEvent<T0> operator +(UltEvent<T0> e, Action<T0> method)
-        {
-            e ??= new UltEvent<T0>();
-            e.DynamicCalls += method;
-            return e;
-        }
-
-        public static UltEvent<T0> operator -(UltEvent<T0> e, Action<T0> method)
-        {
-            if (e != null)
-            {
-                e.DynamicCalls -= method;
-            }
-            return e;
-        }
-
         public virtual void Invoke(T0 parameter0)
         {
             InvokePersistentCalls(new object[] { parameter0 });

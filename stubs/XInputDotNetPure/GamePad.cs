@@ -1,5 +1,5 @@
-// Stand-in for XInputDotNetPure.GamePad and PlayerIndex (XInputDotNET): no pad is driven; the last vibration set
-// for each player is recorded and can be read back.
+// Stand-in for XInputDotNetPure.GamePad and PlayerIndex (XInputDotNET): no pad is driven; the vibration last set for
+// each player is recorded, and LastVibration reads it.
 using System.Collections.Generic;
 
 namespace XInputDotNetPure
@@ -7,35 +7,20 @@ namespace XInputDotNetPure
     public enum PlayerIndex
     {
         One,
-        Two,
-        Three,
-        Four,
-    }
-
-    /// <summary>The motor speeds last set for a player (0 = still, 1 = full).</summary>
-    public readonly struct Vibration
-    {
-        public Vibration(float leftMotor, float rightMotor)
-        {
-            LeftMotor = leftMotor;
-            RightMotor = rightMotor;
-        }
-
-        public float LeftMotor { get; }
-
-        public float RightMotor { get; }
     }
 
     public static class GamePad
     {
-        private static readonly Dictionary<PlayerIndex, Vibration> Vibrations = new Dictionary<PlayerIndex, Vibration>();
-
-        /// <summary>The last vibration set per player; a player never set has no entry.</summary>
-        public static IReadOnlyDictionary<PlayerIndex, Vibration> LastVibration => Vibrations;
+        private static readonly Dictionary<PlayerIndex, (float left, float right)> _vibration =
+            new Dictionary<PlayerIndex, (float left, float right)>();
 
         public static void SetVibration(PlayerIndex playerIndex, float leftMotor, float rightMotor)
         {
-            Vibrations[playerIndex] = new Vibration(leftMotor, rightMotor);
+            _vibration[playerIndex] = (leftMotor, rightMotor);
         }
+
+        /// <summary>Not XInput's: the motor speeds last set for the player, (0, 0) before any.</summary>
+        public static (float left, float right) LastVibration(PlayerIndex playerIndex) =>
+            _vibration.TryGetValue(playerIndex, out var v) ? v : (0f, 0f);
     }
 }

@@ -1,10 +1,8 @@
-// Stand-in for UnityEngine.AudioListener (Unity engine): keeps the global volume and pause; hears nothing.
+// Stand-in for UnityEngine.AudioListener (Unity engine): keeps the global volume; hears nothing.
 namespace UnityEngine
 {
     public class AudioListener : Behaviour
     {
         public static float volume { get; set; } = 1f;
-
-        public static bool pause { get; set; }
     }
 }

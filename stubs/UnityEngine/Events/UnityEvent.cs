@@ -28,11 +28,6 @@ namespace UnityEngine.Events
             }
         }
 
-        public void RemoveAllListeners()
-        {
-            _listeners.Clear();
-        }
-
         protected Delegate[] Snapshot()
         {
             return _listeners.ToArray();
@@ -59,8 +54,6 @@ namespace UnityEngine.Events
     public class UnityEvent<T0> : UnityEventBase
     {
         public void AddListener(UnityAction<T0> call) => AddDelegate(call);
-
-        public void RemoveListener(UnityAction<T0> call) => RemoveDelegate(call);
 
         public void Invoke(T0 arg0)
         {

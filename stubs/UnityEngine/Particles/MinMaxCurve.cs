@@ -14,57 +14,17 @@ namespace UnityEngine
                 curveMultiplier = 1f;
             }
 
-            public MinMaxCurve(float min, float max)
-            {
-                this = default;
-                mode = ParticleSystemCurveMode.TwoConstants;
-                constantMin = min;
-                constantMax = max;
-                curveMultiplier = 1f;
-            }
-
-            public MinMaxCurve(float multiplier, AnimationCurve curve)
-            {
-                this = default;
-                mode = ParticleSystemCurveMode.Curve;
-                curveMultiplier = multiplier;
-                curveMax = curve;
-            }
-
-            public MinMaxCurve(float multiplier, AnimationCurve min, AnimationCurve max)
-            {
-                this = default;
-                mode = ParticleSystemCurveMode.TwoCurves;
-                curveMultiplier = multiplier;
-                curveMin = min;
-                curveMax = max;
-            }
-
             public ParticleSystemCurveMode mode { get; set; }
 
             public float constantMin { get; set; }
 
             public float constantMax { get; set; }
 
-            public float constant
-            {
-                get => constantMax;
-                set => constantMax = value;
-            }
-
             public float curveMultiplier { get; set; }
 
             public AnimationCurve curveMin { get; set; }
 
             public AnimationCurve curveMax { get; set; }
-
-            public AnimationCurve curve
-            {
-                get => curveMax;
-                set => curveMax = value;
-            }
-
-            public float Evaluate(float time) => Evaluate(time, 1f);
 
             /// <summary><paramref name="lerpFactor"/> picks between the min and the max.</summary>
             public float Evaluate(float time, float lerpFactor)
@@ -106,8 +66,6 @@ namespace UnityEngine
                 }
                 return result;
             }
-
-            public static implicit operator MinMaxCurve(float constant) => new MinMaxCurve(constant);
         }
 
         public struct MinMaxGradient
@@ -119,52 +77,15 @@ namespace UnityEngine
                 colorMax = color;
             }
 
-            public MinMaxGradient(Color min, Color max)
-            {
-                this = default;
-                mode = ParticleSystemGradientMode.TwoColors;
-                colorMin = min;
-                colorMax = max;
-            }
-
-            public MinMaxGradient(Gradient gradient)
-            {
-                this = default;
-                mode = ParticleSystemGradientMode.Gradient;
-                gradientMax = gradient;
-            }
-
-            public MinMaxGradient(Gradient min, Gradient max)
-            {
-                this = default;
-                mode = ParticleSystemGradientMode.TwoGradients;
-                gradientMin = min;
-                gradientMax = max;
-            }
-
             public ParticleSystemGradientMode mode { get; set; }
 
             public Color colorMin { get; set; }
 
             public Color colorMax { get; set; }
 
-            public Color color
-            {
-                get => colorMax;
-                set => colorMax = value;
-            }
-
             public Gradient gradientMin { get; set; }
 
             public Gradient gradientMax { get; set; }
-
-            public Gradient gradient
-            {
-                get => gradientMax;
-                set => gradientMax = value;
-            }
-
-            public Color Evaluate(float time) => Evaluate(time, 1f);
 
             public Color Evaluate(float time, float lerpFactor)
             {
@@ -183,10 +104,6 @@ namespace UnityEngine
                         return colorMax;
                 }
             }
-
-            public static implicit operator MinMaxGradient(Color color) => new MinMaxGradient(color);
-
-            public static implicit operator MinMaxGradient(Gradient gradient) => new MinMaxGradient(gradient);
         }
     }
 }

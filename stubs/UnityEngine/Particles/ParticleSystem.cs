@@ -11,9 +11,6 @@ namespace UnityEngine
         private readonly List<Live> _particles = new List<Live>();
         private readonly System.Random _random = new System.Random(0);
         private bool _playing;
-        private bool _paused;
-        private bool _emitting;
-        private float _clockSeconds;
         private float _clockAnchor = float.NaN;
         private float _playStart;
 
@@ -24,13 +21,7 @@ namespace UnityEngine
             public float birth;
         }
 
-        public bool isPlaying => _playing && !_paused && (main.loop || Elapsed < main.duration || particleCount > 0);
-
-        public bool isEmitting => isPlaying && _emitting && (main.loop || Elapsed < main.duration);
-
-        public bool isPaused => _paused;
-
-        public bool isStopped => !isPlaying && !_paused;
+        public bool isPlaying => _playing && (main.loop || Elapsed < main.duration || particleCount > 0);
 
         public int particleCount
         {
@@ -46,7 +37,7 @@ namespace UnityEngine
         {
             get
             {
-                if (!_playing && !_paused)
+                if (!_playing)
                 {
                     return 0f;
                 }
@@ -59,10 +50,6 @@ namespace UnityEngine
             }
             set => _playStart = Clock - value;
         }
-
-        public uint randomSeed { get; set; }
-
-        public bool useAutoRandomSeed { get; set; } = true;
 
         public void Play(bool withChildren = true)
         {
@@ -77,43 +64,6 @@ namespace UnityEngine
             foreach (ParticleSystem system in Systems(withChildren))
             {
                 system.StopSelf(stopBehavior);
-            }
-        }
-
-        public void Pause(bool withChildren = true)
-        {
-            foreach (ParticleSystem system in Systems(withChildren))
-            {
-                system.PauseSelf();
-            }
-        }
-
-        public void Clear(bool withChildren = true)
-        {
-            foreach (ParticleSystem system in Systems(withChildren))
-            {
-                system._particles.Clear();
-            }
-        }
-
-        public bool IsAlive(bool withChildren = true)
-        {
-            foreach (ParticleSystem system in Systems(withChildren))
-            {
-                if (system.isPlaying || system.particleCount > 0)
-                {
-                    return true;
-                }
-            }
-            return false;
-        }
-
-        /// <summary>Emits <paramref name="count"/> particles with the main module's start values, up to maxParticles.</summary>
-        public void Emit(int count)
-        {
-            for (int i = 0; i < count; i++)
-            {
-                AddParticle(NewParticle());
             }
         }
 
@@ -142,8 +92,6 @@ namespace UnityEngine
             return count;
         }
 
-        public void SetParticles(Particle[] particles) => SetParticles(particles, particles.Length);
-
         /// <summary>Replaces the live particles with the first <paramref name="size"/> given; those with no lifetime left die.</summary>
         public void SetParticles(Particle[] particles, int size)
         {
@@ -159,7 +107,7 @@ namespace UnityEngine
             }
         }
 
-        /// <summary>The system's own clock: seconds of (scaled, or unscaled) time at its simulation speed, stopped while paused.</summary>
+        /// <summary>The system's own clock: seconds of (scaled, or unscaled) time at its simulation speed.</summary>
         private float Clock
         {
             get
@@ -168,7 +116,7 @@ namespace UnityEngine
                 {
                     _clockAnchor = Now;
                 }
-                return _paused ? _clockSeconds : _clockSeconds + (Now - _clockAnchor) * main.simulationSpeed;
+                return (Now - _clockAnchor) * main.simulationSpeed;
             }
         }
 
@@ -208,41 +156,19 @@ namespace UnityEngine
 
         private void PlaySelf()
         {
-            if (_paused)
-            {
-                _clockAnchor = Now;
-                _paused = false;
-                return;
-            }
             if (!isPlaying)
             {
                 _playStart = Clock;
             }
             _playing = true;
-            _emitting = true;
         }
 
         private void StopSelf(ParticleSystemStopBehavior stopBehavior)
         {
-            if (_paused)
-            {
-                _clockAnchor = Now;
-                _paused = false;
-            }
             _playing = false;
-            _emitting = false;
             if (stopBehavior == ParticleSystemStopBehavior.StopEmittingAndClear)
             {
                 _particles.Clear();
-            }
-        }
-
-        private void PauseSelf()
-        {
-            if (!_paused)
-            {
-                _clockSeconds = Clock;
-                _paused = true;
             }
         }
 

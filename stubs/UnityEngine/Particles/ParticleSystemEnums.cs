@@ -8,26 +8,10 @@ namespace UnityEngine
         StopEmitting = 1
     }
 
-    public enum ParticleSystemStopAction
-    {
-        None = 0,
-        Disable = 1,
-        Destroy = 2,
-        Callback = 3
-    }
-
     public enum ParticleSystemSimulationSpace
     {
         Local = 0,
-        World = 1,
-        Custom = 2
-    }
-
-    public enum ParticleSystemScalingMode
-    {
-        Hierarchy = 0,
-        Local = 1,
-        Shape = 2
+        World = 1
     }
 
     public enum ParticleSystemCurveMode
@@ -45,25 +29,5 @@ namespace UnityEngine
         TwoColors = 2,
         TwoGradients = 3,
         RandomColor = 4
-    }
-
-    public enum ParticleSystemShapeType
-    {
-        Sphere = 0,
-        Hemisphere = 2,
-        Cone = 4,
-        Box = 5,
-        Mesh = 6,
-        Circle = 10,
-        SingleSidedEdge = 12,
-        Rectangle = 18
-    }
-
-    public enum ParticleSystemForceFieldShape
-    {
-        Sphere = 0,
-        Hemisphere = 1,
-        Cylinder = 2,
-        Box = 3
     }
 }

@@ -9,14 +9,6 @@ namespace UnityEngine
         /// <summary>The receiving object's own collider.</summary>
         public Collider2D otherCollider { get; internal set; }
 
-        public Rigidbody2D rigidbody => collider != null ? collider.attachedRigidbody : null;
-
-        public Rigidbody2D otherRigidbody => otherCollider != null ? otherCollider.attachedRigidbody : null;
-
-        public GameObject gameObject => collider != null ? collider.gameObject : null;
-
-        public Transform transform => collider != null ? collider.transform : null;
-
         /// <summary>The other body's velocity minus the receiver's, as it was when the message was made.</summary>
         public Vector2 relativeVelocity { get; internal set; }
     }

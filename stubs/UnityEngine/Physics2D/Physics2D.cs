@@ -9,7 +9,6 @@ namespace UnityEngine
     {
         public const int IgnoreRaycastLayer = 1 << 2;
         public const int DefaultRaycastLayers = ~IgnoreRaycastLayer;
-        public const int AllLayers = ~0;
 
         public static Vector2 gravity { get; set; } = new Vector2(0f, -9.81f);
 
@@ -32,37 +31,9 @@ namespace UnityEngine
             return Cast(origin, direction, distance, layerMask, Vector2.zero, 0f).ToArray();
         }
 
-        public static RaycastHit2D Linecast(Vector2 start, Vector2 end, int layerMask = DefaultRaycastLayers)
-        {
-            Vector2 line = end - start;
-            var hits = Cast(start, line, line.magnitude, layerMask, Vector2.zero, 0f);
-            return hits.Count > 0 ? hits[0] : default;
-        }
-
-        /// <summary>Sweeps an axis-aligned box (the angle is not used) along the direction.</summary>
-        public static RaycastHit2D BoxCast(Vector2 origin, Vector2 size, float angle, Vector2 direction,
-            float distance = Mathf.Infinity, int layerMask = DefaultRaycastLayers)
-        {
-            var hits = Cast(origin, direction, distance, layerMask, Abs(size) / 2f, 0f);
-            return hits.Count > 0 ? hits[0] : default;
-        }
-
-        public static RaycastHit2D CircleCast(Vector2 origin, float radius, Vector2 direction,
-            float distance = Mathf.Infinity, int layerMask = DefaultRaycastLayers)
-        {
-            var hits = Cast(origin, direction, distance, layerMask, Vector2.zero, radius);
-            return hits.Count > 0 ? hits[0] : default;
-        }
-
         public static Collider2D OverlapPoint(Vector2 point, int layerMask = DefaultRaycastLayers)
         {
             var found = Overlap(point, Vector2.zero, 0f, layerMask);
-            return found.Count > 0 ? found[0] : null;
-        }
-
-        public static Collider2D OverlapCircle(Vector2 point, float radius, int layerMask = DefaultRaycastLayers)
-        {
-            var found = Overlap(point, Vector2.zero, radius, layerMask);
             return found.Count > 0 ? found[0] : null;
         }
 
@@ -75,13 +46,6 @@ namespace UnityEngine
             int layerMask = DefaultRaycastLayers)
         {
             return Fill(Overlap(point, Vector2.zero, radius, layerMask), results);
-        }
-
-        /// <summary>Colliders overlapping an axis-aligned box (the angle is not used).</summary>
-        public static Collider2D OverlapBox(Vector2 point, Vector2 size, float angle, int layerMask = DefaultRaycastLayers)
-        {
-            var found = Overlap(point, Abs(size) / 2f, 0f, layerMask);
-            return found.Count > 0 ? found[0] : null;
         }
 
         public static Collider2D[] OverlapBoxAll(Vector2 point, Vector2 size, float angle,

@@ -19,8 +19,6 @@ namespace UnityEngine
 
         public Transform transform => collider != null ? collider.transform : null;
 
-        public Rigidbody2D rigidbody => collider != null ? collider.attachedRigidbody : null;
-
         public static implicit operator bool(RaycastHit2D hit) => hit.collider != null;
     }
 }

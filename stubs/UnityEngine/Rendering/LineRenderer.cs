@@ -1,6 +1,4 @@
 // Stand-in for UnityEngine.LineRenderer and TrailRenderer (Unity engine): keep their points and colours.
-using System;
-
 namespace UnityEngine
 {
     public class LineRenderer : Renderer
@@ -15,15 +13,7 @@ namespace UnityEngine
 
         public Gradient colorGradient { get; set; } = new Gradient();
 
-        public int positionCount
-        {
-            get => _positions.Length;
-            set => Array.Resize(ref _positions, Math.Max(0, value));
-        }
-
         public void SetPosition(int index, Vector3 position) => _positions[index] = position;
-
-        public Vector3 GetPosition(int index) => _positions[index];
     }
 
     public class TrailRenderer : Renderer

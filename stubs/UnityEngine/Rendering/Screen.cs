@@ -6,7 +6,6 @@ namespace UnityEngine
     {
         ExclusiveFullScreen = 0,
         FullScreenWindow = 1,
-        MaximizedWindow = 2,
         Windowed = 3
     }
 
@@ -36,15 +35,6 @@ namespace UnityEngine
 
         public static FullScreenMode fullScreenMode { get; set; } = FullScreenMode.FullScreenWindow;
 
-        public static bool fullScreen
-        {
-            get => fullScreenMode != FullScreenMode.Windowed;
-            set => fullScreenMode = value ? FullScreenMode.FullScreenWindow : FullScreenMode.Windowed;
-        }
-
-        /// <summary>The display's own resolution, which SetResolution does not change.</summary>
-        public static Resolution currentResolution => Available[Available.Length - 1];
-
         public static Resolution[] resolutions => (Resolution[])Available.Clone();
 
         public static void SetResolution(int width, int height, FullScreenMode fullscreenMode)
@@ -52,11 +42,6 @@ namespace UnityEngine
             Screen.width = width;
             Screen.height = height;
             fullScreenMode = fullscreenMode;
-        }
-
-        public static void SetResolution(int width, int height, bool fullscreen)
-        {
-            SetResolution(width, height, fullscreen ? FullScreenMode.FullScreenWindow : FullScreenMode.Windowed);
         }
     }
 }

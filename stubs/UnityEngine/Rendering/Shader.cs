@@ -1,4 +1,4 @@
-// Stand-in for UnityEngine.Shader (Unity engine): stable property ids per name, shaders found by name.
+// Stand-in for UnityEngine.Shader (Unity engine): stable property ids per name.
 using System.Collections.Generic;
 
 namespace UnityEngine
@@ -6,12 +6,6 @@ namespace UnityEngine
     public sealed class Shader : Object
     {
         private static readonly Dictionary<string, int> PropertyIds = new Dictionary<string, int>();
-        private static readonly Dictionary<string, Shader> ShadersByName = new Dictionary<string, Shader>();
-
-        private Shader(string shaderName)
-        {
-            name = shaderName;
-        }
 
         public bool isSupported => true;
 
@@ -28,21 +22,6 @@ namespace UnityEngine
                 }
                 return id;
             }
-        }
-
-        /// <summary>Every name finds a shader; the same name finds the same one.</summary>
-        public static Shader Find(string name)
-        {
-            if (name == null)
-            {
-                return null;
-            }
-            if (!ShadersByName.TryGetValue(name, out Shader shader) || shader == null)
-            {
-                shader = new Shader(name);
-                ShadersByName[name] = shader;
-            }
-            return shader;
         }
     }
 }

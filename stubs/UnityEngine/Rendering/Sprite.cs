@@ -7,8 +7,6 @@ namespace UnityEngine
         {
         }
 
-        public Texture2D texture { get; private set; }
-
         /// <summary>The area of the texture in pixels.</summary>
         public Rect rect { get; private set; }
 
@@ -26,18 +24,6 @@ namespace UnityEngine
                 Vector3 center = new Vector3((rect.width * 0.5f - pivot.x) / pixelsPerUnit, (rect.height * 0.5f - pivot.y) / pixelsPerUnit, 0f);
                 return new Bounds(center, size);
             }
-        }
-
-        /// <summary>pivot is given relative to the rect (0..1), as Unity takes it.</summary>
-        public static Sprite Create(Texture2D texture, Rect rect, Vector2 pivot, float pixelsPerUnit = 100f)
-        {
-            return new Sprite
-            {
-                texture = texture,
-                rect = rect,
-                pivot = new Vector2(pivot.x * rect.width, pivot.y * rect.height),
-                pixelsPerUnit = pixelsPerUnit > 0f ? pixelsPerUnit : 100f
-            };
         }
     }
 }

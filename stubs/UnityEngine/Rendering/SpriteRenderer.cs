@@ -4,7 +4,6 @@ namespace UnityEngine
     public enum SpriteDrawMode
     {
         Simple = 0,
-        Sliced = 1,
         Tiled = 2
     }
 

@@ -5,7 +5,6 @@ namespace UnityEngine
 {
     public class AsyncOperation : YieldInstruction
     {
-        private Action<AsyncOperation> _completed;
         private Action _finish;
         private int _frames;
 
@@ -22,23 +21,6 @@ namespace UnityEngine
         public bool allowSceneActivation { get; set; } = true;
 
         internal override bool KeepWaiting => !isDone;
-
-        /// <summary>Raised once when done; a listener added afterwards is called at once.</summary>
-        public event Action<AsyncOperation> completed
-        {
-            add
-            {
-                if (isDone)
-                {
-                    value?.Invoke(this);
-                }
-                else
-                {
-                    _completed += value;
-                }
-            }
-            remove => _completed -= value;
-        }
 
         /// <summary>Makes the load happen at the next frame's start (SceneManager.LoadScene).</summary>
         internal void LoadNextFrame()
@@ -65,8 +47,6 @@ namespace UnityEngine
             _finish = null;
             progress = 1f;
             isDone = true;
-            _completed?.Invoke(this);
-            _completed = null;
             return true;
         }
     }

@@ -4,7 +4,6 @@ namespace UnityEngine.SceneManagement
     public enum LoadSceneMode
     {
         Single = 0,
-        Additive = 1,
     }
 
     public struct Scene
@@ -16,21 +15,11 @@ namespace UnityEngine.SceneManagement
             _handle = handle;
         }
 
-        internal int handle => _handle;
-
         public string name => SceneManager.Record(_handle)?.Name;
 
         public string path => SceneManager.Record(_handle)?.Path ?? "";
 
-        public int buildIndex => SceneManager.Record(_handle)?.BuildIndex ?? -1;
-
-        public bool isLoaded => SceneManager.Record(_handle) != null;
-
         public bool IsValid() => SceneManager.Record(_handle) != null;
-
-        public static bool operator ==(Scene a, Scene b) => a._handle == b._handle;
-
-        public static bool operator !=(Scene a, Scene b) => a._handle != b._handle;
 
         public override bool Equals(object other) => other is Scene scene && scene._handle == _handle;
 

@@ -15,20 +15,17 @@ namespace UnityEngine.SceneManagement
             public int Handle;
             public string Name;
             public string Path;
-            public int BuildIndex;
         }
 
         private static readonly List<(string Name, Action Build)> _registered = new List<(string, Action)>();
         private static readonly Dictionary<int, SceneRecord> _records = new Dictionary<int, SceneRecord>();
         private static readonly List<AsyncOperation> _pending = new List<AsyncOperation>();
         private static int _nextHandle;
-        private static readonly SceneRecord _keptOnLoad = Add("DontDestroyOnLoad", -1, "");
-        private static SceneRecord _active = Add("", -1, "");
+        private static readonly SceneRecord _keptOnLoad = Add("DontDestroyOnLoad", "");
+        private static SceneRecord _active = Add("", "");
         private static readonly List<SceneRecord> _loaded = new List<SceneRecord> { _active };
 
         public static event UnityAction<Scene, LoadSceneMode> sceneLoaded;
-
-        public static int sceneCount => _loaded.Count;
 
         /// <summary>Before the first load, the active scene is an untitled one (build index -1), as at Unity's start.</summary>
         public static Scene GetActiveScene() => new Scene(_active.Handle);
@@ -38,11 +35,6 @@ namespace UnityEngine.SceneManagement
         public static void LoadScene(string sceneName, LoadSceneMode mode = LoadSceneMode.Single)
         {
             LoadSceneAsync(sceneName, mode)?.LoadNextFrame();
-        }
-
-        public static void LoadScene(int sceneBuildIndex, LoadSceneMode mode = LoadSceneMode.Single)
-        {
-            LoadSceneAsync(sceneBuildIndex, mode)?.LoadNextFrame();
         }
 
         /// <summary>Null (with an error logged, as Unity does) when no scene is registered under that name or path.</summary>
@@ -57,17 +49,6 @@ namespace UnityEngine.SceneManagement
             }
 
             return Queue(index, mode);
-        }
-
-        public static AsyncOperation LoadSceneAsync(int sceneBuildIndex, LoadSceneMode mode = LoadSceneMode.Single)
-        {
-            if (sceneBuildIndex < 0 || sceneBuildIndex >= _registered.Count)
-            {
-                Debug.LogError($"Cannot load scene: Invalid scene index {sceneBuildIndex}.");
-                return null;
-            }
-
-            return Queue(sceneBuildIndex, mode);
         }
 
         internal static SceneRecord Record(int handle) => _records.TryGetValue(handle, out SceneRecord record) ? record : null;
@@ -120,9 +101,9 @@ namespace UnityEngine.SceneManagement
 
         private static string PathOf(string name) => "Assets/Scenes/" + name + ".unity";
 
-        private static SceneRecord Add(string name, int buildIndex, string path)
+        private static SceneRecord Add(string name, string path)
         {
-            var record = new SceneRecord { Handle = ++_nextHandle, Name = name, Path = path, BuildIndex = buildIndex };
+            var record = new SceneRecord { Handle = ++_nextHandle, Name = name, Path = path };
             _records[record.Handle] = record;
             return record;
         }
@@ -143,7 +124,7 @@ namespace UnityEngine.SceneManagement
                 StandIn.Engine.MarkLevelLoaded();
             }
 
-            var record = Add(name, index, PathOf(name));
+            var record = Add(name, PathOf(name));
             _loaded.Add(record);
             if (mode == LoadSceneMode.Single)
             {

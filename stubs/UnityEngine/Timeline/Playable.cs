@@ -7,15 +7,12 @@ namespace UnityEngine.Playables
     /// <summary>A node of a graph: what Playable and ScriptPlayable handles point to.</summary>
     internal sealed class PlayableNode
     {
-        public readonly PlayableGraph graph;
         public readonly PlayableBehaviour behaviour;
         public readonly List<Playable> inputs = new List<Playable>();
         public readonly List<float> weights = new List<float>();
-        public bool destroyed;
 
-        public PlayableNode(PlayableGraph graph, PlayableBehaviour behaviour, int inputCount)
+        public PlayableNode(PlayableBehaviour behaviour, int inputCount)
         {
-            this.graph = graph;
             this.behaviour = behaviour;
             for (int i = 0; i < inputCount; i++)
             {
@@ -42,32 +39,11 @@ namespace UnityEngine.Playables
             return graph.AddNode(null, inputCount);
         }
 
-        public bool IsNull() => _node == null;
-
-        public bool IsValid() => _node != null && !_node.destroyed;
-
-        public PlayableGraph GetGraph() => _node != null ? _node.graph : default;
-
         public int GetInputCount() => _node != null ? _node.inputs.Count : 0;
-
-        public void SetInputCount(int value)
-        {
-            while (_node.inputs.Count < value)
-            {
-                _node.inputs.Add(Null);
-                _node.weights.Add(0f);
-            }
-            _node.inputs.RemoveRange(value, _node.inputs.Count - value);
-            _node.weights.RemoveRange(value, _node.weights.Count - value);
-        }
 
         public Playable GetInput(int inputPort) => _node.inputs[inputPort];
 
         public float GetInputWeight(int inputIndex) => _node.weights[inputIndex];
-
-        public void SetInputWeight(int inputIndex, float weight) => _node.weights[inputIndex] = weight;
-
-        public System.Type GetPlayableType() => _node?.behaviour != null ? typeof(ScriptPlayable<>).MakeGenericType(_node.behaviour.GetType()) : typeof(Playable);
     }
 
     public struct ScriptPlayable<T> : IPlayable where T : class, IPlayableBehaviour, new()
@@ -75,8 +51,6 @@ namespace UnityEngine.Playables
         private readonly PlayableNode _node;
 
         private ScriptPlayable(PlayableNode node) => _node = node;
-
-        public static ScriptPlayable<T> Null => default;
 
         public static ScriptPlayable<T> Create(PlayableGraph graph, int inputCount = 0)
         {
@@ -98,10 +72,6 @@ namespace UnityEngine.Playables
         }
 
         public T GetBehaviour() => _node?.behaviour as T;
-
-        public bool IsNull() => _node == null;
-
-        public bool IsValid() => _node != null && !_node.destroyed;
 
         public static implicit operator Playable(ScriptPlayable<T> playable) => new Playable(playable._node);
 

@@ -4,15 +4,10 @@ namespace UnityEngine.Playables
 {
     public interface IPlayableAsset
     {
-        double duration { get; }
-
-        Playable CreatePlayable(PlayableGraph graph, GameObject owner);
     }
 
     public abstract class PlayableAsset : ScriptableObject, IPlayableAsset
     {
-        public virtual double duration => double.PositiveInfinity;
-
         public abstract Playable CreatePlayable(PlayableGraph graph, GameObject owner);
     }
 }

@@ -7,14 +7,8 @@ namespace UnityEngine.Timeline
     [System.Flags]
     public enum ClipCaps
     {
-        None = 0,
-        Looping = 1 << 0,
         Extrapolation = 1 << 1,
-        ClipIn = 1 << 2,
-        SpeedMultiplier = 1 << 3,
-        Blending = 1 << 4,
-        AutoScale = 1 << 5 | SpeedMultiplier,
-        All = ~None
+        Blending = 1 << 4
     }
 
     public interface ITimelineClipAsset
@@ -24,8 +18,6 @@ namespace UnityEngine.Timeline
 
     public abstract class TrackAsset : PlayableAsset
     {
-        public bool muted { get; set; }
-
         public virtual Playable CreateTrackMixer(PlayableGraph graph, GameObject go, int inputCount)
         {
             return Playable.Create(graph, inputCount);

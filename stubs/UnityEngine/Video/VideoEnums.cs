@@ -6,21 +6,4 @@ namespace UnityEngine.Video
         VideoClip = 0,
         Url = 1
     }
-
-    public enum VideoRenderMode
-    {
-        CameraFarPlane = 0,
-        CameraNearPlane = 1,
-        RenderTexture = 2,
-        MaterialOverride = 3,
-        APIOnly = 4
-    }
-
-    public enum VideoAudioOutputMode
-    {
-        None = 0,
-        AudioSource = 1,
-        Direct = 2,
-        APIOnly = 3
-    }
 }

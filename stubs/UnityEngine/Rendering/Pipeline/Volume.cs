@@ -1,5 +1,5 @@
 // Stand-in for UnityEngine.Rendering.Volume and VolumeProfile (Unity render pipeline core): a volume keeps its
-// profile, weight and priority; a profile keeps its post effect components. Nothing is blended or drawn.
+// profile and weight; a profile keeps its post effect components. Nothing is blended or drawn.
 using System.Collections.Generic;
 
 namespace UnityEngine.Rendering
@@ -9,8 +9,6 @@ namespace UnityEngine.Rendering
         private VolumeProfile _profile;
 
         public float weight = 1f;
-
-        public float priority;
 
         public VolumeProfile sharedProfile;
 
@@ -32,17 +30,6 @@ namespace UnityEngine.Rendering
     public class VolumeProfile : ScriptableObject
     {
         public List<VolumeComponent> components = new List<VolumeComponent>();
-
-        public T Add<T>(bool overrides = false) where T : VolumeComponent
-        {
-            T component = ScriptableObject.CreateInstance<T>();
-            if (overrides)
-            {
-                component.SetAllOverridesTo(true);
-            }
-            components.Add(component);
-            return component;
-        }
 
         public bool TryGet<T>(out T component) where T : VolumeComponent
         {

@@ -1,34 +1,9 @@
 // Stand-in for UnityEngine.Rendering.VolumeComponent and the volume parameters (Unity render pipeline core):
 // each parameter keeps its value and whether it overrides.
-using System.Collections.Generic;
-using System.Reflection;
-
 namespace UnityEngine.Rendering
 {
     public class VolumeComponent : ScriptableObject
     {
-        /// <summary>The parameter fields of the component, in declaration order.</summary>
-        public IEnumerable<VolumeParameter> parameters
-        {
-            get
-            {
-                foreach (FieldInfo info in GetType().GetFields(BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.Instance))
-                {
-                    if (info.GetValue(this) is VolumeParameter parameter)
-                    {
-                        yield return parameter;
-                    }
-                }
-            }
-        }
-
-        public void SetAllOverridesTo(bool state)
-        {
-            foreach (VolumeParameter parameter in parameters)
-            {
-                parameter.overrideState = state;
-            }
-        }
     }
 
     public abstract class VolumeParameter
@@ -50,12 +25,6 @@ namespace UnityEngine.Rendering
         {
             get => _value;
             set => _value = value;
-        }
-
-        public void Override(T x)
-        {
-            overrideState = true;
-            value = x;
         }
     }
 
