@@ -1,9 +1,10 @@
 // The first level, built from code as its scene file would be: the LevelManager with its player, the ground and the
 // walls, the camera rig, the HUD (health pips, mana bar, fury meter, money counter, hints, the dialogue box, the
-// interaction prompt and the checkpoint menu), the game state and in-game menu, the input objects, and one each of an
-// enemy, a collectible, a money pickup, a checkpoint and a character to talk to. The game works in pixels: the
-// player's box is 20x40 and stands on the floor's top at y = 0. The level's words come from the "Level" string table
-// (src/Data/Strings/Level.*.json).
+// interaction prompt and the checkpoint menu), the game state and the in-game (pause) menu, the timer that loads the
+// level again after the player's death, the input objects, and one each of an enemy, a collectible, a money pickup, a
+// checkpoint and a character to talk to. The game works in pixels: the player's box is 14x40 (narrow enough for
+// WallClingDetector's 10 px reach from its centre) and stands on the floor's top at y = 0. The level's words come from
+// the "Level" string table (src/Data/Strings/Level.*.json), the pause menu's from the "UI" table.
 using System.Collections.Generic;
 using Audio;
 using Cinemachine;
@@ -34,6 +35,9 @@ namespace Host
         /// 60 px, a tapped one about 35.
         /// </summary>
         public const float JumpForce = 180;
+
+        /// <summary>Seconds from the player's death until the level loads again at the latest checkpoint.</summary>
+        public const float DeathReloadDelay = 2;
 
         /// <summary>The string table of the level's words (src/Data/Strings/Level.*.json).</summary>
         public const string Table = "Level";
@@ -66,11 +70,12 @@ namespace Host
                 BuildAudioManager();
                 BuildItemDatabase();
                 BuildInventory();
-                BuildIngameMenu();
+                var ingameMenu = BuildIngameMenu();
 
                 BuildGeometry();
                 BuildCheckpoint(CheckpointPosition);
                 var player = BuildPlayer(new Vector2(-200, 0));
+                BuildDeathReload(player, ingameMenu);
                 Engine.SetField(levelManager, "player", player);
                 Engine.SetField(levelManager, "vCam", BuildCamera(player));
                 BuildHud();
@@ -139,7 +144,7 @@ namespace Host
             center.SetParent(go.transform, false);
             center.localPosition = new Vector3(0, 20, 0);
 
-            AddCharacterBody(go, new Vector2(20, 40), isPlayer: true);
+            AddCharacterBody(go, new Vector2(14, 40), isPlayer: true);
             go.AddComponent<Health>();
             go.AddComponent<Rage>();
             BuildFury(go);
@@ -646,16 +651,58 @@ namespace Host
             Engine.SetField(handler, "content", Rect("Content", viewport, Vector2.zero, new Vector2(1600f, 900f)));
         }
 
-        private static void BuildIngameMenu()
+        /// <summary>
+        /// The in-game menu (escape opens it through GameplayInputHandler; GameStateManager pauses the game while it
+        /// is open): its onOpen and onClose open and close the pause menu on it, whose entries are Continue, Load last
+        /// checkpoint, Main menu, Quit and Abandon trial (shown only while a trial runs); escape closes it as Continue
+        /// does. The map page lies beside it.
+        /// </summary>
+        private static UIMenu BuildIngameMenu()
         {
-            var go = new GameObject("IngameMenu");
+            var go = new GameObject("IngameMenu", typeof(RectTransform), typeof(Canvas));
+            ((RectTransform)go.transform).sizeDelta = new Vector2(1920f, 1080f);
             go.AddComponent<CanvasGroup>();
-            var menu = go.AddComponent<IngameMenuManager>();
+            var manager = go.AddComponent<IngameMenuManager>();
             BuildMap(go.transform);
-            var abandon = new GameObject("AbandonButton");
-            abandon.transform.SetParent(go.transform, false);
-            abandon.SetActive(false);
-            menu.abandonButton = abandon;
+
+            var pause = TitleScene.Menu<UIMenu>("PauseMenu", go.transform);
+            var resume = TitleScene.Button<MenuButton>("ContinueBTN", pause.transform, new Vector2(0f, 120f), "pause_continue");
+            var checkpoint = TitleScene.Button<MenuButton>("LastCheckpointBTN", pause.transform, new Vector2(0f, 60f), "pause_last_checkpoint");
+            var mainMenu = TitleScene.Button<MenuButton>("MainMenuBTN", pause.transform, new Vector2(0f, 0f), "pause_main_menu");
+            var quit = TitleScene.Button<MenuButton>("QuitBTN", pause.transform, new Vector2(0f, -60f), "menu_quit");
+            var abandon = TitleScene.Button<MenuButton>("AbandonBTN", pause.transform, new Vector2(0f, -120f), "pause_abandon_trial");
+            abandon.gameObject.SetActive(false);
+            manager.abandonButton = abandon.gameObject;
+            Engine.SetField(pause, "defaultButton", resume);
+
+            manager.onOpen.AddListener(pause.Open);
+            manager.onClose.AddListener(pause.Close);
+            // The entries that leave the level close the menu first, so time flows again in the scene loaded next.
+            UnityEngine.Events.UnityAction close = () => IngameMenuManager.SetActive(false);
+            pause.onCancelPressed.AddListener(close);
+            resume.onClick.AddListener(close);
+            checkpoint.onClick.AddListener(close);
+            checkpoint.onClick.AddListener(pause.LoadGameAtLastCheckpoint);
+            mainMenu.onClick.AddListener(close);
+            mainMenu.onClick.AddListener(pause.ToMainMenu);
+            quit.onClick.AddListener(pause.ExitGame);
+            abandon.onClick.AddListener(close);
+            abandon.onClick.AddListener(pause.AbandonTrial);
+            return pause;
+        }
+
+        /// <summary>
+        /// What follows the player's death: its onDeath starts a timer (in game time, so it waits while the game is
+        /// paused), and when the timer runs out the in-game menu's LoadGameAtLastCheckpoint loads the level again with
+        /// the player at the latest checkpoint.
+        /// </summary>
+        private static void BuildDeathReload(Fjor player, UIMenu menu)
+        {
+            var timer = new GameObject("DeathReloadTimer").AddComponent<Timer>();
+            Engine.SetField(timer, "time", DeathReloadDelay);
+            Engine.SetField(timer, "beginOnEnable", false);
+            Engine.GetField<UltEvent>(timer, "onComplete").AddPersistentCall((System.Action)menu.LoadGameAtLastCheckpoint);
+            player.onDeath.AddPersistentCall((System.Action)timer.StartTimer);
         }
     }
 }

@@ -1,5 +1,7 @@
 using System.IO;
+using Combat;
 using Host;
+using NodeCanvas.StateMachines;
 using NUnit.Framework;
 using StandIn;
 using UnityEngine;
@@ -10,7 +12,9 @@ namespace Game.Tests
 {
     /// <summary>
     /// The first level: a new profile starts it at its checkpoint with the profile's stats, the player runs and jumps
-    /// under the keys, rests at the checkpoint and talks to the villager (the interact key is the Block action's, k).
+    /// under the keys, clings to a wall, rests at the checkpoint and talks to the villager (the interact key is the
+    /// Block action's, k); escape pauses the game under the in-game menu, and a dead player comes back at the
+    /// checkpoint.
     /// </summary>
     public class LevelTests
     {
@@ -105,6 +109,60 @@ namespace Game.Tests
             Assert.That(Program.Screen(), Does.Contain(Line(0)));
             Program.Run("press enter 120");
             Assert.That(Program.Screen(), Does.Contain(Line(1)));
+        }
+
+        [Test]
+        public void JumpingAgainstTheWallClingsToItAndSlidesSlowly()
+        {
+            var player = StartNewGame();
+            Program.Run("hold leftArrow 200");
+
+            Engine.Press("<Keyboard>/leftArrow");
+            Program.Run("hold space 12");
+            Engine.Step(10);
+            Assert.That(((FSMState)player.FSMOwner.GetCurrentState()).name, Is.EqualTo("WallCling"));
+            Assert.That(player.WallClinging, Is.True);
+            float y = player.transform.position.y;
+            Engine.Step(30);
+            Program.Run("release leftArrow");
+            // Falling freely, half a second takes the player down more than 30 px.
+            Assert.That(y - player.transform.position.y, Is.GreaterThan(0f).And.LessThan(5f));
+        }
+
+        [Test]
+        public void EscapePausesUnderTheInGameMenuAndEscapeAgainResumes()
+        {
+            StartNewGame();
+            string Entry(string entry) => new LocalizedString(TitleScene.Table, entry).GetLocalizedString();
+
+            Program.Run("press escape 10");
+            Assert.That(Time.timeScale, Is.EqualTo(0f));
+            Assert.That(Program.Screen(), Does.Contain("selected: " + Entry("pause_continue")));
+            Program.Run("press downArrow");
+            Assert.That(Program.Screen(), Does.Contain("selected: " + Entry("pause_last_checkpoint")));
+
+            Program.Run("press escape 10");
+            Assert.That(Time.timeScale, Is.EqualTo(1f));
+            Assert.That(Program.Screen(), Does.Not.Contain(Entry("pause_continue")));
+        }
+
+        [Test]
+        public void WhenThePlayerDiesTheLevelLoadsAgainWithThePlayerAtTheCheckpoint()
+        {
+            var player = StartNewGame();
+            Program.Run("hold rightArrow 30");
+            var enemy = GameObject.Find("ENEMY_Walker").transform;
+            var hit = new GameObject("Strike").AddComponent<Hit>();
+            hit.damage = player.Health.CurrentValue;
+            hit.Apply(enemy, enemy, player);
+            Assert.That(player.IsDead, Is.True);
+
+            Engine.Step((int)(LevelScene.DeathReloadDelay / Engine.FrameTime) + 10);
+            var respawned = LevelManager.Player;
+            Assert.That(respawned, Is.Not.EqualTo(player));
+            Assert.That(respawned.IsDead, Is.False);
+            Assert.That(respawned.Health.CurrentValue, Is.EqualTo(respawned.Health.MaxValue));
+            Assert.That(respawned.transform.position.x, Is.EqualTo(LevelScene.CheckpointPosition.x).Within(.01f));
         }
     }
 }

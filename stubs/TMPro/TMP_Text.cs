@@ -16,7 +16,6 @@ namespace TMPro
         private const float AscentPerFontSize = 0.7f;
 
         [SerializeField] protected string m_text = string.Empty;
-        [SerializeField] protected TMP_FontAsset m_fontAsset;
         [SerializeField] protected float m_fontSize = 36f;
         [SerializeField] protected FontStyles m_fontStyle = FontStyles.Normal;
         [SerializeField] protected TextAlignmentOptions m_textAlignment = TextAlignmentOptions.TopLeft;
@@ -36,22 +35,6 @@ namespace TMPro
                 }
 
                 m_text = value;
-                _layoutDirty = true;
-            }
-        }
-
-        public TMP_FontAsset font
-        {
-            get => m_fontAsset;
-            set => m_fontAsset = value;
-        }
-
-        public float fontSize
-        {
-            get => m_fontSize;
-            set
-            {
-                m_fontSize = value;
                 _layoutDirty = true;
             }
         }
@@ -150,10 +133,6 @@ namespace TMPro
 
         /// <summary>Pushes the edited vertex data to the mesh; here the data in textInfo is the mesh.</summary>
         public void UpdateVertexData(TMP_VertexDataUpdateFlags flags)
-        {
-        }
-
-        public void UpdateVertexData()
         {
         }
 

@@ -7,24 +7,7 @@ namespace NodeCanvas.Framework
 {
     public abstract class ActionTask : Task
     {
-        private float _timeStarted;
-        private bool? _lastResult;
-        private bool _stopping;
-
         public bool isRunning { get; private set; }
-
-        public bool isPaused { get; private set; }
-
-        /// <summary>
-        /// Scaled time since the action was executed (still read in OnStop).
-        /// </summary>
-        public float elapsedTime => isRunning || _stopping ? Time.time - _timeStarted : 0f;
-
-        /// <summary>
-        /// How the last run ended: true succeeded, false failed, null stopped from outside or still
-        /// running.
-        /// </summary>
-        public bool? lastResult => _lastResult;
 
         /// <summary>
         /// Starts the action (OnExecute) with the owner's agent and blackboard. An action that cannot
@@ -36,15 +19,11 @@ namespace NodeCanvas.Framework
             {
                 return true;
             }
-            _lastResult = null;
             if (!Set(ownerAgent, bb))
             {
-                _lastResult = false;
                 return false;
             }
             isRunning = true;
-            isPaused = false;
-            _timeStarted = Time.time;
             OnExecute();
             return isRunning;
         }
@@ -56,7 +35,6 @@ namespace NodeCanvas.Framework
         {
             if (isRunning)
             {
-                isPaused = false;
                 OnUpdate();
             }
         }
@@ -79,15 +57,6 @@ namespace NodeCanvas.Framework
             End(null);
         }
 
-        public void Pause()
-        {
-            if (isRunning && !isPaused)
-            {
-                isPaused = true;
-                OnPause();
-            }
-        }
-
         private void End(bool? success)
         {
             if (!isRunning)
@@ -95,25 +64,12 @@ namespace NodeCanvas.Framework
                 return;
             }
             isRunning = false;
-            isPaused = false;
-            _lastResult = success;
-            _stopping = true;
-            try
-            {
-                OnStop();
-            }
-            finally
-            {
-                _stopping = false;
-            }
+            OnStop();
         }
 
         internal override void ResetRuntimeState()
         {
             isRunning = false;
-            isPaused = false;
-            _stopping = false;
-            _lastResult = null;
         }
 
         protected virtual void OnExecute()
@@ -125,10 +81,6 @@ namespace NodeCanvas.Framework
         }
 
         protected virtual void OnStop()
-        {
-        }
-
-        protected virtual void OnPause()
         {
         }
     }

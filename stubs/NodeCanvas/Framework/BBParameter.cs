@@ -1,7 +1,6 @@
 // Stand-in for NodeCanvas.Framework.BBParameter and BBParameter<T> (NodeCanvas library): a task's input or
 // output that holds its own value, or is bound by name to a blackboard variable and then reads and writes
 // that variable.
-using System;
 
 namespace NodeCanvas.Framework
 {
@@ -49,10 +48,6 @@ namespace NodeCanvas.Framework
         public abstract bool isNull { get; }
 
         public bool isNoneOrNull => isNone || isNull;
-
-        public abstract Type varType { get; }
-
-        public abstract object objectValue { get; set; }
 
         internal BBParameter Copy()
         {
@@ -123,14 +118,6 @@ namespace NodeCanvas.Framework
                 }
                 return v == null;
             }
-        }
-
-        public override Type varType => typeof(T);
-
-        public override object objectValue
-        {
-            get => value;
-            set => this.value = ValueConversion.To<T>(value);
         }
 
         internal override void RemapLocalValue(UnityEngine.GameObject original, UnityEngine.GameObject copy)

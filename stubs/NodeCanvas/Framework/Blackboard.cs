@@ -8,14 +8,8 @@ namespace NodeCanvas.Framework
 {
     public interface IBlackboard
     {
-        string name { get; }
-        Dictionary<string, Variable> variables { get; }
-        Variable AddVariable(string varName, Type type);
         Variable<T> AddVariable<T>(string varName, T value);
         Variable GetVariable(string varName);
-        Variable<T> GetVariable<T>(string varName);
-        T GetVariableValue<T>(string varName);
-        Variable SetVariableValue(string varName, object value);
     }
 
     /// <summary>
@@ -68,14 +62,6 @@ namespace NodeCanvas.Framework
             }
         }
 
-        public Variable AddVariable(string varName, Type type)
-        {
-            var variable = (Variable)Activator.CreateInstance(typeof(Variable<>).MakeGenericType(type));
-            variable.name = varName;
-            Add(variable);
-            return variable;
-        }
-
         public Variable<T> AddVariable<T>(string varName, T value)
         {
             var variable = new Variable<T>(varName, value);
@@ -88,25 +74,10 @@ namespace NodeCanvas.Framework
             return varName != null && variables.TryGetValue(varName, out var variable) ? variable : null;
         }
 
-        public Variable<T> GetVariable<T>(string varName)
-        {
-            return GetVariable(varName) as Variable<T>;
-        }
-
         public T GetVariableValue<T>(string varName)
         {
             Variable variable = GetVariable(varName);
             return variable == null ? default : ValueConversion.To<T>(variable.objectValue);
-        }
-
-        /// <summary>
-        /// Sets the variable, adding it (typed by the value) when the blackboard lacks it.
-        /// </summary>
-        public Variable SetVariableValue(string varName, object value)
-        {
-            Variable variable = GetVariable(varName) ?? AddVariable(varName, value != null ? value.GetType() : typeof(object));
-            variable.objectValue = value;
-            return variable;
         }
 
         private void Add(Variable variable)

@@ -100,16 +100,6 @@ namespace NodeCanvas.Framework
             ownerSystem?.SendEvent(eventName, null);
         }
 
-        protected void SendEvent<T>(string eventName, T value)
-        {
-            ownerSystem?.SendEvent(eventName, value);
-        }
-
-        protected static T Instantiate<T>(T original) where T : UnityEngine.Object
-        {
-            return UnityEngine.Object.Instantiate(original);
-        }
-
         protected static T Instantiate<T>(T original, Vector3 position, Quaternion rotation) where T : UnityEngine.Object
         {
             return UnityEngine.Object.Instantiate(original, position, rotation);

@@ -1,6 +1,5 @@
 // Stand-in for NodeCanvas.Framework.Variable and Variable<T> (NodeCanvas library): a named value kept on a
 // blackboard.
-using System;
 
 namespace NodeCanvas.Framework
 {
@@ -8,18 +7,10 @@ namespace NodeCanvas.Framework
     {
         public string name { get; set; }
 
-        public abstract Type varType { get; }
-
         /// <summary>
         /// The value as an object; setting it converts to the variable's type where it can.
         /// </summary>
         public abstract object objectValue { get; set; }
-
-        public object value
-        {
-            get => objectValue;
-            set => objectValue = value;
-        }
 
         internal abstract Variable Copy();
 
@@ -42,14 +33,6 @@ namespace NodeCanvas.Framework
             this.name = name;
             _value = value;
         }
-
-        public new T value
-        {
-            get => _value;
-            set => _value = value;
-        }
-
-        public override Type varType => typeof(T);
 
         public override object objectValue
         {

@@ -48,19 +48,5 @@ namespace ParadoxNotion
                 default: return false;
             }
         }
-
-        public static bool Compare(int a, int b, CompareMethod cm)
-        {
-            switch (cm)
-            {
-                case CompareMethod.EqualTo: return a == b;
-                case CompareMethod.GreaterThan: return a > b;
-                case CompareMethod.LessThan: return a < b;
-                case CompareMethod.GreaterOrEqualTo: return a >= b;
-                case CompareMethod.LessOrEqualTo: return a <= b;
-                case CompareMethod.NotEqualTo: return a != b;
-                default: return false;
-            }
-        }
     }
 }

@@ -1,7 +1,7 @@
 // Stand-in for NodeCanvas.StateMachines.FSM (NodeCanvas library): a state machine built by code. Started, it
 // enters its start state (whose actions execute); each update the current state's actions update, then the
-// transitions from any state and from the current state are checked in order and the first one that holds
-// is taken. A sent event takes the first transition that waits for it (a CheckEvent condition).
+// current state's transitions are checked in order and the first one that holds is taken. A sent event takes
+// the first transition that waits for it (a CheckEvent condition).
 using System.Collections.Generic;
 using NodeCanvas.Framework;
 using NodeCanvas.Tasks.Conditions;
@@ -15,7 +15,6 @@ namespace NodeCanvas.StateMachines
         private const int MaxEventsPerBatch = 64;
 
         private List<FSMState> _states = new List<FSMState>();
-        private List<FSMConnection> _anyStateConnections = new List<FSMConnection>();
         private readonly Queue<Event> _pendingEvents = new Queue<Event>();
         private FSMState _startState;
         private Component _agent;
@@ -28,25 +27,9 @@ namespace NodeCanvas.StateMachines
 
         public IBlackboard blackboard => _blackboard;
 
-        public IReadOnlyList<FSMState> states => _states;
-
-        /// <summary>
-        /// Transitions checked whatever the current state, before its own; one into the current state
-        /// is not taken.
-        /// </summary>
-        public IReadOnlyList<FSMConnection> anyStateConnections => _anyStateConnections;
-
-        public FSMState startState => _startState;
-
         public FSMState currentState { get; private set; }
 
-        public FSMState previousState { get; private set; }
-
-        public string currentStateName => currentState?.name;
-
         public string currentStateTag => currentState?.tag;
-
-        public string previousStateName => previousState?.name;
 
         public bool isRunning { get; private set; }
 
@@ -82,27 +65,9 @@ namespace NodeCanvas.StateMachines
             return state;
         }
 
-        public FSMState GetState(string stateName)
-        {
-            return _states.Find(s => s.name == stateName);
-        }
-
         public void SetStartState(FSMState state)
         {
             _startState = state;
-        }
-
-        public void SetStartState(string stateName)
-        {
-            _startState = GetState(stateName);
-        }
-
-        /// <summary>
-        /// Adds an action to an action state of this graph.
-        /// </summary>
-        public ActionTask AddAction(ActionState state, ActionTask action)
-        {
-            return state.AddAction(action);
         }
 
         /// <summary>
@@ -124,24 +89,6 @@ namespace NodeCanvas.StateMachines
             return AddTransition(from, to, null);
         }
 
-        public FSMConnection AddEventTransition(FSMState from, FSMState to, string eventName)
-        {
-            return AddTransition(from, to, new CheckEvent(eventName));
-        }
-
-        public FSMConnection AddAnyStateTransition(FSMState to, ConditionTask condition)
-        {
-            var connection = new FSMConnection { sourceNode = null, targetNode = to, condition = condition };
-            condition?.SetOwnerSystem(this);
-            _anyStateConnections.Add(connection);
-            return connection;
-        }
-
-        public FSMConnection AddAnyStateEventTransition(FSMState to, string eventName)
-        {
-            return AddAnyStateTransition(to, new CheckEvent(eventName));
-        }
-
         /// <summary>
         /// Starts the graph with the owner's agent and blackboard and enters the start state.
         /// </summary>
@@ -154,7 +101,6 @@ namespace NodeCanvas.StateMachines
             _agent = ownerAgent;
             _blackboard = bb;
             isRunning = true;
-            previousState = null;
             currentState = null;
             if (_startState != null)
             {
@@ -199,27 +145,8 @@ namespace NodeCanvas.StateMachines
         }
 
         /// <summary>
-        /// Leaves the current state and enters the named one at once.
-        /// </summary>
-        public bool TriggerState(string stateName)
-        {
-            FSMState state = GetState(stateName);
-            if (!isRunning || state == null)
-            {
-                return false;
-            }
-            RunBusy(() => EnterState(state));
-            return true;
-        }
-
-        public void SendEvent(string eventName)
-        {
-            SendEvent(eventName, null);
-        }
-
-        /// <summary>
-        /// Takes the first transition, from any state or from the current one, that waits for this
-        /// event. Sent while the graph is busy (inside an update), it is handled right after.
+        /// Takes the first transition from the current state that waits for this event. Sent while the
+        /// graph is busy (inside an update), it is handled right after.
         /// </summary>
         public void SendEvent(string eventName, object value)
         {
@@ -232,11 +159,6 @@ namespace NodeCanvas.StateMachines
             {
                 RunBusy(null);
             }
-        }
-
-        public void SendEvent<T>(string eventName, T value)
-        {
-            SendEvent(eventName, (object)value);
         }
 
         private void RunBusy(System.Action work)
@@ -278,14 +200,6 @@ namespace NodeCanvas.StateMachines
             handledEvent = e;
             try
             {
-                foreach (FSMConnection connection in _anyStateConnections.ToArray())
-                {
-                    if (connection.targetNode != state && Holds(connection, state, e))
-                    {
-                        EnterState(connection.targetNode);
-                        return;
-                    }
-                }
                 foreach (FSMConnection connection in state.outConnections.ToArray())
                 {
                     if (Holds(connection, state, e))
@@ -321,7 +235,6 @@ namespace NodeCanvas.StateMachines
             handledEvent = null;
             if (old != null)
             {
-                previousState = old;
                 currentState = null;
                 old.Exit();
             }
@@ -362,10 +275,6 @@ namespace NodeCanvas.StateMachines
                 {
                     map[state].outConnections.Add(CloneConnection(connection, map[state], map[connection.targetNode], clone, original, copy));
                 }
-            }
-            foreach (FSMConnection connection in _anyStateConnections)
-            {
-                clone._anyStateConnections.Add(CloneConnection(connection, null, map[connection.targetNode], clone, original, copy));
             }
             return clone;
         }

@@ -7,9 +7,6 @@ namespace NodeCanvas.StateMachines
 {
     public class FSMConnection
     {
-        /// <summary>
-        /// The state it leaves; null for a transition from any state.
-        /// </summary>
         public FSMState sourceNode { get; internal set; }
 
         public FSMState targetNode { get; internal set; }
@@ -19,13 +16,10 @@ namespace NodeCanvas.StateMachines
         /// </summary>
         public ConditionTask condition { get; internal set; }
 
-        public bool isOnFinish => condition == null;
-
         public override string ToString()
         {
-            string from = sourceNode != null ? sourceNode.name : "Any State";
             string when = condition != null ? condition.summaryInfo : "On Finish";
-            return from + " -> " + targetNode.name + " (" + when + ")";
+            return sourceNode.name + " -> " + targetNode.name + " (" + when + ")";
         }
     }
 }

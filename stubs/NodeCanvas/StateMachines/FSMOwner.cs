@@ -142,16 +142,9 @@ namespace NodeCanvas.StateMachines
             graph?.SendEvent(eventName, null);
         }
 
-        public void SendEvent<T>(string eventName, T eventValue)
-        {
-            graph?.SendEvent(eventName, eventValue);
-        }
-
         public IState GetCurrentState()
         {
             return graph?.currentState;
         }
-
-        public string currentStateName => graph?.currentStateName;
     }
 }

@@ -9,11 +9,7 @@ namespace NodeCanvas.StateMachines
 {
     public interface IState
     {
-        string name { get; }
         string tag { get; }
-        float elapsedTime { get; }
-        FSM FSM { get; }
-        bool isFinished { get; }
     }
 
     public abstract class FSMState : IState

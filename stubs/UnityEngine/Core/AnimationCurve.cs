@@ -6,12 +6,9 @@ namespace UnityEngine
 {
     public enum WrapMode
     {
-        Once = 1,
         Loop = 2,
         PingPong = 4,
-        Default = 0,
         ClampForever = 8,
-        Clamp = 1,
     }
 
     [Serializable]
@@ -62,19 +59,6 @@ namespace UnityEngine
                 _keys = (Keyframe[])(value ?? Array.Empty<Keyframe>()).Clone();
                 Array.Sort(_keys, (a, b) => a.time.CompareTo(b.time));
             }
-        }
-
-        public int length => _keys.Length;
-
-        public Keyframe this[int index] => _keys[index];
-
-        public int AddKey(float time, float value) => AddKey(new Keyframe(time, value));
-
-        public int AddKey(Keyframe key)
-        {
-            var list = new System.Collections.Generic.List<Keyframe>(_keys) { key };
-            keys = list.ToArray();
-            return Array.IndexOf(_keys, key);
         }
 
         public static AnimationCurve Linear(float timeStart, float valueStart, float timeEnd, float valueEnd)

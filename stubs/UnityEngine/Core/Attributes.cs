@@ -21,7 +21,6 @@ namespace UnityEngine
 
     public abstract class PropertyAttribute : Attribute
     {
-        public int order { get; set; }
     }
 
     [AttributeUsage(AttributeTargets.Field, AllowMultiple = true)]
@@ -48,17 +47,6 @@ namespace UnityEngine
         }
     }
 
-    [AttributeUsage(AttributeTargets.Field)]
-    public sealed class MinAttribute : PropertyAttribute
-    {
-        public readonly float min;
-
-        public MinAttribute(float min)
-        {
-            this.min = min;
-        }
-    }
-
     [AttributeUsage(AttributeTargets.Field | AttributeTargets.Property | AttributeTargets.Class)]
     public class TooltipAttribute : PropertyAttribute
     {
@@ -79,11 +67,6 @@ namespace UnityEngine
         {
             height = 8f;
         }
-
-        public SpaceAttribute(float height)
-        {
-            this.height = height;
-        }
     }
 
     [AttributeUsage(AttributeTargets.Field)]
@@ -96,28 +79,6 @@ namespace UnityEngine
         {
             minLines = 3;
             maxLines = 3;
-        }
-
-        public TextAreaAttribute(int minLines, int maxLines)
-        {
-            this.minLines = minLines;
-            this.maxLines = maxLines;
-        }
-    }
-
-    [AttributeUsage(AttributeTargets.Field)]
-    public sealed class MultilineAttribute : PropertyAttribute
-    {
-        public readonly int lines;
-
-        public MultilineAttribute()
-        {
-            lines = 3;
-        }
-
-        public MultilineAttribute(int lines)
-        {
-            this.lines = lines;
         }
     }
 
@@ -139,11 +100,6 @@ namespace UnityEngine
         }
     }
 
-    [AttributeUsage(AttributeTargets.Field)]
-    public sealed class DelayedAttribute : PropertyAttribute
-    {
-    }
-
     [AttributeUsage(AttributeTargets.Class, AllowMultiple = true, Inherited = true)]
     public sealed class RequireComponent : Attribute
     {
@@ -154,19 +110,6 @@ namespace UnityEngine
         public RequireComponent(Type requiredComponent)
         {
             m_Type0 = requiredComponent;
-        }
-
-        public RequireComponent(Type requiredComponent, Type requiredComponent2)
-        {
-            m_Type0 = requiredComponent;
-            m_Type1 = requiredComponent2;
-        }
-
-        public RequireComponent(Type requiredComponent, Type requiredComponent2, Type requiredComponent3)
-        {
-            m_Type0 = requiredComponent;
-            m_Type1 = requiredComponent2;
-            m_Type2 = requiredComponent3;
         }
     }
 
@@ -186,120 +129,20 @@ namespace UnityEngine
     }
 
     [AttributeUsage(AttributeTargets.Class)]
-    public sealed class SelectionBaseAttribute : Attribute
-    {
-    }
-
-    [AttributeUsage(AttributeTargets.Class)]
-    public sealed class DefaultExecutionOrder : Attribute
-    {
-        public int order { get; }
-
-        public DefaultExecutionOrder(int order)
-        {
-            this.order = order;
-        }
-    }
-
-    [AttributeUsage(AttributeTargets.Class)]
     public sealed class CreateAssetMenuAttribute : Attribute
     {
         public string menuName { get; set; }
         public string fileName { get; set; }
-        public int order { get; set; }
     }
 
     [AttributeUsage(AttributeTargets.Class)]
     public sealed class AddComponentMenu : Attribute
     {
         public string componentMenu { get; }
-        public int componentOrder { get; }
 
         public AddComponentMenu(string menuName)
         {
             componentMenu = menuName;
-        }
-
-        public AddComponentMenu(string menuName, int order)
-        {
-            componentMenu = menuName;
-            componentOrder = order;
-        }
-    }
-
-    [AttributeUsage(AttributeTargets.Class)]
-    public sealed class HelpURLAttribute : Attribute
-    {
-        public string URL { get; }
-
-        public HelpURLAttribute(string url)
-        {
-            URL = url;
-        }
-    }
-
-    [AttributeUsage(AttributeTargets.Method, AllowMultiple = true)]
-    public sealed class ContextMenu : Attribute
-    {
-        public readonly string menuItem;
-
-        public ContextMenu(string itemName)
-        {
-            menuItem = itemName;
-        }
-
-        public ContextMenu(string itemName, bool isValidateFunction)
-        {
-            menuItem = itemName;
-        }
-    }
-
-    [AttributeUsage(AttributeTargets.Field)]
-    public sealed class ContextMenuItemAttribute : PropertyAttribute
-    {
-        public readonly string name;
-        public readonly string function;
-
-        public ContextMenuItemAttribute(string name, string function)
-        {
-            this.name = name;
-            this.function = function;
-        }
-    }
-
-    [AttributeUsage(AttributeTargets.Field)]
-    public sealed class InspectorNameAttribute : PropertyAttribute
-    {
-        public readonly string displayName;
-
-        public InspectorNameAttribute(string displayName)
-        {
-            this.displayName = displayName;
-        }
-    }
-
-    public enum RuntimeInitializeLoadType
-    {
-        AfterSceneLoad,
-        BeforeSceneLoad,
-        AfterAssembliesLoaded,
-        BeforeSplashScreen,
-        SubsystemRegistration,
-    }
-
-    [AttributeUsage(AttributeTargets.Method)]
-    public sealed class RuntimeInitializeOnLoadMethodAttribute : Attribute
-    {
-        public RuntimeInitializeLoadType loadType { get; }
-
-        public RuntimeInitializeOnLoadMethodAttribute()
-        {
-            loadType = RuntimeInitializeLoadType.AfterSceneLoad;
-        }
-
-        public RuntimeInitializeOnLoadMethodAttribute(RuntimeInitializeLoadType loadType)
-        {
-            this.loadType = loadType;
         }
     }
 }

@@ -1,7 +1,6 @@
 // Stand-in for UnityEngine.Component and UnityEngine.Behaviour (Unity engine): a part of a GameObject; the life state
 // (Awake done, alive and enabled, Start done) that StandIn.Engine drives.
 using System;
-using System.Collections.Generic;
 using StandIn;
 
 namespace UnityEngine
@@ -15,12 +14,6 @@ namespace UnityEngine
 
         public GameObject gameObject => _gameObject;
         public Transform transform => _gameObject?.transform;
-
-        public string tag
-        {
-            get => _gameObject.tag;
-            set => _gameObject.tag = value;
-        }
 
         public override string name
         {
@@ -41,22 +34,10 @@ namespace UnityEngine
 
         public T GetComponent<T>() => _gameObject.GetComponent<T>();
         public Component GetComponent(Type type) => _gameObject.GetComponent(type);
-        public bool TryGetComponent<T>(out T component) => _gameObject.TryGetComponent(out component);
         public T[] GetComponents<T>() => _gameObject.GetComponents<T>();
-        public void GetComponents<T>(List<T> results) => _gameObject.GetComponents(results);
-        public Component[] GetComponents(Type type) => _gameObject.GetComponents(type);
         public T GetComponentInChildren<T>(bool includeInactive = false) => _gameObject.GetComponentInChildren<T>(includeInactive);
-        public Component GetComponentInChildren(Type type, bool includeInactive = false) => _gameObject.GetComponentInChildren(type, includeInactive);
         public T[] GetComponentsInChildren<T>(bool includeInactive = false) => _gameObject.GetComponentsInChildren<T>(includeInactive);
-        public void GetComponentsInChildren<T>(List<T> results) => _gameObject.GetComponentsInChildren(false, results);
-        public void GetComponentsInChildren<T>(bool includeInactive, List<T> results) => _gameObject.GetComponentsInChildren(includeInactive, results);
         public T GetComponentInParent<T>(bool includeInactive = false) => _gameObject.GetComponentInParent<T>(includeInactive);
-        public T[] GetComponentsInParent<T>(bool includeInactive = false) => _gameObject.GetComponentsInParent<T>(includeInactive);
-
-        public void SendMessage(string methodName) => _gameObject.SendMessage(methodName);
-        public void SendMessage(string methodName, object value) => _gameObject.SendMessage(methodName, value);
-        public void BroadcastMessage(string methodName) => _gameObject.BroadcastMessage(methodName);
-        public void BroadcastMessage(string methodName, object value) => _gameObject.BroadcastMessage(methodName, value);
 
         /// <summary>Brings the component's life state in line with its GameObject: Awake the first time it is active,
         /// OnEnable/OnDisable when "active and enabled" changes.</summary>

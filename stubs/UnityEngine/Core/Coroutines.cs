@@ -21,7 +21,6 @@ namespace UnityEngine
             Seconds,
             EndOfFrame,
             FixedUpdate,
-            Custom,
             Instruction,
             Coroutine,
         }

@@ -9,10 +9,11 @@
 //   MakePrefab(go)               mark go (a root) as a prefab template: never awake, not in any scene, not found by
 //                                Find*, never destroyed by scene loads; Instantiate(go) gives live, active copies.
 //   SetField / GetField<T>       set/read a private or serialized field by name, walking base classes.
-//   Reset()                      destroy every object, clear timers and coroutines, reset Time and Random.
+//   Reset()                      destroy every scene object (assets, the ScriptableObjects, live on as Unity's do), clear
+//                                timers and coroutines, reset Time and Random.
 //   PhysicsStep                  set by the Physics2D stand-in; called after each FixedUpdate pass.
 //   FrameStarted                 raised at the start of each frame, before Start/FixedUpdate/Update (input devices).
-//   FrameTime, RethrowExceptions, SystemLanguage, SetLayerName.
+//   FrameTime, RethrowExceptions.
 // Internal hooks for the other stand-in parts (same assembly):
 //   GameObject.SendMessageToAll(method, arg)  call a message on the active, enabled components of a GameObject.
 //   Engine.LiveGameObjects()                  snapshot of live GameObjects in creation order (no prefab templates).
@@ -73,14 +74,6 @@ namespace StandIn
 
         /// <summary>When true, exceptions thrown by game messages are rethrown instead of only logged (as Unity does).</summary>
         public static bool RethrowExceptions { get; set; }
-
-        public static SystemLanguage SystemLanguage
-        {
-            get => Application.systemLanguage;
-            set => Application.systemLanguage = value;
-        }
-
-        public static void SetLayerName(int layer, string name) => LayerMask.Names[layer] = name;
 
         internal static bool LifeSuspended => _suspend > 0;
 
@@ -415,15 +408,6 @@ namespace StandIn
             }
         }
 
-        internal static bool IsInvoking(MonoBehaviour owner, string method)
-        {
-            foreach (InvokeEntry e in _invokes)
-            {
-                if (!e.Cancelled && e.Owner == (object)owner && (method == null || e.Method == method)) return true;
-            }
-            return false;
-        }
-
         // ---------------------------------------------------------------- objects
 
         internal static void RegisterGameObject(GameObject go) => _gameObjects.Add(go);
@@ -608,10 +592,8 @@ namespace StandIn
             {
                 if (!go._destroyed && go.transform._parent == null) DestroyNow(go);
             }
-            foreach (ScriptableObject so in _scriptableObjects) so._destroyed = true;
             _gameObjects.Clear();
             _components.Clear();
-            _scriptableObjects.Clear();
             _coroutines.Clear();
             _invokes.Clear();
             _pendingDestroy.Clear();

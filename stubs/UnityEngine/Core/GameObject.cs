@@ -182,27 +182,6 @@ namespace UnityEngine
             return null;
         }
 
-        public Component GetComponent(string type)
-        {
-            foreach (Component c in _components)
-            {
-                if (c.GetType().Name == type && !c._destroyed) return c;
-            }
-            return null;
-        }
-
-        public bool TryGetComponent<T>(out T component)
-        {
-            component = GetComponent<T>();
-            return component != null;
-        }
-
-        public bool TryGetComponent(Type type, out Component component)
-        {
-            component = GetComponent(type);
-            return component != null;
-        }
-
         public T[] GetComponents<T>()
         {
             var list = new List<T>();
@@ -219,16 +198,6 @@ namespace UnityEngine
             }
         }
 
-        public Component[] GetComponents(Type type)
-        {
-            var list = new List<Component>();
-            foreach (Component c in _components)
-            {
-                if (type.IsInstanceOfType(c) && !c._destroyed) list.Add(c);
-            }
-            return list.ToArray();
-        }
-
         public T GetComponentInChildren<T>(bool includeInactive = false)
         {
             if (includeInactive || activeInHierarchy)
@@ -242,21 +211,6 @@ namespace UnityEngine
                 if (found != null) return found;
             }
             return default;
-        }
-
-        public Component GetComponentInChildren(Type type, bool includeInactive = false)
-        {
-            if (includeInactive || activeInHierarchy)
-            {
-                Component own = GetComponent(type);
-                if (own != null) return own;
-            }
-            foreach (Transform child in _transform._children)
-            {
-                Component found = child._gameObject.GetComponentInChildren(type, includeInactive);
-                if (found != null) return found;
-            }
-            return null;
         }
 
         public T[] GetComponentsInChildren<T>(bool includeInactive = false)
@@ -298,20 +252,6 @@ namespace UnityEngine
             return default;
         }
 
-        public T[] GetComponentsInParent<T>(bool includeInactive = false)
-        {
-            var list = new List<T>();
-            for (Transform t = _transform; t != null; t = t._parent)
-            {
-                if (!includeInactive && !t._gameObject.activeInHierarchy) continue;
-                foreach (Component c in t._gameObject._components)
-                {
-                    if (c is T found && !c._destroyed) list.Add(found);
-                }
-            }
-            return list.ToArray();
-        }
-
         // ---- find ----
 
         public static GameObject Find(string name)
@@ -334,31 +274,7 @@ namespace UnityEngine
             return null;
         }
 
-        public static GameObject[] FindGameObjectsWithTag(string tag)
-        {
-            var list = new List<GameObject>();
-            foreach (GameObject go in Engine.LiveGameObjects())
-            {
-                if (go._tag == tag && go.activeInHierarchy) list.Add(go);
-            }
-            return list.ToArray();
-        }
-
         // ---- messages ----
-
-        public void SendMessage(string methodName) => SendMessageToAll(methodName, null);
-        public void SendMessage(string methodName, object value) => SendMessageToAll(methodName, value);
-
-        public void BroadcastMessage(string methodName) => BroadcastMessage(methodName, null);
-
-        public void BroadcastMessage(string methodName, object value)
-        {
-            SendMessageToAll(methodName, value);
-            foreach (Transform child in _transform._children.ToArray())
-            {
-                child._gameObject.BroadcastMessage(methodName, value);
-            }
-        }
 
         /// <summary>Calls methodName (with arg when the method takes one parameter, else without) on every active and
         /// enabled component of this GameObject. Used by the Physics2D stand-in for OnTriggerEnter2D and the like.</summary>

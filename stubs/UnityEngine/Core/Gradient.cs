@@ -44,16 +44,6 @@ namespace UnityEngine
 
         public GradientMode mode { get; set; } = GradientMode.Blend;
 
-        public GradientColorKey[] colorKeys
-        {
-            get => (GradientColorKey[])_colorKeys.Clone();
-            set
-            {
-                _colorKeys = (GradientColorKey[])value.Clone();
-                Array.Sort(_colorKeys, (a, b) => a.time.CompareTo(b.time));
-            }
-        }
-
         public GradientAlphaKey[] alphaKeys
         {
             get => (GradientAlphaKey[])_alphaKeys.Clone();
@@ -62,12 +52,6 @@ namespace UnityEngine
                 _alphaKeys = (GradientAlphaKey[])value.Clone();
                 Array.Sort(_alphaKeys, (a, b) => a.time.CompareTo(b.time));
             }
-        }
-
-        public void SetKeys(GradientColorKey[] colorKeys, GradientAlphaKey[] alphaKeys)
-        {
-            this.colorKeys = colorKeys;
-            this.alphaKeys = alphaKeys;
         }
 
         public Color Evaluate(float time)

@@ -30,8 +30,6 @@ namespace UnityEngine
             return -1;
         }
 
-        public static string LayerToName(int layer) => layer >= 0 && layer < Names.Length ? Names[layer] ?? "" : "";
-
         public static int GetMask(params string[] layerNames)
         {
             int mask = 0;

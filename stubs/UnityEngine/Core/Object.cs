@@ -9,49 +9,12 @@ namespace UnityEngine
     [Flags]
     public enum HideFlags
     {
-        None = 0,
-        HideInHierarchy = 1,
-        HideInInspector = 2,
-        DontSaveInEditor = 4,
-        NotEditable = 8,
-        DontSaveInBuild = 16,
-        DontUnloadUnusedAsset = 32,
-        DontSave = 52,
         HideAndDontSave = 61,
-    }
-
-    public class UnityException : Exception
-    {
-        public UnityException()
-        {
-        }
-
-        public UnityException(string message)
-            : base(message)
-        {
-        }
     }
 
     public class MissingReferenceException : Exception
     {
         public MissingReferenceException()
-        {
-        }
-
-        public MissingReferenceException(string message)
-            : base(message)
-        {
-        }
-    }
-
-    public class UnassignedReferenceException : Exception
-    {
-        public UnassignedReferenceException()
-        {
-        }
-
-        public UnassignedReferenceException(string message)
-            : base(message)
         {
         }
     }
@@ -158,7 +121,6 @@ namespace UnityEngine
 
         public static T FindObjectOfType<T>() where T : Object => (T)FindObjectOfType(typeof(T), false);
         public static T FindObjectOfType<T>(bool includeInactive) where T : Object => (T)FindObjectOfType(typeof(T), includeInactive);
-        public static Object FindObjectOfType(Type type) => FindObjectOfType(type, false);
 
         public static Object FindObjectOfType(Type type, bool includeInactive)
         {

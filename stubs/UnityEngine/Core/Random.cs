@@ -32,35 +32,6 @@ namespace UnityEngine
             }
         }
 
-        public static Vector2 onUnitCircle
-        {
-            get
-            {
-                float angle = Range(0f, 2f * MathF.PI);
-                return new Vector2(MathF.Cos(angle), MathF.Sin(angle));
-            }
-        }
-
-        public static Vector3 insideUnitSphere
-        {
-            get
-            {
-                Vector3 v;
-                do
-                {
-                    v = new Vector3(Range(-1f, 1f), Range(-1f, 1f), Range(-1f, 1f));
-                }
-                while (v.sqrMagnitude > 1f);
-                return v;
-            }
-        }
-
-        public static Vector3 onUnitSphere => insideUnitSphere.normalized;
-
-        public static Quaternion rotation => Quaternion.Euler(Range(0f, 360f), Range(0f, 360f), Range(0f, 360f));
-
-        public static Color ColorHSV() => Color.HSVToRGB(value, value, value);
-
         internal static void Reset() => _random = new System.Random(0);
     }
 }

@@ -24,8 +24,6 @@ namespace UnityEngine
         {
         }
 
-        public static Rect zero => new Rect(0f, 0f, 0f, 0f);
-
         public float x { get => _x; set => _x = value; }
         public float y { get => _y; set => _y = value; }
         public float width { get => _width; set => _width = value; }
@@ -115,25 +113,8 @@ namespace UnityEngine
             }
         }
 
-        public static Rect MinMaxRect(float xmin, float ymin, float xmax, float ymax) => new Rect(xmin, ymin, xmax - xmin, ymax - ymin);
-
         public bool Contains(Vector2 point) => point.x >= xMin && point.x < xMax && point.y >= yMin && point.y < yMax;
         public bool Contains(Vector3 point) => Contains((Vector2)point);
-
-        public bool Overlaps(Rect other) => other.xMax > xMin && other.xMin < xMax && other.yMax > yMin && other.yMin < yMax;
-
-        public static Vector2 NormalizedToPoint(Rect rect, Vector2 normalized)
-        {
-            return new Vector2(Mathf.Lerp(rect.x, rect.xMax, normalized.x), Mathf.Lerp(rect.y, rect.yMax, normalized.y));
-        }
-
-        public static Vector2 PointToNormalized(Rect rect, Vector2 point)
-        {
-            return new Vector2(Mathf.InverseLerp(rect.x, rect.xMax, point.x), Mathf.InverseLerp(rect.y, rect.yMax, point.y));
-        }
-
-        public static bool operator ==(Rect a, Rect b) => a.Equals(b);
-        public static bool operator !=(Rect a, Rect b) => !a.Equals(b);
 
         public bool Equals(Rect other) => _x == other._x && _y == other._y && _width == other._width && _height == other._height;
         public override bool Equals(object obj) => obj is Rect other && Equals(other);
@@ -172,33 +153,6 @@ namespace UnityEngine
             Encapsulate(bounds.min);
             Encapsulate(bounds.max);
         }
-
-        public void Expand(float amount) => _extents += new Vector3(amount, amount, amount) * 0.5f;
-        public void Expand(Vector3 amount) => _extents += amount * 0.5f;
-
-        public bool Contains(Vector3 point)
-        {
-            Vector3 lo = min;
-            Vector3 hi = max;
-            return point.x >= lo.x && point.x <= hi.x && point.y >= lo.y && point.y <= hi.y && point.z >= lo.z && point.z <= hi.z;
-        }
-
-        public bool Intersects(Bounds other)
-        {
-            Vector3 lo = min, hi = max, olo = other.min, ohi = other.max;
-            return lo.x <= ohi.x && hi.x >= olo.x && lo.y <= ohi.y && hi.y >= olo.y && lo.z <= ohi.z && hi.z >= olo.z;
-        }
-
-        public Vector3 ClosestPoint(Vector3 point)
-        {
-            Vector3 lo = min, hi = max;
-            return new Vector3(Mathf.Clamp(point.x, lo.x, hi.x), Mathf.Clamp(point.y, lo.y, hi.y), Mathf.Clamp(point.z, lo.z, hi.z));
-        }
-
-        public float SqrDistance(Vector3 point) => (ClosestPoint(point) - point).sqrMagnitude;
-
-        public static bool operator ==(Bounds a, Bounds b) => a._center == b._center && a._extents == b._extents;
-        public static bool operator !=(Bounds a, Bounds b) => !(a == b);
 
         public bool Equals(Bounds other) => _center.Equals(other._center) && _extents.Equals(other._extents);
         public override bool Equals(object obj) => obj is Bounds other && Equals(other);

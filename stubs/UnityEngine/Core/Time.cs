@@ -20,15 +20,9 @@ namespace UnityEngine
         public static float unscaledTime => (float)_unscaledTime;
         public static float unscaledDeltaTime => _unscaledDeltaTime;
         public static float realtimeSinceStartup => (float)_unscaledTime;
-        public static double realtimeSinceStartupAsDouble => _unscaledTime;
         public static float timeSinceLevelLoad => (float)((_inFixedStep ? _fixedTime : _time) - _levelLoadTime);
-        public static float fixedTime => (float)_fixedTime;
-        public static float fixedUnscaledTime => (float)_fixedTime;
         public static float fixedDeltaTime { get; set; } = 0.02f;
-        public static float smoothDeltaTime => deltaTime;
-        public static float maximumDeltaTime { get; set; } = 0.3333333f;
         public static int frameCount => _frameCount;
-        public static bool inFixedTimeStep => _inFixedStep;
 
         public static float timeScale
         {

@@ -94,12 +94,6 @@ namespace UnityEngine
             set => rotation = Quaternion.FromToRotation(Vector3.up, value);
         }
 
-        public Vector3 forward
-        {
-            get => rotation * Vector3.forward;
-            set => rotation = Quaternion.LookRotation(value);
-        }
-
         public Transform parent
         {
             get => _parent;
@@ -148,12 +142,6 @@ namespace UnityEngine
 
         private static float Div(float a, float b) => b == 0f ? a : a / b;
 
-        public void SetPositionAndRotation(Vector3 position, Quaternion rotation)
-        {
-            this.position = position;
-            this.rotation = rotation;
-        }
-
         public void DetachChildren()
         {
             foreach (Transform child in _children.ToArray()) child.SetParent(null, true);
@@ -197,17 +185,11 @@ namespace UnityEngine
             _parent._children.Insert(Math.Clamp(index, 0, _parent._children.Count), this);
         }
 
-        public void SetAsFirstSibling() => SetSiblingIndex(0);
-
-        public void SetAsLastSibling() => SetSiblingIndex(int.MaxValue);
-
         public Vector3 TransformPoint(Vector3 p)
         {
             Vector3 inParent = _localPosition + _localRotation * Vector3.Scale(_localScale, p);
             return _parent == null ? inParent : _parent.TransformPoint(inParent);
         }
-
-        public Vector3 TransformPoint(float x, float y, float z) => TransformPoint(new Vector3(x, y, z));
 
         public Vector3 InverseTransformPoint(Vector3 p)
         {
@@ -216,15 +198,7 @@ namespace UnityEngine
             return new Vector3(Div(v.x, _localScale.x), Div(v.y, _localScale.y), Div(v.z, _localScale.z));
         }
 
-        public Vector3 InverseTransformPoint(float x, float y, float z) => InverseTransformPoint(new Vector3(x, y, z));
-
         public Vector3 TransformDirection(Vector3 direction) => rotation * direction;
-
-        public Vector3 InverseTransformDirection(Vector3 direction) => Quaternion.Inverse(rotation) * direction;
-
-        public Vector3 TransformVector(Vector3 vector) => TransformPoint(vector) - TransformPoint(Vector3.zero);
-
-        public Vector3 InverseTransformVector(Vector3 vector) => InverseTransformPoint(vector) - InverseTransformPoint(Vector3.zero);
 
         public void Translate(Vector3 translation) => Translate(translation, Space.Self);
 
@@ -234,8 +208,6 @@ namespace UnityEngine
         }
 
         public void Translate(float x, float y, float z) => Translate(new Vector3(x, y, z), Space.Self);
-
-        public void Translate(float x, float y, float z, Space relativeTo) => Translate(new Vector3(x, y, z), relativeTo);
 
         public void Rotate(Vector3 eulers) => Rotate(eulers, Space.Self);
 
@@ -247,26 +219,6 @@ namespace UnityEngine
         }
 
         public void Rotate(float xAngle, float yAngle, float zAngle) => Rotate(new Vector3(xAngle, yAngle, zAngle), Space.Self);
-
-        public void Rotate(float xAngle, float yAngle, float zAngle, Space relativeTo) => Rotate(new Vector3(xAngle, yAngle, zAngle), relativeTo);
-
-        public void Rotate(Vector3 axis, float angle, Space relativeTo = Space.Self)
-        {
-            Quaternion q = Quaternion.AngleAxis(angle, axis);
-            if (relativeTo == Space.Self) localRotation = _localRotation * q;
-            else rotation = q * rotation;
-        }
-
-        public void RotateAround(Vector3 point, Vector3 axis, float angle)
-        {
-            Quaternion q = Quaternion.AngleAxis(angle, axis);
-            position = point + q * (position - point);
-            rotation = q * rotation;
-        }
-
-        public void LookAt(Transform target) => LookAt(target.position);
-
-        public void LookAt(Vector3 worldPosition) => rotation = Quaternion.LookRotation(worldPosition - position);
 
         public IEnumerator GetEnumerator() => _children.ToArray().GetEnumerator();
 
@@ -284,18 +236,6 @@ namespace UnityEngine
         private Vector2 _anchorMax = new Vector2(0.5f, 0.5f);
         private Vector2 _sizeDelta = new Vector2(100f, 100f);
         private Vector2 _pivot = new Vector2(0.5f, 0.5f);
-
-        public Vector2 anchorMin
-        {
-            get => _anchorMin;
-            set => SetAnchorsKeepingPosition(value, _anchorMax);
-        }
-
-        public Vector2 anchorMax
-        {
-            get => _anchorMax;
-            set => SetAnchorsKeepingPosition(_anchorMin, value);
-        }
 
         public Vector2 pivot
         {
@@ -320,20 +260,6 @@ namespace UnityEngine
             }
         }
 
-        public Vector3 anchoredPosition3D
-        {
-            get
-            {
-                Vector2 a = anchoredPosition;
-                return new Vector3(a.x, a.y, localPosition.z);
-            }
-            set
-            {
-                anchoredPosition = value;
-                localPosition = new Vector3(localPosition.x, localPosition.y, value.z);
-            }
-        }
-
         /// <summary>The rectangle in local space, relative to the pivot.</summary>
         public Rect rect
         {
@@ -343,43 +269,6 @@ namespace UnityEngine
                 var s = new Vector2(_sizeDelta.x + (_anchorMax.x - _anchorMin.x) * size.x, _sizeDelta.y + (_anchorMax.y - _anchorMin.y) * size.y);
                 return new Rect(-_pivot.x * s.x, -_pivot.y * s.y, s.x, s.y);
             }
-        }
-
-        public Vector2 offsetMin
-        {
-            get => anchoredPosition - Vector2.Scale(_sizeDelta, _pivot);
-            set
-            {
-                Vector2 offset = value - offsetMin;
-                _sizeDelta -= offset;
-                anchoredPosition += Vector2.Scale(offset, Vector2.one - _pivot);
-            }
-        }
-
-        public Vector2 offsetMax
-        {
-            get => anchoredPosition + Vector2.Scale(_sizeDelta, Vector2.one - _pivot);
-            set
-            {
-                Vector2 offset = value - offsetMax;
-                _sizeDelta += offset;
-                anchoredPosition += Vector2.Scale(offset, _pivot);
-            }
-        }
-
-        public enum Axis
-        {
-            Horizontal = 0,
-            Vertical = 1,
-        }
-
-        public void SetSizeWithCurrentAnchors(Axis axis, float size)
-        {
-            Vector2 parentSize = ParentSize();
-            int i = (int)axis;
-            Vector2 delta = _sizeDelta;
-            delta[i] = size - parentSize[i] * (_anchorMax[i] - _anchorMin[i]);
-            _sizeDelta = delta;
         }
 
         /// <summary>Fills corners (bottom-left, top-left, top-right, bottom-right) in world space.</summary>
@@ -408,14 +297,6 @@ namespace UnityEngine
                 Mathf.LerpUnclamped(_anchorMin.x, _anchorMax.x, _pivot.x),
                 Mathf.LerpUnclamped(_anchorMin.y, _anchorMax.y, _pivot.y));
             return new Vector2(pr.x + anchor.x * pr.width, pr.y + anchor.y * pr.height);
-        }
-
-        private void SetAnchorsKeepingPosition(Vector2 min, Vector2 max)
-        {
-            Vector2 anchored = anchoredPosition;
-            _anchorMin = min;
-            _anchorMax = max;
-            anchoredPosition = anchored;
         }
 
         internal void CopyRectFrom(RectTransform other)

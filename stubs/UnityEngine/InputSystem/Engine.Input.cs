@@ -1,8 +1,7 @@
 // Stand-in helper, not a Unity API: the host sets the devices' controls here, as a player would press them.
 // Each change is queued as an input event and takes effect in the input update at the start of the next
-// frame (that frame sees wasPressedThisFrame / wasReleasedThisFrame).
+// frame (that frame sees wasPressedThisFrame).
 using System;
-using UnityEngine;
 using UnityEngine.InputSystem;
 using UnityEngine.InputSystem.Controls;
 using UnityEngine.InputSystem.LowLevel;
@@ -25,18 +24,6 @@ namespace StandIn
             }
             var inputEvent = new InputEventData { Device = axis.device };
             axis.Write(value, (leaf, v) => inputEvent.Values[leaf] = v);
-            InputSystem.QueueEvent(inputEvent);
-        }
-
-        /// <summary>Sets a stick or d-pad: "&lt;Gamepad&gt;/leftStick".</summary>
-        public static void SetStick(string controlPath, Vector2 value)
-        {
-            if (ResolveControl(controlPath) is not Vector2Control stick)
-            {
-                throw new ArgumentException($"No stick or d-pad at '{controlPath}'");
-            }
-            var inputEvent = new InputEventData { Device = stick.device };
-            stick.Write(value, (leaf, v) => inputEvent.Values[leaf] = v);
             InputSystem.QueueEvent(inputEvent);
         }
 

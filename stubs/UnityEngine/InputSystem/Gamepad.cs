@@ -56,13 +56,5 @@ namespace UnityEngine.InputSystem
         {
             _current = this;
         }
-
-        internal static void ClearCurrent(InputDevice removed)
-        {
-            if (_current == removed)
-            {
-                _current = null;
-            }
-        }
     }
 }

@@ -1,6 +1,6 @@
 // Stand-in for UnityEngine.InputSystem.InputAction and InputActionType (Input System package): an action
 // reads the controls its bindings name (the actuated one with the largest magnitude wins), with 2D-vector,
-// 1D-axis and one-modifier composites, and keeps its pressed/released frames.
+// 1D-axis and one-modifier composites, and keeps the frame it was last pressed in.
 using System;
 using System.Collections.Generic;
 using System.Security.Cryptography;
@@ -21,7 +21,6 @@ namespace UnityEngine.InputSystem
 
         private bool _wasPressed;
         private int _pressedFrame = -1;
-        private int _releasedFrame = -1;
 
         public InputAction(string name = null, InputActionType type = InputActionType.Value, string binding = null)
         {
@@ -116,8 +115,6 @@ namespace UnityEngine.InputSystem
 
         public bool WasPressedThisFrame() => _pressedFrame == InputSystem.FrameIndex;
 
-        public bool WasReleasedThisFrame() => _releasedFrame == InputSystem.FrameIndex;
-
         public void AddBinding(string path, string interactions = null, string processors = null, string groups = null)
         {
             AddBinding(new InputBinding(path, name, groups));
@@ -133,13 +130,6 @@ namespace UnityEngine.InputSystem
             Bindings.Add(binding);
         }
 
-        /// <summary>Adds a composite ("2DVector", "1DAxis", "ButtonWithOneModifier"); its parts are added through With.</summary>
-        public CompositeSyntax AddCompositeBinding(string composite)
-        {
-            AddBinding(new InputBinding(composite, name) { isComposite = true, name = composite });
-            return new CompositeSyntax(this);
-        }
-
         public override string ToString() => actionMap != null ? $"{actionMap.name}/{name}" : name;
 
         internal void UpdateFrameState()
@@ -148,10 +138,6 @@ namespace UnityEngine.InputSystem
             if (pressed && !_wasPressed)
             {
                 _pressedFrame = InputSystem.FrameIndex;
-            }
-            else if (!pressed && _wasPressed)
-            {
-                _releasedFrame = InputSystem.FrameIndex;
             }
             _wasPressed = pressed;
         }
@@ -218,23 +204,6 @@ namespace UnityEngine.InputSystem
                 Vector2 v => v.magnitude,
                 _ => 0f,
             };
-        }
-
-        /// <summary>Adds the parts of a composite: With("up", "&lt;Keyboard&gt;/w").</summary>
-        public readonly struct CompositeSyntax
-        {
-            private readonly InputAction _action;
-
-            internal CompositeSyntax(InputAction action)
-            {
-                _action = action;
-            }
-
-            public CompositeSyntax With(string name, string binding, string groups = null)
-            {
-                _action.AddBinding(new InputBinding(binding, _action.name, groups) { name = name, isPartOfComposite = true });
-                return this;
-            }
         }
     }
 }

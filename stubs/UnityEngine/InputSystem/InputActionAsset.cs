@@ -14,8 +14,6 @@ namespace UnityEngine.InputSystem
 
         public IReadOnlyList<InputActionMap> actionMaps => _maps;
 
-        public bool enabled => _maps.Exists(m => m.enabled);
-
         public InputActionMap AddActionMap(string name)
         {
             var map = new InputActionMap(name) { asset = this };

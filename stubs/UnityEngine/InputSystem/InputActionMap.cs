@@ -19,7 +19,6 @@ namespace UnityEngine.InputSystem
         public Guid id { get; internal set; }
         public InputActionAsset asset { get; internal set; }
         public IReadOnlyList<InputAction> actions => Actions;
-        public bool enabled => Actions.Exists(a => a.enabled);
 
         public InputAction AddAction(string name, InputActionType type = InputActionType.Value, string binding = null)
         {

@@ -102,7 +102,6 @@ namespace UnityEngine.InputSystem
 
         public sealed class RebindingOperation : IDisposable
         {
-            private readonly List<string> _excluded = new List<string>();
             private readonly List<string> _cancelers = new List<string>();
             private Action<RebindingOperation> _onComplete;
             private Action<RebindingOperation> _onCancel;
@@ -126,21 +125,12 @@ namespace UnityEngine.InputSystem
                 return this;
             }
 
-            /// <summary>Presses of controls matching the path are ignored.</summary>
-            public RebindingOperation WithControlsExcluding(string path)
-            {
-                _excluded.Add(path);
-                return this;
-            }
-
             /// <summary>A press of a control matching the path cancels the operation.</summary>
             public RebindingOperation WithCancelingThrough(string binding)
             {
                 _cancelers.Add(binding);
                 return this;
             }
-
-            public RebindingOperation OnMatchWaitForAnother(float seconds) => this;
 
             public RebindingOperation OnComplete(Action<RebindingOperation> callback)
             {
@@ -191,10 +181,6 @@ namespace UnityEngine.InputSystem
                     if (!started || completed || canceled)
                     {
                         return;
-                    }
-                    if (_excluded.Exists(p => InputControlPath.Matches(p, control)))
-                    {
-                        continue;
                     }
                     if (_cancelers.Exists(p => InputControlPath.Matches(p, control)))
                     {

@@ -10,9 +10,6 @@ namespace UnityEngine.InputSystem
         [Flags]
         public enum DisplayStringOptions
         {
-            DontUseShortDisplayNames = 1 << 0,
-            DontOmitDevice = 1 << 1,
-            DontIncludeInteractions = 1 << 2,
             IgnoreBindingOverrides = 1 << 3,
         }
 

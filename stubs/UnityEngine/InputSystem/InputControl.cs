@@ -17,8 +17,6 @@ namespace UnityEngine.InputSystem
         /// <summary>True for controls whose value is computed from other controls (a stick's up, left, ...).</summary>
         public bool synthetic { get; internal set; }
 
-        public IReadOnlyList<InputControl> children => _children;
-
         /// <summary>"/Keyboard/space", "/Gamepad/leftStick/up": the device's name, then the control names.</summary>
         public string path => parent == null ? "/" + name : parent.path + "/" + name;
 
@@ -61,8 +59,6 @@ namespace UnityEngine.InputSystem
 
     public abstract class InputControl<TValue> : InputControl where TValue : struct
     {
-        public TValue value => ReadValue();
-
         public abstract TValue ReadValue();
 
         /// <summary>The value the control would have once the event is applied.</summary>

@@ -61,17 +61,6 @@ namespace UnityEngine.InputSystem
             device.MakeCurrent();
         }
 
-        public static void RemoveDevice(InputDevice device)
-        {
-            if (!_devices.Remove(device))
-            {
-                return;
-            }
-            device.added = false;
-            Keyboard.ClearCurrent(device);
-            Gamepad.ClearCurrent(device);
-        }
-
         /// <summary>The first control of a connected device that the path names ("&lt;Gamepad&gt;/leftStick/up").</summary>
         public static InputControl FindControl(string path)
         {
@@ -155,10 +144,6 @@ namespace UnityEngine.InputSystem
                 {
                     button.PressedFrame = FrameIndex;
                     newlyPressed.Add(button);
-                }
-                else if (!isPressed && wasPressed)
-                {
-                    button.ReleasedFrame = FrameIndex;
                 }
             }
             device.MakeCurrent();

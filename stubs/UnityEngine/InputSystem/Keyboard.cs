@@ -63,52 +63,15 @@ namespace UnityEngine.InputSystem
             _current = this;
         }
 
-        internal static void ClearCurrent(InputDevice removed)
-        {
-            if (_current == removed)
-            {
-                _current = null;
-            }
-        }
-
-        public KeyControl spaceKey => Key("space");
-        public KeyControl enterKey => Key("enter");
-        public KeyControl tabKey => Key("tab");
-        public KeyControl escapeKey => Key("escape");
-        public KeyControl backspaceKey => Key("backspace");
         public KeyControl upArrowKey => Key("upArrow");
         public KeyControl downArrowKey => Key("downArrow");
         public KeyControl leftArrowKey => Key("leftArrow");
         public KeyControl rightArrowKey => Key("rightArrow");
-        public KeyControl leftShiftKey => Key("leftShift");
-        public KeyControl leftCtrlKey => Key("leftCtrl");
-        public KeyControl leftAltKey => Key("leftAlt");
         public KeyControl aKey => Key("a");
-        public KeyControl bKey => Key("b");
-        public KeyControl cKey => Key("c");
         public KeyControl dKey => Key("d");
-        public KeyControl eKey => Key("e");
-        public KeyControl fKey => Key("f");
-        public KeyControl gKey => Key("g");
-        public KeyControl hKey => Key("h");
-        public KeyControl iKey => Key("i");
-        public KeyControl jKey => Key("j");
-        public KeyControl kKey => Key("k");
-        public KeyControl lKey => Key("l");
-        public KeyControl mKey => Key("m");
-        public KeyControl nKey => Key("n");
-        public KeyControl oKey => Key("o");
-        public KeyControl pKey => Key("p");
-        public KeyControl qKey => Key("q");
-        public KeyControl rKey => Key("r");
         public KeyControl sKey => Key("s");
-        public KeyControl tKey => Key("t");
-        public KeyControl uKey => Key("u");
-        public KeyControl vKey => Key("v");
         public KeyControl wKey => Key("w");
         public KeyControl xKey => Key("x");
-        public KeyControl yKey => Key("y");
-        public KeyControl zKey => Key("z");
 
         private void AddKey(string keyName, string display)
         {

@@ -64,16 +64,7 @@ namespace UnityEngine.Localization
             }
         }
 
-        public void SetReference(TableReference table, TableEntryReference entry)
-        {
-            TableReference = table;
-            TableEntryReference = entry;
-            RefreshString();
-        }
-
         public string GetLocalizedString() => GetLocalizedString(Arguments);
-
-        public string GetLocalizedString(params object[] arguments) => GetLocalizedString((IList<object>)arguments);
 
         public string GetLocalizedString(IList<object> arguments)
         {

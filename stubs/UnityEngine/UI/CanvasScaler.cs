@@ -1,4 +1,4 @@
-// Stand-in for UnityEngine.UI.CanvasScaler (Unity UI): keeps its reference resolution and width/height match.
+// Stand-in for UnityEngine.UI.CanvasScaler (Unity UI): keeps its width/height match.
 using UnityEngine.EventSystems;
 
 namespace UnityEngine.UI
@@ -6,14 +6,7 @@ namespace UnityEngine.UI
     [RequireComponent(typeof(Canvas))]
     public class CanvasScaler : UIBehaviour
     {
-        [SerializeField] private Vector2 m_ReferenceResolution = new Vector2(800f, 600f);
         [SerializeField] private float m_MatchWidthOrHeight;
-
-        public Vector2 referenceResolution
-        {
-            get => m_ReferenceResolution;
-            set => m_ReferenceResolution = value;
-        }
 
         /// <summary>0 matches the width, 1 the height.</summary>
         public float matchWidthOrHeight

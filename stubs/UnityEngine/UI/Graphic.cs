@@ -1,6 +1,6 @@
-// Stand-in for UnityEngine.UI.Graphic and MaskableGraphic (Unity UI): a UI element that keeps its colour,
-// material and raycast flag; drawing is not done. CrossFadeColor/CrossFadeAlpha set the canvas renderer's
-// tint at once (no fade over time).
+// Stand-in for UnityEngine.UI.Graphic and MaskableGraphic (Unity UI): a UI element that keeps its colour
+// and material; drawing is not done. CrossFadeColor sets the canvas renderer's tint at once (no fade over
+// time).
 using UnityEngine.EventSystems;
 
 namespace UnityEngine.UI
@@ -13,7 +13,6 @@ namespace UnityEngine.UI
 
         [SerializeField] protected Material m_Material;
         [SerializeField] private Color m_Color = Color.white;
-        [SerializeField] private bool m_RaycastTarget = true;
 
         private CanvasRenderer _canvasRenderer;
 
@@ -24,12 +23,6 @@ namespace UnityEngine.UI
         {
             get => m_Color;
             set => m_Color = value;
-        }
-
-        public virtual bool raycastTarget
-        {
-            get => m_RaycastTarget;
-            set => m_RaycastTarget = value;
         }
 
         public virtual Material defaultMaterial => defaultGraphicMaterial;
@@ -60,10 +53,6 @@ namespace UnityEngine.UI
             }
         }
 
-        public virtual void SetAllDirty()
-        {
-        }
-
         /// <summary>Sizes the rect to the graphic's natural size; the base graphic has none.</summary>
         public virtual void SetNativeSize()
         {
@@ -92,11 +81,6 @@ namespace UnityEngine.UI
             }
 
             canvasRenderer.SetColor(targetColor);
-        }
-
-        public virtual void CrossFadeAlpha(float alpha, float duration, bool ignoreTimeScale)
-        {
-            canvasRenderer.SetAlpha(alpha);
         }
     }
 

@@ -1,30 +1,10 @@
-// Stand-in for UnityEngine.UI.Image (Unity UI): keeps its sprite, type and fill settings; SetNativeSize
+// Stand-in for UnityEngine.UI.Image (Unity UI): keeps its sprite and fill amount; SetNativeSize
 // sizes the rect to the sprite (100 canvas units per world unit).
 namespace UnityEngine.UI
 {
     public class Image : MaskableGraphic
     {
-        public enum Type
-        {
-            Simple,
-            Sliced,
-            Tiled,
-            Filled
-        }
-
-        public enum FillMethod
-        {
-            Horizontal,
-            Vertical,
-            Radial90,
-            Radial180,
-            Radial360
-        }
-
         [SerializeField] private Sprite m_Sprite;
-        [SerializeField] private Type m_Type = Type.Simple;
-        [SerializeField] private bool m_PreserveAspect;
-        [SerializeField] private FillMethod m_FillMethod = FillMethod.Radial360;
         [SerializeField] private float m_FillAmount = 1f;
         [SerializeField] private float m_PixelsPerUnitMultiplier = 1f;
 
@@ -32,24 +12,6 @@ namespace UnityEngine.UI
         {
             get => m_Sprite;
             set => m_Sprite = value;
-        }
-
-        public Type type
-        {
-            get => m_Type;
-            set => m_Type = value;
-        }
-
-        public bool preserveAspect
-        {
-            get => m_PreserveAspect;
-            set => m_PreserveAspect = value;
-        }
-
-        public FillMethod fillMethod
-        {
-            get => m_FillMethod;
-            set => m_FillMethod = value;
         }
 
         /// <summary>The filled part, clamped to 0..1.</summary>

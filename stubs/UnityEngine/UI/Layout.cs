@@ -12,12 +12,7 @@ namespace UnityEngine.UI
     public class LayoutElement : UIBehaviour
     {
         [SerializeField] private bool m_IgnoreLayout;
-        [SerializeField] private float m_MinWidth = -1f;
         [SerializeField] private float m_MinHeight = -1f;
-        [SerializeField] private float m_PreferredWidth = -1f;
-        [SerializeField] private float m_PreferredHeight = -1f;
-        [SerializeField] private float m_FlexibleWidth = -1f;
-        [SerializeField] private float m_FlexibleHeight = -1f;
 
         public bool ignoreLayout
         {
@@ -25,40 +20,10 @@ namespace UnityEngine.UI
             set => m_IgnoreLayout = value;
         }
 
-        public float minWidth
-        {
-            get => m_MinWidth;
-            set => m_MinWidth = value;
-        }
-
         public float minHeight
         {
             get => m_MinHeight;
             set => m_MinHeight = value;
-        }
-
-        public float preferredWidth
-        {
-            get => m_PreferredWidth;
-            set => m_PreferredWidth = value;
-        }
-
-        public float preferredHeight
-        {
-            get => m_PreferredHeight;
-            set => m_PreferredHeight = value;
-        }
-
-        public float flexibleWidth
-        {
-            get => m_FlexibleWidth;
-            set => m_FlexibleWidth = value;
-        }
-
-        public float flexibleHeight
-        {
-            get => m_FlexibleHeight;
-            set => m_FlexibleHeight = value;
         }
     }
 

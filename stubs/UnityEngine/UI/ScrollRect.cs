@@ -1,6 +1,6 @@
 // Stand-in for UnityEngine.UI.ScrollRect (Unity UI): a viewport over a content rect. The normalized
 // positions are read from and written to the content's place within the viewport (0 = bottom/left,
-// 1 = top/right); velocity is kept but not integrated.
+// 1 = top/right); there is no scrolling motion, so StopMovement has nothing to stop.
 using UnityEngine.EventSystems;
 
 namespace UnityEngine.UI
@@ -10,51 +10,6 @@ namespace UnityEngine.UI
     {
         [SerializeField] private RectTransform m_Content;
         [SerializeField] private RectTransform m_Viewport;
-        [SerializeField] private bool m_Horizontal = true;
-        [SerializeField] private bool m_Vertical = true;
-
-        private Vector2 _velocity;
-
-        public RectTransform content
-        {
-            get => m_Content;
-            set => m_Content = value;
-        }
-
-        /// <summary>The viewport; this object's rect when none is set.</summary>
-        public RectTransform viewport
-        {
-            get => m_Viewport;
-            set => m_Viewport = value;
-        }
-
-        public bool horizontal
-        {
-            get => m_Horizontal;
-            set => m_Horizontal = value;
-        }
-
-        public bool vertical
-        {
-            get => m_Vertical;
-            set => m_Vertical = value;
-        }
-
-        public Vector2 velocity
-        {
-            get => _velocity;
-            set => _velocity = value;
-        }
-
-        public Vector2 normalizedPosition
-        {
-            get => new Vector2(horizontalNormalizedPosition, verticalNormalizedPosition);
-            set
-            {
-                SetNormalizedPosition(value.x, 0);
-                SetNormalizedPosition(value.y, 1);
-            }
-        }
 
         public float horizontalNormalizedPosition
         {
@@ -70,7 +25,6 @@ namespace UnityEngine.UI
 
         public virtual void StopMovement()
         {
-            _velocity = Vector2.zero;
         }
 
         private RectTransform viewRect => m_Viewport != null ? m_Viewport : transform as RectTransform;

@@ -61,12 +61,6 @@ namespace UnityEngine.UI
             set => Set(value, true);
         }
 
-        public float normalizedValue
-        {
-            get => Mathf.Approximately(m_MinValue, m_MaxValue) ? 0f : Mathf.InverseLerp(m_MinValue, m_MaxValue, value);
-            set => this.value = Mathf.Lerp(m_MinValue, m_MaxValue, value);
-        }
-
         private float stepSize => m_WholeNumbers ? 1f : (m_MaxValue - m_MinValue) * 0.1f;
 
         public virtual void SetValueWithoutNotify(float input)

@@ -13,11 +13,6 @@ namespace NodeCanvas.Tasks.Conditions
         {
         }
 
-        public CheckEvent(string eventName)
-        {
-            this.eventName = eventName;
-        }
-
         protected override string info => "[" + eventName + "]";
 
         protected override bool OnCheck()

@@ -18,12 +18,6 @@ namespace UnityEngine.InputSystem.Controls
         public override Vector2 ReadValueFromEvent(InputEventPtr inputEvent) => Evaluate(inputEvent.ReadLeaf);
 
         internal override float MagnitudeFrom(InputEventPtr eventPtr) => ReadValueFromEvent(eventPtr).magnitude;
-
-        internal virtual void Write(Vector2 newValue, Action<AxisControl, float> writeLeaf)
-        {
-            x.Write(newValue.x, writeLeaf);
-            y.Write(newValue.y, writeLeaf);
-        }
     }
 
     public class StickControl : Vector2Control

@@ -1,9 +1,8 @@
 // Stand-in for UnityEngine.InputSystem.Users.InputUser (Input System package). src only imports the namespace;
-// a user is an id and nothing more here.
+// the type is here so that the namespace exists.
 namespace UnityEngine.InputSystem.Users
 {
     public struct InputUser
     {
-        public uint id { get; }
     }
 }

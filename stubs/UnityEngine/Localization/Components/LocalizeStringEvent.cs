@@ -11,29 +11,10 @@ namespace UnityEngine.Localization.Components
 
         private bool _subscribed;
 
-        public LocalizedString StringReference
-        {
-            get => _stringReference;
-            set
-            {
-                Unsubscribe();
-                _stringReference = value;
-                if (isActiveAndEnabled)
-                {
-                    Subscribe();
-                }
-            }
-        }
-
         public UnityEvent<string> OnUpdateString
         {
             get => _updateString;
             set => _updateString = value;
-        }
-
-        public void RefreshString()
-        {
-            _stringReference?.RefreshString();
         }
 
         protected virtual void UpdateString(string value)

@@ -5,13 +5,6 @@ using System.Collections;
 
 namespace UnityEngine.ResourceManagement.AsyncOperations
 {
-    public enum AsyncOperationStatus
-    {
-        None,
-        Succeeded,
-        Failed,
-    }
-
     public readonly struct AsyncOperationHandle<TObject> : IEnumerator
     {
         public AsyncOperationHandle(TObject result)
@@ -20,14 +13,6 @@ namespace UnityEngine.ResourceManagement.AsyncOperations
         }
 
         public TObject Result { get; }
-
-        public bool IsDone => true;
-
-        public AsyncOperationStatus Status => AsyncOperationStatus.Succeeded;
-
-        public float PercentComplete => 1f;
-
-        public TObject WaitForCompletion() => Result;
 
         object IEnumerator.Current => null;
 

@@ -37,16 +37,6 @@ namespace UnityEngine.Localization.Settings
                         _availableLocales.AddLocale(Locale.CreateLocale(code));
                     }
                 }
-                else if (_availableLocales.Locales.Exists(l => !l))
-                {
-                    // The engine's reset destroys every ScriptableObject, these locales too: they are made again.
-                    var again = new LocalesProvider();
-                    foreach (Locale old in _availableLocales.Locales)
-                    {
-                        again.AddLocale(Locale.CreateLocale(old.Identifier, old.LocaleName));
-                    }
-                    _availableLocales = again;
-                }
                 return _availableLocales;
             }
         }
@@ -86,23 +76,6 @@ namespace UnityEngine.Localization.Settings
             return locale != null
                 && Tables.TryGetValue((table, locale.Identifier.Code.ToLowerInvariant()), out Dictionary<string, string> entries)
                 && entries.TryGetValue(key, out text);
-        }
-
-        /// <summary>Replaces the available locales; the selection moves to the startup locale if its locale went.</summary>
-        internal static void SetAvailableLocales(IEnumerable<Locale> locales)
-        {
-            Locale before = SelectedLocale;
-            _availableLocales = new LocalesProvider();
-            foreach (Locale locale in locales)
-            {
-                _availableLocales.AddLocale(locale);
-            }
-            Locale after = SelectedLocale;
-            if (after != before)
-            {
-                SelectedLocaleChanged?.Invoke(after);
-                StringsChanged?.Invoke();
-            }
         }
     }
 

@@ -31,8 +31,6 @@ namespace UnityEngine.Localization.Tables
 
         public static implicit operator TableEntryReference(string key) => new TableEntryReference { Key = key };
 
-        public static implicit operator TableEntryReference(long keyId) => new TableEntryReference { KeyId = keyId };
-
         public override string ToString() => KeyText;
     }
 }

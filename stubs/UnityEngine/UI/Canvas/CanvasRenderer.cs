@@ -14,10 +14,5 @@ namespace UnityEngine
         {
             _color = color;
         }
-
-        public void SetAlpha(float alpha)
-        {
-            _color.a = alpha;
-        }
     }
 }

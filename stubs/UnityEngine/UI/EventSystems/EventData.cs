@@ -21,11 +21,6 @@ namespace UnityEngine.EventSystems
         {
             m_Used = true;
         }
-
-        public virtual void Reset()
-        {
-            m_Used = false;
-        }
     }
 
     public class BaseEventData : AbstractEventData
@@ -36,9 +31,6 @@ namespace UnityEngine.EventSystems
         {
             _eventSystem = eventSystem;
         }
-
-        /// <summary>The event system that sent the event.</summary>
-        public EventSystem eventSystem => _eventSystem;
 
         /// <summary>The selected object; setting it selects through the event system.</summary>
         public GameObject selectedObject

@@ -5,12 +5,13 @@
 // calls these public methods once per frame for the keys a player pressed:
 //   Navigate(MoveDirection dir): sends IMoveHandler.OnMove to the selected object; a Selectable there finds
 //       the next selectable in that direction (explicit navigation, else the nearest active interactable one
-//       by position) and selects it. With nothing selected, firstSelectedGameObject is selected instead.
+//       by position) and selects it. With nothing selected, the first selected object (m_FirstSelected) is
+//       selected instead.
 //       Returns true when the selection changed (or, for a slider, when the move was used).
 //   Submit(): sends ISubmitHandler.OnSubmit to the selected object (a Button invokes onClick). True when a
 //       handler received it.
 //   Cancel(): sends ICancelHandler.OnCancel to the selected object. True when a handler received it.
-// All three do nothing while sendNavigationEvents is false. EventSystem.current is the last enabled system.
+// All three do nothing while m_sendNavigationEvents is false. EventSystem.current is the last enabled system.
 using System.Collections.Generic;
 
 namespace UnityEngine.EventSystems
@@ -39,18 +40,6 @@ namespace UnityEngine.EventSystems
                     s_systems.Add(value);
                 }
             }
-        }
-
-        public bool sendNavigationEvents
-        {
-            get => m_sendNavigationEvents;
-            set => m_sendNavigationEvents = value;
-        }
-
-        public GameObject firstSelectedGameObject
-        {
-            get => m_FirstSelected;
-            set => m_FirstSelected = value;
         }
 
         public GameObject currentSelectedGameObject => _currentSelected;

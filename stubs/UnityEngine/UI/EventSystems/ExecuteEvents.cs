@@ -43,11 +43,6 @@ namespace UnityEngine.EventSystems
             return handlers.Count > 0;
         }
 
-        public static bool CanHandleEvent<T>(GameObject go) where T : IEventSystemHandler
-        {
-            return GetHandlers<T>(go).Count > 0;
-        }
-
         private static List<T> GetHandlers<T>(GameObject target) where T : IEventSystemHandler
         {
             var result = new List<T>();

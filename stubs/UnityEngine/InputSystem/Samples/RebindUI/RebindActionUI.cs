@@ -13,31 +13,8 @@ namespace UnityEngine.InputSystem.Samples.RebindUI
 
         private InputActionRebindingExtensions.RebindingOperation _rebindOperation;
 
-        public InputActionReference actionReference
-        {
-            get => _action;
-            set
-            {
-                _action = value;
-                UpdateBindingDisplay();
-            }
-        }
-
-        /// <summary>The id (a Guid's text) of the binding this entry shows.</summary>
-        public string bindingId
-        {
-            get => _bindingId;
-            set
-            {
-                _bindingId = value;
-                UpdateBindingDisplay();
-            }
-        }
-
         /// <summary>What the entry's binding text shows.</summary>
         public string bindingDisplayString { get; private set; } = string.Empty;
-
-        public bool isRebinding => _rebindOperation != null;
 
         public bool ResolveActionAndBinding(out InputAction action, out int bindingIndex)
         {
