@@ -2,7 +2,8 @@
 // walls, the camera rig, the HUD (health pips, mana bar, fury meter, money counter, hints, the dialogue box, the
 // interaction prompt and the checkpoint menu), the game state and the in-game (pause) menu, the timer that loads the
 // level again after the player's death, the input objects, and one each of an enemy, a collectible, a money pickup, a
-// checkpoint and a character to talk to. The game works in pixels: the player's box is 14x40 (narrow enough for
+// checkpoint and a character to talk to. The player carries its weapon's hit area, its dash stat and the Interactor;
+// the DropSpawner holds the coins a defeated enemy drops. The game works in pixels: the player's box is 14x40 (narrow enough for
 // WallClingDetector's 10 px reach from its centre) and stands on the floor's top at y = 0. The level's words come from
 // the "Level" string table (src/Data/Strings/Level.*.json), the pause menu's from the "UI" table.
 using System.Collections.Generic;
@@ -66,7 +67,6 @@ namespace Host
                 new GameObject("GameStateManager").AddComponent<GameStateManager>();
                 new GameObject("ArtifactInventory").AddComponent<ArtifactInventory>();
                 new GameObject("SkillTree").AddComponent<SkillTree>();
-                new GameObject("Interactor").AddComponent<Interactor>();
                 BuildAudioManager();
                 BuildItemDatabase();
                 BuildInventory();
@@ -83,6 +83,7 @@ namespace Host
                 var enemyPrefab = EnemyPrefab();
                 Engine.SetField(levelManager, "enemyPrefabs", new[] { enemyPrefab });
                 Object.Instantiate(enemyPrefab, EnemyPosition, Quaternion.identity).name = enemyPrefab.name;
+                BuildDropSpawner();
                 BuildCollectible(new Vector2(300, 0));
                 BuildMoney(new Vector2(150, 0), 10);
                 BuildTalker(new Vector2(-120, 0));
@@ -151,9 +152,11 @@ namespace Host
             go.AddComponent<Poise>();
             go.AddComponent<Ward>();
             go.AddComponent<WallClingDetector>();
+            Engine.SetField(go.AddComponent<PlayerDashStat>(), "maxValue", 1);
+            // The player's graph checks IsInteractableInRange on it, so that the block key interacts when something
+            // is in range and blocks otherwise.
+            go.AddComponent<Interactor>();
             var fsmOwner = go.AddComponent<FSMOwner>();
-            var axes = InputSetup.Axes;
-            fsmOwner.graph = PlayerGraph.Create(axes["horizontal"], axes["vertical"], axes["jump"]);
 
             var actor = go.AddComponent<DialogueActor>();
             Engine.SetField(actor, "displayName", Words("player_name"));
@@ -171,7 +174,42 @@ namespace Host
             Engine.SetField(fjor, "dmgTaken2Sound", Child<Audio.AudioEffect>(go.transform, "HeavyDamageTakenSound"));
             Engine.SetField(fjor, "_screenShakeOnHitLow", Child<ScreenShakeEffect>(go.transform, "ScreenShakeLow"));
             Engine.SetField(fjor, "_screenShakeOnHitMedium", Child<ScreenShakeEffect>(go.transform, "ScreenShakeMedium"));
+
+            var axes = InputSetup.Axes;
+            fsmOwner.graph = PlayerGraph.Create(axes["horizontal"], axes["vertical"], axes["jump"],
+                axes["primaryAttack"], axes["block"], axes["dash"], BuildWeapon(fjor));
             return fjor;
+        }
+
+        /// <summary>Damage of one swing of the player's weapon.</summary>
+        public const int SwingDamage = 2;
+
+        /// <summary>
+        /// The weapon: the swing's hit area in front of the player (Player/Attacks/Slash, its dealer the player as
+        /// AreaOfEffect finds it two levels up), and the swing effect whose play and stop turn the area on and off.
+        /// </summary>
+        private static GenericEffect BuildWeapon(Fjor player)
+        {
+            var attacks = new GameObject("Attacks").transform;
+            attacks.SetParent(player.transform, false);
+            var slash = new GameObject("Slash") { layer = Layer("Trigger") };
+            slash.transform.SetParent(attacks, false);
+            var box = slash.AddComponent<BoxCollider2D>();
+            box.isTrigger = true;
+            box.size = new Vector2(40, 36);
+            box.offset = new Vector2(24, 18);
+            var hit = slash.AddComponent<Hit>();
+            hit.damage = SwingDamage;
+            hit.knockback = new Vector2(60, 40);
+            var area = slash.AddComponent<AreaOfEffect>();
+            Engine.SetField(area, "targetLayers", (LayerMask)LayerMask.GetMask("Enemy", "Damageable"));
+            Engine.SetField(area, "faction", Faction.Player);
+            Engine.SetField(area, "hitDealer", (Combatant)player);
+
+            var swing = Effect(attacks, "SwingFX");
+            swing.onPlay.AddPersistentCall((System.Action)area.BeginOverlapDetection);
+            swing.onStop.AddPersistentCall((System.Action)area.EndOverlapDetection);
+            return swing;
         }
 
         /// <summary>
@@ -287,7 +325,23 @@ namespace Host
             });
         }
 
-        private static void BuildMoney(Vector2 position, int amount)
+        /// <summary>
+        /// What spawns the money a defeated enemy drops: coins of 1, 5 and 15 as prefabs, kinematic like the level's
+        /// money pickup, so they stay where they appear until the player walks over them.
+        /// </summary>
+        private static void BuildDropSpawner()
+        {
+            var spawner = new GameObject("DropSpawner").AddComponent<DropSpawner>();
+            foreach (int amount in new[] { 1, 5, 15 })
+            {
+                var coin = BuildMoney(Vector2.zero, amount);
+                coin.name = "Money" + amount;
+                Engine.MakePrefab(coin);
+                Engine.SetField(spawner, "money" + amount, coin.GetComponent<Rigidbody2D>());
+            }
+        }
+
+        private static GameObject BuildMoney(Vector2 position, int amount)
         {
             var go = new GameObject("Money");
             go.transform.position = position;
@@ -298,6 +352,7 @@ namespace Host
             var trigger = PlayerTrigger(go.transform, new Vector2(16, 16), money.Collect, null);
             trigger.gameObject.SetActive(false);
             Engine.SetField(money, "collectTrigger", trigger.gameObject);
+            return go;
         }
 
         private static void BuildTalker(Vector2 position)

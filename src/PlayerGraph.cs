@@ -10,17 +10,29 @@ using Zalvavia.Physics;
 
 /// <summary>
 /// The player's behaviour graph (the data the player's FSMOwner runs): standing and running, jumping, falling,
-/// clinging to a wall and jumping off it, over the player tasks. State tags are the PlayerStateGroup names.
+/// clinging to a wall and jumping off it, swinging the weapon, blocking and dashing, over the player tasks. State
+/// tags are the PlayerStateGroup names.
 /// </summary>
 public static class PlayerGraph
 {
     public const int RunSpeed = 130;
     private const float WallJumpPush = 160;
 
+    /// <summary>Seconds a swing lasts; its hit area detects for the whole swing.</summary>
+    public const float AttackDuration = .3f;
+
+    /// <summary>Seconds from the block press during which a strike is perfectly blocked.</summary>
+    public const float PerfectBlockWindow = .15f;
+
+    /// <summary>The dash: a push along the faced direction, with gravity off, for its duration.</summary>
+    public const float DashForce = 500, DashDuration = .2f;
+
     /// <summary>
-    /// Builds the graph over the input axes it reads.
+    /// Builds the graph over the input axes it reads and the swing effect whose play and stop turn the weapon's
+    /// hit area on and off.
     /// </summary>
-    public static FSM Create(VirtualAxis horizontal, VirtualAxis vertical, VirtualAxis jump)
+    public static FSM Create(VirtualAxis horizontal, VirtualAxis vertical, VirtualAxis jump,
+        VirtualAxis attack, VirtualAxis block, VirtualAxis dash, GenericEffect swing)
     {
         var fsm = new FSM { name = "Player" };
 
@@ -37,7 +49,7 @@ public static class PlayerGraph
         var cling = fsm.AddState("WallCling", nameof(PlayerStateGroup.Aerial));
         cling.AddAction(new PlayerSetWallCling());
         cling.AddAction(new CharacterDampGravity());
-        cling.AddAction(new PlayerMove { speed = RunSpeed, multiplier = 0, faceMovement = false });
+        cling.AddAction(Stand());
 
         var wallJump = fsm.AddState("WallJump", nameof(PlayerStateGroup.Jumping));
         wallJump.AddAction(new AddForce
@@ -46,17 +58,51 @@ public static class PlayerGraph
         });
         wallJump.AddAction(new PlayerJump { wallJumpUp = true, isWallClimb = true });
 
-        fsm.AddTransition(ground, jumping, PressJump(jump));
+        var swingState = fsm.AddState("Attack", nameof(PlayerStateGroup.Action));
+        swingState.AddAction(new PlayerFaceInput());
+        swingState.AddAction(Stand());
+        swingState.AddAction(new PlayerCatchupMelee());
+        swingState.AddAction(new ExecuteFunction(typeof(Fjor), nameof(Fjor.SendAttackedEvent)));
+        swingState.AddAction(new PlayFX { overrideAgent = swing.gameObject, isContiniousAndStopOnActionEnd = true });
+
+        var perfectBlock = fsm.AddState("PerfectBlock", nameof(PlayerStateGroup.Action));
+        perfectBlock.AddAction(new PlayerFaceInput());
+        perfectBlock.AddAction(Stand());
+        perfectBlock.AddAction(new AnticipatePerfectBlock());
+        perfectBlock.AddAction(new AnticipateNormalBlock());
+
+        var blocking = fsm.AddState("Block", nameof(PlayerStateGroup.Action));
+        blocking.AddAction(Stand());
+        blocking.AddAction(new AnticipateNormalBlock());
+
+        var dashing = fsm.AddState("Dash", nameof(PlayerStateGroup.Action));
+        dashing.AddAction(new ExecuteFunction(typeof(PlayerDashStat), nameof(PlayerDashStat.SpendDash), 1));
+        dashing.AddAction(new SetProperty(typeof(Fjor), nameof(Fjor.IsDashing), true));
+        dashing.AddAction(new PlayerFaceInput());
+        dashing.AddAction(new CharacterDisableGravity());
+        dashing.AddAction(Stand());
+        dashing.AddAction(new AddForce { forceX = DashForce, forceY = 0f, relativeToFacedDirection = true, once = true });
+
+        var dashEnd = fsm.AddState("DashEnd", nameof(PlayerStateGroup.Action));
+        dashEnd.AddAction(new StopForces { stopY = false });
+        dashEnd.AddAction(new SetProperty(typeof(Fjor), nameof(Fjor.IsDashing), false));
+
+        fsm.AddTransition(ground, swingState, Press(attack));
+        fsm.AddTransition(ground, perfectBlock, All(
+            new CheckProperty(typeof(Interactor), nameof(Interactor.IsInteractableInRange), false), Press(block)));
+        fsm.AddTransition(ground, dashing, Dash(dash));
+        fsm.AddTransition(ground, jumping, Press(jump));
         fsm.AddTransition(ground, fall, Grounded(false));
 
         fsm.AddTransition(jumping, ground, All(new Timeout { timeout = .1f }, Grounded(true)));
         fsm.AddTransition(jumping, cling, All(new Timeout { timeout = .1f }, TowardWall(horizontal)));
 
         fsm.AddTransition(fall, ground, Grounded(true));
+        fsm.AddTransition(fall, swingState, Press(attack));
         fsm.AddTransition(fall, cling, TowardWall(horizontal));
 
         fsm.AddTransition(cling, ground, Grounded(true));
-        fsm.AddTransition(cling, wallJump, PressJump(jump));
+        fsm.AddTransition(cling, wallJump, Press(jump));
         fsm.AddTransition(cling, fall, new ConditionList { checkMode = ConditionList.ConditionsCheckMode.AnyTrueSuffice }
             .AddCondition(new CheckProperty(typeof(Fjor), nameof(Fjor.WallClinging), false))
             .AddCondition(new CheckInputValue { axis = vertical, value = 0f, checkType = CompareMethod.LessThan }));
@@ -64,14 +110,37 @@ public static class PlayerGraph
         fsm.AddTransition(wallJump, ground, All(new Timeout { timeout = .1f }, Grounded(true)));
         fsm.AddTransition(wallJump, cling, All(new Timeout { timeout = .2f }, TowardWall(horizontal)));
 
+        fsm.AddTransition(swingState, ground, new Timeout { timeout = AttackDuration });
+
+        fsm.AddTransition(perfectBlock, blocking, new Timeout { timeout = PerfectBlockWindow });
+        fsm.AddTransition(blocking, ground, Released(block));
+
+        fsm.AddTransition(dashing, dashEnd, new Timeout { timeout = DashDuration });
+        fsm.AddFinishTransition(dashEnd, fall);
+
         fsm.SetStartState(ground);
         return fsm;
     }
 
     private static PlayerMove Move() => new PlayerMove { speed = RunSpeed };
 
-    private static ConditionTask PressJump(VirtualAxis jump) =>
-        new ConsumeReleasedIfPressed { axis = jump, mode = ConsumeReleasedIfPressed.Mode.Press };
+    /// <summary>
+    /// Stops running: the player stands where it is while the state lasts.
+    /// </summary>
+    private static PlayerMove Stand() => new PlayerMove { speed = RunSpeed, multiplier = 0, faceMovement = false };
+
+    private static ConditionTask Press(VirtualAxis axis) =>
+        new ConsumeReleasedIfPressed { axis = axis, mode = ConsumeReleasedIfPressed.Mode.Press };
+
+    private static ConditionTask Released(VirtualAxis axis) =>
+        new CheckInputValue { axis = axis, value = 0f, checkType = CompareMethod.EqualTo };
+
+    /// <summary>
+    /// The dash key while a dash is left (they come back after a cooldown).
+    /// </summary>
+    private static ConditionTask Dash(VirtualAxis dash) =>
+        All(new CheckProperty(typeof(PlayerDashStat), nameof(PlayerDashStat.DashesLeft), 0, CompareMethod.GreaterThan),
+            Press(dash));
 
     private static ConditionTask Grounded(bool grounded) =>
         new CheckProperty(typeof(CharacterMovement), nameof(CharacterMovement.IsGrounded), grounded);

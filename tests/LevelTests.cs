@@ -1,3 +1,4 @@
+using System.Collections.Generic;
 using System.IO;
 using Combat;
 using Host;
@@ -13,8 +14,8 @@ namespace Game.Tests
     /// <summary>
     /// The first level: a new profile starts it at its checkpoint with the profile's stats, the player runs and jumps
     /// under the keys, clings to a wall, rests at the checkpoint and talks to the villager (the interact key is the
-    /// Block action's, k); escape pauses the game under the in-game menu, and a dead player comes back at the
-    /// checkpoint.
+    /// Block action's, k); j swings the weapon at the enemy until it dies and drops its money, k blocks its strike
+    /// and f dashes; escape pauses the game under the in-game menu, and a dead player comes back at the checkpoint.
     /// </summary>
     public class LevelTests
     {
@@ -127,6 +128,84 @@ namespace Game.Tests
             Program.Run("release leftArrow");
             // Falling freely, half a second takes the player down more than 30 px.
             Assert.That(y - player.transform.position.y, Is.GreaterThan(0f).And.LessThan(5f));
+        }
+
+        /// <summary>The level's enemy, with the player put on the floor the given distance to its left.</summary>
+        private static Combatant EnemyWithPlayerAt(Fjor player, float distance)
+        {
+            var enemy = GameObject.Find("ENEMY_Walker").GetComponent<Combatant>();
+            player.Movement.SetPosition(new Vector2(enemy.transform.position.x - distance, 0));
+            return enemy;
+        }
+
+        [Test]
+        public void SwingingAtTheEnemyTakesItsHealthUntilItDiesAndDropsItsMoney()
+        {
+            var player = StartNewGame();
+            var enemy = EnemyWithPlayerAt(player, 45);
+            var died = new List<Combatant>();
+            void OnDied(EnemyDiedEvent e) => died.Add(e.comb);
+            EventCenter.AddListener<EnemyDiedEvent>(OnDied);
+            try
+            {
+                int health = enemy.Health.CurrentValue;
+                while (!enemy.IsDead)
+                {
+                    Program.Run("press j 20");
+                    Assert.That(enemy.Health.CurrentValue, Is.EqualTo(health - LevelScene.SwingDamage), "each swing lands once");
+                    health = enemy.Health.CurrentValue;
+                }
+                Assert.That(health, Is.LessThanOrEqualTo(0));
+                Program.Run("press j 20");
+                Assert.That(died, Is.EqualTo(new[] { enemy }));
+
+                int money = PlayerProfile.Current.currency;
+                Program.Run("hold rightArrow 40");
+                Program.Run("wait 30");
+                Assert.That(PlayerProfile.Current.currency, Is.EqualTo(money + enemy.MoneyDrop));
+            }
+            finally
+            {
+                EventCenter.RemoveListener<EnemyDiedEvent>(OnDied);
+            }
+        }
+
+        [Test]
+        public void HoldingBlockTakesTheEnemyStrikeWithoutDamage()
+        {
+            var player = StartNewGame();
+            int blocks = 0;
+            player.onDidNonPerfectBlock.DynamicCalls += hit => blocks++;
+            EnemyWithPlayerAt(player, 30);
+            int health = player.Health.CurrentValue;
+            int mana = player.Rage.CurrentValue;
+
+            Engine.Press("<Keyboard>/k");
+            Engine.Step((int)((EnemyPatrolGraph.WindupDuration + .2f) / Engine.FrameTime));
+            Assert.That(((FSMState)player.FSMOwner.GetCurrentState()).name, Is.EqualTo("Block"));
+            Program.Run("release k");
+
+            Assert.That(blocks, Is.EqualTo(1));
+            Assert.That(player.Health.CurrentValue, Is.EqualTo(health));
+            Assert.That(player.Rage.CurrentValue, Is.LessThan(mana), "a block costs mana");
+        }
+
+        [Test]
+        public void DashingMovesFartherThanRunningInTheSameTime()
+        {
+            var player = StartNewGame();
+            float x = player.transform.position.x;
+            Program.Run("hold rightArrow 20");
+            float run = player.transform.position.x - x;
+
+            Program.Run("wait 30");
+            x = player.transform.position.x;
+            Program.Run("press f 20");
+            float dash = player.transform.position.x - x;
+
+            Assert.That(run, Is.GreaterThan(0));
+            Assert.That(dash, Is.GreaterThan(run * 1.5f));
+            Assert.That(player.transform.position.y, Is.EqualTo(0).Within(.01f));
         }
 
         [Test]

@@ -182,14 +182,20 @@ namespace UnityEngine.InputSystem
                 }
                 if (mapJson.TryGetProperty("bindings", out JsonElement bindings))
                 {
+                    int bindingIndex = 0;
                     foreach (JsonElement bindingJson in bindings.EnumerateArray())
                     {
+                        // A binding the file gives no id gets one from its map and place, the same on every load.
+                        if (!Guid.TryParse(Text(bindingJson, "id"), out Guid bindingId))
+                        {
+                            bindingId = PlaceId(map.name, bindingIndex);
+                        }
+                        bindingIndex++;
                         InputAction action = map.FindAction(Text(bindingJson, "action") ?? string.Empty);
                         if (action == null)
                         {
                             continue;
                         }
-                        Guid.TryParse(Text(bindingJson, "id"), out Guid bindingId);
                         action.AddBinding(new InputBinding(Text(bindingJson, "path"), action.name, Text(bindingJson, "groups"))
                         {
                             id = bindingId,
@@ -212,6 +218,12 @@ namespace UnityEngine.InputSystem
                     yield return action;
                 }
             }
+        }
+
+        private static Guid PlaceId(string mapName, int bindingIndex)
+        {
+            using var md5 = System.Security.Cryptography.MD5.Create();
+            return new Guid(md5.ComputeHash(System.Text.Encoding.UTF8.GetBytes(mapName + "/" + bindingIndex)));
         }
 
         private static string Text(JsonElement element, string property)

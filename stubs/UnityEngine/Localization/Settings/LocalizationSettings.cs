@@ -1,6 +1,7 @@
 // Stand-in for UnityEngine.Localization.Settings.LocalizationSettings and LocalesProvider (Localization
 // package): the available locales, the selected one (changing it raises SelectedLocaleChanged), and the
-// loaded string tables. Initialization is complete from the start.
+// loaded string tables; an entry missing from the selected locale's table comes from English, the fallback
+// locale. Initialization is complete from the start.
 using System;
 using System.Collections.Generic;
 using UnityEngine.ResourceManagement.AsyncOperations;
@@ -69,10 +70,15 @@ namespace UnityEngine.Localization.Settings
             StringsChanged?.Invoke();
         }
 
+        /// <summary>The entry of the selected locale's table; one that table lacks comes from the fallback locale (English).</summary>
         internal static bool TryGetEntry(string table, string key, out string text)
         {
+            return TryGetEntry(SelectedLocale, table, key, out text) || TryGetEntry(StartupLocale, table, key, out text);
+        }
+
+        private static bool TryGetEntry(Locale locale, string table, string key, out string text)
+        {
             text = null;
-            Locale locale = SelectedLocale;
             return locale != null
                 && Tables.TryGetValue((table, locale.Identifier.Code.ToLowerInvariant()), out Dictionary<string, string> entries)
                 && entries.TryGetValue(key, out text);

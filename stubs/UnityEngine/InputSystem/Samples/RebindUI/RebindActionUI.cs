@@ -1,7 +1,8 @@
 // Stand-in for UnityEngine.InputSystem.Samples.RebindUI.RebindActionUI (the Input System's rebinding
-// sample): a menu entry for one binding of an action that shows the binding, rebinds it interactively
-// (a composite part by part) and resets it to its default.
+// sample): a menu entry for one binding of an action that shows the binding in its text, rebinds it
+// interactively (a composite part by part) and resets it to its default.
 using System;
+using TMPro;
 
 namespace UnityEngine.InputSystem.Samples.RebindUI
 {
@@ -10,6 +11,7 @@ namespace UnityEngine.InputSystem.Samples.RebindUI
         [SerializeField] private InputActionReference _action;
         [SerializeField] private string _bindingId;
         [SerializeField] private InputBinding.DisplayStringOptions _displayStringOptions;
+        [SerializeField] private TMP_Text _bindingText;
 
         private InputActionRebindingExtensions.RebindingOperation _rebindOperation;
 
@@ -40,6 +42,10 @@ namespace UnityEngine.InputSystem.Samples.RebindUI
             bindingDisplayString = ResolveActionAndBinding(out InputAction action, out int bindingIndex)
                 ? action.GetBindingDisplayString(bindingIndex, _displayStringOptions)
                 : string.Empty;
+            if (_bindingText != null)
+            {
+                _bindingText.text = bindingDisplayString;
+            }
         }
 
         /// <summary>Removes the binding's override (a composite's overrides on all its parts).</summary>
