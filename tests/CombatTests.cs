@@ -14,27 +14,18 @@ namespace Game.Tests
     /// LevelManager with its player and the rune inventory. Both are held inactive, since only their lookups are
     /// used here (the player is not under test).
     /// </summary>
-    public class CombatTests
+    public class CombatTests : ProfileFixture
     {
-        private const int Slot = 7;
+        protected override int Slot => 7;
         private Combatant _enemy;
         private Transform _attacker;
 
         [SetUp]
         public void SetUp()
         {
-            Engine.Reset();
-            Engine.RethrowExceptions = true;
-            SaveSystem.DeleteProfile(Slot);
-            SaveSystem.SetCurrentProfile(Slot);
             Engine.Build(() =>
             {
-                var player = new GameObject("Player");
-                player.SetActive(false);
-                player.AddComponent<Fury>();
-                var level = new GameObject("LevelManager");
-                level.SetActive(false);
-                Engine.SetField(level.AddComponent<LevelManager>(), "player", player.AddComponent<Fjor>());
+                InactiveLevelPlayer();
                 new GameObject("Artifacts").AddComponent<ArtifactInventory>();
                 _enemy = MakeEnemy("Enemy", health: 10, poise: 5);
                 _attacker = new GameObject("Attacker").transform;
@@ -43,13 +34,6 @@ namespace Game.Tests
             Engine.Step(1);
         }
 
-        [TearDown]
-        public void TearDown()
-        {
-            Engine.Reset();
-            Engine.RethrowExceptions = false;
-            SaveSystem.DeleteProfile(Slot);
-        }
 
         [Test]
         public void AHitLandsAndTakesItsDamageFromHealth()

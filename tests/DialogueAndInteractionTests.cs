@@ -17,18 +17,14 @@ namespace Game.Tests
     /// the target and needs it grounded), dialogue lines advanced by the continue keys (ScenarioInputHandler) and the
     /// speaker names (the player's DialogueActor). Lines without an input handler advance on their own.
     /// </summary>
-    public class DialogueAndInteractionTests
+    public class DialogueAndInteractionTests : ProfileFixture
     {
-        private const int Slot = 62;
+        protected override int Slot => 62;
         private TMP_Text _menuText;
 
         [SetUp]
         public void SetUp()
         {
-            Engine.Reset();
-            Engine.RethrowExceptions = true;
-            SaveSystem.DeleteProfile(Slot);
-            SaveSystem.SetCurrentProfile(Slot);
             Engine.Build(() =>
             {
                 new GameObject("Interactor").AddComponent<Interactor>();
@@ -45,13 +41,6 @@ namespace Game.Tests
             Engine.Step(1);
         }
 
-        [TearDown]
-        public void TearDown()
-        {
-            Engine.Reset();
-            Engine.RethrowExceptions = false;
-            SaveSystem.DeleteProfile(Slot);
-        }
 
         // ---------------------------------------------------------------- checkpoints
 

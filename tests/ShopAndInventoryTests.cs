@@ -9,18 +9,14 @@ namespace Game.Tests
     /// The shop, the inventory of money and skill points, and the collectibles that feed them, with the level's
     /// Inventory, rune inventory, hint presenter and item database in place.
     /// </summary>
-    public class ShopAndInventoryTests
+    public class ShopAndInventoryTests : ProfileFixture
     {
-        private const int Slot = 7;
+        protected override int Slot => 7;
         private Shopkeeper _shop;
 
         [SetUp]
         public void SetUp()
         {
-            Engine.Reset();
-            Engine.RethrowExceptions = true;
-            SaveSystem.DeleteProfile(Slot);
-            SaveSystem.SetCurrentProfile(Slot);
             Engine.Build(() =>
             {
                 new GameObject("Inventory").AddComponent<Inventory>();
@@ -39,13 +35,6 @@ namespace Game.Tests
             Engine.Step(1);
         }
 
-        [TearDown]
-        public void TearDown()
-        {
-            Engine.Reset();
-            Engine.RethrowExceptions = false;
-            SaveSystem.DeleteProfile(Slot);
-        }
 
         [Test]
         public void EnoughMoneyForHoldsFromTheExactPriceUp()

@@ -10,28 +10,18 @@ namespace Game.Tests
     /// Skills, runes and trial conditions, with the level's skill tree and rune inventory in place. The LevelManager and
     /// its player are held inactive: the skill tree and the hits only look them up.
     /// </summary>
-    public class SkillAndTrialTests
+    public class SkillAndTrialTests : ProfileFixture
     {
-        private const int Slot = 7;
+        protected override int Slot => 7;
         private Fjor _player;
         private readonly List<string> _goals = new List<string>();
 
         [SetUp]
         public void SetUp()
         {
-            Engine.Reset();
-            Engine.RethrowExceptions = true;
-            SaveSystem.DeleteProfile(Slot);
-            SaveSystem.SetCurrentProfile(Slot);
             Engine.Build(() =>
             {
-                var player = new GameObject("Player");
-                player.SetActive(false);
-                player.AddComponent<Fury>();
-                _player = player.AddComponent<Fjor>();
-                var level = new GameObject("LevelManager");
-                level.SetActive(false);
-                Engine.SetField(level.AddComponent<LevelManager>(), "player", _player);
+                _player = InactiveLevelPlayer();
 
                 var tree = new GameObject("SkillTree").AddComponent<SkillTree>();
                 AddChild<Skill>(tree.transform, "Dash");
@@ -49,9 +39,6 @@ namespace Game.Tests
         public void TearDown()
         {
             EventCenter.RemoveListener<TrialGoalUpdated>(OnGoal);
-            Engine.Reset();
-            Engine.RethrowExceptions = false;
-            SaveSystem.DeleteProfile(Slot);
         }
 
         [Test]

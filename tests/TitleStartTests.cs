@@ -1,4 +1,5 @@
 using System.IO;
+using Newtonsoft.Json.Linq;
 using Host;
 using NUnit.Framework;
 using StandIn;
@@ -9,7 +10,8 @@ namespace Game.Tests
 {
     /// <summary>
     /// The start's title scene, used with the keys as a player uses it: Start, then the first save slot, makes a new
-    /// profile in that slot and loads the first level.
+    /// profile in that slot and loads the first level; Options, Graphics, then right on Show FPS turns the FPS counter
+    /// on and writes it to the preferences file.
     /// </summary>
     public class TitleStartTests
     {
@@ -56,6 +58,30 @@ namespace Game.Tests
             Assert.IsTrue(File.Exists(Path.Combine(Application.persistentDataPath, "save_r0.sav")));
             Assert.AreEqual(0, SaveSystem.CurrentProfile.ID);
             Assert.AreEqual(LevelManager.NewGameSceneID, SceneManager.GetActiveScene().name);
+        }
+
+        [Test]
+        public void ShowFPSTurnedOnInGraphicsOptionsIsSaved()
+        {
+            Scenes.Register();
+            SceneManager.LoadScene(Scenes.First);
+            Engine.Step(10);
+            Assert.IsFalse(PlayerPreferences.showFPS);
+
+            foreach (string line in new[] { "press downArrow", "press enter", "press downArrow", "press enter", "press downArrow" })
+            {
+                Assert.IsNull(Program.Run(line));
+            }
+            StringAssert.Contains("selected: Show FPS", Program.Screen());
+
+            Assert.IsNull(Program.Run("press rightArrow"));
+            StringAssert.Contains("Show FPS | On", Program.Screen());
+            Assert.IsTrue(PlayerPreferences.showFPS);
+            var prefs = JObject.Parse(File.ReadAllText(Path.Combine(Application.persistentDataPath, "prefs.prs")));
+            Assert.IsTrue((bool)prefs["showFPS"]);
+
+            Assert.IsNull(Program.Run("press escape"));
+            StringAssert.Contains("selected: Graphics", Program.Screen());
         }
     }
 }
