@@ -19,11 +19,13 @@ public class ArtifactManaGainIncrease : Artifact
     protected override void OnActivate()
     {
         _changeComponent = StatChangeOverTime.InstantiateFor(LevelManager.Player.Rage, regen);
+        onEquipStatusModified?.Invoke();
     }
 
     protected override void OnDeactivate()
     {
         // Assumes OnActivate ran first; otherwise _changeComponent is null.
         _changeComponent.Stop();
+        onEquipStatusModified?.Invoke();
     }
 }
