@@ -624,6 +624,8 @@ public class AchievementManager : Singleton<AchievementManager>
 /// </summary>
 public class AchievementProfile
 {
+    // Loading fills the set the constructor made, so it keeps comparing case-insensitively.
+    [Newtonsoft.Json.JsonProperty(ObjectCreationHandling = Newtonsoft.Json.ObjectCreationHandling.Reuse)]
     public HashSet<string> unlockedIDs;
 
     //stats

@@ -105,10 +105,6 @@ namespace Game.Tests
         }
 
         [Test]
-        [Ignore("Fault: a loaded achievement profile compares IDs case-sensitively. AchievementProfile's constructor makes "
-                + "unlockedIDs OrdinalIgnoreCase (src/AchievementManager.cs:649), as Unlock relies on (line 608), but "
-                + "SaveSystem.GetAchievements deserializes with ObjectCreationHandling.Replace (src/SaveSystem.cs:303), "
-                + "which swaps in a HashSet with the default comparer.")]
         public void UnlockedIDsStillIgnoreCaseAfterALoad()
         {
             EventCenter.Invoke(new SkillAllocatedEvent("WeaponSpear"));
