@@ -25,8 +25,8 @@ namespace Host
 {
     public static class LevelScene
     {
-        /// <summary>The level's floor runs from x = -400 to 1200, its top at y = 0; walls stand at both ends.</summary>
-        public const float FloorLeft = -400, FloorRight = 1200, WallHeight = 400;
+        /// <summary>The level's floor runs from x = -400 to 8600, its top at y = 0; walls stand at both ends.</summary>
+        public const float FloorLeft = -400, FloorRight = 8600, WallHeight = 400;
 
         public static readonly Vector2 CheckpointPosition = new Vector2(0, 0);
         public static readonly Vector2 EnemyPosition = new Vector2(600, 0);
@@ -46,9 +46,9 @@ namespace Host
         /// <summary>What the villager says, one string table entry a line.</summary>
         public static readonly string[] VillagerLines = { "villager_line_1", "villager_line_2" };
 
-        private static int Layer(string name) => LayerMask.NameToLayer(name);
+        internal static int Layer(string name) => LayerMask.NameToLayer(name);
 
-        private static LocalizedString Words(string entry) => new LocalizedString(Table, entry);
+        internal static LocalizedString Words(string entry) => new LocalizedString(Table, entry);
 
         public static void Build()
         {
@@ -92,7 +92,7 @@ namespace Host
 
         // ---------------------------------------------------------------- level
 
-        private static void BuildGeometry()
+        internal static void BuildGeometry()
         {
             float width = FloorRight - FloorLeft;
             Block("Floor", new Vector2(FloorLeft + width / 2, -20), new Vector2(width, 40));
@@ -100,7 +100,7 @@ namespace Host
             Block("WallRight", new Vector2(FloorRight + 20, WallHeight / 2), new Vector2(40, WallHeight));
         }
 
-        private static void Block(string name, Vector2 center, Vector2 size)
+        internal static void Block(string name, Vector2 center, Vector2 size)
         {
             var go = new GameObject(name) { layer = Layer("Default") };
             go.transform.position = center;
@@ -111,7 +111,7 @@ namespace Host
         /// A trigger on the Trigger layer that reacts to the player, its enter and exit events calling the given
         /// methods as the scene's persistent calls do.
         /// </summary>
-        private static Trigger PlayerTrigger(Transform parent, Vector2 size, System.Action onEnter, System.Action onExit)
+        internal static Trigger PlayerTrigger(Transform parent, Vector2 size, System.Action onEnter, System.Action onExit)
         {
             var go = new GameObject("Trigger") { layer = Layer("Trigger") };
             go.transform.SetParent(parent, false);
@@ -125,7 +125,7 @@ namespace Host
             return trigger;
         }
 
-        private static void BuildCheckpoint(Vector2 position)
+        internal static void BuildCheckpoint(Vector2 position)
         {
             var go = new GameObject("Checkpoint");
             go.transform.position = position;
@@ -137,7 +137,7 @@ namespace Host
 
         // ---------------------------------------------------------------- player
 
-        private static Fjor BuildPlayer(Vector2 position)
+        internal static Fjor BuildPlayer(Vector2 position)
         {
             var go = new GameObject("Player") { tag = "Player", layer = Layer("Player") };
             go.transform.position = position;
@@ -188,7 +188,7 @@ namespace Host
         /// The weapon: the swing's hit area in front of the player (Player/Attacks/Slash, its dealer the player as
         /// AreaOfEffect finds it two levels up), and the swing effect whose play and stop turn the area on and off.
         /// </summary>
-        private static GenericEffect BuildWeapon(Fjor player)
+        internal static GenericEffect BuildWeapon(Fjor player)
         {
             var attacks = new GameObject("Attacks").transform;
             attacks.SetParent(player.transform, false);
@@ -216,7 +216,7 @@ namespace Host
         /// The fury meter: it fills from hits dealt and taken up to its max, drains once a combo drops, and runs fury
         /// mode with the effects the profile has chosen.
         /// </summary>
-        private static void BuildFury(GameObject player)
+        internal static void BuildFury(GameObject player)
         {
             var fury = player.AddComponent<Fury>();
             Engine.SetField(fury, "maxValue", 1000);
@@ -232,7 +232,7 @@ namespace Host
         /// What every character of the level has: its box on the character's feet, the movement that collides with
         /// the ground, the animator the movement runs beside, and the facing.
         /// </summary>
-        private static CharacterMovementCustom AddCharacterBody(GameObject go, Vector2 size, bool isPlayer)
+        internal static CharacterMovementCustom AddCharacterBody(GameObject go, Vector2 size, bool isPlayer)
         {
             var box = go.AddComponent<BoxCollider2D>();
             box.size = size;
@@ -249,7 +249,7 @@ namespace Host
             return movement;
         }
 
-        private static Hit MakeHit(string name, Transform parent, int damage)
+        internal static Hit MakeHit(string name, Transform parent, int damage)
         {
             var go = new GameObject(name);
             go.transform.SetParent(parent, false);
@@ -264,7 +264,7 @@ namespace Host
         /// The walking enemy as a prefab: the scene holds a copy of it, and LevelManager lists it by name for
         /// the code that spawns enemies.
         /// </summary>
-        private static Combatant EnemyPrefab()
+        internal static Combatant EnemyPrefab()
         {
             var go = new GameObject("ENEMY_Walker") { layer = Layer("Enemy") };
             var center = new GameObject("Center").transform;
@@ -283,7 +283,7 @@ namespace Host
         }
 
         /// <summary>The enemy's strike: an area in front of it that hits the player once when it begins.</summary>
-        private static AreaOfEffect StrikePrefab()
+        internal static AreaOfEffect StrikePrefab()
         {
             var go = new GameObject("EnemyStrike") { layer = Layer("Trigger") };
             var box = go.AddComponent<BoxCollider2D>();
@@ -301,7 +301,7 @@ namespace Host
 
         // ---------------------------------------------------------------- pickups and characters
 
-        private static void BuildCollectible(Vector2 position)
+        internal static void BuildCollectible(Vector2 position)
         {
             var go = new GameObject("LifeShard");
             go.transform.position = position;
@@ -314,7 +314,7 @@ namespace Host
         }
 
         /// <summary>The generic entries of the item kinds that a pickup names in its hint.</summary>
-        private static void BuildItemDatabase()
+        internal static void BuildItemDatabase()
         {
             var database = new GameObject("ItemDatabase").AddComponent<ItemDatabase>();
             Engine.SetField(database, "items", new List<ItemData>
@@ -329,7 +329,7 @@ namespace Host
         /// What spawns the money a defeated enemy drops: coins of 1, 5 and 15 as prefabs, kinematic like the level's
         /// money pickup, so they stay where they appear until the player walks over them.
         /// </summary>
-        private static void BuildDropSpawner()
+        internal static void BuildDropSpawner()
         {
             var spawner = new GameObject("DropSpawner").AddComponent<DropSpawner>();
             foreach (int amount in new[] { 1, 5, 15 })
@@ -341,7 +341,7 @@ namespace Host
             }
         }
 
-        private static GameObject BuildMoney(Vector2 position, int amount)
+        internal static GameObject BuildMoney(Vector2 position, int amount)
         {
             var go = new GameObject("Money");
             go.transform.position = position;
@@ -355,7 +355,7 @@ namespace Host
             return go;
         }
 
-        private static void BuildTalker(Vector2 position)
+        internal static void BuildTalker(Vector2 position)
         {
             var go = new GameObject("Villager");
             go.transform.position = position;
@@ -383,7 +383,7 @@ namespace Host
 
         // ---------------------------------------------------------------- camera
 
-        private static CinemachineVirtualCamera BuildCamera(Fjor player)
+        internal static CinemachineVirtualCamera BuildCamera(Fjor player)
         {
             var proxy = new GameObject("CameraFollowProxy").AddComponent<CameraFollowProxy>();
             proxy.transform.position = player.transform.position;
@@ -404,7 +404,7 @@ namespace Host
         /// The screen effects under the camera: the post-process volume (vignette, exposure) and the effect volumes
         /// that damage, poison, low life and death blend in, the cross-fade and overlay images, the pillar-box bars.
         /// </summary>
-        private static void BuildScreenEffects(Transform camera)
+        internal static void BuildScreenEffects(Transform camera)
         {
             var go = new GameObject("ScreenUtility");
             go.transform.SetParent(camera, false);
@@ -432,7 +432,7 @@ namespace Host
         /// The HUD canvas: health pips and mana bar at the top left, the fury meter under them, the money counter at
         /// the top right, the hint at the bottom, the dialogue box, the interaction prompt and the checkpoint menu.
         /// </summary>
-        private static void BuildHud()
+        internal static void BuildHud()
         {
             var canvas = new GameObject("HUD", typeof(RectTransform), typeof(Canvas), typeof(CanvasUtility));
             ((RectTransform)canvas.transform).sizeDelta = new Vector2(480f, 270f);
@@ -452,7 +452,7 @@ namespace Host
         }
 
         /// <summary>A health (or ward) pip prefab: its image with the base animation, and the glow, heal and damage overlays.</summary>
-        private static PlayerHealthPointUI HealthPointPrefab(string name)
+        internal static PlayerHealthPointUI HealthPointPrefab(string name)
         {
             var rect = Rect(name, null, Vector2.zero, new Vector2(10f, 10f));
             var point = rect.gameObject.AddComponent<PlayerHealthPointUI>();
@@ -470,7 +470,7 @@ namespace Host
         }
 
         /// <summary>The mana bar: the fill over its background, the section pieces it copies per mana orb, the ready effects.</summary>
-        private static void BuildManaBar(Transform hud)
+        internal static void BuildManaBar(Transform hud)
         {
             var root = Rect("PlayerManaBar", hud, new Vector2(-200f, 104f), new Vector2(120f, 8f));
             var bar = root.gameObject.AddComponent<PlayerManaBar>();
@@ -489,7 +489,7 @@ namespace Host
         }
 
         /// <summary>The fury meter and the combo counter beside it ("x" and the count).</summary>
-        private static void BuildFuryUI(Transform hud)
+        internal static void BuildFuryUI(Transform hud)
         {
             var root = Rect("PlayerFuryUI", hud, new Vector2(-200f, 90f), new Vector2(60f, 8f));
             var fury = root.gameObject.AddComponent<PlayerFuryUI>();
@@ -517,7 +517,7 @@ namespace Host
         }
 
         /// <summary>The money counter: the total, the coin icon beside it, and the amount just added above it.</summary>
-        private static void BuildMoneyDisplay(Transform hud)
+        internal static void BuildMoneyDisplay(Transform hud)
         {
             var total = Graphic<TextMeshProUGUI>("MoneyDisplay", hud, new Vector2(200f, 120f), new Vector2(60f, 12f));
             var display = total.gameObject.AddComponent<MoneyDisplay>();
@@ -531,7 +531,7 @@ namespace Host
         /// The hint at the bottom of the screen (up to two key icons, two lines and an item icon) and the hints the
         /// presenter shows itself.
         /// </summary>
-        private static void BuildHintPresenter(Transform hud)
+        internal static void BuildHintPresenter(Transform hud)
         {
             var root = Rect("HintView", hud, new Vector2(0f, -100f), new Vector2(200f, 40f));
             var view = root.gameObject.AddComponent<HintView>();
@@ -563,7 +563,7 @@ namespace Host
             Engine.SetField(presenter, "noWeaponHint", MakeHint("NoWeaponHint", "hint_no_weapon", null));
         }
 
-        private static VirtualAxisView AxisView(string name, Transform parent, Vector2 position)
+        internal static VirtualAxisView AxisView(string name, Transform parent, Vector2 position)
         {
             var image = Graphic<Image>(name, parent, position, new Vector2(16f, 16f));
             var view = image.gameObject.AddComponent<VirtualAxisView>();
@@ -575,7 +575,7 @@ namespace Host
         }
 
         /// <summary>A hint asset: its first line from the string table (none: the presenter writes it), its key.</summary>
-        private static Hint MakeHint(string name, string entry, VirtualAxis axis, bool playSound = false, bool playVFX = false)
+        internal static Hint MakeHint(string name, string entry, VirtualAxis axis, bool playSound = false, bool playVFX = false)
         {
             var hint = ScriptableObject.CreateInstance<Hint>();
             hint.name = name;
@@ -590,7 +590,7 @@ namespace Host
         }
 
         /// <summary>The dialogue box: its background, the text, and a name tag on each side.</summary>
-        private static void BuildDialogueMenu(Transform hud)
+        internal static void BuildDialogueMenu(Transform hud)
         {
             var root = Rect("DialogueMenu", hud, new Vector2(0f, 60f), new Vector2(207f, 50f));
             var menu = root.gameObject.AddComponent<DialogueMenu>();
@@ -601,7 +601,7 @@ namespace Host
             NameTag(menu, "right", root, new Vector2(80f, 30f));
         }
 
-        private static void NameTag(DialogueMenu menu, string side, Transform parent, Vector2 position)
+        internal static void NameTag(DialogueMenu menu, string side, Transform parent, Vector2 position)
         {
             var group = Rect(side == "left" ? "LeftName" : "RightName", parent, position, new Vector2(60f, 12f));
             Engine.SetField(menu, side + "NameGroup", group.gameObject.AddComponent<CanvasGroup>());
@@ -609,7 +609,7 @@ namespace Host
         }
 
         /// <summary>The prompt shown above the interactable in range ("Talk", "Rest").</summary>
-        private static void BuildInteractionPrompt(Transform hud)
+        internal static void BuildInteractionPrompt(Transform hud)
         {
             var root = Rect("InteractionPrompt", hud, Vector2.zero, new Vector2(60f, 16f));
             var prompt = root.gameObject.AddComponent<InteractionPrompt>();
@@ -622,7 +622,7 @@ namespace Host
         /// The checkpoint's menu: it opens when a checkpoint is interacted with (InteractionMenu hides itself in its
         /// Awake, so it is built active), and escape closes it.
         /// </summary>
-        private static void BuildCheckpointMenu(Transform hud)
+        internal static void BuildCheckpointMenu(Transform hud)
         {
             var root = Rect("CheckpointMenu", hud, Vector2.zero, new Vector2(200f, 120f));
             var menu = root.gameObject.AddComponent<CheckpointMenu>();
@@ -640,7 +640,7 @@ namespace Host
         }
 
         /// <summary>A checkpoint menu entry: its label and the exclaim mark of what is new behind it.</summary>
-        private static ItemUI MenuItem(string name, Transform parent, Vector2 position, string entry)
+        internal static ItemUI MenuItem(string name, Transform parent, Vector2 position, string entry)
         {
             var rect = Rect(name, parent, position, new Vector2(160f, 16f));
             var image = rect.gameObject.AddComponent<Image>();
@@ -655,15 +655,15 @@ namespace Host
             return item;
         }
 
-        private static RectTransform Rect(string name, Transform parent, Vector2 position, Vector2 size) =>
+        internal static RectTransform Rect(string name, Transform parent, Vector2 position, Vector2 size) =>
             TitleScene.Rect(name, parent, position, size);
 
-        private static T Graphic<T>(string name, Transform parent, Vector2 position, Vector2 size) where T : Graphic =>
+        internal static T Graphic<T>(string name, Transform parent, Vector2 position, Vector2 size) where T : Graphic =>
             Rect(name, parent, position, size).gameObject.AddComponent<T>();
 
         // ---------------------------------------------------------------- menus
 
-        private static void BuildInventory()
+        internal static void BuildInventory()
         {
             var go = new GameObject("Inventory");
             var inventory = go.AddComponent<Inventory>();
@@ -672,7 +672,7 @@ namespace Host
         }
 
         /// <summary>The audio manager with its mixer and the menu sounds (the level has no music of its own).</summary>
-        private static void BuildAudioManager()
+        internal static void BuildAudioManager()
         {
             var go = new GameObject("AudioManager");
             var audio = go.AddComponent<AudioManager>();
@@ -682,9 +682,9 @@ namespace Host
             Engine.SetField(audio, "deathSound", Child<AudioEffect>(go.transform, "DeathSound"));
         }
 
-        private static GenericEffect Effect(Transform parent, string name) => Child<GenericEffect>(parent, name);
+        internal static GenericEffect Effect(Transform parent, string name) => Child<GenericEffect>(parent, name);
 
-        private static T Child<T>(Transform parent, string name) where T : Component
+        internal static T Child<T>(Transform parent, string name) where T : Component
         {
             var go = new GameObject(name);
             go.transform.SetParent(parent, false);
@@ -695,7 +695,7 @@ namespace Host
         /// The map page of the in-game menu (hidden until opened): its content holds one room per mapped scene, named
         /// after the scene; this level has none, so the map key shows the "no map" hint.
         /// </summary>
-        private static void BuildMap(Transform menu)
+        internal static void BuildMap(Transform menu)
         {
             var map = Rect("Map", menu, Vector2.zero, new Vector2(400f, 220f));
             map.gameObject.SetActive(false);
@@ -712,7 +712,7 @@ namespace Host
         /// checkpoint, Main menu, Quit and Abandon trial (shown only while a trial runs); escape closes it as Continue
         /// does. The map page lies beside it.
         /// </summary>
-        private static UIMenu BuildIngameMenu()
+        internal static UIMenu BuildIngameMenu()
         {
             var go = new GameObject("IngameMenu", typeof(RectTransform), typeof(Canvas));
             ((RectTransform)go.transform).sizeDelta = new Vector2(1920f, 1080f);
@@ -751,7 +751,7 @@ namespace Host
         /// paused), and when the timer runs out the in-game menu's LoadGameAtLastCheckpoint loads the level again with
         /// the player at the latest checkpoint.
         /// </summary>
-        private static void BuildDeathReload(Fjor player, UIMenu menu)
+        internal static void BuildDeathReload(Fjor player, UIMenu menu)
         {
             var timer = new GameObject("DeathReloadTimer").AddComponent<Timer>();
             Engine.SetField(timer, "time", DeathReloadDelay);

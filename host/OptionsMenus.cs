@@ -30,7 +30,7 @@ namespace Host
         private const float RowHeight = 60f;
 
         /// <summary>The keyboard binds a player can change: the action, its row's name and its row's word.</summary>
-        private static readonly (string action, string row, string entry)[] KeyboardBinds =
+        internal static readonly (string action, string row, string entry)[] KeyboardBinds =
         {
             ("Gameplay/Jump", "JumpBTN", "binds_jump"),
             ("Gameplay/Attack", "AttackBTN", "binds_attack"),
@@ -80,7 +80,7 @@ namespace Host
         }
 
         /// <summary>The sound the game and graphics options play when left or right steps a value.</summary>
-        private static Audio.AudioEffect BuildArrowsSound(Transform canvas)
+        internal static Audio.AudioEffect BuildArrowsSound(Transform canvas)
         {
             var sound = new GameObject("ArrowsSFX").AddComponent<Audio.AudioEffect>();
             sound.transform.SetParent(canvas, false);
@@ -89,7 +89,7 @@ namespace Host
             return sound;
         }
 
-        private static GameOptionsMenu BuildGameOptions(Transform canvas, Audio.AudioEffect arrows)
+        internal static GameOptionsMenu BuildGameOptions(Transform canvas, Audio.AudioEffect arrows)
         {
             var menu = TitleScene.Menu<GameOptionsMenu>("GameOptionsMenu", canvas);
             Engine.SetField(menu, "hideWhenNotHandlingInput", true);
@@ -133,7 +133,7 @@ namespace Host
             return menu;
         }
 
-        private static GraphicsOptionsMenu BuildGraphicsOptions(Transform canvas, Audio.AudioEffect arrows)
+        internal static GraphicsOptionsMenu BuildGraphicsOptions(Transform canvas, Audio.AudioEffect arrows)
         {
             var menu = TitleScene.Menu<GraphicsOptionsMenu>("GraphicsOptionsMenu", canvas);
             TitleScene.Label("Title", menu.transform, new Vector2(0f, 300f), TitleScene.Table, "options_graphics");
@@ -162,7 +162,7 @@ namespace Host
         }
 
         /// <summary>The audio options: a slider from 0 to 10 for each of sound, music and ambience, and Back.</summary>
-        private static AudioOptionsMenu BuildAudioOptions(Transform canvas)
+        internal static AudioOptionsMenu BuildAudioOptions(Transform canvas)
         {
             var menu = TitleScene.Menu<AudioOptionsMenu>("AudioOptionsMenu", canvas);
             TitleScene.Label("Title", menu.transform, new Vector2(0f, 300f), TitleScene.Table, "options_audio");
@@ -180,7 +180,7 @@ namespace Host
         }
 
         /// <summary>The languages menu: its buttons are made from the prefab under the container when it opens.</summary>
-        private static LanguagesMenu BuildLanguages(Transform canvas)
+        internal static LanguagesMenu BuildLanguages(Transform canvas)
         {
             var menu = TitleScene.Menu<LanguagesMenu>("LanguagesMenu", canvas);
             TitleScene.Label("Title", menu.transform, new Vector2(0f, 300f), TitleScene.Table, "languages_title");
@@ -209,7 +209,7 @@ namespace Host
         /// The keyboard layout choice: A on the left, B on the right of a scrolled view; selecting one scrolls the
         /// view to it, submitting it chooses it.
         /// </summary>
-        private static KBControlSchemeMenu BuildKeyboardLayout(Transform canvas, UIMenu hub)
+        internal static KBControlSchemeMenu BuildKeyboardLayout(Transform canvas, UIMenu hub)
         {
             var menu = TitleScene.Menu<KBControlSchemeMenu>("KBControlSchemeMenu", canvas);
             TitleScene.Label("Title", menu.transform, new Vector2(0f, 300f), TitleScene.Table, "kb_layout_title");
@@ -241,7 +241,7 @@ namespace Host
         /// stands under the InputBindManager's keyboard container; the menu's opening refreshes their texts and its
         /// closing saves the binds.
         /// </summary>
-        private static UIMenu BuildKeyboardBinds(Transform canvas)
+        internal static UIMenu BuildKeyboardBinds(Transform canvas)
         {
             var menu = TitleScene.Menu<UIMenu>("KeyboardBindsMenu", canvas);
             TitleScene.Label("Title", menu.transform, new Vector2(0f, 340f), TitleScene.Table, "binds_title");
@@ -286,7 +286,7 @@ namespace Host
         }
 
         /// <summary>The id of the action's keyboard binding, as the scene file names it.</summary>
-        private static Guid KeyboardBinding(InputAction action)
+        internal static Guid KeyboardBinding(InputAction action)
         {
             foreach (InputBinding binding in action.bindings)
             {
@@ -302,7 +302,7 @@ namespace Host
         /// A row of each (button name, label entry, value field): a button with its label, and the value's text to
         /// its right, set as the menu's field.
         /// </summary>
-        private static Dictionary<string, MenuButton> Rows(UIMenu menu, (string name, string entry, string field)[] rows)
+        internal static Dictionary<string, MenuButton> Rows(UIMenu menu, (string name, string entry, string field)[] rows)
         {
             var buttons = new Dictionary<string, MenuButton>();
             for (int i = 0; i < rows.Length; i++)
@@ -315,12 +315,12 @@ namespace Host
             return buttons;
         }
 
-        private static void SetString(UIMenu menu, string field, string entry)
+        internal static void SetString(UIMenu menu, string field, string entry)
         {
             Engine.SetField(menu, field, new LocalizedString(TitleScene.Table, entry));
         }
 
-        private static MenuSlider Slider(string name, Transform parent, Vector2 position, string entry, Action<float> onChanged)
+        internal static MenuSlider Slider(string name, Transform parent, Vector2 position, string entry, Action<float> onChanged)
         {
             var rect = TitleScene.Rect(name, parent, position, new Vector2(400f, 48f));
             var slider = rect.gameObject.AddComponent<MenuSlider>();

@@ -103,7 +103,7 @@ namespace Host
             Engine.SetField(selection, "downArrow", downArrow);
         }
 
-        private static SaveSlotMenu BuildSaveSlotMenu(Transform canvas)
+        internal static SaveSlotMenu BuildSaveSlotMenu(Transform canvas)
         {
             var menu = Menu<SaveSlotMenu>("SaveSlotMenu", canvas);
             Engine.SetField(menu, "hideWhenNotHandlingInput", false);
@@ -142,7 +142,7 @@ namespace Host
         }
 
         /// <summary>The save slot prefab: a SaveSlotView with its label, and its delete button to its right.</summary>
-        private static SaveSlotView BuildSlotPrefab()
+        internal static SaveSlotView BuildSlotPrefab()
         {
             var slot = Button<SaveSlotView>("SaveSlot", null, Vector2.zero, null);
             var delete = Button<MenuButton>("DeleteBTN", slot.transform, new Vector2(260f, 0f), null);
@@ -208,7 +208,7 @@ namespace Host
             return rect;
         }
 
-        private static void Localize(GameObject holder, TMP_Text text, string table, string entry)
+        internal static void Localize(GameObject holder, TMP_Text text, string table, string entry)
         {
             var localize = holder.AddComponent<LocalizeStringEvent>();
             Engine.SetField(localize, "_stringReference", new LocalizedString(table, entry));
