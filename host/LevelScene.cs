@@ -29,7 +29,7 @@ namespace Host
         public const float FloorLeft = -400, FloorRight = 8600, WallHeight = 400;
 
         public static readonly Vector2 CheckpointPosition = new Vector2(0, 0);
-        public static readonly Vector2 EnemyPosition = new Vector2(600, 0);
+        public static readonly Vector2 EnemyPosition = new Vector2(560, 0);
 
         /// <summary>
         /// The player's jump force as the scene sets it (under the code's default gravity): a held jump clears about
@@ -392,6 +392,8 @@ namespace Host
             var vcam = vcamGo.AddComponent<CinemachineVirtualCamera>();
             vcamGo.AddComponent<CinemachineFramingTransposer>();
             vcam.Follow = proxy.transform;
+            // The view is the HUD's 480 x 270 px.
+            vcam.m_Lens.OrthographicSize = 135f;
 
             var cameraGo = new GameObject("Main Camera") { tag = "MainCamera" };
             cameraGo.AddComponent<Camera>();

@@ -44,22 +44,31 @@ namespace Host
                 Engine.Step(1);
                 return null;
             }
-            int Frames(int index, int fallback) =>
-                words.Length > index ? int.Parse(words[index], CultureInfo.InvariantCulture) : fallback;
+            string usage = $"? unknown input \"{line}\": use wait N, press KEY [N], hold KEY N, release KEY";
+            bool Frames(int index, int fallback, out int frames)
+            {
+                frames = fallback;
+                return words.Length <= index || int.TryParse(words[index], NumberStyles.None, CultureInfo.InvariantCulture, out frames);
+            }
+            bool keyed = words[0] == "press" || words[0] == "hold" || words[0] == "release";
+            if (keyed && (words.Length < 2 || !IsKey(words[1])))
+            {
+                return usage;
+            }
             switch (words[0])
             {
-                case "wait":
-                    Engine.Step(Frames(1, 1));
+                case "wait" when Frames(1, 1, out int waited):
+                    Engine.Step(waited);
                     return null;
-                case "press":
+                case "press" when Frames(2, 5, out int after):
                     Engine.Press(Path(words[1]));
                     Engine.Step(1);
                     Engine.Release(Path(words[1]));
-                    Engine.Step(Math.Max(1, Frames(2, 5)));
+                    Engine.Step(Math.Max(1, after));
                     return null;
-                case "hold":
+                case "hold" when Frames(2, 1, out int held):
                     Engine.Press(Path(words[1]));
-                    Engine.Step(Frames(2, 1));
+                    Engine.Step(held);
                     Engine.Release(Path(words[1]));
                     Engine.Step(1);
                     return null;
@@ -68,14 +77,28 @@ namespace Host
                     Engine.Step(1);
                     return null;
                 default:
-                    return $"? unknown input \"{line}\": use wait N, press KEY [N], hold KEY N, release KEY";
+                    return usage;
+            }
+        }
+
+        /// <summary>Whether a key word names a control of a device (releasing it changes nothing else).</summary>
+        private static bool IsKey(string key)
+        {
+            try
+            {
+                Engine.Release(Path(key));
+                return true;
+            }
+            catch (ArgumentException)
+            {
+                return false;
             }
         }
 
         /// <summary>
         /// A text shows unless its colour or a canvas group above it is fully transparent.
         /// </summary>
-        private static bool Visible(TMP_Text text)
+        private static bool Visible(UnityEngine.UI.Graphic text)
         {
             if (text.color.a <= 0f)
             {
@@ -95,14 +118,16 @@ namespace Host
         private static string Path(string key) => key.StartsWith("<") ? key : "<Keyboard>/" + key;
 
         /// <summary>
-        /// What a player would see: the scene, the texts on screen, the selected menu entry, and the player.
+        /// What a player would see: the scene, the texts on screen (TextMeshPro's and Unity UI's), the selected menu
+        /// entry, the player, the enemies in the main camera's view and the camera's position.
         /// </summary>
         public static string Screen()
         {
             var sb = new StringBuilder();
             sb.Append("scene: ").Append(SceneManager.GetActiveScene().name).AppendLine();
-            var texts = UnityEngine.Object.FindObjectsOfType<TMP_Text>()
-                .Where(t => t.isActiveAndEnabled && !string.IsNullOrWhiteSpace(t.text) && Visible(t))
+            var texts = UnityEngine.Object.FindObjectsOfType<TMP_Text>().Select(t => (graphic: (UnityEngine.UI.Graphic)t, t.text))
+                .Concat(UnityEngine.Object.FindObjectsOfType<UnityEngine.UI.Text>().Select(t => (graphic: (UnityEngine.UI.Graphic)t, t.text)))
+                .Where(t => t.graphic.isActiveAndEnabled && !string.IsNullOrWhiteSpace(t.text) && Visible(t.graphic))
                 .Select(t => t.text.Trim().Replace('\n', ' '));
             sb.Append("texts: ").Append(string.Join(" | ", texts)).AppendLine();
             var selected = EventSystem.current ? EventSystem.current.currentSelectedGameObject : null;
@@ -118,6 +143,23 @@ namespace Host
                 sb.Append(FormattableString.Invariant(
                     $"player: x={p.x:0.#} y={p.y:0.#} hp={player.Health.CurrentValue}/{player.Health.MaxValue} mana={player.Rage.CurrentValue}/{player.Rage.MaxValue} fury={player.Fury.CurrentValue}/{player.Fury.MaxValue} money={PlayerProfile.Current?.currency ?? 0}"))
                     .AppendLine();
+            }
+            var camera = Camera.main;
+            if (camera)
+            {
+                Vector3 c = camera.transform.position;
+                float halfHeight = camera.orthographicSize, halfWidth = halfHeight * UnityEngine.Screen.width / UnityEngine.Screen.height;
+                foreach (var enemy in UnityEngine.Object.FindObjectsOfType<Combat.Combatant>())
+                {
+                    Vector3 e = enemy.transform.position;
+                    if (enemy.isActiveAndEnabled && enemy.Faction == Combat.Faction.Enemy && enemy.Health
+                        && Math.Abs(e.x - c.x) <= halfWidth && Math.Abs(e.y - c.y) <= halfHeight)
+                    {
+                        sb.Append(FormattableString.Invariant(
+                            $"enemy: {enemy.name} x={e.x:0.#} y={e.y:0.#} hp={enemy.Health.CurrentValue}/{enemy.Health.MaxValue}")).AppendLine();
+                    }
+                }
+                sb.Append(FormattableString.Invariant($"camera: x={Math.Round(c.x, 1) + 0:0.#} y={Math.Round(c.y, 1) + 0:0.#}")).AppendLine();
             }
             return sb.ToString().TrimEnd();
         }

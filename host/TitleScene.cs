@@ -110,6 +110,8 @@ namespace Host
             Label("Title", menu.transform, new Vector2(0f, 300f), Table, "saves_title");
 
             var container = Rect("Slots", menu.transform, new Vector2(-300f, 0f), new Vector2(600f, 600f));
+            // The header, then the slots one under another.
+            container.gameObject.AddComponent<VerticalLayoutGroup>().spacing = 40f;
             Label("Header", container, new Vector2(0f, 260f), Table, "saves_header");
             var info = Label("Info", menu.transform, new Vector2(400f, 0f), null, null);
 
@@ -119,10 +121,13 @@ namespace Host
             var no = Button<MenuButton>("NoBTN", prompt.transform, new Vector2(100f, 0f), "saves_delete_no");
             yes.onClick.AddListener(menu.ConfirmDelete);
             no.onClick.AddListener(prompt.Close);
-            no.onClick.AddListener(menu.CancelDelete);
             prompt.onCancelPressed.AddListener(prompt.Close);
-            prompt.onCancelPressed.AddListener(menu.CancelDelete);
+            // However the prompt closes, the selection goes back to the slot it was asked for.
+            prompt.onClose.AddListener(menu.CancelDelete);
             Engine.SetField(prompt, "defaultButton", no);
+            // The keys stay on the prompt: Yes and No lead only to each other.
+            yes.navigation = new Navigation { mode = Navigation.Mode.Explicit, selectOnRight = no };
+            no.navigation = new Navigation { mode = Navigation.Mode.Explicit, selectOnLeft = yes };
 
             Engine.SetField(menu, "deletePrompt", prompt);
             Engine.SetField(menu, "slotPrefab", BuildSlotPrefab());

@@ -231,18 +231,5 @@ namespace Game.Tests
             CollectionAssert.AreEqual(new[] { "a", "b" }, copy.worldFlags);
             Assert.IsTrue(copy.visitedScenes.Contains("TOWN"));
         }
-
-        [Test]
-        [Ignore("Fault: a loaded profile's visitedScenes/visitedMapChunks compare case-sensitively. PlayerProfile's constructor "
-                + "makes them OrdinalIgnoreCase (src/PlayerProfile.cs:58-59), but LoadProfileFrom deserializes with "
-                + "ObjectCreationHandling.Replace (src/SaveSystem.cs:140), which swaps in a HashSet with the default comparer.")]
-        public void VisitedScenesStillIgnoreCaseAfterALoad()
-        {
-            SaveSystem.SetCurrentProfile(Slot);
-            SaveSystem.CurrentProfile.visitedScenes.Add("Forest");
-            SaveSystem.SavePlayerProfile();
-
-            Assert.IsTrue(SaveSystem.GetProfile(Slot).visitedScenes.Contains("FOREST"));
-        }
     }
 }

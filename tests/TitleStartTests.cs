@@ -11,7 +11,7 @@ namespace Game.Tests
     /// <summary>
     /// The start's title scene, used with the keys as a player uses it: Start, then the first save slot, makes a new
     /// profile in that slot and loads the first level; Options, Graphics, then right on Show FPS turns the FPS counter
-    /// on and writes it to the preferences file.
+    /// on and writes it to the preferences file; a save is deleted from its slot's X and the prompt's Yes.
     /// </summary>
     public class TitleStartTests
     {
@@ -58,6 +58,31 @@ namespace Game.Tests
             Assert.IsTrue(File.Exists(Path.Combine(Application.persistentDataPath, "save_r0.sav")));
             Assert.AreEqual(0, SaveSystem.CurrentProfile.ID);
             Assert.AreEqual(LevelManager.NewGameSceneID, SceneManager.GetActiveScene().name);
+        }
+
+        [Test]
+        public void DeletingASaveWithTheKeysLeavesItsSlotEmptyAndTheSlotsReachable()
+        {
+            Scenes.Register();
+            SceneManager.LoadScene(Scenes.First);
+            Engine.Step(10);
+            SaveSystem.SetCurrentProfile(0);
+            SaveSystem.SetCurrentProfile(1);
+            string saveFile = Path.Combine(Application.persistentDataPath, "save_r1.sav");
+            Assert.IsTrue(File.Exists(saveFile));
+
+            foreach (string line in new[] { "press enter", "press downArrow", "press rightArrow", "press enter", "press leftArrow" })
+            {
+                Assert.IsNull(Program.Run(line));
+            }
+            StringAssert.Contains("selected: Yes", Program.Screen());
+            Assert.IsNull(Program.Run("press enter"));
+
+            Assert.IsFalse(File.Exists(saveFile));
+            StringAssert.Contains("2. Empty", Program.Screen());
+            StringAssert.Contains("selected: 2. Empty", Program.Screen());
+            Assert.IsNull(Program.Run("press upArrow"));
+            StringAssert.Contains("selected: 1. ", Program.Screen());
         }
 
         [Test]
