@@ -49,10 +49,14 @@ public class ItemSubmitInteractable : Interactable
         Current = this;
         
         EventCenter.Invoke(new MenuInteractionSubmitEvent<ItemSubmitInteractable>(this));
+        EventCenter.AddListener<MenuInteractionCancelEvent<ItemSubmitInteractable>>(OnInteractionCancel);
     }
+
+    private void OnInteractionCancel(MenuInteractionCancelEvent<ItemSubmitInteractable> e) => EndInteraction();
 
     protected override void OnInteractionEnded()
     {
+        EventCenter.RemoveListener<MenuInteractionCancelEvent<ItemSubmitInteractable>>(OnInteractionCancel);
         Current = null;
     }
 
