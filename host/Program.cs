@@ -69,8 +69,8 @@ namespace Host
                 case "hold" when Frames(2, 1, out int held):
                     Engine.Press(Path(words[1]));
                     Engine.Step(held);
+                    // Released from the next frame on, so the screen shows the last frame held.
                     Engine.Release(Path(words[1]));
-                    Engine.Step(1);
                     return null;
                 case "release":
                     Engine.Release(Path(words[1]));
@@ -96,11 +96,12 @@ namespace Host
         }
 
         /// <summary>
-        /// A text shows unless its colour or a canvas group above it is fully transparent.
+        /// A text shows unless its colour or a canvas group above it is fully transparent; a text in the world (under
+        /// no canvas) shows while the camera sees it.
         /// </summary>
         private static bool Visible(UnityEngine.UI.Graphic text)
         {
-            if (text.color.a <= 0f)
+            if (text.color.a <= 0f || !text.GetComponentInParent<Canvas>() && !InView(text.transform.position))
             {
                 return false;
             }
@@ -115,11 +116,25 @@ namespace Host
             return true;
         }
 
+        /// <summary>Whether a point of the world lies in the main camera's view.</summary>
+        private static bool InView(Vector3 point)
+        {
+            var camera = Camera.main;
+            if (!camera)
+            {
+                return false;
+            }
+            Vector3 c = camera.transform.position;
+            float halfHeight = camera.orthographicSize, halfWidth = halfHeight * UnityEngine.Screen.width / UnityEngine.Screen.height;
+            return Math.Abs(point.x - c.x) <= halfWidth && Math.Abs(point.y - c.y) <= halfHeight;
+        }
+
         private static string Path(string key) => key.StartsWith("<") ? key : "<Keyboard>/" + key;
 
         /// <summary>
         /// What a player would see: the scene, the texts on screen (TextMeshPro's and Unity UI's), the selected menu
-        /// entry, the player, the enemies in the main camera's view and the camera's position.
+        /// entry, the player, the enemies in the main camera's view, the camera's position and the time scale when it
+        /// is not 1.
         /// </summary>
         public static string Screen()
         {
@@ -148,18 +163,20 @@ namespace Host
             if (camera)
             {
                 Vector3 c = camera.transform.position;
-                float halfHeight = camera.orthographicSize, halfWidth = halfHeight * UnityEngine.Screen.width / UnityEngine.Screen.height;
                 foreach (var enemy in UnityEngine.Object.FindObjectsOfType<Combat.Combatant>())
                 {
                     Vector3 e = enemy.transform.position;
-                    if (enemy.isActiveAndEnabled && enemy.Faction == Combat.Faction.Enemy && enemy.Health
-                        && Math.Abs(e.x - c.x) <= halfWidth && Math.Abs(e.y - c.y) <= halfHeight)
+                    if (enemy.isActiveAndEnabled && enemy.Faction == Combat.Faction.Enemy && enemy.Health && InView(e))
                     {
                         sb.Append(FormattableString.Invariant(
                             $"enemy: {enemy.name} x={e.x:0.#} y={e.y:0.#} hp={enemy.Health.CurrentValue}/{enemy.Health.MaxValue}")).AppendLine();
                     }
                 }
                 sb.Append(FormattableString.Invariant($"camera: x={Math.Round(c.x, 1) + 0:0.#} y={Math.Round(c.y, 1) + 0:0.#}")).AppendLine();
+            }
+            if (Time.timeScale != 1f)
+            {
+                sb.Append(FormattableString.Invariant($"time scale: {Time.timeScale:0.##}")).AppendLine();
             }
             return sb.ToString().TrimEnd();
         }

@@ -48,6 +48,7 @@ namespace Host
             options.onClick.AddListener(optionsMenu.Open);
             quit.onClick.AddListener(mainMenu.ExitGame);
             Engine.SetField(mainMenu, "defaultButton", start);
+            TitleExtras.Build(canvas.transform, mainMenu);
 
             var firstLaunch = new GameObject("FirstLaunchManager").AddComponent<FirstLaunchManager>();
             var onNonFirstLaunch = Engine.GetField<UltEvent>(firstLaunch, "onNonFirstLaunch");

@@ -97,6 +97,8 @@ public class LanguagesMenu : UIMenu
         yield return null;
         EventCenter.Invoke<LanguageChangedEvent>();
         
-        Close();
+        // The menu closes once the language note that follows is closed.
+        languageNoteDialog.onClose.AddListener(Close);
+        languageNoteDialog.Open();
     }
 }

@@ -328,6 +328,8 @@ public class UIMenu : MonoBehaviour, IInputHandler {
     }
 
     public void OpenFeedbackForm() {
+        feedbackDialog.Open();
+        if (feedbackDialogFirstSelected) feedbackDialogFirstSelected.Select();
     }
     
     bool _hidden;

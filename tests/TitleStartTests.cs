@@ -11,7 +11,8 @@ namespace Game.Tests
     /// <summary>
     /// The start's title scene, used with the keys as a player uses it: Start, then the first save slot, makes a new
     /// profile in that slot and loads the first level; Options, Graphics, then right on Show FPS turns the FPS counter
-    /// on and writes it to the preferences file; a save is deleted from its slot's X and the prompt's Yes.
+    /// on and writes it to the preferences file; a save is deleted from its slot's X and the prompt's Yes; choosing a
+    /// language shows the language note before the menu closes; Feedback opens the feedback menu with its form.
     /// </summary>
     public class TitleStartTests
     {
@@ -83,6 +84,38 @@ namespace Game.Tests
             StringAssert.Contains("selected: 2. Empty", Program.Screen());
             Assert.IsNull(Program.Run("press upArrow"));
             StringAssert.Contains("selected: 1. ", Program.Screen());
+        }
+
+        [Test]
+        public void ChoosingALanguageShowsTheNoteAndItsOkClosesTheLanguagesMenu()
+        {
+            Scenes.Register();
+            SceneManager.LoadScene(Scenes.First);
+            Engine.Step(10);
+            foreach (string line in new[] { "press downArrow", "press enter", "press enter", "press downArrow", "press downArrow", "press enter", "press enter 10" })
+            {
+                Assert.IsNull(Program.Run(line));
+            }
+            StringAssert.Contains("selected: OK", Program.Screen());
+
+            Assert.IsNull(Program.Run("press enter"));
+            StringAssert.Contains("selected: Language", Program.Screen());
+            StringAssert.DoesNotContain("English | Russian", Program.Screen());
+        }
+
+        [Test]
+        public void FeedbackOpensTheFeedbackMenuWithItsFormSelected()
+        {
+            Scenes.Register();
+            SceneManager.LoadScene(Scenes.First);
+            Engine.Step(10);
+            StringAssert.Contains("v." + Application.version, Program.Screen());
+            foreach (string line in new[] { "press downArrow", "press downArrow", "press downArrow", "press enter" })
+            {
+                Assert.IsNull(Program.Run(line));
+            }
+            StringAssert.Contains("selected: Feedback form", Program.Screen());
+            StringAssert.Contains("Discord", Program.Screen());
         }
 
         [Test]

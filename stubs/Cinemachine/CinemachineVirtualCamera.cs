@@ -1,5 +1,7 @@
 // Stand-in for Cinemachine.CinemachineVirtualCamera (Cinemachine package): follows a target with its lens; its
-// pipeline components (framing transposer, noise) are components on its GameObject or a child of it.
+// pipeline components (framing transposer, noise) are components on its GameObject or a child of it. The view
+// is the target plus the framing's tracked-object offset, placed at the framing's screen height (0.5: the
+// middle, more: the target lower on screen, so the view higher), plus the noise's shake.
 using UnityEngine;
 
 namespace Cinemachine
@@ -34,8 +36,14 @@ namespace Cinemachine
             if (framing)
             {
                 target += framing.m_TrackedObjectOffset;
+                target.y += (framing.m_ScreenY - 0.5f) * 2f * m_Lens.OrthographicSize;
             }
             position = new Vector2(target.x, target.y);
+            CinemachineBasicMultiChannelPerlin noise = GetCinemachineComponent<CinemachineBasicMultiChannelPerlin>();
+            if (noise)
+            {
+                position += noise.Offset(Time.time);
+            }
             return true;
         }
     }

@@ -1,5 +1,5 @@
 // Stand-in for UnityEngine.Playables.Playable and ScriptPlayable<T> (Unity engine): handles to a node of a
-// PlayableGraph that holds its behaviour, its inputs and their weights; nothing evaluates them on its own.
+// PlayableGraph that holds its behaviour, its inputs and their weights; the PlayableDirector sets and evaluates them.
 using System.Collections.Generic;
 
 namespace UnityEngine.Playables

@@ -1,5 +1,6 @@
 // Stand-in for UnityEngine.Playables.PlayableBehaviour, IPlayableBehaviour and FrameData (Unity engine): the
-// callbacks a playable's behaviour may override; the graph only calls OnPlayableCreate.
+// callbacks a playable's behaviour may override; the graph calls OnPlayableCreate, the PlayableDirector
+// ProcessFrame and OnPlayableDestroy.
 namespace UnityEngine.Playables
 {
     public interface IPlayableBehaviour

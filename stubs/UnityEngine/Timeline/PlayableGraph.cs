@@ -1,5 +1,5 @@
 // Stand-in for UnityEngine.Playables.PlayableGraph (Unity engine): makes the nodes of the playables created in
-// it. There is no evaluation.
+// it. The PlayableDirector evaluates them.
 namespace UnityEngine.Playables
 {
     public struct PlayableGraph

@@ -1,5 +1,6 @@
 // Stand-in for UnityEngine.Timeline.TrackAsset, ITimelineClipAsset and ClipCaps (Unity Timeline package): a track
-// makes its mixer when asked; there is no timeline player.
+// holds its clips and makes its mixer when the PlayableDirector asks.
+using System.Collections.Generic;
 using UnityEngine.Playables;
 
 namespace UnityEngine.Timeline
@@ -18,6 +19,18 @@ namespace UnityEngine.Timeline
 
     public abstract class TrackAsset : PlayableAsset
     {
+        private readonly List<TimelineClip> _clips = new List<TimelineClip>();
+
+        internal IReadOnlyList<TimelineClip> Clips => _clips;
+
+        /// <summary>A new clip at the start of the track, holding a new asset of type T.</summary>
+        public TimelineClip CreateClip<T>() where T : ScriptableObject, IPlayableAsset
+        {
+            var clip = new TimelineClip { asset = CreateInstance<T>(), duration = 1 };
+            _clips.Add(clip);
+            return clip;
+        }
+
         public virtual Playable CreateTrackMixer(PlayableGraph graph, GameObject go, int inputCount)
         {
             return Playable.Create(graph, inputCount);
