@@ -68,10 +68,10 @@ namespace Host
             Engine.SetField(shopkeeper, "displayName", Words("shop_name"));
 
             // The camera that frames the trade: it waits at priority 0 until the interaction raises it, and shows
-            // where the interaction puts it.
+            // where the interaction puts it, at about the height the level's camera keeps over the floor.
             var vcam = new GameObject("ShopCamera").AddComponent<CinemachineVirtualCamera>();
             vcam.transform.SetParent(go.transform, false);
-            vcam.transform.localPosition = Vector3.zero;
+            vcam.transform.localPosition = new Vector3(0, 40, 0);
             vcam.Priority = 0;
             vcam.Follow = vcam.transform;
             Engine.SetField(shopkeeper, "cam", vcam.transform);
