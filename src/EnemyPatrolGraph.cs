@@ -8,7 +8,8 @@ using UnityEngine;
 
 /// <summary>
 /// The behaviour graph of a plain walking enemy (the data its FSMOwner runs): it walks one way and then the
-/// other, turning at walls; when it sees the player close by it walks up to it, and once the player is within
+/// other, turning at walls; when it sees the player close by, or its Combatant has a target (as the code that spawns
+/// or aggroes it sets), it walks up to it, and once the player is within
 /// its reach it stops, turns to it, winds up and strikes with its area of effect, then rests before walking on.
 /// It looks from its eyes (an object above its feet, so that the floor it stands on does not block its sight);
 /// the seen player is kept in the blackboard variable "Target".
@@ -50,7 +51,9 @@ public static class EnemyPatrolGraph
 
         foreach (var (walk, other) in new[] { (right, left), (left, right) })
         {
-            fsm.AddTransition(walk, chase, SeesPlayer(eyes, SightRadius));
+            fsm.AddTransition(walk, chase, new ConditionList { checkMode = ConditionList.ConditionsCheckMode.AnyTrueSuffice }
+                .AddCondition(SeesPlayer(eyes, SightRadius))
+                .AddCondition(new CheckProperty(typeof(Combatant), nameof(Combatant.Target), null, ParadoxNotion.CompareMethod.NotEqualTo)));
             fsm.AddTransition(walk, other, new ConditionList { checkMode = ConditionList.ConditionsCheckMode.AnyTrueSuffice }
                 .AddCondition(new Timeout { timeout = WalkDuration })
                 .AddCondition(new CheckIfWallNearby { side = CheckIfWallNearby.Side.Front, raycastDistance = 20 }));

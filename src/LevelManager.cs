@@ -69,7 +69,7 @@ public class LevelManager : Singleton<LevelManager>
 
     public static Combatant GetEnemyPrefabByID(string id)
     {
-        return Instance.enemyPrefabs.Find(x => x.name == id);
+        return Instance.enemyPrefabs.Find(x => x.name == "ENEMY_" + id);
     }
 
     /// <summary>

@@ -31,7 +31,9 @@ public static class TransformExtensions
     {
         for (int i = t.childCount - 1; i >= 0; i--)
         {
-            UnityEngine.Object.Destroy(t.GetChild(i).gameObject);
+            var child = t.GetChild(i);
+            child.SetParent(null);
+            UnityEngine.Object.Destroy(child.gameObject);
         }
     }
 
