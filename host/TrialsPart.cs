@@ -1,0 +1,244 @@
+// The shrine of trials, built from code as its scene file would be: a TrialGroup (an Interactable: the player's
+// trigger, its prompt, its ID, the root of its trials, its texts, the origin of the money it drops, its effects) in the
+// middle of the arena, the TrialMenu that k opens there (one TrialOptionUI a trial, the selected one's goal, reward
+// and best time), and the trials under the shrine: the arena fight, the warden's fight (a boss), a fight to survive,
+// the relics to gather (CollectibleTrialItems) and a fight for each other trial condition. A trial is locked until
+// the one before it is won. The words come from the "TrialsHost" string table (src/Data/Strings/TrialsHost.en.json)
+// and the goals from the game's "Trials" table (src/Data/Strings/Trials.en.json).
+using Combat;
+using StandIn;
+using TMPro;
+using UnityEngine;
+using UnityEngine.Localization;
+using UnityEngine.UI;
+using Zalvavia.UI;
+
+namespace Host
+{
+    public static class TrialsPart
+    {
+        /// <summary>The string table of the shrine's and the arena's words.</summary>
+        public const string Table = "TrialsHost";
+
+        /// <summary>The shrine stands here, between the arena's walls.</summary>
+        public static readonly Vector2 ShrinePosition = new Vector2(3800, 0);
+
+        /// <summary>The shrine's ID in the scene (the trials' completions are saved under it).</summary>
+        public const int ShrineID = 0;
+
+        /// <summary>The trials in the menu's order, by their index under the shrine.</summary>
+        public const int ArenaFight = 0, BossFight = 1, Survival = 2, Relics = 3;
+
+        /// <summary>The arena fight's time limit in seconds, and the rewards of its first two fights.</summary>
+        public const int ArenaFightTimeLimit = 60, ArenaFightReward = 50, BossFightReward = 100;
+
+        // Trial.TimerType, as the scene sets it.
+        private const int NoTimer = 0, DefeatTimer = 1, VictoryTimer = 2;
+
+        private static LocalizedString Words(string entry) => new LocalizedString(Table, entry);
+
+        public static void Build()
+        {
+            var canvas = new GameObject("TrialsHUD", typeof(RectTransform), typeof(Canvas));
+            ((RectTransform)canvas.transform).sizeDelta = new Vector2(480f, 270f);
+            ArenaPart.BuildUI(canvas.transform);
+            BuildTrialMenu(canvas.transform);
+            ArenaPart.AddBossPrefab();
+            var shrine = BuildShrine(out Transform trials);
+            BuildTrials(trials, ArenaPart.BuildArena(shrine));
+        }
+
+        /// <summary>
+        /// The shrine: k opens its menu while the player is in its trigger; its effect plays while a trial runs, and
+        /// a won trial's money drops at its foot.
+        /// </summary>
+        private static TrialGroup BuildShrine(out Transform trials)
+        {
+            var go = new GameObject("TrialGroup");
+            go.transform.position = ShrinePosition;
+            var shrine = go.AddComponent<TrialGroup>();
+            var trigger = LevelScene.PlayerTrigger(go.transform, new Vector2(60, 60), shrine.OnPlayerEntered, shrine.OnPlayerExited);
+            trigger.onFirstEnter.AddPersistentCall((System.Action)shrine.RegisterDiscovered);
+            trials = new GameObject("Trials").transform;
+            trials.SetParent(go.transform, false);
+            Engine.SetField(shrine, "setCam", false);
+            Engine.SetField(shrine, "id", ShrineID);
+            Engine.SetField(shrine, "trialRoot", trials);
+            Engine.SetField(shrine, "displayName", Words("shrine_name"));
+            Engine.SetField(shrine, "promptText", Words("shrine_prompt"));
+            Engine.SetField(shrine, "winText", Words("trial_complete"));
+            Engine.SetField(shrine, "loseText", Words("trial_failed"));
+            Engine.SetField(shrine, "spawnProjectileOrigin", go.transform);
+            Engine.SetField(shrine, "trialObjectFX", LevelScene.Effect(go.transform, "TrialObjectFX"));
+            Engine.SetField(shrine, "trialObjectSpawnFX", LevelScene.Effect(go.transform, "TrialObjectSpawnFX"));
+            return shrine;
+        }
+
+        /// <summary>
+        /// Every trial condition of the game in as few trials as that takes, one condition a trial (a fight without
+        /// one defeats all, or survives under a victory timer).
+        /// </summary>
+        private static void BuildTrials(Transform root, Arena arena)
+        {
+            const string walker = "ENEMY_Walker";
+            var fight = Fight(root, "trial_arena", arena, DefeatTimer, ArenaFightTimeLimit, ArenaFightReward);
+            ArenaPart.Wave(fight, "Wave1", false, (walker, 3550), (walker, 4050));
+            ArenaPart.Wave(fight, "Wave2", true, (walker, 3650));
+
+            var boss = Fight(root, "trial_boss", arena, NoTimer, 0, BossFightReward);
+            ArenaPart.Wave(boss, "BossWave", true, (ArenaPart.BossName, 4000));
+
+            var survive = Fight(root, "trial_survive", arena, VictoryTimer, 20, 30);
+            ArenaPart.Wave(survive, "Wave", true, (walker, 3550), (walker, 4050));
+
+            BuildRelicsTrial(root);
+
+            Condition<HitsReceivedLimitTrialCondition>(root, "trial_untouched", arena, 3, (walker, 3600));
+            Condition<ReachComboTrialCondition>(root, "trial_combo", arena, 5, (walker, 3600));
+            Condition<DashDisabledTrialCondition>(root, "trial_no_dash", arena, 0, (walker, 3600), (walker, 4000));
+            Condition<DefeatFromDistanceTrialCondition>(root, "trial_distance", arena, 2, (walker, 3500), (walker, 4100));
+            Condition<DefeatFromMidAirTrialCondition>(root, "trial_from_air", arena, 2, (walker, 3600), (walker, 4000));
+            Condition<DefeatMidAirTrialCondition>(root, "trial_in_air", arena, 2, (walker, 3600), (walker, 4000));
+            Condition<DefeatIndirectlyTrialCondition>(root, "trial_indirect", arena, 1, (walker, 3600));
+            Condition<DefeatWithDeflectsTrialCondition>(root, "trial_deflect", arena, 1, (walker, 3600));
+            Condition<DefeatWithSkillsTrialCondition>(root, "trial_skills", arena, 2, (walker, 3600), (walker, 4000));
+            Condition<DoPerfectBlocksTrialCondition>(root, "trial_blocks", arena, 3, (walker, 3600));
+            Condition<TriggerFuryTimesTrialCondition>(root, "trial_fury", arena, 1, (walker, 3600), (walker, 4000));
+            Condition<UseSkillsTimesTrialCondition>(root, "trial_use_skills", arena, 3, (walker, 3600));
+        }
+
+        private static GameObject TrialObject(Transform root, string entry)
+        {
+            var go = new GameObject(entry);
+            go.transform.SetParent(root, false);
+            return go;
+        }
+
+        private static void SetTrial(Trial trial, string entry, int timer, int timeLimit, int money)
+        {
+            var reward = new Reward();
+            Engine.SetField(reward, "kind", RewardKind.Money);
+            Engine.SetField(reward, "amount", money);
+            Engine.SetField(trial, "displayName", Words(entry));
+            Engine.SetField(trial, "timerType", timer);
+            Engine.SetField(trial, "timeLimit", timeLimit);
+            Engine.SetField(trial, "reward", reward);
+        }
+
+        /// <summary>A fight in the arena; its waves are its children.</summary>
+        private static Fight Fight(Transform root, string entry, Arena arena, int timer, int timeLimit, int money)
+        {
+            var fight = TrialObject(root, entry).AddComponent<Fight>();
+            SetTrial(fight, entry, timer, timeLimit, money);
+            Engine.SetField(fight, "useArena", true);
+            Engine.SetField(fight, "arena", arena);
+            return fight;
+        }
+
+        /// <summary>A fight of one wave won when its enemies are defeated, under a trial condition with its goal.</summary>
+        private static void Condition<T>(Transform root, string entry, Arena arena, int goal, params (string, float)[] enemies)
+            where T : TrialCondition
+        {
+            var fight = Fight(root, entry, arena, NoTimer, 0, 20);
+            Engine.SetField(fight.gameObject.AddComponent<T>(), "goalValue", goal);
+            ArenaPart.Wave(fight, "Wave", true, enemies);
+        }
+
+        /// <summary>
+        /// Relics to gather before the defeat timer runs out: one CollectibleTrialItem appears at each marker when
+        /// the trial begins, and the player's touch collects it.
+        /// </summary>
+        private static void BuildRelicsTrial(Transform root)
+        {
+            var go = TrialObject(root, "trial_relics");
+            var trial = go.AddComponent<Trial>();
+            SetTrial(trial, "trial_relics", DefeatTimer, 30, 40);
+            var condition = go.AddComponent<CollectItemsTrialCondition>();
+            var markers = new[] { Marker(go.transform, 3500), Marker(go.transform, 4100) };
+            Engine.SetField(condition, "goalValue", markers.Length);
+            Engine.SetField(condition, "positions", markers);
+            Engine.SetField(condition, "prefab", RelicPrefab());
+        }
+
+        private static GameObject Marker(Transform parent, float x)
+        {
+            var marker = new GameObject("RelicPosition");
+            marker.transform.SetParent(parent, false);
+            marker.transform.position = new Vector2(x, 0);
+            return marker;
+        }
+
+        private static CollectibleTrialItem RelicPrefab()
+        {
+            var go = new GameObject("Relic");
+            var relic = go.AddComponent<CollectibleTrialItem>();
+            Engine.SetField(relic, "displayName", Words("relic"));
+            var trigger = LevelScene.PlayerTrigger(go.transform, new Vector2(20, 20), null, null);
+            trigger.onFirstEnter.AddPersistentCall((System.Action)relic.Collect);
+            Engine.MakePrefab(go);
+            return relic;
+        }
+
+        // ---------------------------------------------------------------- menu
+
+        /// <summary>
+        /// The trial menu (built active: InteractionMenu hides itself in its Awake): the shrine's name, the list of
+        /// its trials, and the selected trial's goal, time limit, best time and reward; escape goes back.
+        /// </summary>
+        private static void BuildTrialMenu(Transform hud)
+        {
+            var root = LevelScene.Rect("TrialMenu", hud, Vector2.zero, new Vector2(440f, 240f));
+            var menu = root.gameObject.AddComponent<TrialMenu>();
+            Engine.SetField(menu, "canvasGroup", root.gameObject.AddComponent<CanvasGroup>());
+            Engine.SetField(menu, "selectionType", SelectionUI.IndicatorType.Marker);
+            menu.onCancelPressed.AddListener(menu.GoBack);
+
+            var list = LevelScene.Rect("TrialList", root, Vector2.zero, new Vector2(440f, 240f));
+            Engine.SetField(menu, "trialList", list.gameObject);
+            Engine.SetField(menu, "trialName", LevelScene.Graphic<TextMeshProUGUI>("Name", list, new Vector2(0f, 110f), new Vector2(200f, 16f)));
+            var buttons = LevelScene.Rect("Buttons", list, new Vector2(-120f, 0f), new Vector2(200f, 200f));
+            buttons.gameObject.AddComponent<VerticalLayoutGroup>();
+            Engine.SetField(menu, "trialButtonContainer", buttons);
+            Engine.SetField(menu, "toRebuild", new[] { buttons });
+            Engine.SetField(menu, "buttonPrefab", OptionPrefab());
+
+            var info = LevelScene.Rect("Info", list, new Vector2(110f, 0f), new Vector2(200f, 200f));
+            Engine.SetField(menu, "infoLayoutElement", info.gameObject.AddComponent<LayoutElement>());
+            Engine.SetField(menu, "goalText", LevelScene.Graphic<TextMeshProUGUI>("Goal", info, new Vector2(0f, 40f), new Vector2(200f, 80f)));
+            var rewardTitle = LevelScene.Graphic<TextMeshProUGUI>("RewardTitle", info, new Vector2(0f, -50f), new Vector2(200f, 12f));
+            var reward = LevelScene.Graphic<TextMeshProUGUI>("Reward", info, new Vector2(0f, -66f), new Vector2(200f, 12f));
+            var icon = LevelScene.Graphic<Image>("RewardIcon", info, new Vector2(-90f, -66f), new Vector2(12f, 12f));
+            Engine.SetField(menu, "rewardTitleText", rewardTitle);
+            Engine.SetField(menu, "rewardText", reward);
+            Engine.SetField(menu, "rewardIcon", icon);
+            Engine.SetField(menu, "allRewardObjects", new[] { rewardTitle.gameObject, reward.gameObject, icon.gameObject });
+            Engine.SetField(menu, "cantStartSound", LevelScene.Child<Audio.AudioEffect>(root, "CantStartSound"));
+            foreach (var (field, entry) in new[] { ("timelimitString", "menu_time_limit"), ("bestTimeString", "menu_best_time"),
+                ("secondsString", "menu_seconds"), ("rewardReceivedString", "menu_reward_received"), ("rewardString", "menu_reward"),
+                ("crucibleDescriptionString", "menu_crucible") })
+            {
+                Engine.SetField(menu, field, Words(entry));
+            }
+
+            // A crucible's page (its wave sets, the checkpoint's menus beside them); this shrine is no crucible.
+            var crucible = LevelScene.Rect("Crucible", root, Vector2.zero, new Vector2(440f, 240f));
+            crucible.gameObject.SetActive(false);
+            Engine.SetField(menu, "crucibleRoot", crucible.gameObject);
+            Engine.SetField(menu, "crucibleFirstButton", TitleScene.Button<MenuButton>("StartBTN", crucible, new Vector2(0f, 40f), null));
+            Engine.SetField(menu, "masteryBtn", LevelScene.MenuItem("MasteryBTN", crucible, new Vector2(0f, 0f), "checkpoint_masteries"));
+            Engine.SetField(menu, "skillsBtn", LevelScene.MenuItem("SkillsBTN", crucible, new Vector2(0f, -20f), "checkpoint_skills"));
+            Engine.SetField(menu, "runesBtn", LevelScene.MenuItem("RunesBTN", crucible, new Vector2(0f, -40f), "checkpoint_runes"));
+        }
+
+        /// <summary>A trial's entry: its name, and the lock and completed icons beside it.</summary>
+        private static TrialOptionUI OptionPrefab()
+        {
+            var option = TitleScene.Button<TrialOptionUI>("TrialOption", null, Vector2.zero, null);
+            ((RectTransform)option.transform).sizeDelta = new Vector2(200f, 12f);
+            Engine.SetField(option, "lockIcon", LevelScene.Graphic<Image>("Lock", option.transform, new Vector2(-90f, 0f), new Vector2(8f, 8f)));
+            Engine.SetField(option, "completedIcon", LevelScene.Graphic<Image>("Completed", option.transform, new Vector2(90f, 0f), new Vector2(8f, 8f)));
+            Engine.MakePrefab(option.gameObject);
+            return option;
+        }
+    }
+}
