@@ -17,7 +17,7 @@ namespace Host
     public static class ArenaPart
     {
         /// <summary>The arena's walls stand at these x; the player fights between them.</summary>
-        public const float WallLeftX = 3400, WallRightX = 4200, WallHeight = 160;
+        public const float WallLeftX = 3500, WallRightX = 4200, WallHeight = 160;
 
         /// <summary>The boss's prefab name and its ID in a wave ("ENEMY_" and the ID).</summary>
         public const string BossName = "ENEMY_Warden";

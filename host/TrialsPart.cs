@@ -1,9 +1,9 @@
-// The shrine of trials, built from code as its scene file would be: a TrialGroup (an Interactable: the player's
-// trigger, its prompt, its ID, the root of its trials, its texts, the origin of the money it drops, its effects) in the
-// middle of the arena, the TrialMenu that k opens there (one TrialOptionUI a trial, the selected one's goal, reward
-// and best time), and the trials under the shrine: the arena fight, the warden's fight (a boss), a fight to survive,
-// the relics to gather (CollectibleTrialItems) and a fight for each other trial condition. A trial is locked until
-// the one before it is won. The words come from the "TrialsHost" string table (src/Data/Strings/TrialsHost.en.json)
+// The shrines of trials, built from code as their scene file would be: each a TrialGroup (an Interactable: the
+// player's trigger, its prompt, its ID, the root of its trials, its texts, the origin of the money it drops, its
+// effects), and the TrialMenu that k opens at either (one TrialOptionUI a trial, the selected one's goal, reward and
+// best time). The shrine of trials in the middle of the arena holds the fights: the arena fight, the warden's fight
+// (a boss), a fight to survive and a fight for each other trial condition; the shrine of relics left of the arena holds
+// the relics to gather (CollectibleTrialItems) against a timer. A trial is locked until the one before it is won. The words come from the "TrialsHost" string table (src/Data/Strings/TrialsHost.en.json)
 // and the goals from the game's "Trials" table (src/Data/Strings/Trials.en.json).
 using Combat;
 using StandIn;
@@ -20,14 +20,17 @@ namespace Host
         /// <summary>The string table of the shrine's and the arena's words.</summary>
         public const string Table = "TrialsHost";
 
-        /// <summary>The shrine stands here, between the arena's walls.</summary>
-        public static readonly Vector2 ShrinePosition = new Vector2(3800, 0);
+        /// <summary>The shrine of the fights stands between the arena's walls, the shrine of relics left of them.</summary>
+        public static readonly Vector2 ShrinePosition = new Vector2(3850, 0), RelicShrinePosition = new Vector2(3380, 0);
 
-        /// <summary>The shrine's ID in the scene (the trials' completions are saved under it).</summary>
-        public const int ShrineID = 0;
+        /// <summary>The shrines' IDs in the scene (the trials' completions are saved under them).</summary>
+        public const int ShrineID = 0, RelicShrineID = 1;
 
-        /// <summary>The trials in the menu's order, by their index under the shrine.</summary>
-        public const int ArenaFight = 0, BossFight = 1, Survival = 2, Relics = 3;
+        /// <summary>The fights in the menu's order, by their index under the shrine.</summary>
+        public const int ArenaFight = 0, BossFight = 1, Survival = 2;
+
+        /// <summary>The relics' time limit in seconds.</summary>
+        public const int RelicsTimeLimit = 10;
 
         /// <summary>The arena fight's time limit in seconds, and the rewards of its first two fights.</summary>
         public const int ArenaFightTimeLimit = 60, ArenaFightReward = 50, BossFightReward = 100;
@@ -44,27 +47,29 @@ namespace Host
             ArenaPart.BuildUI(canvas.transform);
             BuildTrialMenu(canvas.transform);
             ArenaPart.AddBossPrefab();
-            var shrine = BuildShrine(out Transform trials);
+            var shrine = BuildShrine("TrialGroup", ShrinePosition, ShrineID, "shrine_name", out Transform trials);
             BuildTrials(trials, ArenaPart.BuildArena(shrine));
+            BuildShrine("RelicTrialGroup", RelicShrinePosition, RelicShrineID, "relic_shrine_name", out Transform relics);
+            BuildRelicsTrial(relics);
         }
 
         /// <summary>
         /// The shrine: k opens its menu while the player is in its trigger; its effect plays while a trial runs, and
         /// a won trial's money drops at its foot.
         /// </summary>
-        private static TrialGroup BuildShrine(out Transform trials)
+        private static TrialGroup BuildShrine(string name, Vector2 position, int id, string entry, out Transform trials)
         {
-            var go = new GameObject("TrialGroup");
-            go.transform.position = ShrinePosition;
+            var go = new GameObject(name);
+            go.transform.position = position;
             var shrine = go.AddComponent<TrialGroup>();
             var trigger = LevelScene.PlayerTrigger(go.transform, new Vector2(60, 60), shrine.OnPlayerEntered, shrine.OnPlayerExited);
             trigger.onFirstEnter.AddPersistentCall((System.Action)shrine.RegisterDiscovered);
             trials = new GameObject("Trials").transform;
             trials.SetParent(go.transform, false);
             Engine.SetField(shrine, "setCam", false);
-            Engine.SetField(shrine, "id", ShrineID);
+            Engine.SetField(shrine, "id", id);
             Engine.SetField(shrine, "trialRoot", trials);
-            Engine.SetField(shrine, "displayName", Words("shrine_name"));
+            Engine.SetField(shrine, "displayName", Words(entry));
             Engine.SetField(shrine, "promptText", Words("shrine_prompt"));
             Engine.SetField(shrine, "winText", Words("trial_complete"));
             Engine.SetField(shrine, "loseText", Words("trial_failed"));
@@ -82,29 +87,27 @@ namespace Host
         {
             const string walker = "ENEMY_Walker";
             var fight = Fight(root, "trial_arena", arena, DefeatTimer, ArenaFightTimeLimit, ArenaFightReward);
-            ArenaPart.Wave(fight, "Wave1", false, (walker, 3550), (walker, 4050));
-            ArenaPart.Wave(fight, "Wave2", true, (walker, 3650));
+            ArenaPart.Wave(fight, "Wave1", false, (walker, 3600), (walker, 4100));
+            ArenaPart.Wave(fight, "Wave2", true, (walker, 3700));
 
             var boss = Fight(root, "trial_boss", arena, NoTimer, 0, BossFightReward);
-            ArenaPart.Wave(boss, "BossWave", true, (ArenaPart.BossName, 4000));
+            ArenaPart.Wave(boss, "BossWave", true, (ArenaPart.BossName, 4050));
 
             var survive = Fight(root, "trial_survive", arena, VictoryTimer, 20, 30);
-            ArenaPart.Wave(survive, "Wave", true, (walker, 3550), (walker, 4050));
+            ArenaPart.Wave(survive, "Wave", true, (walker, 3600), (walker, 4100));
 
-            BuildRelicsTrial(root);
-
-            Condition<HitsReceivedLimitTrialCondition>(root, "trial_untouched", arena, 3, (walker, 3600));
-            Condition<ReachComboTrialCondition>(root, "trial_combo", arena, 5, (walker, 3600));
-            Condition<DashDisabledTrialCondition>(root, "trial_no_dash", arena, 0, (walker, 3600), (walker, 4000));
-            Condition<DefeatFromDistanceTrialCondition>(root, "trial_distance", arena, 2, (walker, 3500), (walker, 4100));
-            Condition<DefeatFromMidAirTrialCondition>(root, "trial_from_air", arena, 2, (walker, 3600), (walker, 4000));
-            Condition<DefeatMidAirTrialCondition>(root, "trial_in_air", arena, 2, (walker, 3600), (walker, 4000));
-            Condition<DefeatIndirectlyTrialCondition>(root, "trial_indirect", arena, 1, (walker, 3600));
-            Condition<DefeatWithDeflectsTrialCondition>(root, "trial_deflect", arena, 1, (walker, 3600));
-            Condition<DefeatWithSkillsTrialCondition>(root, "trial_skills", arena, 2, (walker, 3600), (walker, 4000));
-            Condition<DoPerfectBlocksTrialCondition>(root, "trial_blocks", arena, 3, (walker, 3600));
-            Condition<TriggerFuryTimesTrialCondition>(root, "trial_fury", arena, 1, (walker, 3600), (walker, 4000));
-            Condition<UseSkillsTimesTrialCondition>(root, "trial_use_skills", arena, 3, (walker, 3600));
+            Condition<HitsReceivedLimitTrialCondition>(root, "trial_untouched", arena, 3, (walker, 3650));
+            Condition<ReachComboTrialCondition>(root, "trial_combo", arena, 5, (walker, 3650));
+            Condition<DashDisabledTrialCondition>(root, "trial_no_dash", arena, 0, (walker, 3650), (walker, 4050));
+            Condition<DefeatFromDistanceTrialCondition>(root, "trial_distance", arena, 2, (walker, 3550), (walker, 4150));
+            Condition<DefeatFromMidAirTrialCondition>(root, "trial_from_air", arena, 2, (walker, 3650), (walker, 4050));
+            Condition<DefeatMidAirTrialCondition>(root, "trial_in_air", arena, 2, (walker, 3650), (walker, 4050));
+            Condition<DefeatIndirectlyTrialCondition>(root, "trial_indirect", arena, 1, (walker, 3650));
+            Condition<DefeatWithDeflectsTrialCondition>(root, "trial_deflect", arena, 1, (walker, 3650));
+            Condition<DefeatWithSkillsTrialCondition>(root, "trial_skills", arena, 2, (walker, 3650), (walker, 4050));
+            Condition<DoPerfectBlocksTrialCondition>(root, "trial_blocks", arena, 3, (walker, 3650));
+            Condition<TriggerFuryTimesTrialCondition>(root, "trial_fury", arena, 1, (walker, 3650), (walker, 4050));
+            Condition<UseSkillsTimesTrialCondition>(root, "trial_use_skills", arena, 3, (walker, 3650));
         }
 
         private static GameObject TrialObject(Transform root, string entry)
@@ -152,9 +155,9 @@ namespace Host
         {
             var go = TrialObject(root, "trial_relics");
             var trial = go.AddComponent<Trial>();
-            SetTrial(trial, "trial_relics", DefeatTimer, 30, 40);
+            SetTrial(trial, "trial_relics", DefeatTimer, RelicsTimeLimit, 40);
             var condition = go.AddComponent<CollectItemsTrialCondition>();
-            var markers = new[] { Marker(go.transform, 3500), Marker(go.transform, 4100) };
+            var markers = new[] { Marker(go.transform, 3320), Marker(go.transform, 3460) };
             Engine.SetField(condition, "goalValue", markers.Length);
             Engine.SetField(condition, "positions", markers);
             Engine.SetField(condition, "prefab", RelicPrefab());

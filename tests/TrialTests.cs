@@ -1,0 +1,154 @@
+using System.Linq;
+using Combat;
+using Host;
+using NUnit.Framework;
+using StandIn;
+using UnityEngine;
+
+namespace Game.Tests
+{
+    /// <summary>
+    /// The level's shrines of trials: k at the shrine lists its trials; the arena fight closes the arena, spawns its
+    /// waves, and once they are defeated announces "Trial complete", opens the arena, drops the reward and saves the
+    /// best time, which the menu shows again after a restart; the relics' timer or "Abandon trial" fails a trial with
+    /// no reward; the warden's fight shows the boss bar until the warden dies.
+    /// </summary>
+    public class TrialTests
+    {
+        // Slots no other test uses; DeleteProfile also clears slot + 10.
+        private const int Slot = 301;
+
+        [SetUp]
+        public void SetUp()
+        {
+            Engine.Reset();
+            Engine.RethrowExceptions = true;
+            SaveSystem.DeleteProfile(Slot);
+            Scenes.Register();
+        }
+
+        [TearDown]
+        public void TearDown()
+        {
+            Engine.RethrowExceptions = false;
+            Engine.Reset();
+            SaveSystem.DeleteProfile(Slot);
+        }
+
+        /// <summary>Loads the level from the slot's profile and puts the player at the shrine.</summary>
+        private static Fjor StartAt(Vector2 shrine)
+        {
+            SaveSystem.SetCurrentProfile(Slot);
+            LevelManager.LoadAtLastCheckpoint();
+            Engine.Step(10);
+            LevelManager.Player.Movement.SetPosition(shrine);
+            Engine.Step(5);
+            return LevelManager.Player;
+        }
+
+        private static Combatant[] ArenaEnemies() =>
+            Object.FindObjectsOfType<Combatant>().Where(c => c.IsArenaEnemy && !c.IsDead).ToArray();
+
+        private static bool ArenaClosed() => Object.FindObjectsOfType<EmergingWall>().All(w => w.Active);
+
+        [Test]
+        public void WinningTheArenaFightGivesItsRewardAndSavesItsBestTime()
+        {
+            StartAt(TrialsPart.ShrinePosition);
+            Program.Run("press k 10");
+            StringAssert.Contains("Arena fight", Program.Screen());
+            StringAssert.Contains("Defeat all enemies", Program.Screen());
+
+            Program.Run("press enter 90");
+            Assert.IsTrue(ArenaClosed());
+            foreach (int count in new[] { 2, 1 })
+            {
+                var wave = ArenaEnemies();
+                Assert.AreEqual(count, wave.Length);
+                foreach (var enemy in wave)
+                {
+                    enemy.Die(null);
+                }
+                Program.Run("wait 90");
+            }
+            StringAssert.Contains("Trial complete", Program.Screen());
+            Assert.IsFalse(Object.FindObjectsOfType<EmergingWall>().Any(w => w.Active));
+            Program.Run("hold leftArrow 10");
+            Program.Run("hold rightArrow 20");
+            Program.Run("wait 60");
+            Assert.That(PlayerProfile.Current.currency, Is.GreaterThanOrEqualTo(TrialsPart.ArenaFightReward));
+
+            var saved = SaveSystem.GetProfile(Slot).combatTrialsCompleted.Single();
+            Assert.AreEqual((TrialsPart.ShrineID, TrialsPart.ArenaFight), (saved.trialGroupID, saved.battleID));
+            Assert.That(saved.recordTime, Is.GreaterThan(0));
+
+            Engine.Reset();
+            Scenes.Register();
+            StartAt(TrialsPart.ShrinePosition);
+            Program.Run("press k 10");
+            Program.Run("press upArrow 5");
+            StringAssert.Contains("Reward received", Program.Screen());
+            StringAssert.Contains($"Best time: {System.Math.Round(saved.recordTime, 2)}s", Program.Screen());
+        }
+
+        [Test]
+        public void TheTimerOrAbandoningFailsATrialWithNoRewardAndOpensTheArena()
+        {
+            StartAt(TrialsPart.RelicShrinePosition);
+            int money = PlayerProfile.Current.currency;
+            Program.Run("press k 10");
+            Program.Run("press enter 40");
+            StringAssert.Contains("Collect 2 relics (0/2)", Program.Screen());
+            Program.Run($"wait {TrialsPart.RelicsTimeLimit * 60}");
+            StringAssert.Contains("Trial failed", Program.Screen());
+
+            LevelManager.Player.Movement.SetPosition(TrialsPart.ShrinePosition);
+            Program.Run("wait 120");
+            Program.Run("press k 10");
+            Program.Run("press enter 90");
+            Assert.IsTrue(ArenaClosed());
+            Program.Run("press escape 5");
+            for (int i = 0; i < 4; i++)
+            {
+                Program.Run("press downArrow 3");
+            }
+            StringAssert.Contains("selected: Abandon trial", Program.Screen());
+            Program.Run("press enter 10");
+            StringAssert.Contains("Trial failed", Program.Screen());
+            Program.Run("wait 60");
+            Assert.IsEmpty(ArenaEnemies());
+            Assert.IsFalse(Object.FindObjectsOfType<EmergingWall>().Any(w => w.Active));
+            Assert.AreEqual(money, PlayerProfile.Current.currency);
+            Assert.IsEmpty(PlayerProfile.Current.combatTrialsCompleted);
+        }
+
+        [Test]
+        public void TheBossBarShowsTheWardensNameAndHealthUntilItDies()
+        {
+            SaveSystem.SetCurrentProfile(Slot);
+            PlayerProfile.Current.combatTrialsCompleted.Add(
+                new CombatTrialCompletion(LevelManager.NewGameSceneID, TrialsPart.ShrineID, TrialsPart.ArenaFight, 10));
+            StartAt(TrialsPart.ShrinePosition);
+            Program.Run("press k 10");
+            StringAssert.Contains("selected: The Warden", Program.Screen());
+            StringAssert.DoesNotContain("warden", Program.Screen());
+
+            Program.Run("press enter 100");
+            var boss = ArenaEnemies().Single();
+            Assert.IsTrue(boss.isBoss);
+            StringAssert.Contains("warden", Program.Screen());
+            StringAssert.Contains($"{ArenaPart.BossHealth} / {ArenaPart.BossHealth}", Program.Screen());
+            bool barDropped = false;
+            for (int i = 0; i < 20 && !boss.IsDead; i++)
+            {
+                Program.Run("press j 25");
+                barDropped |= boss.Health.CurrentValue < ArenaPart.BossHealth && !boss.IsDead &&
+                    Program.Screen().Contains($"{boss.Health.CurrentValue} / {ArenaPart.BossHealth}");
+            }
+            Assert.IsTrue(barDropped);
+            Assert.IsTrue(boss.IsDead);
+            StringAssert.DoesNotContain("warden", Program.Screen());
+            StringAssert.Contains("Trial complete", Program.Screen());
+        }
+    }
+}
