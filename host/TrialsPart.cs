@@ -47,6 +47,8 @@ namespace Host
             ArenaPart.BuildUI(canvas.transform);
             BuildTrialMenu(canvas.transform);
             ArenaPart.AddBossPrefab();
+            // The combo count the combo trial reads.
+            new GameObject("ComboCounter").AddComponent<ComboCounter>();
             var shrine = BuildShrine("TrialGroup", ShrinePosition, ShrineID, "shrine_name", out Transform trials);
             BuildTrials(trials, ArenaPart.BuildArena(shrine));
             BuildShrine("RelicTrialGroup", RelicShrinePosition, RelicShrineID, "relic_shrine_name", out Transform relics);

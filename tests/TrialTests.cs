@@ -150,5 +150,102 @@ namespace Game.Tests
             StringAssert.DoesNotContain("warden", Program.Screen());
             StringAssert.Contains("Trial complete", Program.Screen());
         }
+
+        private static T Condition<T>(int goal, out System.Func<string> result) where T : TrialCondition
+        {
+            T condition = null;
+            Engine.Build(() => Engine.SetField(condition = new GameObject(typeof(T).Name).AddComponent<T>(), "goalValue", goal));
+            Engine.Step(1);
+            string outcome = "none";
+            condition.OnSucceed += () => outcome = "won";
+            condition.OnFail += () => outcome = "failed";
+            result = () => outcome;
+            condition.BeginTracking();
+            return condition;
+        }
+
+        /// <summary>An enemy at the offset from the player, killed by a hit of the faction (its last hit received).</summary>
+        private static Combatant Killed(Vector2 offset, Faction faction, string layer = "Trigger", bool reflectable = false)
+        {
+            var player = LevelManager.Player;
+            var enemy = Object.Instantiate(LevelManager.GetEnemyPrefabByID("Walker"), player.Position + offset, Quaternion.identity);
+            Engine.Step(10);
+            var hit = new GameObject("Hit") { layer = LayerMask.NameToLayer(layer) }.AddComponent<Hit>();
+            hit.damage = 99;
+            hit.Faction = faction;
+            if (reflectable)
+            {
+                hit.gameObject.AddComponent<ProjectileSimple>();
+                hit.gameObject.AddComponent<ProjectileReflectableMod>();
+            }
+            hit.Apply(player.transform, player.transform, enemy);
+            Assert.IsTrue(enemy.IsDead);
+            return enemy;
+        }
+
+        [Test]
+        public void KillsCountOnlyWhereTheConditionsRuleHolds()
+        {
+            var player = StartAt(TrialsPart.ShrinePosition);
+            var cases = new (TrialCondition condition, System.Func<string> result, System.Func<Combatant> miss, System.Func<Combatant> kill)[]
+            {
+                Case<DefeatFromDistanceTrialCondition>(() => Killed(new Vector2(80, 0), Faction.Player), () => Killed(new Vector2(-100, 0), Faction.Player)),
+                Case<DefeatMidAirTrialCondition>(() => Killed(new Vector2(30, 0), Faction.Player), () => Killed(new Vector2(30, 200), Faction.Player)),
+                Case<DefeatIndirectlyTrialCondition>(() => Killed(new Vector2(30, 0), Faction.Player), () => Killed(new Vector2(30, 0), Faction.Enemy)),
+                Case<DefeatWithDeflectsTrialCondition>(() => Killed(new Vector2(30, 0), Faction.Player, "Projectile"),
+                    () => Killed(new Vector2(30, 0), Faction.Player, "Projectile", reflectable: true)),
+            };
+            foreach (var (condition, result, miss, kill) in cases)
+            {
+                condition.EnemyDiedEventComb(miss());
+                Assert.AreEqual("none", result(), condition.name);
+                condition.EnemyDiedEventComb(kill());
+                Assert.AreEqual("won", result(), condition.name);
+            }
+
+            var fromAir = Condition<DefeatFromMidAirTrialCondition>(1, out var fromAirResult);
+            fromAir.EnemyDiedEventComb(Killed(new Vector2(30, 0), Faction.Player));
+            Assert.AreEqual("none", fromAirResult());
+            player.Movement.SetPosition(player.Position + new Vector2(0, 80));
+            fromAir.EnemyDiedEventComb(Killed(new Vector2(30, 80), Faction.Player));
+            Assert.AreEqual("won", fromAirResult());
+        }
+
+        private static (TrialCondition, System.Func<string>, System.Func<Combatant>, System.Func<Combatant>) Case<T>(
+            System.Func<Combatant> miss, System.Func<Combatant> kill) where T : TrialCondition
+        {
+            return (Condition<T>(1, out var result), result, miss, kill);
+        }
+
+        [Test]
+        public void PlayerConditionsFollowTheirCountsAndLimits()
+        {
+            var player = StartAt(TrialsPart.ShrinePosition);
+            var hit = new GameObject("Hit").AddComponent<Hit>();
+
+            Condition<HitsReceivedLimitTrialCondition>(2, out var hits);
+            player.onHitReceived.Invoke(hit);
+            Assert.AreEqual("none", hits());
+            Engine.SetField(player, "IsDead", true);
+            player.onHitReceived.Invoke(hit);
+            Assert.AreEqual("none", hits());
+            Engine.SetField(player, "IsDead", false);
+            player.onHitReceived.Invoke(hit);
+            Assert.AreEqual("failed", hits());
+
+            var combo = Condition<ReachComboTrialCondition>(2, out var combos);
+            var dealt = new PlayerDealtDamageEvent(1, true, hit);
+            EventCenter.Invoke(dealt);
+            EventCenter.Invoke(new PlayerTakenDamageEvent(1));
+            EventCenter.Invoke(dealt);
+            Assert.AreEqual("none", combos());
+            EventCenter.Invoke(dealt);
+            Assert.AreEqual("won", combos());
+
+            var dash = Condition<DashDisabledTrialCondition>(0, out _);
+            Assert.AreEqual((0, false), (player.Dash.CurrentValue, player.Dash.CanRegenerate));
+            dash.EndTracking();
+            Assert.IsTrue(player.Dash.CanRegenerate);
+        }
     }
 }
