@@ -47,8 +47,6 @@ namespace Host
             ArenaPart.BuildUI(canvas.transform);
             BuildTrialMenu(canvas.transform);
             ArenaPart.AddBossPrefab();
-            // The combo count the combo trial reads.
-            new GameObject("ComboCounter").AddComponent<ComboCounter>();
             var shrine = BuildShrine("TrialGroup", ShrinePosition, ShrineID, "shrine_name", out Transform trials);
             BuildTrials(trials, ArenaPart.BuildArena(shrine));
             BuildShrine("RelicTrialGroup", RelicShrinePosition, RelicShrineID, "relic_shrine_name", out Transform relics);
@@ -99,7 +97,13 @@ namespace Host
             ArenaPart.Wave(survive, "Wave", true, (walker, 3600), (walker, 4100));
 
             Condition<HitsReceivedLimitTrialCondition>(root, "trial_untouched", arena, 3, (walker, 3650));
-            Condition<ReachComboTrialCondition>(root, "trial_combo", arena, 5, (walker, 3650));
+            // The combo count that the combo trial reads runs among the trial's toggleables, only while it runs.
+            var combo = Condition<ReachComboTrialCondition>(root, "trial_combo", arena, 5, (walker, 3650));
+            var counter = new GameObject("ComboCounter");
+            counter.transform.SetParent(combo.transform, false);
+            counter.SetActive(false);
+            counter.AddComponent<ComboCounter>();
+            Engine.SetField(combo, "toggleables", counter);
             Condition<DashDisabledTrialCondition>(root, "trial_no_dash", arena, 0, (walker, 3650), (walker, 4050));
             Condition<DefeatFromDistanceTrialCondition>(root, "trial_distance", arena, 2, (walker, 3550), (walker, 4150));
             Condition<DefeatFromMidAirTrialCondition>(root, "trial_from_air", arena, 2, (walker, 3650), (walker, 4050));
@@ -141,12 +145,13 @@ namespace Host
         }
 
         /// <summary>A fight of one wave won when its enemies are defeated, under a trial condition with its goal.</summary>
-        private static void Condition<T>(Transform root, string entry, Arena arena, int goal, params (string, float)[] enemies)
+        private static Fight Condition<T>(Transform root, string entry, Arena arena, int goal, params (string, float)[] enemies)
             where T : TrialCondition
         {
             var fight = Fight(root, entry, arena, NoTimer, 0, 20);
             Engine.SetField(fight.gameObject.AddComponent<T>(), "goalValue", goal);
             ArenaPart.Wave(fight, "Wave", true, enemies);
+            return fight;
         }
 
         /// <summary>

@@ -233,7 +233,8 @@ namespace Game.Tests
             player.onHitReceived.Invoke(hit);
             Assert.AreEqual("failed", hits());
 
-            var combo = Condition<ReachComboTrialCondition>(2, out var combos);
+            new GameObject("ComboCounter").AddComponent<ComboCounter>();
+            Condition<ReachComboTrialCondition>(2, out var combos);
             var dealt = new PlayerDealtDamageEvent(1, true, hit);
             EventCenter.Invoke(dealt);
             EventCenter.Invoke(new PlayerTakenDamageEvent(1));
