@@ -1,7 +1,7 @@
 // The level's arena, built from code as its scene file would be: two walls that emerge segment by segment around the
 // shrine of trials and sink again (EmergingWall) and the arena lights beside them (a Toggleable), the fights' waves of
 // enemies placed in the scene and spawned from LevelManager's enemy prefabs (the walker, and the warden: a boss made
-// from the walker), and the trial HUD: the goal and timer (TrialGoalUI), the announcement ("Trial complete"), the wave
+// from the walker), the reinforcements that join a fight on a timer, and the trial HUD: the goal and timer (TrialGoalUI), the announcement ("Trial complete"), the wave
 // banner of a crucible (ArenaWaveUI) and the boss's bar (BossStatBar). Art is blank: the wall segments play blank
 // frames. The words come from the "TrialsHost" string table (src/Data/Strings/TrialsHost.en.json).
 using System.Collections.Generic;
@@ -127,6 +127,29 @@ namespace Host
                 wave.instantiatedCombatants.Add(enemy);
             }
             return wave;
+        }
+
+        /// <summary>
+        /// Walkers that join a trial while it runs, among its toggleables: a TimedSpawner shows each after its delay
+        /// and sets the player as its target; a MonsterKillTracker plays an effect once all of them are defeated.
+        /// </summary>
+        internal static void Reinforcements(Trial trial, params (float x, float delay)[] walkers)
+        {
+            var go = new GameObject("Reinforcements");
+            go.transform.SetParent(trial.transform, false);
+            go.SetActive(false);
+            var entries = new List<UnityStandardAssets.Utility.TimedSpawner.Entry>();
+            foreach (var (x, delay) in walkers)
+            {
+                var walker = Object.Instantiate(Prefab("ENEMY_Walker"), new Vector2(x, 0), Quaternion.identity, go.transform);
+                walker.name = "ENEMY_Walker";
+                walker.gameObject.SetActive(false);
+                entries.Add(new UnityStandardAssets.Utility.TimedSpawner.Entry { target = walker.gameObject, delay = delay });
+            }
+            go.AddComponent<UnityStandardAssets.Utility.TimedSpawner>().entries.entries = entries.ToArray();
+            var tracker = go.AddComponent<MonsterKillTracker>();
+            Engine.GetField<UltEvents.UltEvent>(tracker, "onComplete").AddPersistentCall((System.Action)LevelScene.Effect(go.transform, "DefeatedFX").Play);
+            Engine.SetField(trial, "toggleables", go);
         }
 
         // ---------------------------------------------------------------- HUD

@@ -95,6 +95,7 @@ namespace Host
 
             var survive = Fight(root, "trial_survive", arena, VictoryTimer, 20, 30);
             ArenaPart.Wave(survive, "Wave", true, (walker, 3600), (walker, 4100));
+            ArenaPart.Reinforcements(survive, (3550, 5), (4150, 10));
 
             Condition<HitsReceivedLimitTrialCondition>(root, "trial_untouched", arena, 3, (walker, 3650));
             // The combo count that the combo trial reads runs among the trial's toggleables, only while it runs.
