@@ -2,8 +2,9 @@
 // player's trigger, its prompt, its ID, the root of its trials, its texts, the origin of the money it drops, its
 // effects), and the TrialMenu that k opens at either (one TrialOptionUI a trial, the selected one's goal, reward and
 // best time). The shrine of trials in the middle of the arena holds the fights: the arena fight, the warden's fight
-// (a boss), a fight to survive and a fight for each other trial condition; the shrine of relics left of the arena holds
-// the relics to gather (CollectibleTrialItems) against a timer. A trial is locked until the one before it is won. The words come from the "TrialsHost" string table (src/Data/Strings/TrialsHost.en.json)
+// (a boss), a fight to survive and a fight for each other trial condition; the crucible beside it one fight of wave
+// sets; the shrine of relics left of the arena holds the relics to gather (CollectibleTrialItems) against a timer. A
+// trial is locked until the one before it is won. The words come from the "TrialsHost" string table (src/Data/Strings/TrialsHost.en.json)
 // and the goals from the game's "Trials" table (src/Data/Strings/Trials.en.json).
 using Combat;
 using StandIn;
@@ -23,8 +24,11 @@ namespace Host
         /// <summary>The shrine of the fights stands between the arena's walls, the shrine of relics left of them.</summary>
         public static readonly Vector2 ShrinePosition = new Vector2(3850, 0), RelicShrinePosition = new Vector2(3380, 0);
 
-        /// <summary>The shrines' IDs in the scene (the trials' completions are saved under them).</summary>
-        public const int ShrineID = 0, RelicShrineID = 1;
+        /// <summary>The crucible stands in the arena too, left of the shrine of trials.</summary>
+        public static readonly Vector2 CruciblePosition = new Vector2(3650, 0);
+
+        /// <summary>The shrines' IDs in the scene (the trials' completions are saved under them), and the crucible's.</summary>
+        public const int ShrineID = 0, RelicShrineID = 1, CrucibleShrineID = 2, CrucibleID = 0;
 
         /// <summary>The fights in the menu's order, by their index under the shrine.</summary>
         public const int ArenaFight = 0, BossFight = 1, Survival = 2;
@@ -48,9 +52,11 @@ namespace Host
             BuildTrialMenu(canvas.transform);
             ArenaPart.AddBossPrefab();
             var shrine = BuildShrine("TrialGroup", ShrinePosition, ShrineID, "shrine_name", out Transform trials);
-            BuildTrials(trials, ArenaPart.BuildArena(shrine));
+            var arena = ArenaPart.BuildArena(shrine);
+            BuildTrials(trials, arena);
             BuildShrine("RelicTrialGroup", RelicShrinePosition, RelicShrineID, "relic_shrine_name", out Transform relics);
             BuildRelicsTrial(relics);
+            BuildCrucible(arena);
         }
 
         /// <summary>
@@ -115,6 +121,23 @@ namespace Host
             Condition<DoPerfectBlocksTrialCondition>(root, "trial_blocks", arena, 3, (walker, 3650));
             Condition<TriggerFuryTimesTrialCondition>(root, "trial_fury", arena, 1, (walker, 3650), (walker, 4050));
             Condition<UseSkillsTimesTrialCondition>(root, "trial_use_skills", arena, 3, (walker, 3650));
+        }
+
+        /// <summary>
+        /// The crucible: one fight of waves in sets, announced by the wave banner as each set begins; a set reached
+        /// is saved, and the menu then offers to start from it.
+        /// </summary>
+        private static void BuildCrucible(Arena arena)
+        {
+            const string walker = "ENEMY_Walker";
+            var crucible = BuildShrine("CrucibleTrialGroup", CruciblePosition, CrucibleShrineID, "crucible_name", out Transform root);
+            Engine.SetField(crucible, "isCrucible", true);
+            Engine.SetField(crucible, "crucibleID", CrucibleID);
+            Engine.SetField(crucible, "crucibleWavesQuickStart", new[] { 2 });
+            var fight = Fight(root, "crucible_trial", arena, NoTimer, 0, 0);
+            ArenaPart.Wave(fight, "Set1Wave1", false, (walker, 3600)).waveSet = 1;
+            ArenaPart.Wave(fight, "Set1Wave2", true, (walker, 4100)).waveSet = 1;
+            ArenaPart.Wave(fight, "Set2Wave1", true, (walker, 3600), (walker, 4100)).waveSet = 2;
         }
 
         private static GameObject TrialObject(Transform root, string entry)
@@ -231,11 +254,14 @@ namespace Host
                 Engine.SetField(menu, field, Words(entry));
             }
 
-            // A crucible's page (its wave sets, the checkpoint's menus beside them); this shrine is no crucible.
+            // The crucible's page: its start (to the list of the wave sets to start from), the checkpoint's menus beside it.
             var crucible = LevelScene.Rect("Crucible", root, Vector2.zero, new Vector2(440f, 240f));
             crucible.gameObject.SetActive(false);
             Engine.SetField(menu, "crucibleRoot", crucible.gameObject);
-            Engine.SetField(menu, "crucibleFirstButton", TitleScene.Button<MenuButton>("StartBTN", crucible, new Vector2(0f, 40f), null));
+            var start = TitleScene.Button<MenuButton>("StartBTN", crucible, new Vector2(0f, 40f), null);
+            start.SetTextIfAvailable(Words("crucible_start").GetLocalizedString());
+            start.onClick.AddListener(menu.OpenTrialList);
+            Engine.SetField(menu, "crucibleFirstButton", start);
             Engine.SetField(menu, "masteryBtn", LevelScene.MenuItem("MasteryBTN", crucible, new Vector2(0f, 0f), "checkpoint_masteries"));
             Engine.SetField(menu, "skillsBtn", LevelScene.MenuItem("SkillsBTN", crucible, new Vector2(0f, -20f), "checkpoint_skills"));
             Engine.SetField(menu, "runesBtn", LevelScene.MenuItem("RunesBTN", crucible, new Vector2(0f, -40f), "checkpoint_runes"));
