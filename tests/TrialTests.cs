@@ -81,6 +81,8 @@ namespace Game.Tests
             var saved = SaveSystem.GetProfile(Slot).combatTrialsCompleted.Single();
             Assert.AreEqual((TrialsPart.ShrineID, TrialsPart.ArenaFight), (saved.trialGroupID, saved.battleID));
             Assert.That(saved.recordTime, Is.GreaterThan(0));
+            Program.Run("press k 10");
+            StringAssert.Contains("selected: The Warden", Program.Screen());
 
             Engine.Reset();
             Scenes.Register();
