@@ -4,8 +4,8 @@
 // best time). The shrine of trials in the middle of the arena holds the fights: the arena fight, the warden's fight
 // (a boss), a fight to survive and a fight for each other trial condition; the crucible beside it one fight of wave
 // sets; the shrine of relics left of the arena holds the relics to gather (CollectibleTrialItems) against a timer. A
-// trial is locked until the one before it is won. The words come from the "TrialsHost" string table (src/Data/Strings/TrialsHost.en.json)
-// and the goals from the game's "Trials" table (src/Data/Strings/Trials.en.json).
+// trial is locked until the one before it is won. The words come from the "TrialsHost" string table
+// (src/Data/Strings/TrialsHost.en.json) and the goals from the game's "Trials" table (src/Data/Strings/Trials.en.json).
 using Combat;
 using StandIn;
 using TMPro;
@@ -30,8 +30,8 @@ namespace Host
         /// <summary>The shrines' IDs in the scene (the trials' completions are saved under them), and the crucible's.</summary>
         public const int ShrineID = 0, RelicShrineID = 1, CrucibleShrineID = 2, CrucibleID = 0;
 
-        /// <summary>The fights in the menu's order, by their index under the shrine.</summary>
-        public const int ArenaFight = 0, BossFight = 1, Survival = 2;
+        /// <summary>The arena fight's index under the shrine: the first in its menu.</summary>
+        public const int ArenaFight = 0;
 
         /// <summary>The relics' time limit in seconds.</summary>
         public const int RelicsTimeLimit = 10;
@@ -168,7 +168,10 @@ namespace Host
             return fight;
         }
 
-        /// <summary>A fight of one wave won when its enemies are defeated, under a trial condition with its goal.</summary>
+        /// <summary>
+        /// A fight of one wave under a trial condition with its goal: won when the wave is defeated, or, where the
+        /// condition loops, once its goal is reached (the wave comes again until then).
+        /// </summary>
         private static Fight Condition<T>(Transform root, string entry, Arena arena, int goal, params (string, float)[] enemies)
             where T : TrialCondition
         {
