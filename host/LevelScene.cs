@@ -90,6 +90,7 @@ namespace Host
                 CameraPart.Build();
                 CinematicsPart.Build();
                 CountersPart.Build();
+                PropsPart.Build();
             });
         }
 

@@ -383,6 +383,8 @@ public sealed class Fjor : Combatant
 
         //Perform regular hit
         var hitResult = base.ReceiveHit(hit);
+        // A hazard that hurts sends the player back to safe ground (GameStateManager listens).
+        if (hit.type == HitSourceType.Hazard && hitResult == HitResult.Success) EventCenter.Invoke<PlayerHurtByHazardEvent>();
         // Poison is only rolled when no Ward is left and the hit actually landed.
         if (!Ward || Ward <= 0)
         {
