@@ -91,6 +91,7 @@ namespace Host
                 CinematicsPart.Build();
                 CountersPart.Build();
                 TrialsPart.Build();
+                PropsPart.Build();
             });
         }
 
