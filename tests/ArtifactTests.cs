@@ -7,16 +7,16 @@ using UnityEngine;
 namespace Game.Tests
 {
     /// <summary>
-    /// The runes on the level's player. The level is the first one, its rune inventory holding the runes under test
-    /// as a scene with runes has them (children of the inventory, named by their ID); a rune is equipped and
-    /// unequipped through the event the rune menu sends. Hits reach the player from the level's enemy.
+    /// The runes on the level's player: the first level holds every rune under the player's Artifacts object, named by
+    /// its ID; a rune is equipped and unequipped through the event the rune menu sends. Hits reach the player from the
+    /// level's enemy.
     /// </summary>
     public class ArtifactTests : ProfileFixture
     {
         protected override int Slot => 71;
 
-        private const float ShieldCooldown = 3, LifeRegenCooldown = 1;
-        private const int ManaRegenPerTick = 10, ManaGainIncreasePerTick = 1;
+        private static readonly float ShieldCooldown = RunesPart.Cooldown("ShieldOnce"), LifeRegenCooldown = RunesPart.Cooldown("LifeRegen");
+        private const int ManaRegenPerTick = RunesPart.ManaRegenPerTick, ManaGainIncreasePerTick = RunesPart.ManaGainIncreasePerTick;
 
         private Fjor _player;
         private Transform _enemy;
@@ -25,7 +25,6 @@ namespace Game.Tests
         public void LoadTheLevelWithRunes()
         {
             Scenes.Register();
-            Engine.RegisterScene(LevelManager.NewGameSceneID, BuildLevelWithRunes);
             LevelManager.LoadAtLastCheckpoint();
             Engine.Step(20);
             _player = LevelManager.Player;
@@ -33,42 +32,13 @@ namespace Game.Tests
         }
 
         [TearDown]
-        public void RegisterTheLevelAgain()
+        public void ResetTheRuneCooldownFlag()
         {
             // The rune cooldown flag is static: it would outlive the level.
             if (ArtifactReduceRuneCD.Active)
             {
                 SetEquipped("ReduceRuneCD", false);
             }
-            Scenes.Register();
-        }
-
-        private static void BuildLevelWithRunes()
-        {
-            Engine.Build(() =>
-            {
-                LevelScene.Build();
-                var inventory = GameObject.Find("ArtifactInventory").transform;
-                Rune<ArtifactShieldOnce>(inventory, "ShieldOnce", ShieldCooldown);
-                Rune<ArtifactLifeRegen>(inventory, "LifeRegen", LifeRegenCooldown);
-                Engine.SetField(Rune<ArtifactManaRegen>(inventory, "ManaRegen"), "regen",
-                    new StatChangeOverTimeSettings(true, ManaRegenPerTick, .1f));
-                Engine.SetField(Rune<ArtifactManaGainIncrease>(inventory, "ManaGainIncrease"), "regen",
-                    new StatChangeOverTimeSettings(true, ManaGainIncreasePerTick, .1f));
-                Rune<ArtifactDodgeChance>(inventory, "DodgeChance");
-                Rune<ArtifactBuffOnLowLife>(inventory, "BuffOnLowLife");
-                Rune<ArtifactReduceDashCD>(inventory, "ReduceDashCD");
-                Rune<ArtifactReduceRuneCD>(inventory, "ReduceRuneCD");
-            });
-        }
-
-        private static T Rune<T>(Transform inventory, string id, float cooldown = 0) where T : Artifact
-        {
-            var go = new GameObject(id);
-            go.transform.SetParent(inventory);
-            var rune = go.AddComponent<T>();
-            Engine.SetField(rune, "cooldown", cooldown);
-            return rune;
         }
 
         private static void SetEquipped(string id, bool equipped) =>
