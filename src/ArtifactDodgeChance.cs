@@ -1,9 +1,15 @@
-/// <summary>
-/// No listener is registered here, so OnTriggered runs only if something outside this class calls
-/// it.
-/// </summary>
 public class ArtifactDodgeChance : Artifact
 {
+    protected override void OnActivate()
+    {
+        EventCenter.AddListener<PlayerDodgedEvent>(OnTriggered);
+    }
+
+    protected override void OnDeactivate()
+    {
+        EventCenter.RemoveListener<PlayerDodgedEvent>(OnTriggered);
+    }
+
     private void OnTriggered(PlayerDodgedEvent e)
     {
         onTriggered.Invoke();

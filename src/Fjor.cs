@@ -370,6 +370,7 @@ public sealed class Fjor : Combatant
             {
                 StartGracePeriod(.5f);
                 onDodged.Invoke();
+                EventCenter.Invoke<PlayerDodgedEvent>();
                 return HitResult.Ignored;
             }
         }
