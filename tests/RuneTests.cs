@@ -1,0 +1,192 @@
+using Combat;
+using Host;
+using NUnit.Framework;
+using StandIn;
+using UnityEngine;
+
+namespace Game.Tests
+{
+    /// <summary>
+    /// The runes as the first level joins them: the pickups in the band x = 2000 to 2500 collect a rune (with its hint)
+    /// and a rune slot, the checkpoint menu's Runes entry opens the rune menu where enter equips into a free slot and
+    /// unequips, and the equipped runes act in the fight through the game's own events, their cooldown bars on the HUD.
+    /// </summary>
+    public class RuneTests : ProfileFixture
+    {
+        protected override int Slot => 241;
+
+        private Fjor _player;
+        private Combatant _enemy;
+
+        [SetUp]
+        public void StartTheLevel()
+        {
+            Scenes.Register();
+            LevelManager.LoadAtLastCheckpoint();
+            Engine.Step(10);
+            _player = LevelManager.Player;
+            _enemy = GameObject.Find("ENEMY_Walker").GetComponent<Combatant>();
+        }
+
+        private void Collect(Vector2 pickup)
+        {
+            _player.Movement.SetPosition(pickup);
+            Engine.Step(5);
+        }
+
+        /// <summary>From the checkpoint, the Runes entry of its menu, then enter on the rune menu's entries as given.</summary>
+        private void OpenTheRuneMenu()
+        {
+            _player.Movement.SetPosition(LevelScene.CheckpointPosition);
+            Program.Run("wait 5");
+            Program.Run("press k 20");
+            Program.Run("press downArrow");
+            Program.Run("press downArrow");
+            Program.Run("press enter 10");
+        }
+
+        private static void SetEquipped(string id, bool equipped) =>
+            EventCenter.Invoke(new RuneSetEquippedEvent(id, equipped, equipped ? 0 : -1));
+
+        private static int Frames(float seconds) => Mathf.CeilToInt(seconds / Engine.FrameTime);
+
+        [Test]
+        public void PickupsCollectTheRuneWithItsHintAndASlotThatIsSaved()
+        {
+            Collect(RunesPart.ShieldRunePosition);
+            Assert.That(Program.Screen(), Does.Contain("New rune | Rune of the Aegis"));
+            Assert.IsTrue(ArtifactInventory.GetArtifactByID("ShieldOnce").Collected);
+            Assert.IsTrue(PlayerProfile.Current.artifacts["ShieldOnce"].Collected);
+
+            Collect(RunesPart.RuneSlotPosition);
+            Assert.AreEqual(2, SaveSystem.GetProfile(Slot).maxArtifactSlots);
+        }
+
+        [Test]
+        public void TheMenuEquipsTheRuneIntoTheFreeSlotAndTheSaveKeepsIt()
+        {
+            Collect(RunesPart.ShieldRunePosition);
+            OpenTheRuneMenu();
+            Assert.That(Program.Screen(), Does.Contain("Rune of the Aegis | Stops one hit, then recharges. | Cooldown: 10s."));
+
+            Program.Run("press enter 30");
+            Assert.IsTrue(ArtifactInventory.IsActive<ArtifactShieldOnce>());
+            var saved = SaveSystem.GetProfile(Slot).artifacts["ShieldOnce"];
+            Assert.AreEqual((true, 0), (saved.Equipped, saved.EquipmentSlot));
+
+            Program.Run("press escape 10");
+            Program.Run("press escape 10");
+            LevelManager.LoadAtLastCheckpoint();
+            Engine.Step(10);
+            Assert.IsTrue(ArtifactInventory.IsActive<ArtifactShieldOnce>());
+        }
+
+        [Test]
+        public void WithTheSlotsFullAnotherRuneIsRefusedUntilUnequippingFreesTheSlot()
+        {
+            Collect(RunesPart.ShieldRunePosition);
+            Collect(RunesPart.WaveRunePosition);
+            OpenTheRuneMenu();
+            // The menu starts on the first collected rune, the wave; the shield's entry lies below it.
+            Program.Run("press enter 30");
+            Program.Run("press downArrow");
+            Program.Run("press enter 30");
+            Assert.IsTrue(ArtifactInventory.IsActive<ArtifactDamageWave>());
+            Assert.IsFalse(ArtifactInventory.IsActive<ArtifactShieldOnce>());
+
+            Program.Run("press upArrow");
+            Program.Run("press enter 30");
+            Assert.IsFalse(ArtifactInventory.IsActive<ArtifactDamageWave>());
+            Program.Run("press downArrow");
+            Program.Run("press enter 30");
+            Assert.IsTrue(ArtifactInventory.IsActive<ArtifactShieldOnce>());
+        }
+
+        [Test]
+        public void CooldownBarsShowOnlyWhileTheirRuneIsEquipped()
+        {
+            var hud = GameObject.Find("HUD").transform;
+            var bar = hud.Find("CooldownBar_ShieldOnce");
+            Assert.IsFalse(bar.gameObject.activeSelf);
+
+            SetEquipped("ShieldOnce", true);
+            Assert.IsTrue(bar.gameObject.activeSelf);
+            Assert.IsFalse(hud.Find("CooldownBar_DamageWave").gameObject.activeSelf);
+            SetEquipped("ShieldOnce", false);
+            Assert.IsFalse(bar.gameObject.activeSelf);
+        }
+
+        [Test]
+        public void DamageWaveFollowsASwingAfterItsDelayOncePerCooldown()
+        {
+            SetEquipped("DamageWave", true);
+            _player.Movement.SetPosition(new Vector2(_enemy.transform.position.x - 45, 0));
+            int health = _enemy.Health.CurrentValue;
+
+            Program.Run("press j 0");
+            Assert.AreEqual(health - LevelScene.SwingDamage, _enemy.Health.CurrentValue);
+            Engine.Step(Frames(RunesPart.WaveDelay) + 2);
+            Assert.AreEqual(health - LevelScene.SwingDamage - RunesPart.WaveDamage, _enemy.Health.CurrentValue);
+
+            Program.Run("press j 30");
+            Assert.AreEqual(health - 2 * LevelScene.SwingDamage - RunesPart.WaveDamage, _enemy.Health.CurrentValue);
+        }
+
+        [Test]
+        public void DashDamageHitsTheEnemyTheDashRunsInto()
+        {
+            SetEquipped("DashDamage", true);
+            _player.Movement.SetPosition(new Vector2(_enemy.transform.position.x - 40, 0));
+            int health = _enemy.Health.CurrentValue;
+
+            Program.Run("press f 20");
+            Assert.AreEqual(health - 1, _enemy.Health.CurrentValue);
+        }
+
+        /// <summary>A hit of the enemy on the player, once the grace of the one before has passed.</summary>
+        private HitResult Strike(int damage)
+        {
+            Engine.Step(Frames(1f));
+            var hit = new GameObject("Strike").AddComponent<Hit>();
+            hit.damage = damage;
+            hit.knockback = Vector2.zero;
+            hit.Dealer = _enemy;
+            return hit.Apply(_enemy.transform, _enemy.Center, _player);
+        }
+
+        [Test]
+        public void TheDodgeRuneTriggersOnEachDodge()
+        {
+            SetEquipped("DodgeChance", true);
+            int dodges = 0, triggered = 0;
+            _player.onDodged.DynamicCalls += () => dodges++;
+            ArtifactInventory.GetArtifactByID("DodgeChance").onTriggered.DynamicCalls += () => triggered++;
+            for (int i = 0; i < 30; i++)
+            {
+                Strike(0);
+            }
+            Assert.That(dodges, Is.Positive);
+            Assert.AreEqual(dodges, triggered);
+        }
+
+        [Test]
+        public void IceAnswersAnEnemysHitAndTheLastPointOfHealthStunsTheEnemiesOnScreen()
+        {
+            SetEquipped("IceOnDamageTaken", true);
+            SetEquipped("StunAllOnLowLife", true);
+            // Out of the enemy's sight, in view of the camera.
+            _player.Movement.SetPosition(new Vector2(_enemy.transform.position.x - 120, 0));
+            Engine.Step(60);
+
+            Strike(1);
+            Assert.IsFalse(ArtifactInventory.GetArtifactByID("IceOnDamageTaken").IsReady);
+            Assert.IsNotNull(Object.FindObjectOfType<ProjectileSimple>());
+            Assert.IsFalse(_enemy.Stunned);
+
+            _player.Health.Set(2);
+            Strike(1);
+            Assert.AreEqual(1, _player.Health.CurrentValue);
+            Assert.IsTrue(_enemy.Stunned);
+        }
+    }
+}
