@@ -188,5 +188,41 @@ namespace Game.Tests
             Assert.AreEqual(1, _player.Health.CurrentValue);
             Assert.IsTrue(_enemy.Stunned);
         }
+
+        [Test]
+        public void APerfectBlockHealsAndRestoresManaWithTheBlockRunes()
+        {
+            SetEquipped("HealOnBlock", true);
+            SetEquipped("ManaOnBlock", true);
+            _player.Rage.SpendManaAmount(300);
+            _player.Health.Reduce(1);
+            int mana = _player.Rage.CurrentValue;
+
+            _player.IsPerfectBlockWindow = true;
+            Assert.AreEqual(HitResult.PerfectBlocked, Strike(1));
+            Assert.AreEqual(Fjor.BASE_MAX_HP, _player.Health.CurrentValue);
+            Assert.AreEqual(mana + 250, _player.Rage.CurrentValue, 10);
+        }
+
+        [Test]
+        public void LightningSometimesStrikesTheEnemiesAroundTheOneHitThenWaitsForItsCooldown()
+        {
+            var lightning = ArtifactInventory.GetArtifactByID("LightningOnHit");
+            SetEquipped("LightningOnHit", true);
+            _enemy.Health.SetMaxAndCurrentValue(100);
+            // A second enemy that stands still beside the first.
+            var beside = Object.Instantiate(_enemy, _enemy.transform.position + new Vector3(60, 0, 0), Quaternion.identity);
+            beside.GetComponent<NodeCanvas.StateMachines.FSMOwner>().enabled = false;
+            _player.Movement.SetPosition(new Vector2(_enemy.transform.position.x - 45, 0));
+            int swings = 0;
+            while (lightning.IsReady && swings++ < 20)
+            {
+                Program.Run("press j 20");
+            }
+            Assert.IsFalse(lightning.IsReady);
+            Assert.AreEqual(99, beside.Health.CurrentValue, "the bolt hits the enemy beside the one hit");
+            Program.Run("press j 20");
+            Assert.AreEqual(99, beside.Health.CurrentValue);
+        }
     }
 }
