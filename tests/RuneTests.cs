@@ -34,7 +34,7 @@ namespace Game.Tests
             Engine.Step(5);
         }
 
-        /// <summary>From the checkpoint, the Runes entry of its menu, then enter on the rune menu's entries as given.</summary>
+        /// <summary>At the checkpoint, interact and choose its menu's Runes entry.</summary>
         private void OpenTheRuneMenu()
         {
             _player.Movement.SetPosition(LevelScene.CheckpointPosition);
