@@ -4,6 +4,7 @@
 // rune is collected, with the slot marker named after it), and at the bottom the chosen rune's name, description and
 // cooldown. The cooldown bars lie under the mana bar, one for each rune kind CooldownBar knows; each shows only while
 // its rune is equipped.
+using System.Collections.Generic;
 using Audio;
 using StandIn;
 using TMPro;
@@ -38,7 +39,7 @@ namespace Host
             var root = menu.transform;
             TitleScene.Label("Title", root, new Vector2(0f, 115f), RunesPart.Table, "runes_title");
 
-            var containers = new System.Collections.Generic.List<Transform>();
+            var containers = new List<Transform>();
             for (int i = 0; i < SlotContainers; i++)
             {
                 containers.Add(LevelScene.Graphic<Image>("SlotContainer" + (i + 1), root, new Vector2(-80f + 40f * i, 90f), new Vector2(32f, 24f)).transform);
@@ -46,8 +47,8 @@ namespace Host
             Engine.SetField(menu, "slotsContainers", containers);
 
             var markers = LevelScene.Rect("SlotMarkers", root, Vector2.zero, Vector2.zero);
-            var runes = new System.Collections.Generic.List<ItemUI>();
-            var slotMarkers = new System.Collections.Generic.List<GameObject>();
+            var runes = new List<ItemUI>();
+            var slotMarkers = new List<GameObject>();
             for (int i = 0; i < artifacts.childCount; i++)
             {
                 string id = artifacts.GetChild(i).name;
