@@ -92,6 +92,7 @@ namespace Host
                 CountersPart.Build();
                 TrialsPart.Build();
                 PropsPart.Build();
+                RunesPart.Build();
             });
         }
 
