@@ -1,0 +1,90 @@
+// The level's skill tree, built as its scene holds it: SkillTree takes one Skill a child object, the skill's ID being
+// the object's name. It holds every skill whose ID the game's code reads: the masteries learned at the checkpoint, the
+// movement skills, the two weapons, the two fury slots and the twelve spells (Heal allocated, as a new profile has it
+// in its second skill slot). Names and descriptions come from the "Skills" string table
+// (src/Data/Strings/Skills.*.json); icons are blank placeholders.
+using Combat;
+using StandIn;
+using UnityEngine;
+using UnityEngine.Localization;
+
+namespace Host
+{
+    public static class SkillTreePart
+    {
+        /// <summary>The string table of the skills' words (src/Data/Strings/Skills.*.json).</summary>
+        public const string Table = "Skills";
+
+        /// <summary>The spells, in the order of their fury effects (FuryModeEffect's values from RegenMana on).</summary>
+        public static readonly string[] Spells =
+        {
+            "Heal", "Firestorm", "FlameRise", "Thunderbolt", "Barrage", "Drain",
+            "Blink", "Earthshatter", "BladeEcho", "Ward", "Fissure", "Apotheosis",
+        };
+
+        /// <summary>The spells of the spear (weapon 1); the others belong to the first weapon (0).</summary>
+        private static readonly string[] SpearSpells = { "Thunderbolt", "Barrage", "Blink", "BladeEcho", "Fissure", "Apotheosis" };
+
+        internal static LocalizedString Words(string entry) => new LocalizedString(Table, entry);
+
+        /// <summary>Adds the skills under the level's SkillTree object (call inside Engine.Build).</summary>
+        public static void Build()
+        {
+            Transform tree = GameObject.Find("SkillTree").transform;
+            var axes = InputSetup.Axes;
+
+            // Masteries: learned at the checkpoint for money (CPTeleport for a skill point).
+            Mastery(tree, "DoubleJump", 30, 0, 90, axes["jump"]);
+            Mastery(tree, "BlockLessMana", 20, 0, 80, axes["block"]);
+            Mastery(tree, "DashLessCooldown", 25, 0, 70, axes["dash"]);
+            var spear = Add(tree, "WeaponSpear", weapon: 1);
+            Mastery(tree, "DashRestoreAfterCombo", 40, 0, 60, axes["dash"], spear);
+            Mastery(tree, "BarrierDash", 35, 0, 50, axes["dash"]);
+            Mastery(tree, "CPTeleport", 0, 1, 40, axes["map"]);
+
+            // Movement skills the basic-moves view shows, and what is found in the world.
+            Engine.SetField(Add(tree, "Dash", axis: axes["dash"]), "viewableBasicMove", true);
+            Engine.SetField(Add(tree, "WallJump", axis: axes["jump"]), "viewableBasicMove", true);
+            Add(tree, "CrystalResonator");
+            Engine.SetField(Add(tree, "WeaponSword"), "allocated", true);
+            Add(tree, "FurySlotA");
+            Add(tree, "FurySlotB");
+
+            for (int i = 0; i < Spells.Length; i++)
+            {
+                string id = Spells[i];
+                var spell = Add(tree, id, weapon: System.Array.IndexOf(SpearSpells, id) >= 0 ? 1 : 0,
+                    axis: axes[id.ToLowerInvariant()]);
+                Engine.SetField(spell, "spell", true);
+                Engine.SetField(spell, "furyModeEffect", (FuryModeEffect)(i + 1));
+                Engine.SetField(spell, "allocated", id == "Heal");
+            }
+        }
+
+        private static Skill Mastery(Transform tree, string id, int price, int skillPoints, int sortPriority,
+            Zalvavia.Input.VirtualAxis axis, params Skill[] prerequisites)
+        {
+            var skill = Add(tree, id, axis: axis);
+            Engine.SetField(skill, "canLearnAtCheckpoint", true);
+            Engine.SetField(skill, "price", price);
+            Engine.SetField(skill, "priceSkillPoints", skillPoints);
+            Engine.SetField(skill, "sortPriority", sortPriority);
+            Engine.SetField(skill, "prerequisites", prerequisites);
+            return skill;
+        }
+
+        /// <summary>One skill: its object named by its ID, its name, description, icon, weapon and key.</summary>
+        private static Skill Add(Transform tree, string id, int weapon = 0, Zalvavia.Input.VirtualAxis axis = null)
+        {
+            var go = new GameObject(id);
+            go.transform.SetParent(tree, false);
+            var skill = go.AddComponent<Skill>();
+            Engine.SetField(skill, "localizedDisplayName", Words(id));
+            Engine.SetField(skill, "localizedDescription", Words(id + "_description"));
+            Engine.SetField(skill, "icon", Engine.BlankSprite(id));
+            Engine.SetField(skill, "weaponId", weapon);
+            Engine.SetField(skill, "axis1", axis);
+            return skill;
+        }
+    }
+}
