@@ -31,20 +31,19 @@ namespace Host
         public static void Build()
         {
             Transform tree = GameObject.Find("SkillTree").transform;
-            var axes = InputSetup.Axes;
 
             // Masteries: learned at the checkpoint for money (CPTeleport for a skill point).
-            Mastery(tree, "DoubleJump", 30, 0, 90, axes["jump"]);
-            Mastery(tree, "BlockLessMana", 20, 0, 80, axes["block"]);
-            Mastery(tree, "DashLessCooldown", 25, 0, 70, axes["dash"]);
+            Mastery(tree, "DoubleJump", 10, 0, 90);
+            Mastery(tree, "BlockLessMana", 15, 0, 80);
+            Mastery(tree, "DashLessCooldown", 20, 0, 70);
             var spear = Add(tree, "WeaponSpear", weapon: 1);
-            Mastery(tree, "DashRestoreAfterCombo", 40, 0, 60, axes["dash"], spear);
-            Mastery(tree, "BarrierDash", 35, 0, 50, axes["dash"]);
-            Mastery(tree, "CPTeleport", 0, 1, 40, axes["map"]);
+            Mastery(tree, "DashRestoreAfterCombo", 30, 0, 60, spear);
+            Mastery(tree, "BarrierDash", 25, 0, 50);
+            Mastery(tree, "CPTeleport", 0, 1, 40);
 
             // Movement skills the basic-moves view shows, and what is found in the world.
-            Engine.SetField(Add(tree, "Dash", axis: axes["dash"]), "viewableBasicMove", true);
-            Engine.SetField(Add(tree, "WallJump", axis: axes["jump"]), "viewableBasicMove", true);
+            Engine.SetField(Add(tree, "Dash"), "viewableBasicMove", true);
+            Engine.SetField(Add(tree, "WallJump"), "viewableBasicMove", true);
             Add(tree, "CrystalResonator");
             Engine.SetField(Add(tree, "WeaponSword"), "allocated", true);
             Add(tree, "FurySlotA");
@@ -53,8 +52,7 @@ namespace Host
             for (int i = 0; i < Spells.Length; i++)
             {
                 string id = Spells[i];
-                var spell = Add(tree, id, weapon: System.Array.IndexOf(SpearSpells, id) >= 0 ? 1 : 0,
-                    axis: axes[id.ToLowerInvariant()]);
+                var spell = Add(tree, id, weapon: System.Array.IndexOf(SpearSpells, id) >= 0 ? 1 : 0);
                 Engine.SetField(spell, "spell", true);
                 Engine.SetField(spell, "furyModeEffect", (FuryModeEffect)(i + 1));
                 Engine.SetField(spell, "allocated", id == "Heal");
@@ -62,9 +60,9 @@ namespace Host
         }
 
         private static Skill Mastery(Transform tree, string id, int price, int skillPoints, int sortPriority,
-            Zalvavia.Input.VirtualAxis axis, params Skill[] prerequisites)
+            params Skill[] prerequisites)
         {
-            var skill = Add(tree, id, axis: axis);
+            var skill = Add(tree, id);
             Engine.SetField(skill, "canLearnAtCheckpoint", true);
             Engine.SetField(skill, "price", price);
             Engine.SetField(skill, "priceSkillPoints", skillPoints);
@@ -73,8 +71,8 @@ namespace Host
             return skill;
         }
 
-        /// <summary>One skill: its object named by its ID, its name, description, icon, weapon and key.</summary>
-        private static Skill Add(Transform tree, string id, int weapon = 0, Zalvavia.Input.VirtualAxis axis = null)
+        /// <summary>One skill: its object named by its ID, its name, description, icon and weapon.</summary>
+        private static Skill Add(Transform tree, string id, int weapon = 0)
         {
             var go = new GameObject(id);
             go.transform.SetParent(tree, false);
@@ -83,7 +81,6 @@ namespace Host
             Engine.SetField(skill, "localizedDescription", Words(id + "_description"));
             Engine.SetField(skill, "icon", Engine.BlankSprite(id));
             Engine.SetField(skill, "weaponId", weapon);
-            Engine.SetField(skill, "axis1", axis);
             return skill;
         }
     }

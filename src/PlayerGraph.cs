@@ -118,6 +118,18 @@ public static class PlayerGraph
         fsm.AddTransition(dashing, dashEnd, new Timeout { timeout = DashDuration });
         fsm.AddFinishTransition(dashEnd, fall);
 
+        // The jump in mid-air once DoubleJump has raised Fjor.MaxJumps to 2: the ground gives it back, and it is
+        // the second jump (JumpsLeft 0) that InitiateJump and ProcessJump tell apart.
+        ground.AddAction(new SetProperty(typeof(Fjor), nameof(Fjor.JumpsLeft), 1));
+        var doubleJump = fsm.AddState("DoubleJump", nameof(PlayerStateGroup.Jumping));
+        doubleJump.AddAction(new SetProperty(typeof(Fjor), nameof(Fjor.JumpsLeft), 0));
+        doubleJump.AddAction(new PlayerJump());
+        doubleJump.AddAction(Move());
+        fsm.AddTransition(jumping, doubleJump, AirJump(jump));
+        fsm.AddTransition(fall, doubleJump, AirJump(jump));
+        fsm.AddTransition(doubleJump, ground, All(new Timeout { timeout = .1f }, Grounded(true)));
+        fsm.AddTransition(doubleJump, cling, All(new Timeout { timeout = .1f }, TowardWall(horizontal)));
+
         fsm.SetStartState(ground);
         return fsm;
     }
@@ -141,6 +153,10 @@ public static class PlayerGraph
     private static ConditionTask Dash(VirtualAxis dash) =>
         All(new CheckProperty(typeof(PlayerDashStat), nameof(PlayerDashStat.DashesLeft), 0, CompareMethod.GreaterThan),
             Press(dash));
+
+    private static ConditionTask AirJump(VirtualAxis jump) =>
+        All(new CheckProperty(typeof(Fjor), nameof(Fjor.MaxJumps), 2),
+            new CheckProperty(typeof(Fjor), nameof(Fjor.JumpsLeft), 0, CompareMethod.GreaterThan), Press(jump));
 
     private static ConditionTask Grounded(bool grounded) =>
         new CheckProperty(typeof(CharacterMovement), nameof(CharacterMovement.IsGrounded), grounded);

@@ -86,12 +86,19 @@ public class SkillAcquisitionPoint : Interactable
 
     protected override void OnInteracted()
     {
+        EventCenter.AddListener<MenuInteractionCancelEvent<SkillAcquisitionPoint>>(OnInteractionCancel);
         onFirstInteracted.Invoke();
+    }
+
+    void OnInteractionCancel(MenuInteractionCancelEvent<SkillAcquisitionPoint> e)
+    {
+        EndInteraction();
     }
 
     protected override void OnInteractionEnded()
     {
-        
+        EventCenter.RemoveListener<MenuInteractionCancelEvent<SkillAcquisitionPoint>>(OnInteractionCancel);
+        EventCenter.Invoke(new InteractionStoppedEvent<SkillAcquisitionPoint>(this));
     }
 
     public void Activate()
