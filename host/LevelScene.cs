@@ -88,6 +88,7 @@ namespace Host
                 BuildMoney(new Vector2(150, 0), 10);
                 BuildTalker(new Vector2(-120, 0));
                 MasteryPart.Build();
+                SkillMenuPart.Build(player);
             });
         }
 

@@ -76,7 +76,7 @@ namespace Host
         {
             var go = new GameObject(id);
             go.transform.SetParent(tree, false);
-            var skill = go.AddComponent<Skill>();
+            var skill = id == "Heal" ? go.AddComponent<PlayerHeal>() : go.AddComponent<Skill>();
             Engine.SetField(skill, "localizedDisplayName", Words(id));
             Engine.SetField(skill, "localizedDescription", Words(id + "_description"));
             Engine.SetField(skill, "icon", Engine.BlankSprite(id));

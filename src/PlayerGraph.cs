@@ -1,3 +1,4 @@
+using System;
 using Combat;
 using NodeCanvas.Framework;
 using NodeCanvas.StateMachines;
@@ -5,6 +6,7 @@ using NodeCanvas.Tasks;
 using NodeCanvas.Tasks.Actions;
 using NodeCanvas.Tasks.Conditions;
 using ParadoxNotion;
+using UnityEngine;
 using Zalvavia.Input;
 using Zalvavia.Physics;
 
@@ -132,6 +134,96 @@ public static class PlayerGraph
 
         fsm.SetStartState(ground);
         return fsm;
+    }
+
+    // ---------------------------------------------------------------- spells
+
+    /// <summary>Seconds a cast holds the player before it returns to the ground state.</summary>
+    public const float CastDuration = .4f;
+
+    /// <summary>
+    /// What the spells' states use: a spell's axis (InputProvider binds it to Skill 1 or Skill 2 from the profile's
+    /// skill slots) and its Skill object (null when the skill tree lacks it) by spell ID, the player's center, and
+    /// the objects the spells spawn.
+    /// </summary>
+    public class SpellParts
+    {
+        public Func<string, VirtualAxis> axis;
+        public Func<string, Skill> skill;
+        public Transform center;
+        public ProjectileBase bolt;
+        public AreaOfEffect flames;
+        public AreaOfEffect drain;
+        public TrailDissolveEffect blinkTrail;
+    }
+
+    /// <summary>
+    /// The spells' states, entered from the ground state (the graph's start state) on the spell's axis when Rage has
+    /// the mana (Rage.FulfillsManaRequirement tells of a shortfall itself), each spending it and sending the skill's
+    /// PlayerUsedSkillEvent; a spell whose Skill the tree lacks gets no state. The combat stance holds the player
+    /// still between the scenario's START_COMBAT_STANCE and END_COMBAT_STANCE.
+    /// </summary>
+    public static void AddSpells(FSM fsm, SpellParts parts)
+    {
+        var ground = fsm.primeNode;
+
+        ActionState Spell(string id, ConditionTask extra, params ActionTask[] effect)
+        {
+            Skill skill = parts.skill(id);
+            if (!skill)
+            {
+                return null;
+            }
+            var state = fsm.AddState(id, nameof(PlayerStateGroup.Action));
+            state.AddAction(Stand());
+            state.AddAction(new ExecuteFunction(typeof(Rage), nameof(Rage.SpendMana)));
+            if (!(skill is PlayerHeal))
+            {
+                state.AddAction(On(skill.gameObject, new ExecuteFunction(typeof(Skill), nameof(Skill.SendUsedEvent))));
+            }
+            foreach (var action in effect)
+            {
+                state.AddAction(action);
+            }
+            var mana = new CheckProperty(typeof(Rage), nameof(Rage.FulfillsManaRequirement), true);
+            fsm.AddTransition(ground, state, extra == null ? All(Press(parts.axis(id)), mana) : All(Press(parts.axis(id)), extra, mana));
+            fsm.AddTransition(state, ground, new Timeout { timeout = CastDuration });
+            return state;
+        }
+
+        var heal = parts.skill("Heal");
+        if (heal)
+        {
+            Spell("Heal", new CheckProperty(typeof(Fjor), nameof(Fjor.CanHeal), true),
+                On(heal.gameObject, new ExecuteFunction(typeof(PlayerHeal), nameof(PlayerHeal.Use))));
+        }
+        Spell("Thunderbolt", null, new PlayerFaceNearestTarget(), Shoot(parts, 1, false));
+        Spell("Barrage", null, new PlayerFaceNearestTarget(), Shoot(parts, 3, true));
+        Spell("FlameRise", null, new SpawnAreaOfEffect { areaOfEffect = parts.flames });
+        Spell("Drain", null, new SpawnAreaOfEffect { areaOfEffect = parts.drain });
+        Spell("Blink", new CheckCanBlink(), new FaceBlinkTarget(), new TeleportToCombatant { fx = parts.blinkTrail });
+
+        var stance = fsm.AddState("CombatStance", nameof(PlayerStateGroup.Priority));
+        stance.AddAction(Stand());
+        fsm.AddTransition(ground, stance, new CheckEvent { eventName = "START_COMBAT_STANCE" });
+        fsm.AddTransition(stance, ground, new CheckEvent { eventName = "END_COMBAT_STANCE" });
+    }
+
+    /// <summary>Shoots the spell's bolt from the player's center, toward the faced side, amount at a time.</summary>
+    private static ShootProjectile Shoot(SpellParts parts, int amount, bool spread) => new ShootProjectile
+    {
+        projectile = parts.bolt, sourcePosition = parts.center, offsetFromTarget = Vector2.right, fireTowardFacing = true,
+        targetDirection = new BBParameter<Vector2> { useBlackboard = true },
+        targetVector = new BBParameter<Vector2> { useBlackboard = true },
+        amount = amount, spread = spread, overrideProjectileSpeed = 300f
+    };
+
+    /// <summary>The task runs on the given object instead of the player.</summary>
+    private static T On<T>(GameObject target, T task) where T : Task
+    {
+        task.agentIsOverride = true;
+        task.overrideAgent.value = target;
+        return task;
     }
 
     private static PlayerMove Move() => new PlayerMove { speed = RunSpeed };

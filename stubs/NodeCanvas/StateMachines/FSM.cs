@@ -29,6 +29,11 @@ namespace NodeCanvas.StateMachines
 
         public FSMState currentState { get; private set; }
 
+        /// <summary>
+        /// The state the graph starts in.
+        /// </summary>
+        public FSMState primeNode => _startState;
+
         public string currentStateTag => currentState?.tag;
 
         public bool isRunning { get; private set; }
