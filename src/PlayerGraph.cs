@@ -198,7 +198,8 @@ public static class PlayerGraph
                 On(heal.gameObject, new ExecuteFunction(typeof(PlayerHeal), nameof(PlayerHeal.Use))));
         }
         Spell("Thunderbolt", null, new PlayerFaceNearestTarget(), Shoot(parts, 1, false));
-        Spell("Barrage", null, new PlayerFaceNearestTarget(), Shoot(parts, 3, true));
+        Spell("Firestorm", null, new PlayerFaceNearestTarget(), Shoot(parts, 3, true));
+        Spell("Barrage", null, new PlayerFaceNearestTarget(), Shoot(parts, 5, true));
         Spell("FlameRise", null, new SpawnAreaOfEffect { areaOfEffect = parts.flames });
         Spell("Drain", null, new SpawnAreaOfEffect { areaOfEffect = parts.drain });
         Spell("Blink", new CheckCanBlink(), new FaceBlinkTarget(), new TeleportToCombatant { fx = parts.blinkTrail });
