@@ -34,6 +34,9 @@ namespace Host
         /// <summary>Damage of a spell's bolt and of its bursts.</summary>
         public const int SpellDamage = 2;
 
+        /// <summary>The ward points the Ward spell gives.</summary>
+        public const int WardPoints = 2;
+
         internal static string Word(string entry) => new LocalizedString(Table, entry).GetLocalizedString();
 
         /// <summary>Builds the part into the level (call inside LevelScene.Build, after the HUD).</summary>
@@ -58,20 +61,27 @@ namespace Host
                 axis = id => InputSetup.Axes[id.ToLowerInvariant()],
                 skill = id => tree.Find(id) ? tree.Find(id).GetComponent<Skill>() : null,
                 center = player.Center,
-                bolt = BoltPrefab(),
+                bolt = BoltPrefab("SpellBolt", false),
+                echo = BoltPrefab("EchoBlade", true),
+                lightning = LightningFX(player),
                 flames = BurstPrefab("FlameRiseBurst", new Vector2(80f, 50f), false),
                 drain = BurstPrefab("DrainBurst", new Vector2(60f, 40f), true),
                 blinkTrail = BlinkTrailPrefab(),
+                earthshatter = GroundAttack(player, "Earthshatter", .3f),
+                fissure = GroundAttack(player, "Fissure", .6f),
             });
+            // The ward the Ward spell fills; it starts empty.
+            Engine.SetField(player.Ward, "maxValue", WardPoints);
+            Engine.SetField(player.Ward, "startWithFull", false);
         }
 
         /// <summary>
-        /// The spells' bolt: a projectile that flies straight, its area hitting the first enemies it meets, gone after
-        /// two seconds.
+        /// A spell's bolt: a projectile that flies straight, its area hitting the enemies it meets, gone after two
+        /// seconds; the echo blade homes and comes back to the player.
         /// </summary>
-        internal static ProjectileBase BoltPrefab()
+        internal static ProjectileBase BoltPrefab(string name, bool boomerang)
         {
-            var go = new GameObject("SpellBolt") { layer = LevelScene.Layer("Trigger") };
+            var go = new GameObject(name) { layer = LevelScene.Layer("Trigger") };
             var body = go.AddComponent<Rigidbody2D>();
             body.bodyType = RigidbodyType2D.Kinematic;
             body.gravityScale = 0;
@@ -83,11 +93,67 @@ namespace Host
             Engine.SetField(area, "targetLayers", (LayerMask)LayerMask.GetMask("Enemy", "Damageable"));
             Engine.SetField(area, "faction", Faction.Player);
             Engine.SetField(area, "startDetectingAutomatically", true);
-            var bolt = go.AddComponent<ProjectileSimple>();
-            Engine.SetField(bolt, "maxVelocity", 300f);
+            ProjectileBase bolt;
+            if (boomerang)
+            {
+                var homing = go.AddComponent<ProjectileHoming>();
+                Engine.SetField(homing, "moveSpeedMax", 300f);
+                Engine.SetField(homing, "moveAcceleration", 600f);
+                Engine.SetField(homing, "rotationSpeed", 360f);
+                Engine.SetField(homing, "rotationSpeedMax", 720f);
+                Engine.SetField(go.AddComponent<ProjectileBoomerangMod>(), "timeBeforeReturn", new MinMaxRange(.5f, .5f));
+                bolt = homing;
+            }
+            else
+            {
+                bolt = go.AddComponent<ProjectileSimple>();
+                Engine.SetField(bolt, "maxVelocity", 300f);
+            }
             go.AddComponent<AutoDestroy>().duration = new MinMaxRange(2f, 2f);
             Engine.MakePrefab(go);
             return bolt;
+        }
+
+        /// <summary>The lightning that strikes down from above the player as Thunderbolt is cast.</summary>
+        internal static LightningStrikeEffect LightningFX(Fjor player)
+        {
+            var fx = LevelScene.Child<LightningStrikeEffect>(player.transform, "ThunderboltFX");
+            Engine.SetField(fx, "pfx", LevelScene.Child<ParticleSystem>(fx.transform, "Particles"));
+            return fx;
+        }
+
+        /// <summary>
+        /// A ground attack under the player: walkers run along the floor from it (both ways with down held), a crack
+        /// between them, and after the delay its area, stretched over the covered floor, hits what stands there.
+        /// </summary>
+        internal static GroundExpandingAttack GroundAttack(Fjor player, string name, float delay)
+        {
+            var go = new GameObject(name) { layer = LevelScene.Layer("Trigger") };
+            go.transform.SetParent(player.transform, false);
+            var box = go.AddComponent<BoxCollider2D>();
+            box.isTrigger = true;
+            SpellHit(go);
+            var area = go.AddComponent<AreaOfEffect>();
+            Engine.SetField(area, "targetLayers", (LayerMask)LayerMask.GetMask("Enemy", "Damageable"));
+            Engine.SetField(area, "faction", Faction.Player);
+            Engine.SetField(area, "hitDealer", (Combatant)player);
+            var attack = go.AddComponent<GroundExpandingAttack>();
+            Engine.SetField(attack, "aoe", area);
+            Engine.SetField(attack, "col", box);
+            Engine.SetField(attack, "delay", delay);
+            Engine.SetField(attack, "height", 30f);
+            Engine.SetField(attack, "pathPFX", LevelScene.Child<ParticleSystem>(go.transform, "PathParticles"));
+            Engine.SetField(attack, "explodePFX", new[] { LevelScene.Child<ParticleSystem>(go.transform, "ExplodeParticles") });
+
+            var walker = new GameObject(name + "Walker");
+            walker.AddComponent<Rigidbody2D>().bodyType = RigidbodyType2D.Kinematic;
+            Engine.SetField(walker.AddComponent<GroundAilment>(), "velocity", 1f);
+            Engine.MakePrefab(walker);
+            Engine.SetField(attack, "walkerPrefab", walker.GetComponent<GroundAilment>());
+            var crack = new GameObject(name + "Crack").AddComponent<SpriteRenderer>();
+            Engine.MakePrefab(crack.gameObject);
+            Engine.SetField(attack, "crackPrefab", crack);
+            return attack;
         }
 
         /// <summary>

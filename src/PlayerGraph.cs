@@ -152,9 +152,13 @@ public static class PlayerGraph
         public Func<string, Skill> skill;
         public Transform center;
         public ProjectileBase bolt;
+        public ProjectileBase echo;
+        public LightningStrikeEffect lightning;
         public AreaOfEffect flames;
         public AreaOfEffect drain;
         public TrailDissolveEffect blinkTrail;
+        public GroundExpandingAttack earthshatter;
+        public GroundExpandingAttack fissure;
     }
 
     /// <summary>
@@ -197,12 +201,19 @@ public static class PlayerGraph
             Spell("Heal", new CheckProperty(typeof(Fjor), nameof(Fjor.CanHeal), true),
                 On(heal.gameObject, new ExecuteFunction(typeof(PlayerHeal), nameof(PlayerHeal.Use))));
         }
-        Spell("Thunderbolt", null, new PlayerFaceNearestTarget(), Shoot(parts, 1, false));
-        Spell("Firestorm", null, new PlayerFaceNearestTarget(), Shoot(parts, 3, true));
-        Spell("Barrage", null, new PlayerFaceNearestTarget(), Shoot(parts, 5, true));
+        Spell("Thunderbolt", null, new PlayerFaceNearestTarget(), new PlayFX { overrideAgent = parts.lightning.gameObject },
+            Shoot(parts.bolt, parts, 1, false));
+        Spell("Firestorm", null, new PlayerFaceNearestTarget(), Shoot(parts.bolt, parts, 3, true));
+        Spell("Barrage", null, new PlayerFaceNearestTarget(), Shoot(parts.bolt, parts, 5, true));
+        Spell("BladeEcho", null, new PlayerFaceNearestTarget(), Shoot(parts.echo, parts, 1, false));
         Spell("FlameRise", null, new SpawnAreaOfEffect { areaOfEffect = parts.flames });
         Spell("Drain", null, new SpawnAreaOfEffect { areaOfEffect = parts.drain });
         Spell("Blink", new CheckCanBlink(), new FaceBlinkTarget(), new TeleportToCombatant { fx = parts.blinkTrail });
+        Spell("Ward", null, new ExecuteFunction(typeof(Ward), nameof(Ward.RestoreFull)));
+        Spell("Earthshatter", null, Ground(parts.earthshatter, nameof(GroundExpandingAttack.SetLaunchType)),
+            Ground(parts.earthshatter, nameof(GroundExpandingAttack.Initiate)));
+        Spell("Fissure", null, Ground(parts.fissure, nameof(GroundExpandingAttack.SetLaunchType)),
+            Ground(parts.fissure, nameof(GroundExpandingAttack.Initiate)));
 
         var stance = fsm.AddState("CombatStance", nameof(PlayerStateGroup.Priority));
         stance.AddAction(Stand());
@@ -210,10 +221,14 @@ public static class PlayerGraph
         fsm.AddTransition(stance, ground, new CheckEvent { eventName = "END_COMBAT_STANCE" });
     }
 
-    /// <summary>Shoots the spell's bolt from the player's center, toward the faced side, amount at a time.</summary>
-    private static ShootProjectile Shoot(SpellParts parts, int amount, bool spread) => new ShootProjectile
+    /// <summary>Calls the ground attack's method (its launch type is down held: both ways).</summary>
+    private static ExecuteFunction Ground(GroundExpandingAttack attack, string method) =>
+        On(attack.gameObject, new ExecuteFunction(typeof(GroundExpandingAttack), method));
+
+    /// <summary>Shoots a spell's projectile from the player's center, toward the faced side, amount at a time.</summary>
+    private static ShootProjectile Shoot(ProjectileBase projectile, SpellParts parts, int amount, bool spread) => new ShootProjectile
     {
-        projectile = parts.bolt, sourcePosition = parts.center, offsetFromTarget = Vector2.right, fireTowardFacing = true,
+        projectile = projectile, sourcePosition = parts.center, offsetFromTarget = Vector2.right, fireTowardFacing = true,
         targetDirection = new BBParameter<Vector2> { useBlackboard = true },
         targetVector = new BBParameter<Vector2> { useBlackboard = true },
         amount = amount, spread = spread, overrideProjectileSpeed = 300f
