@@ -89,6 +89,9 @@ namespace Host
                 BuildTalker(new Vector2(-120, 0));
                 MasteryPart.Build();
                 SkillMenuPart.Build(player);
+                CameraPart.Build();
+                CinematicsPart.Build();
+                CountersPart.Build();
             });
         }
 
