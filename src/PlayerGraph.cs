@@ -214,6 +214,8 @@ public static class PlayerGraph
             Ground(parts.earthshatter, nameof(GroundExpandingAttack.Initiate)));
         Spell("Fissure", null, Ground(parts.fissure, nameof(GroundExpandingAttack.SetLaunchType)),
             Ground(parts.fissure, nameof(GroundExpandingAttack.Initiate)));
+        // Apotheosis is its used event alone, which the StunAllOnLowLife rune answers.
+        Spell("Apotheosis", null);
 
         var stance = fsm.AddState("CombatStance", nameof(PlayerStateGroup.Priority));
         stance.AddAction(Stand());

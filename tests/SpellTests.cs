@@ -85,5 +85,33 @@ namespace Game.Tests
             Program.Run("wait 60");
             Assert.That(enemy.Health.CurrentValue, Is.LessThan(enemy.Health.MaxValue));
         }
+        [Test]
+        public void HealAtFullHealthAndBlinkWithNoEnemyInViewSpendNothing()
+        {
+            var player = StartLevel();
+            SkillTree.Learn("Blink");
+            PlayerProfile.Current.skillSlots[0] = "Blink";
+            EventCenter.Invoke(new SkillAssignmentModifiedEvent());
+
+            Program.Run("press l 20");
+            Program.Run("press i 20");
+
+            Assert.That(player.Rage.CurrentValue, Is.EqualTo(player.Rage.MaxValue));
+            Assert.That(player.transform.position.x, Is.EqualTo(LevelScene.CheckpointPosition.x).Within(.01f));
+        }
+
+        [Test]
+        public void TheCombatStanceHoldsThePlayerUntilItEnds()
+        {
+            var player = StartLevel();
+
+            player.FSMOwner.SendEvent("START_COMBAT_STANCE");
+            Program.Run("hold rightArrow 20");
+            Assert.That(player.transform.position.x, Is.EqualTo(LevelScene.CheckpointPosition.x).Within(.01f));
+
+            player.FSMOwner.SendEvent("END_COMBAT_STANCE");
+            Program.Run("hold rightArrow 20");
+            Assert.That(player.transform.position.x, Is.GreaterThan(LevelScene.CheckpointPosition.x + 20));
+        }
     }
 }
