@@ -1,8 +1,10 @@
 // The spells' part of the level, built from code as the scene would hold it: the spell states of the player's graph
-// with the objects they spawn (the bolt, the flame and drain bursts, the blink trail) and the player's BaseRageCost
-// blackboard variable; the HUD's two SkillNameViews (what Skill 1 and Skill 2 cast); and the skill menu (SkillUIManager)
-// that the checkpoint menu's Skills entry opens, where a collected spell is assigned to Skill 1 or Skill 2. The
-// menu's words come from the "Spells" string table (src/Data/Strings/Spells.*.json).
+// with the objects they use (the bolts, the lightning, the flame and drain bursts, the blink trail, the two ground
+// attacks), the player's ward that the Ward spell fills and its BaseRageCost blackboard variable; the HUD's two
+// SkillNameViews (what Skill 1 and Skill 2 cast); and the skill menu (SkillUIManager) that the checkpoint menu's Skills
+// entry opens, where a collected spell is assigned to Skill 1 or Skill 2, or a fury slot. The key views are left without
+// their axis while the level has no InputIcons to draw them (a VirtualAxisView with an axis asks it for its sprite).
+// The menu's words come from the "Spells" string table (src/Data/Strings/Spells.*.json).
 using System.Collections.Generic;
 using Audio;
 using Combat;
@@ -24,12 +26,9 @@ namespace Host
         /// <summary>The spells in the order of the menu's list; the slot of each is named after it.</summary>
         public static readonly string[] Spells =
         {
-            "Heal", "Firestorm", "FlameRise", "Drain", "Blink", "Earthshatter",
-            "BladeEcho", "Ward", "Fissure", "Apotheosis", "Barrage", "Thunderbolt",
+            "Heal", "Firestorm", "FlameRise", "Drain", "Earthshatter", "Ward",
+            "Thunderbolt", "Barrage", "Blink", "BladeEcho", "Fissure", "Apotheosis",
         };
-
-        /// <summary>The spear's spells (its collected slots lie in the spear's container).</summary>
-        private static readonly string[] SpearSpells = { "Barrage", "Thunderbolt" };
 
         /// <summary>Damage of a spell's bolt and of its bursts.</summary>
         public const int SpellDamage = 2;
@@ -217,9 +216,9 @@ namespace Host
 
         /// <summary>
         /// The skill menu on its own canvas (the HUD hides while it is open): the collected spells in a list on the
-        /// left (a slot each, named after its spell; the spear's in their own container), the six equipped slots on
-        /// the right (Skill 1 and 2 of the sword, of the spear, and the two fury slots) with the keys that assign to
-        /// them, the chosen spell's name and descriptions, and the tooltips. The checkpoint menu's Skills entry opens
+        /// left (a slot each, named after its spell; the spear's spells in the spear's container), the six equipped
+        /// slots on the right (Skill 1 and 2 of the sword, of the spear, and the two fury slots) with the keys that
+        /// assign to them, the chosen spell's name and descriptions, and the tooltips. The checkpoint menu's Skills entry opens
         /// it; escape closes it, or leaves the choosing of a slot.
         /// </summary>
         internal static SkillUIManager BuildSkillMenu(GameObject hud)
@@ -237,10 +236,11 @@ namespace Host
 
             var sword = LevelScene.Rect("CollectedSword", root, new Vector2(-120f, 0f), new Vector2(160f, 240f)).gameObject;
             var spear = LevelScene.Rect("CollectedSpear", root, new Vector2(-120f, 0f), new Vector2(160f, 240f)).gameObject;
+            Transform tree = GameObject.Find("SkillTree").transform;
             var collected = new List<Transform>();
             for (int i = 0; i < Spells.Length; i++)
             {
-                var parent = System.Array.IndexOf(SpearSpells, Spells[i]) >= 0 ? spear : sword;
+                var parent = tree.Find(Spells[i]).GetComponent<Skill>().WeaponID == 1 ? spear : sword;
                 collected.Add(LevelScene.Rect(Spells[i], parent.transform, new Vector2(0f, 100f - 16f * i), new Vector2(160f, 16f)));
             }
             Engine.SetField(menu, "slotsForCollected", collected);

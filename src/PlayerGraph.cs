@@ -1,4 +1,3 @@
-using System;
 using Combat;
 using NodeCanvas.Framework;
 using NodeCanvas.StateMachines;
@@ -6,7 +5,6 @@ using NodeCanvas.Tasks;
 using NodeCanvas.Tasks.Actions;
 using NodeCanvas.Tasks.Conditions;
 using ParadoxNotion;
-using UnityEngine;
 using Zalvavia.Input;
 using Zalvavia.Physics;
 
@@ -148,9 +146,9 @@ public static class PlayerGraph
     /// </summary>
     public class SpellParts
     {
-        public Func<string, VirtualAxis> axis;
-        public Func<string, Skill> skill;
-        public Transform center;
+        public System.Func<string, VirtualAxis> axis;
+        public System.Func<string, Skill> skill;
+        public UnityEngine.Transform center;
         public ProjectileBase bolt;
         public ProjectileBase echo;
         public LightningStrikeEffect lightning;
@@ -171,12 +169,12 @@ public static class PlayerGraph
     {
         var ground = fsm.primeNode;
 
-        ActionState Spell(string id, ConditionTask extra, params ActionTask[] effect)
+        void Spell(string id, ConditionTask extra, params ActionTask[] effect)
         {
             Skill skill = parts.skill(id);
             if (!skill)
             {
-                return null;
+                return;
             }
             var state = fsm.AddState(id, nameof(PlayerStateGroup.Action));
             state.AddAction(Stand());
@@ -192,7 +190,6 @@ public static class PlayerGraph
             var mana = new CheckProperty(typeof(Rage), nameof(Rage.FulfillsManaRequirement), true);
             fsm.AddTransition(ground, state, extra == null ? All(Press(parts.axis(id)), mana) : All(Press(parts.axis(id)), extra, mana));
             fsm.AddTransition(state, ground, new Timeout { timeout = CastDuration });
-            return state;
         }
 
         var heal = parts.skill("Heal");
@@ -230,14 +227,14 @@ public static class PlayerGraph
     /// <summary>Shoots a spell's projectile from the player's center, toward the faced side, amount at a time.</summary>
     private static ShootProjectile Shoot(ProjectileBase projectile, SpellParts parts, int amount, bool spread) => new ShootProjectile
     {
-        projectile = projectile, sourcePosition = parts.center, offsetFromTarget = Vector2.right, fireTowardFacing = true,
-        targetDirection = new BBParameter<Vector2> { useBlackboard = true },
-        targetVector = new BBParameter<Vector2> { useBlackboard = true },
+        projectile = projectile, sourcePosition = parts.center, offsetFromTarget = UnityEngine.Vector2.right, fireTowardFacing = true,
+        targetDirection = new BBParameter<UnityEngine.Vector2> { useBlackboard = true },
+        targetVector = new BBParameter<UnityEngine.Vector2> { useBlackboard = true },
         amount = amount, spread = spread, overrideProjectileSpeed = 300f
     };
 
     /// <summary>The task runs on the given object instead of the player.</summary>
-    private static T On<T>(GameObject target, T task) where T : Task
+    private static T On<T>(UnityEngine.GameObject target, T task) where T : Task
     {
         task.agentIsOverride = true;
         task.overrideAgent.value = target;
