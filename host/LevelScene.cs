@@ -92,6 +92,7 @@ namespace Host
                 CameraPart.Build();
                 CinematicsPart.Build();
                 CountersPart.Build();
+                TrialsPart.Build();
             });
         }
 
