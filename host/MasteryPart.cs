@@ -2,13 +2,14 @@
 // menu that the checkpoint menu's Masteries entry opens (with its learn-confirm menu and the ItemUI prefab of its
 // list), the weapon view in the HUD that names the weapon under the keys once the spear is learned, the item database
 // entries of a skill point and a rune slot, and, in this part's band of the level (x = 1300 to 2000), a shrine that
-// grants a spell (its equipment menu on later uses), a skill pickup (the spear) and a skill point pickup. The words
-// come from the "Skills" string table (src/Data/Strings/Skills.*.json).
+// grants a spell (its equipment menu on later uses), a skill pickup (the spear) and a skill point pickup, each kept as
+// used in the profile. The words come from the "Skills" string table (src/Data/Strings/Skills.*.json).
 using System.Collections.Generic;
 using Audio;
 using Combat;
 using StandIn;
 using TMPro;
+using UltEvents;
 using UnityEngine;
 using UnityEngine.UI;
 using UnityEngine.Video;
@@ -208,7 +209,9 @@ namespace Host
             Engine.SetField(shrine, "offerEquipMenu", true);
             Engine.SetField(shrine, "manaRegenNearby", new StatChangeOverTimeSettings(true, 10, .1f));
             Engine.SetField(shrine, "skillID", ShrineSkill);
-            Engine.GetField<UltEvents.UltEvent>(shrine, "onFirstInteracted").AddPersistentCall((System.Action)shrine.Activate);
+            Engine.GetField<UltEvent>(shrine, "onFirstInteracted").AddPersistentCall((System.Action)shrine.Activate);
+            var state = Savable(go, () => shrine.AlreadyActivated = true);
+            Engine.GetField<UltEvent>(shrine, "onActivated").DynamicCalls += () => state.SetAndSaveState(1);
 
             var menu = TitleScene.Menu<SkillAcquisitionPointMenu>("SkillAcquisitionPointMenu", hud);
             menu.gameObject.SetActive(true);
@@ -230,6 +233,8 @@ namespace Host
             Engine.SetField(collectible, "collectHint", LevelScene.MakeHint("SkillCollectHint", "hint_new_skill", null, playSound: true, playVFX: true));
             var trigger = LevelScene.PlayerTrigger(go.transform, new Vector2(20, 20), null, null);
             trigger.onFirstEnter.AddPersistentCall((System.Action)collectible.Collect);
+            var state = Savable(go, () => go.SetActive(false));
+            trigger.onFirstEnter.DynamicCalls += _ => state.SetAndSaveState(1);
             return collectible;
         }
 
@@ -243,7 +248,24 @@ namespace Host
             Engine.SetField(collectible, "type", RewardKind.SkillPoint);
             var trigger = LevelScene.PlayerTrigger(go.transform, new Vector2(20, 20), null, null);
             trigger.onFirstEnter.AddPersistentCall((System.Action)collectible.Collect);
+            var state = Savable(go, () => go.SetActive(false));
+            trigger.onFirstEnter.DynamicCalls += _ => state.SetAndSaveState(1);
             return collectible;
+        }
+
+        /// <summary>
+        /// What keeps an object's use in the profile (a world flag named after the scene and the object): an object
+        /// used before loads as used. Its calls take constant arguments, which the UltEvents stand-in's persistent
+        /// calls don't, so they are added as the events' dynamic calls.
+        /// </summary>
+        private static SavableState Savable(GameObject go, System.Action onLoadedAsUsed)
+        {
+            var state = go.AddComponent<SavableState>();
+            Engine.SetField(state, "useProfileStringID", true);
+            Engine.SetField(state, "useNameAsStringID", true);
+            Engine.SetField(state, "appendSceneName", true);
+            Engine.GetField<UltEvent>(state, "onLoaded1").DynamicCalls += onLoadedAsUsed;
+            return state;
         }
     }
 }
