@@ -127,12 +127,13 @@ namespace Host
             return menu;
         }
 
-        /// <summary>A cost: its icon and the amount beside it.</summary>
+        /// <summary>A cost: its icon and the amount beside it, hidden until the menu shows it.</summary>
         private static GameObject CostRoot(string name, Transform parent, Vector2 position, out TMP_Text amount)
         {
             var root = LevelScene.Rect(name, parent, position, new Vector2(40f, 12f));
             LevelScene.Graphic<Image>("Icon", root, new Vector2(-14f, 0f), new Vector2(10f, 10f));
             amount = Text("Amount", root, new Vector2(8f, 0f), null);
+            root.gameObject.SetActive(false);
             return root.gameObject;
         }
 

@@ -41,9 +41,13 @@ namespace Host
             Mastery(tree, "BarrierDash", 25, 0, 50);
             Mastery(tree, "CPTeleport", 0, 1, 40);
 
-            // Movement skills the basic-moves view shows, and what is found in the world.
-            Engine.SetField(Add(tree, "Dash"), "viewableBasicMove", true);
-            Engine.SetField(Add(tree, "WallJump"), "viewableBasicMove", true);
+            // The basic moves (the level's player dashes and wall-jumps from the start), then what is found in the world.
+            foreach (string id in new[] { "Dash", "WallJump" })
+            {
+                var move = Add(tree, id);
+                Engine.SetField(move, "viewableBasicMove", true);
+                Engine.SetField(move, "allocated", true);
+            }
             Add(tree, "CrystalResonator");
             Engine.SetField(Add(tree, "WeaponSword"), "allocated", true);
             Add(tree, "FurySlotA");
