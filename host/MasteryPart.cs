@@ -43,6 +43,13 @@ namespace Host
         private static TMP_Text Text(string name, Transform parent, Vector2 position, string entry) =>
             TitleScene.Label(name, parent, position, entry == null ? null : SkillTreePart.Table, entry);
 
+        private static MenuButton Button(string name, Transform parent, Vector2 position, string entry)
+        {
+            var button = TitleScene.Button<MenuButton>(name, parent, position, null);
+            TitleScene.Localize(button.gameObject, button.GetComponentInChildren<TMP_Text>(true), SkillTreePart.Table, entry);
+            return button;
+        }
+
         // ---------------------------------------------------------------- mastery menu
 
         /// <summary>
@@ -80,8 +87,7 @@ namespace Host
             column.gameObject.AddComponent<VerticalLayoutGroup>().spacing = 4f;
             Engine.SetField(menu, "rightColumn", column);
             Engine.SetField(menu, "titleField", Text("Name", column, Vector2.zero, null));
-            var video = LevelScene.Child<VideoPlayer>(column, "Video");
-            video.gameObject.AddComponent<RectTransform>();
+            var video = LevelScene.Rect("Video", column, Vector2.zero, new Vector2(160f, 90f)).gameObject.AddComponent<VideoPlayer>();
             Engine.SetField(menu, "videoPlayer", video);
             Engine.SetField(menu, "descriptionField", Text("Description", column, Vector2.zero, null));
             Engine.SetField(menu, "separator", LevelScene.Rect("Separator", column, Vector2.zero, new Vector2(200f, 2f)).gameObject);
@@ -112,8 +118,8 @@ namespace Host
             // The confirm menu lies beside the mastery menu: its Yes and No, and escape, answer the question.
             var confirm = TitleScene.Menu<UIMenu>("LearnConfirmMenu", hud);
             Engine.SetField(menu, "learnConfirmText", Text("Question", confirm.transform, new Vector2(0f, 40f), null));
-            var yes = TitleScene.Button<MenuButton>("YesBTN", confirm.transform, new Vector2(-60f, 0f), "saves_delete_yes");
-            var no = TitleScene.Button<MenuButton>("NoBTN", confirm.transform, new Vector2(60f, 0f), "saves_delete_no");
+            var yes = Button("YesBTN", confirm.transform, new Vector2(-60f, 0f), "mastery_yes");
+            var no = Button("NoBTN", confirm.transform, new Vector2(60f, 0f), "mastery_no");
             yes.onClick.AddListener(menu.OnLearnConfirm);
             no.onClick.AddListener(menu.OnLearnCancel);
             confirm.onCancelPressed.AddListener(menu.OnLearnCancel);
