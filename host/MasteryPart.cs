@@ -2,13 +2,14 @@
 // menu that the checkpoint menu's Masteries entry opens (with its learn-confirm menu and the ItemUI prefab of its
 // list), the weapon view in the HUD that names the weapon under the keys once the spear is learned, the item database
 // entries of a skill point and a rune slot, and, in this part's band of the level (x = 1300 to 2000), a shrine that
-// grants a spell (its equipment menu on later uses), a skill pickup (the spear) and a skill point pickup. The words
-// come from the "Skills" string table (src/Data/Strings/Skills.*.json).
+// grants a spell (its equipment menu on later uses), a skill pickup (the spear) and a skill point pickup, each kept as
+// used in the profile. The words come from the "Skills" string table (src/Data/Strings/Skills.*.json).
 using System.Collections.Generic;
 using Audio;
 using Combat;
 using StandIn;
 using TMPro;
+using UltEvents;
 using UnityEngine;
 using UnityEngine.UI;
 using UnityEngine.Video;
@@ -41,6 +42,13 @@ namespace Host
 
         private static TMP_Text Text(string name, Transform parent, Vector2 position, string entry) =>
             TitleScene.Label(name, parent, position, entry == null ? null : SkillTreePart.Table, entry);
+
+        private static MenuButton Button(string name, Transform parent, Vector2 position, string entry)
+        {
+            var button = TitleScene.Button<MenuButton>(name, parent, position, null);
+            TitleScene.Localize(button.gameObject, button.GetComponentInChildren<TMP_Text>(true), SkillTreePart.Table, entry);
+            return button;
+        }
 
         // ---------------------------------------------------------------- mastery menu
 
@@ -79,8 +87,7 @@ namespace Host
             column.gameObject.AddComponent<VerticalLayoutGroup>().spacing = 4f;
             Engine.SetField(menu, "rightColumn", column);
             Engine.SetField(menu, "titleField", Text("Name", column, Vector2.zero, null));
-            var video = LevelScene.Child<VideoPlayer>(column, "Video");
-            video.gameObject.AddComponent<RectTransform>();
+            var video = LevelScene.Rect("Video", column, Vector2.zero, new Vector2(160f, 90f)).gameObject.AddComponent<VideoPlayer>();
             Engine.SetField(menu, "videoPlayer", video);
             Engine.SetField(menu, "descriptionField", Text("Description", column, Vector2.zero, null));
             Engine.SetField(menu, "separator", LevelScene.Rect("Separator", column, Vector2.zero, new Vector2(200f, 2f)).gameObject);
@@ -111,8 +118,8 @@ namespace Host
             // The confirm menu lies beside the mastery menu: its Yes and No, and escape, answer the question.
             var confirm = TitleScene.Menu<UIMenu>("LearnConfirmMenu", hud);
             Engine.SetField(menu, "learnConfirmText", Text("Question", confirm.transform, new Vector2(0f, 40f), null));
-            var yes = TitleScene.Button<MenuButton>("YesBTN", confirm.transform, new Vector2(-60f, 0f), "saves_delete_yes");
-            var no = TitleScene.Button<MenuButton>("NoBTN", confirm.transform, new Vector2(60f, 0f), "saves_delete_no");
+            var yes = Button("YesBTN", confirm.transform, new Vector2(-60f, 0f), "mastery_yes");
+            var no = Button("NoBTN", confirm.transform, new Vector2(60f, 0f), "mastery_no");
             yes.onClick.AddListener(menu.OnLearnConfirm);
             no.onClick.AddListener(menu.OnLearnCancel);
             confirm.onCancelPressed.AddListener(menu.OnLearnCancel);
@@ -126,12 +133,13 @@ namespace Host
             return menu;
         }
 
-        /// <summary>A cost: its icon and the amount beside it.</summary>
+        /// <summary>A cost: its icon and the amount beside it, hidden until the menu shows it.</summary>
         private static GameObject CostRoot(string name, Transform parent, Vector2 position, out TMP_Text amount)
         {
             var root = LevelScene.Rect(name, parent, position, new Vector2(40f, 12f));
             LevelScene.Graphic<Image>("Icon", root, new Vector2(-14f, 0f), new Vector2(10f, 10f));
             amount = Text("Amount", root, new Vector2(8f, 0f), null);
+            root.gameObject.SetActive(false);
             return root.gameObject;
         }
 
@@ -208,7 +216,9 @@ namespace Host
             Engine.SetField(shrine, "offerEquipMenu", true);
             Engine.SetField(shrine, "manaRegenNearby", new StatChangeOverTimeSettings(true, 10, .1f));
             Engine.SetField(shrine, "skillID", ShrineSkill);
-            Engine.GetField<UltEvents.UltEvent>(shrine, "onFirstInteracted").AddPersistentCall((System.Action)shrine.Activate);
+            Engine.GetField<UltEvent>(shrine, "onFirstInteracted").AddPersistentCall((System.Action)shrine.Activate);
+            var state = Savable(go, () => shrine.AlreadyActivated = true);
+            Engine.GetField<UltEvent>(shrine, "onActivated").DynamicCalls += () => state.SetAndSaveState(1);
 
             var menu = TitleScene.Menu<SkillAcquisitionPointMenu>("SkillAcquisitionPointMenu", hud);
             menu.gameObject.SetActive(true);
@@ -230,6 +240,8 @@ namespace Host
             Engine.SetField(collectible, "collectHint", LevelScene.MakeHint("SkillCollectHint", "hint_new_skill", null, playSound: true, playVFX: true));
             var trigger = LevelScene.PlayerTrigger(go.transform, new Vector2(20, 20), null, null);
             trigger.onFirstEnter.AddPersistentCall((System.Action)collectible.Collect);
+            var state = Savable(go, () => go.SetActive(false));
+            trigger.onFirstEnter.DynamicCalls += _ => state.SetAndSaveState(1);
             return collectible;
         }
 
@@ -243,7 +255,24 @@ namespace Host
             Engine.SetField(collectible, "type", RewardKind.SkillPoint);
             var trigger = LevelScene.PlayerTrigger(go.transform, new Vector2(20, 20), null, null);
             trigger.onFirstEnter.AddPersistentCall((System.Action)collectible.Collect);
+            var state = Savable(go, () => go.SetActive(false));
+            trigger.onFirstEnter.DynamicCalls += _ => state.SetAndSaveState(1);
             return collectible;
+        }
+
+        /// <summary>
+        /// What keeps an object's use in the profile (a world flag named after the scene and the object): an object
+        /// used before loads as used. Its calls take constant arguments, which the UltEvents stand-in's persistent
+        /// calls don't, so they are added as the events' dynamic calls.
+        /// </summary>
+        private static SavableState Savable(GameObject go, System.Action onLoadedAsUsed)
+        {
+            var state = go.AddComponent<SavableState>();
+            Engine.SetField(state, "useProfileStringID", true);
+            Engine.SetField(state, "useNameAsStringID", true);
+            Engine.SetField(state, "appendSceneName", true);
+            Engine.GetField<UltEvent>(state, "onLoaded1").DynamicCalls += onLoadedAsUsed;
+            return state;
         }
     }
 }
