@@ -87,6 +87,8 @@ namespace Host
                 BuildCollectible(new Vector2(300, 0));
                 BuildMoney(new Vector2(150, 0), 10);
                 BuildTalker(new Vector2(-120, 0));
+                MasteryPart.Build();
+                SkillMenuPart.Build(player);
                 CameraPart.Build();
                 CinematicsPart.Build();
                 CountersPart.Build();

@@ -118,8 +118,127 @@ public static class PlayerGraph
         fsm.AddTransition(dashing, dashEnd, new Timeout { timeout = DashDuration });
         fsm.AddFinishTransition(dashEnd, fall);
 
+        // The jump in mid-air once DoubleJump has raised Fjor.MaxJumps to 2: the ground gives it back, and it is
+        // the second jump (JumpsLeft 0) that InitiateJump and ProcessJump tell apart.
+        ground.AddAction(new SetProperty(typeof(Fjor), nameof(Fjor.JumpsLeft), 1));
+        var doubleJump = fsm.AddState("DoubleJump", nameof(PlayerStateGroup.Jumping));
+        doubleJump.AddAction(new SetProperty(typeof(Fjor), nameof(Fjor.JumpsLeft), 0));
+        doubleJump.AddAction(new PlayerJump());
+        doubleJump.AddAction(Move());
+        fsm.AddTransition(jumping, doubleJump, AirJump(jump));
+        fsm.AddTransition(fall, doubleJump, AirJump(jump));
+        fsm.AddTransition(doubleJump, ground, All(new Timeout { timeout = .1f }, Grounded(true)));
+        fsm.AddTransition(doubleJump, cling, All(new Timeout { timeout = .1f }, TowardWall(horizontal)));
+
         fsm.SetStartState(ground);
         return fsm;
+    }
+
+    // ---------------------------------------------------------------- spells
+
+    /// <summary>Seconds a cast holds the player before it returns to the ground state.</summary>
+    public const float CastDuration = .4f;
+
+    /// <summary>
+    /// What the spells' states use: a spell's axis (InputProvider binds it to Skill 1 or Skill 2 from the profile's
+    /// skill slots) and its Skill object (null when the skill tree lacks it) by spell ID, the player's center, and
+    /// the objects the spells spawn.
+    /// </summary>
+    public class SpellParts
+    {
+        public System.Func<string, VirtualAxis> axis;
+        public System.Func<string, Skill> skill;
+        public UnityEngine.Transform center;
+        public ProjectileBase bolt;
+        public ProjectileBase echo;
+        public LightningStrikeEffect lightning;
+        public AreaOfEffect flames;
+        public AreaOfEffect drain;
+        public TrailDissolveEffect blinkTrail;
+        public GroundExpandingAttack earthshatter;
+        public GroundExpandingAttack fissure;
+    }
+
+    /// <summary>
+    /// The spells' states, entered from the ground state (the graph's start state) on the spell's axis when Rage has
+    /// the mana (Rage.FulfillsManaRequirement tells of a shortfall itself), each spending it and sending the skill's
+    /// PlayerUsedSkillEvent; a spell whose Skill the tree lacks gets no state. The combat stance holds the player
+    /// still between the scenario's START_COMBAT_STANCE and END_COMBAT_STANCE.
+    /// </summary>
+    public static void AddSpells(FSM fsm, SpellParts parts)
+    {
+        var ground = fsm.primeNode;
+
+        void Spell(string id, ConditionTask extra, params ActionTask[] effect)
+        {
+            Skill skill = parts.skill(id);
+            if (!skill)
+            {
+                return;
+            }
+            var state = fsm.AddState(id, nameof(PlayerStateGroup.Action));
+            state.AddAction(Stand());
+            state.AddAction(new ExecuteFunction(typeof(Rage), nameof(Rage.SpendMana)));
+            if (!(skill is PlayerHeal))
+            {
+                state.AddAction(On(skill.gameObject, new ExecuteFunction(typeof(Skill), nameof(Skill.SendUsedEvent))));
+            }
+            foreach (var action in effect)
+            {
+                state.AddAction(action);
+            }
+            var mana = new CheckProperty(typeof(Rage), nameof(Rage.FulfillsManaRequirement), true);
+            fsm.AddTransition(ground, state, extra == null ? All(Press(parts.axis(id)), mana) : All(Press(parts.axis(id)), extra, mana));
+            fsm.AddTransition(state, ground, new Timeout { timeout = CastDuration });
+        }
+
+        var heal = parts.skill("Heal");
+        if (heal)
+        {
+            Spell("Heal", new CheckProperty(typeof(Fjor), nameof(Fjor.CanHeal), true),
+                On(heal.gameObject, new ExecuteFunction(typeof(PlayerHeal), nameof(PlayerHeal.Use))));
+        }
+        Spell("Thunderbolt", null, new PlayerFaceNearestTarget(), new PlayFX { overrideAgent = parts.lightning.gameObject },
+            Shoot(parts.bolt, parts, 1, false));
+        Spell("Firestorm", null, new PlayerFaceNearestTarget(), Shoot(parts.bolt, parts, 3, true));
+        Spell("Barrage", null, new PlayerFaceNearestTarget(), Shoot(parts.bolt, parts, 5, true));
+        Spell("BladeEcho", null, new PlayerFaceNearestTarget(), Shoot(parts.echo, parts, 1, false));
+        Spell("FlameRise", null, new SpawnAreaOfEffect { areaOfEffect = parts.flames });
+        Spell("Drain", null, new SpawnAreaOfEffect { areaOfEffect = parts.drain });
+        Spell("Blink", new CheckCanBlink(), new FaceBlinkTarget(), new TeleportToCombatant { fx = parts.blinkTrail });
+        Spell("Ward", null, new ExecuteFunction(typeof(Ward), nameof(Ward.RestoreFull)));
+        Spell("Earthshatter", null, Ground(parts.earthshatter, nameof(GroundExpandingAttack.SetLaunchType)),
+            Ground(parts.earthshatter, nameof(GroundExpandingAttack.Initiate)));
+        Spell("Fissure", null, Ground(parts.fissure, nameof(GroundExpandingAttack.SetLaunchType)),
+            Ground(parts.fissure, nameof(GroundExpandingAttack.Initiate)));
+        // Apotheosis is its used event alone, which the StunAllOnLowLife rune answers.
+        Spell("Apotheosis", null);
+
+        var stance = fsm.AddState("CombatStance", nameof(PlayerStateGroup.Priority));
+        stance.AddAction(Stand());
+        fsm.AddTransition(ground, stance, new CheckEvent { eventName = "START_COMBAT_STANCE" });
+        fsm.AddTransition(stance, ground, new CheckEvent { eventName = "END_COMBAT_STANCE" });
+    }
+
+    /// <summary>Calls the ground attack's method (its launch type is down held: both ways).</summary>
+    private static ExecuteFunction Ground(GroundExpandingAttack attack, string method) =>
+        On(attack.gameObject, new ExecuteFunction(typeof(GroundExpandingAttack), method));
+
+    /// <summary>Shoots a spell's projectile from the player's center, toward the faced side, amount at a time.</summary>
+    private static ShootProjectile Shoot(ProjectileBase projectile, SpellParts parts, int amount, bool spread) => new ShootProjectile
+    {
+        projectile = projectile, sourcePosition = parts.center, offsetFromTarget = UnityEngine.Vector2.right, fireTowardFacing = true,
+        targetDirection = new BBParameter<UnityEngine.Vector2> { useBlackboard = true },
+        targetVector = new BBParameter<UnityEngine.Vector2> { useBlackboard = true },
+        amount = amount, spread = spread, overrideProjectileSpeed = 300f
+    };
+
+    /// <summary>The task runs on the given object instead of the player.</summary>
+    private static T On<T>(UnityEngine.GameObject target, T task) where T : Task
+    {
+        task.agentIsOverride = true;
+        task.overrideAgent.value = target;
+        return task;
     }
 
     private static PlayerMove Move() => new PlayerMove { speed = RunSpeed };
@@ -141,6 +260,10 @@ public static class PlayerGraph
     private static ConditionTask Dash(VirtualAxis dash) =>
         All(new CheckProperty(typeof(PlayerDashStat), nameof(PlayerDashStat.DashesLeft), 0, CompareMethod.GreaterThan),
             Press(dash));
+
+    private static ConditionTask AirJump(VirtualAxis jump) =>
+        All(new CheckProperty(typeof(Fjor), nameof(Fjor.MaxJumps), 2),
+            new CheckProperty(typeof(Fjor), nameof(Fjor.JumpsLeft), 0, CompareMethod.GreaterThan), Press(jump));
 
     private static ConditionTask Grounded(bool grounded) =>
         new CheckProperty(typeof(CharacterMovement), nameof(CharacterMovement.IsGrounded), grounded);
