@@ -24,15 +24,18 @@ namespace Host
         public const int MoneyAmount = 40;
 
         /// <summary>
-        /// The stock in list order (Shopkeeper's ids are indices into it): object name (the Tradeable's ID), kind,
-        /// price. Skills are left out: ItemDatabase throws NotImplementedException for a Tradeable skill.
+        /// The stock in list order (Shopkeeper's ids are indices into it): object name (the Tradeable's ID; a rune's is
+        /// the ID of one of the player's runes), kind, price. Skills are left out: ItemDatabase throws
+        /// NotImplementedException for a Tradeable skill. The names, descriptions and icons come from the ItemDatabase
+        /// entries and the runes that the level holds.
         /// </summary>
         public static readonly (string name, RewardKind kind, int price)[] Stock =
         {
-            ("LifeShard", RewardKind.MaxHP, 30),
-            ("ManaShard", RewardKind.MaxMana, 40),
-            ("RuneSlot", RewardKind.RuneSlot, 60),
-            ("SkillPoint", RewardKind.SkillPoint, 50),
+            ("ShopLifeShard", RewardKind.MaxHP, 30),
+            ("ShopManaShard", RewardKind.MaxMana, 40),
+            ("ShopRuneSlot", RewardKind.RuneSlot, 60),
+            ("ShopSkillPoint", RewardKind.SkillPoint, 50),
+            ("MoreStun", RewardKind.Rune, 80),
         };
 
         /// <summary>The SavableState ID of the first Tradeable; the others follow it.</summary>
@@ -43,19 +46,10 @@ namespace Host
         public static void Build()
         {
             Transform hud = GameObject.Find("HUD").transform;
-            BuildItemDatabaseEntries();
             BuildShopkeeper(ShopkeeperPosition);
             LevelScene.BuildMoney(MoneyPosition, MoneyAmount);
             BuildShopMenu(hud);
             GatePart.Build(hud);
-        }
-
-        /// <summary>The generic entries of the kinds the shop sells that the level's ItemDatabase lacks.</summary>
-        internal static void BuildItemDatabaseEntries()
-        {
-            var items = Engine.GetField<System.Collections.Generic.List<ItemData>>(Object.FindObjectOfType<ItemDatabase>(), "items");
-            items.Add(new ItemData(RewardKind.RuneSlot, null, Words("item_rune_slot"), Words("item_rune_slot_description"), null));
-            items.Add(new ItemData(RewardKind.SkillPoint, null, Words("item_skill_point"), Words("item_skill_point_description"), null));
         }
 
         internal static Shopkeeper BuildShopkeeper(Vector2 position)

@@ -53,6 +53,25 @@ namespace Game.Tests
         }
 
         [Test]
+        public void ABoughtRuneLandsInTheRuneInventory()
+        {
+            StartLevel();
+            PlayerProfile.Current.currency = 100;
+            PutPlayerAt(ShopPart.ShopkeeperPosition);
+            Program.Run("press k 10");
+            for (int i = 0; i < 4; i++)
+            {
+                Program.Run("press downArrow 5");
+            }
+            Program.Run("press enter 10");
+            Program.Run("press enter 10");
+
+            Assert.That(ArtifactInventory.GetArtifactByID("MoreStun").Collected, Is.True);
+            Assert.That(PlayerProfile.Current.artifacts["MoreStun"].Collected, Is.True);
+            Assert.That(PlayerProfile.Current.currency, Is.EqualTo(20));
+        }
+
+        [Test]
         public void ABuyWithoutTheMoneyIsRefusedWithTheCantBuySound()
         {
             StartLevel();
