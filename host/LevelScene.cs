@@ -87,6 +87,7 @@ namespace Host
                 BuildCollectible(new Vector2(300, 0));
                 BuildMoney(new Vector2(150, 0), 10);
                 BuildTalker(new Vector2(-120, 0));
+                TutorialsPart.Build(player);
             });
         }
 

@@ -112,6 +112,8 @@ public static class PlayerGraph
 
         fsm.AddTransition(swingState, ground, new Timeout { timeout = AttackDuration });
 
+        // The interactive block tutorial sends FORCE_BLOCK at the first block press after its prompt.
+        fsm.AddTransition(ground, perfectBlock, new CheckEvent { eventName = "FORCE_BLOCK" });
         fsm.AddTransition(perfectBlock, blocking, new Timeout { timeout = PerfectBlockWindow });
         fsm.AddTransition(blocking, ground, Released(block));
 

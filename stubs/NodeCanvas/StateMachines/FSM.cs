@@ -3,6 +3,7 @@
 // current state's transitions are checked in order and the first one that holds is taken. A sent event takes
 // the first transition that waits for it (a CheckEvent condition).
 using System.Collections.Generic;
+using System.Linq;
 using NodeCanvas.Framework;
 using NodeCanvas.Tasks.Conditions;
 using UnityEngine;
@@ -244,6 +245,22 @@ namespace NodeCanvas.StateMachines
             }
             currentState = state;
             state.Enter();
+        }
+
+        /// <summary>
+        /// The action tasks of the given type in the graph's states, in the order the states were added.
+        /// </summary>
+        public List<T> GetAllTasksOfType<T>() where T : ActionTask
+        {
+            var tasks = new List<T>();
+            foreach (FSMState state in _states)
+            {
+                if (state is ActionState actionState)
+                {
+                    tasks.AddRange(actionState.actions.OfType<T>());
+                }
+            }
+            return tasks;
         }
 
         /// <summary>
