@@ -177,10 +177,10 @@ namespace Host
         // ---------------------------------------------------------------- tutorial assets
 
         /// <summary>
-        /// A Tutorial asset: its lines from this part's table, the key shown after the given line (none: no key), and
-        /// a delay before it shows (none: at once).
+        /// A Tutorial asset: its lines from this part's table and the key shown after the given line (none: no key);
+        /// an interactive one goes on only with its key, not with submit.
         /// </summary>
-        internal static Tutorial MakeTutorial(string name, string[] entries, VirtualAxis axis = null, int axisLine = 0, float delay = -1)
+        internal static Tutorial MakeTutorial(string name, string[] entries, VirtualAxis axis = null, int axisLine = 0, bool interactive = false)
         {
             var tutorial = ScriptableObject.CreateInstance<Tutorial>();
             tutorial.name = name;
@@ -192,7 +192,7 @@ namespace Host
             Engine.SetField(tutorial, "localizedLines", lines);
             Engine.SetField(tutorial, "axis1", axis);
             Engine.SetField(tutorial, "axis1PrecedingLine", axisLine);
-            Engine.SetField(tutorial, "delayBeforeShow", delay);
+            Engine.SetField(tutorial, "canProceedWithSubmitActions", !interactive);
             return tutorial;
         }
 
@@ -236,7 +236,7 @@ namespace Host
 
             var dashArea = TutorialArea(root, "DashTutorial", 450, 480, strike);
             var dash = dashArea.gameObject.AddComponent<InteractiveTutorialDash>();
-            Engine.SetField(dash, "tutorial", MakeTutorial("DashTutorial", new[] { "tutorial_dash_1" }, InputSetup.Axes["dash"]));
+            Engine.SetField(dash, "tutorial", MakeTutorial("DashTutorial", new[] { "tutorial_dash_1" }, InputSetup.Axes["dash"], interactive: true));
             Detected(dashArea).AddPersistentCall((Action)dash.OnBeforeHitDealt);
 
             var healArea = TutorialArea(root, "HealTutorialTrigger", 480, 510, strike);
@@ -249,7 +249,7 @@ namespace Host
             var blockArea = TutorialArea(root, "BlockTutorial", BlockAreaLeft, BlockAreaRight, strike);
             var block = blockArea.gameObject.AddComponent<InteractiveTutorialBlock>();
             Engine.SetField(block, "tutorial",
-                MakeTutorial("BlockTutorial", new[] { "tutorial_block_1", "tutorial_block_2" }, InputSetup.Axes["block"], 1));
+                MakeTutorial("BlockTutorial", new[] { "tutorial_block_1", "tutorial_block_2" }, InputSetup.Axes["block"], 1, true));
             blockArea.OnActivated.AddPersistentCall((Action)block.OnAttackBegun);
             Detected(blockArea).AddPersistentCall((Action)block.OnBeforeHitDealt);
 
