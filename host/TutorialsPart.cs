@@ -223,8 +223,8 @@ namespace Host
         // ---------------------------------------------------------------- interactive tutorials
 
         /// <summary>
-        /// The interactive tutorials beside the walker, each on its own area between x = 450 and 550 (dash, heal, then
-        /// block next to the walker). The walker strikes with a strike of its own, whose activation has each area look
+        /// The interactive tutorials left of the walker, each on its own area between x = 450 and 500 (dash, heal, then
+        /// block nearest the walker). The walker strikes with a strike of its own, whose activation has each area look
         /// for the player for a frame; an area that finds the player (a detection that deals no hit) calls its
         /// tutorial's OnBeforeHitDealt, and the block area's activation its OnAttackBegun. The fury tutorial stands
         /// beside them, with the level's skill menu where it has one.
@@ -234,12 +234,12 @@ namespace Host
             var root = new GameObject("InteractiveTutorials").transform;
             var strike = WalkerStrike();
 
-            var dashArea = TutorialArea(root, "DashTutorial", 450, 480, strike);
+            var dashArea = TutorialArea(root, "DashTutorial", 450, 465, strike);
             var dash = dashArea.gameObject.AddComponent<InteractiveTutorialDash>();
             Engine.SetField(dash, "tutorial", MakeTutorial("DashTutorial", new[] { "tutorial_dash_1" }, InputSetup.Axes["dash"], interactive: true));
             Detected(dashArea).AddPersistentCall((Action)dash.OnBeforeHitDealt);
 
-            var healArea = TutorialArea(root, "HealTutorialTrigger", 480, 510, strike);
+            var healArea = TutorialArea(root, "HealTutorialTrigger", 465, 480, strike);
             var heal = healArea.gameObject.AddComponent<HealTutorialTrigger>();
             var healTutorial = MakeTutorial("HealTutorial", new[] { "tutorial_heal_1" }, InputSetup.Axes["heal"]);
             Engine.SetField(heal, "tutorial", healTutorial);
@@ -259,10 +259,11 @@ namespace Host
         }
 
         /// <summary>
-        /// The block tutorial's area, next to the walker: the walker sees a player standing at x = 535 or more, and a
-        /// player left of 552 stands in the area.
+        /// The block tutorial's area, the one nearest the walker: a player standing between x = 473 and 507 is in it
+        /// (the player's box is 14 px wide); the walker, back at x = 565 from its patrol, sees a player at 495 or more.
+        /// A fight right at the walker (its first swing reaches it from x = 515) stays out of it.
         /// </summary>
-        public const float BlockAreaLeft = 510, BlockAreaRight = 545;
+        public const float BlockAreaLeft = 480, BlockAreaRight = 500;
 
         /// <summary>
         /// An area on the Trigger layer that looks for the player for a frame whenever the walker's strike activates,
