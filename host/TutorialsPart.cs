@@ -2,8 +2,9 @@
 // masks, the text container and its anchors, the lines with their key icons, the continue indicator, the video
 // player, the effects and slow motions; the heal and map hints), InputIcons with a blank sprite for each key and
 // button, the Tutorial assets of what shows one, the interactive tutorials beside the walker (their hooks on the
-// walker's strike, as the scene's persistent calls would be), and in this part's band of the level a map pickup whose
-// collect tutorial names the map key. The words come from the "Tutorials" table (src/Data/Strings/Tutorials.*.json).
+// walker's strike, as the scene's persistent calls would be), the tutorials of the skill and rune pickups and the
+// shrine, and in this part's band of the level a map pickup whose collect tutorial names the map key. The words come
+// from the "Tutorials" table (src/Data/Strings/Tutorials.*.json).
 using System;
 using System.Collections.Generic;
 using System.Reflection;
@@ -48,6 +49,7 @@ namespace Host
             BuildInputIcons();
             var presenter = BuildPresenter(hud);
             BuildMapPickup(MapPickupPosition, presenter);
+            SetPickupTutorials();
             BuildInteractiveTutorials();
             HintsPart.Build(hud, player);
         }
@@ -218,6 +220,29 @@ namespace Host
             trigger.onFirstEnter.AddPersistentCall((Action)collectible.Collect);
             trigger.onFirstEnter.AddPersistentCall((Action)presenter.ShowMapHint);
             return collectible;
+        }
+
+        /// <summary>
+        /// The tutorials of the skill pickup (the spear), the first rune pickup and the shrine, set on them where the
+        /// level has them (found by name).
+        /// </summary>
+        internal static void SetPickupTutorials()
+        {
+            SetTutorial<CollectibleSkill>("WeaponSpearPickup", "collectTutorial",
+                MakeTutorial("SpearTutorial", new[] { "tutorial_spear_1", "tutorial_spear_2" }, InputSetup.Axes["modifierSecondaryWeapon"], 1));
+            SetTutorial<CollectibleRune>("RuneCollect_ShieldOnce", "collectTutorial",
+                MakeTutorial("RuneTutorial", new[] { "tutorial_rune_1", "tutorial_rune_2" }, InputSetup.Axes["block"], 1));
+            SetTutorial<SkillAcquisitionPoint>("SkillShrine", "tutorial",
+                MakeTutorial("ShrineTutorial", new[] { "tutorial_shrine_1", "tutorial_shrine_2" }, InputSetup.Axes["skill1"], 1));
+        }
+
+        private static void SetTutorial<T>(string objectName, string field, Tutorial tutorial) where T : Component
+        {
+            var go = GameObject.Find(objectName);
+            if (go)
+            {
+                Engine.SetField(go.GetComponent<T>(), field, tutorial);
+            }
         }
 
         // ---------------------------------------------------------------- interactive tutorials

@@ -20,6 +20,11 @@ public class CollectibleRune : MonoBehaviour
         }
         
         EventCenter.Invoke(new RuneCollectedEvent(artifactID));
+
+        if (collectTutorial)
+        {
+            TutorialPresenter.Show(collectTutorial);
+        }
     }
 
     public static void CollectGlobal(string id)
