@@ -224,7 +224,7 @@ namespace Host
 
         /// <summary>
         /// The tutorials of the skill pickup (the spear), the first rune pickup and the shrine, set on them where the
-        /// level has them (found by name).
+        /// level has them (found by name). CollectibleRune holds its tutorial but its Collect doesn't show it.
         /// </summary>
         internal static void SetPickupTutorials()
         {

@@ -20,11 +20,6 @@ public class CollectibleRune : MonoBehaviour
         }
         
         EventCenter.Invoke(new RuneCollectedEvent(artifactID));
-
-        if (collectTutorial)
-        {
-            TutorialPresenter.Show(collectTutorial);
-        }
     }
 
     public static void CollectGlobal(string id)
