@@ -115,8 +115,8 @@ namespace Game.Tests
         [Test]
         public void WithTutorialsOffThePickupShowsNone()
         {
-            SetPreference("_showTutorials", false);
             var player = StartLevel();
+            SetPreference("_showTutorials", false);
             player.Movement.SetPosition(TutorialsPart.MapPickupPosition + new Vector2(-20, 0));
             Program.Run("hold rightArrow 10");
             Program.Run("wait 200");
