@@ -95,6 +95,7 @@ namespace Host
                 TrialsPart.Build();
                 PropsPart.Build();
                 RunesPart.Build();
+                TutorialsPart.Build(player);
             });
         }
 
