@@ -1,12 +1,13 @@
 // The level's cutscene, built from code as its scene file would hold it: a trigger at x = 6920 whose first enter
 // plays a timeline (one TimeDilationTrack whose clip slows time while it plays) through a PlayableDirector, and
 // enters the ScenarioManager's scenario (the stand-in player, which holds cinematic mode on, shown in the player's
-// place); when the timeline stops, the scenario ends and the PrologueDemoEndHandler runs (not a
-// demo: the announcement's hero line). Beside it the PlayerPrologueInitializer, which in this scene gives the
-// player back its own sword and removes itself.
+// place); when the timeline stops, the scenario ends and the PrologueDemoEndHandler runs (not a demo: the
+// announcement's hero line, from the "Level" table). Beside it the PlayerPrologueInitializer, which in this scene
+// gives the player back its own sword and removes itself.
 using StandIn;
 using UltEvents;
 using UnityEngine;
+using UnityEngine.Localization;
 using UnityEngine.Playables;
 using UnityEngine.Timeline;
 using Zalvavia.UI;
@@ -40,10 +41,8 @@ namespace Host
             Engine.SetField(scenario, "fakeFjor", fake);
 
             var endHandler = root.AddComponent<PrologueDemoEndHandler>();
-            if (Object.FindObjectOfType<AnnouncementUI>(true))
-            {
-                endHandler.ifNotDemo.AddPersistentCall((System.Action)AnnouncementUI.ShowFirstHeroMidScreenLine);
-            }
+            Engine.SetField(Object.FindObjectOfType<AnnouncementUI>(true), "firstHeroMidScreenLine", new LocalizedString(LevelScene.Table, "hero_line"));
+            endHandler.ifNotDemo.AddPersistentCall((System.Action)AnnouncementUI.ShowFirstHeroMidScreenLine);
             var demoMenu = TitleScene.Menu<SelectDemoModeMenu>("SelectDemoModeMenu", root.transform);
             endHandler.ifDemo.AddPersistentCall((System.Action)demoMenu.Open);
 

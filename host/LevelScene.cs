@@ -90,9 +90,9 @@ namespace Host
                 MasteryPart.Build();
                 SkillMenuPart.Build(player);
                 CameraPart.Build();
-                CinematicsPart.Build();
                 CountersPart.Build();
                 TrialsPart.Build();
+                CinematicsPart.Build();
                 PropsPart.Build();
                 RunesPart.Build();
                 TutorialsPart.Build(player);

@@ -9,7 +9,8 @@ namespace Game.Tests
     /// <summary>
     /// The level's camera parts, cutscene, FPS counter and rumble as the level joins them: the attractor pulls the
     /// camera and lets it go, the offsetter shifts it, the look key raises it; the cutscene's timeline slows time
-    /// while its clip plays and gives it back; the FPS counter follows Show FPS; a hit on the player rumbles.
+    /// while its clip plays and gives it back, then the hero line shows; the FPS counter follows Show FPS; a hit on
+    /// the player rumbles.
     /// </summary>
     public class CameraAndCinematicsTests
     {
@@ -81,6 +82,7 @@ namespace Game.Tests
             Assert.That(Time.timeScale, Is.EqualTo(1f));
             Assert.That(LevelManager.Player.Renderer.enabled, Is.True);
             Assert.That(CinematicModeController.Active, Is.False);
+            StringAssert.Contains("A hero wakes", Program.Screen(), "not a demo: the hero line");
         }
 
         [Test]
