@@ -84,6 +84,9 @@ namespace Game.Tests
             Program.Run("press k 10");
             Assert.That(SkillTree.IsUnlocked(MasteryPart.ShrineSkill), Is.True);
             Assert.That(Program.Screen(), Does.Contain("New skill | Firestorm"));
+            // The shrine's tutorial shows too; once its lines are out, enter closes it.
+            Program.Run("wait 200");
+            Program.Run("press enter 10");
 
             Program.Run("wait 60");
             Program.Run("press k 10");
@@ -102,10 +105,14 @@ namespace Game.Tests
             var player = StartLevel(MasteryPart.SkillPickupPosition.x - 30);
             Program.Run("hold rightArrow 20");
             Assert.That(SkillTree.IsUnlocked(MasteryPart.PickupSkill), Is.True);
-            Assert.That(Program.Screen(), Does.Contain("New skill | Spear | Sword"));
+            Assert.That(Program.Screen(), Does.Contain("New skill | Spear"));
+            // The spear's tutorial shows too; once its lines are out, enter closes it.
+            Program.Run("wait 200");
+            Program.Run("press enter 30");
+            Assert.That(Program.Screen(), Does.Contain("Sword").And.Not.Contain("Continue"));
             Program.Run("press leftShift 5");
             Assert.That(player.UsingAltWeapon, Is.True);
-            Assert.That(Program.Screen(), Does.Contain("| Spear"));
+            Assert.That(Program.Screen(), Does.Contain("texts: Spear"));
 
             player.Movement.SetPosition(new Vector2(MasteryPart.SkillPointPosition.x - 30, 0));
             Program.Run("hold rightArrow 20");
