@@ -1,10 +1,11 @@
 // The altar and its gate in the first level, built from code as the scene would hold them: two emblems to pick up
 // (CollectibleMisc, each raising its world flag), the altar that takes them (ItemSubmitInteractable, with its prompt
 // and the two flags) and opens the gate beyond it when they are handed in, and the SubmitItemMenu on the HUD that shows
-// the emblems held and offers to place them only when both are. The gate opened is saved (a SavableState on the
-// altar), and an emblem picked up stays gone (a SavableState on its flag). The calls that take an argument (save state
-// 1, deactivate) are added as dynamic calls, since the UltEvents stand-in's persistent calls carry no arguments. Words
-// from the "Shop" table.
+// the emblems held and offers to place them only when both are; the emblems' entries in the level's ItemDatabase, which
+// the collected-item popup shows. The gate opened is saved (a SavableState on the altar), and an emblem picked up stays
+// gone (a SavableState on its flag). The calls that take an argument (save state 1, deactivate) are added as dynamic
+// calls, since the UltEvents stand-in's persistent calls carry no arguments. Words from the "Shop" table.
+using System.Collections.Generic;
 using StandIn;
 using UltEvents;
 using UnityEngine;
@@ -29,6 +30,9 @@ namespace Host
 
         public static void Build(Transform hud)
         {
+            var items = Engine.GetField<List<ItemData>>(Object.FindObjectOfType<ItemDatabase>(), "items");
+            items.Add(new ItemData(RewardKind.Misc, SunFlag, ShopPart.Words("item_sun_emblem"), ShopPart.Words("item_sun_emblem_description"), null));
+            items.Add(new ItemData(RewardKind.Misc, MoonFlag, ShopPart.Words("item_moon_emblem"), ShopPart.Words("item_moon_emblem_description"), null));
             BuildEmblem(SunEmblemPosition, SunFlag);
             BuildEmblem(MoonEmblemPosition, MoonFlag);
             BuildAltar(AltarPosition, BuildGate(GatePosition));
@@ -82,7 +86,7 @@ namespace Host
             Engine.GetField<UltEvent>(savable, "onLoaded1").DynamicCalls += () => gate.gameObject.SetActive(false);
 
             var altar = go.AddComponent<ItemSubmitInteractable>();
-            LevelScene.PlayerTrigger(go.transform, new Vector2(60, 40), altar.OnPlayerEntered, altar.OnPlayerExited);
+            LevelScene.PlayerTrigger(go.transform, new Vector2(80, 40), altar.OnPlayerEntered, altar.OnPlayerExited);
             Engine.SetField(altar, "setCam", false);
             Engine.SetField(altar, "promptText", ShopPart.Words("submit_prompt"));
             Engine.SetField(altar, "itemADisplayName", ShopPart.Words("item_sun_emblem"));

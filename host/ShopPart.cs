@@ -57,7 +57,7 @@ namespace Host
             var go = new GameObject("Shopkeeper");
             go.transform.position = position;
             var shopkeeper = go.AddComponent<Shopkeeper>();
-            LevelScene.PlayerTrigger(go.transform, new Vector2(60, 40), shopkeeper.OnPlayerEntered, shopkeeper.OnPlayerExited);
+            LevelScene.PlayerTrigger(go.transform, new Vector2(120, 40), shopkeeper.OnPlayerEntered, shopkeeper.OnPlayerExited);
             Engine.SetField(shopkeeper, "promptText", Words("shop_prompt"));
             Engine.SetField(shopkeeper, "displayName", Words("shop_name"));
 

@@ -28,6 +28,14 @@ namespace Game.Tests
             Program.Run("wait 30");
         }
 
+        /// <summary>Picks up an emblem and closes the collected-item popup.</summary>
+        private static void PickUpAt(Vector2 position)
+        {
+            PutPlayerAt(position);
+            Program.Run("wait 60");
+            Program.Run("press enter 10");
+        }
+
         [Test]
         public void BuyingALifeShardWithPickedUpMoneySpendsItsPriceAndItStaysSoldAfterARestart()
         {
@@ -90,14 +98,14 @@ namespace Game.Tests
         public void WithBothEmblemsTheAltarOpensTheGateForGood()
         {
             var player = StartLevel();
-            PutPlayerAt(GatePart.SunEmblemPosition);
+            PickUpAt(GatePart.SunEmblemPosition);
             PutPlayerAt(GatePart.AltarPosition);
             Program.Run("press k 10");
             Assert.That(Program.Screen(), Does.Contain("Sun emblem").And.Not.Contain("Moon emblem").And.Not.Contain("Place the emblems"));
             Program.Run("press escape 20");
             Assert.That(Program.Screen(), Does.Contain("Offer"), "the prompt comes back");
 
-            PutPlayerAt(GatePart.MoonEmblemPosition);
+            PickUpAt(GatePart.MoonEmblemPosition);
             PutPlayerAt(GatePart.AltarPosition);
             Program.Run("press k 10");
             Assert.That(Program.Screen(), Does.Contain("selected: Place the emblems"));
