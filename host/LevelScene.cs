@@ -55,39 +55,53 @@ namespace Host
             StringTables.Load();
             Engine.Build(() =>
             {
-                var levelManager = new GameObject("LevelManager").AddComponent<LevelManager>();
-                Engine.SetField(levelManager, "layerDamageable", (LayerMask)LayerMask.GetMask("Player", "Enemy", "Damageable"));
-                Engine.SetField(levelManager, "ground", (LayerMask)LayerMask.GetMask("Default", "FG"));
-                Engine.SetField(levelManager, "wallHit", MakeHit("WallHit", levelManager.transform, 1));
-                Engine.SetField(levelManager, "poisonHit", MakeHit("PoisonHit", levelManager.transform, 1));
-
-                InputSetup.BuildInputProvider();
-                InputSetup.BuildEventSystem();
-                new GameObject("GameplayInputHandler").AddComponent<GameplayInputHandler>();
-                new GameObject("GameStateManager").AddComponent<GameStateManager>();
-                new GameObject("ArtifactInventory").AddComponent<ArtifactInventory>();
-                new GameObject("SkillTree").AddComponent<SkillTree>();
-                BuildAudioManager();
-                BuildItemDatabase();
-                BuildInventory();
-                var ingameMenu = BuildIngameMenu();
-
+                var (levelManager, player, ingameMenu, enemyPrefab) = BuildCore(new Vector2(-200, 0));
                 BuildGeometry();
                 BuildCheckpoint(CheckpointPosition);
-                var player = BuildPlayer(new Vector2(-200, 0));
-                BuildDeathReload(player, ingameMenu);
-                Engine.SetField(levelManager, "player", player);
-                Engine.SetField(levelManager, "vCam", BuildCamera(player));
-                BuildHud();
-
-                var enemyPrefab = EnemyPrefab();
-                Engine.SetField(levelManager, "enemyPrefabs", new[] { enemyPrefab });
                 Object.Instantiate(enemyPrefab, EnemyPosition, Quaternion.identity).name = enemyPrefab.name;
-                BuildDropSpawner();
                 BuildCollectible(new Vector2(300, 0));
                 BuildMoney(new Vector2(150, 0), 10);
                 BuildTalker(new Vector2(-120, 0));
+                PlacesPart.Build();
             });
+        }
+
+        /// <summary>
+        /// What every level holds: the LevelManager with the scene collection, the managers and the input objects,
+        /// the in-game menu with its map, the player, the camera rig, the HUD with the area title, the enemy prefab
+        /// and the drop spawner. The level's own ground and content are built beside it.
+        /// </summary>
+        internal static (LevelManager, Fjor, UIMenu, Combatant) BuildCore(Vector2 playerPosition)
+        {
+            var levelManager = new GameObject("LevelManager").AddComponent<LevelManager>();
+            Engine.SetField(levelManager, "layerDamageable", (LayerMask)LayerMask.GetMask("Player", "Enemy", "Damageable"));
+            Engine.SetField(levelManager, "ground", (LayerMask)LayerMask.GetMask("Default", "FG"));
+            Engine.SetField(levelManager, "wallHit", MakeHit("WallHit", levelManager.transform, 1));
+            Engine.SetField(levelManager, "poisonHit", MakeHit("PoisonHit", levelManager.transform, 1));
+            Engine.SetField(levelManager, "sceneCollection", PlacesPart.Collection());
+
+            InputSetup.BuildInputProvider();
+            InputSetup.BuildEventSystem();
+            new GameObject("GameplayInputHandler").AddComponent<GameplayInputHandler>();
+            new GameObject("GameStateManager").AddComponent<GameStateManager>();
+            new GameObject("ArtifactInventory").AddComponent<ArtifactInventory>();
+            new GameObject("SkillTree").AddComponent<SkillTree>();
+            BuildAudioManager();
+            BuildItemDatabase();
+            BuildInventory();
+            var ingameMenu = BuildIngameMenu();
+
+            var player = BuildPlayer(playerPosition);
+            BuildDeathReload(player, ingameMenu);
+            Engine.SetField(levelManager, "player", player);
+            Engine.SetField(levelManager, "vCam", BuildCamera(player));
+            BuildHud();
+            PlacesPart.BuildAreaTitle(GameObject.Find("HUD").transform);
+
+            var enemyPrefab = EnemyPrefab();
+            Engine.SetField(levelManager, "enemyPrefabs", new[] { enemyPrefab });
+            BuildDropSpawner();
+            return (levelManager, player, ingameMenu, enemyPrefab);
         }
 
         // ---------------------------------------------------------------- level

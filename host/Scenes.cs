@@ -12,6 +12,7 @@ namespace Host
         {
             Engine.RegisterScene(LevelManager.MainMenuSceneID, TitleScene.Build);
             Engine.RegisterScene(LevelManager.NewGameSceneID, LevelScene.Build);
+            Engine.RegisterScene(SecondLevel.SceneID, SecondLevel.Build);
         }
     }
 }
