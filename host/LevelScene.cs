@@ -706,18 +706,11 @@ namespace Host
         }
 
         /// <summary>
-        /// The map page of the in-game menu (hidden until opened): its content holds one room per mapped scene, named
-        /// after the scene; this level has none, so the map key shows the "no map" hint.
+        /// The map of the in-game menu: its map menu, on a canvas of its own beside the HUD (host/MapPart.cs).
         /// </summary>
         internal static void BuildMap(Transform menu)
         {
-            var map = Rect("Map", menu, Vector2.zero, new Vector2(400f, 220f));
-            map.gameObject.SetActive(false);
-            map.gameObject.AddComponent<ScrollRect>();
-            var handler = map.gameObject.AddComponent<MapScrollHandler>();
-            var viewport = Rect("Viewport", map, Vector2.zero, new Vector2(400f, 220f));
-            Engine.SetField(handler, "viewport", viewport);
-            Engine.SetField(handler, "content", Rect("Content", viewport, Vector2.zero, new Vector2(1600f, 900f)));
+            MapPart.Build(menu.GetComponent<IngameMenuManager>());
         }
 
         /// <summary>

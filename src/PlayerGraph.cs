@@ -118,6 +118,16 @@ public static class PlayerGraph
         fsm.AddTransition(dashing, dashEnd, new Timeout { timeout = DashDuration });
         fsm.AddFinishTransition(dashEnd, fall);
 
+        // Travel: TP_OUT takes the player out of any state; it stands still until TP_IN says it has arrived.
+        var tpOut = fsm.AddState("TP_OUT", nameof(PlayerStateGroup.Priority));
+        tpOut.AddAction(new SetProperty(typeof(Fjor), nameof(Fjor.TP_IN), false));
+        tpOut.AddAction(Stand());
+        foreach (var state in new FSMState[] { ground, jumping, fall, cling, wallJump, swingState, perfectBlock, blocking, dashing, dashEnd })
+        {
+            fsm.AddTransition(state, tpOut, new CheckEvent { eventName = "TP_OUT" });
+        }
+        fsm.AddTransition(tpOut, fall, new CheckProperty(typeof(Fjor), nameof(Fjor.TP_IN), true));
+
         fsm.SetStartState(ground);
         return fsm;
     }
