@@ -11,7 +11,8 @@ namespace Game.Tests
     /// <summary>
     /// The start's title scene, used with the keys as a player uses it: Start, then the first save slot, makes a new
     /// profile in that slot and loads the first level; Options, Graphics, then right on Show FPS turns the FPS counter
-    /// on and writes it to the preferences file.
+    /// on and writes it to the preferences file; a save is deleted from its slot's X and the prompt's Yes; choosing a
+    /// language shows the language note before the menu closes; Feedback opens the feedback menu with its form.
     /// </summary>
     public class TitleStartTests
     {
@@ -58,6 +59,63 @@ namespace Game.Tests
             Assert.IsTrue(File.Exists(Path.Combine(Application.persistentDataPath, "save_r0.sav")));
             Assert.AreEqual(0, SaveSystem.CurrentProfile.ID);
             Assert.AreEqual(LevelManager.NewGameSceneID, SceneManager.GetActiveScene().name);
+        }
+
+        [Test]
+        public void DeletingASaveWithTheKeysLeavesItsSlotEmptyAndTheSlotsReachable()
+        {
+            Scenes.Register();
+            SceneManager.LoadScene(Scenes.First);
+            Engine.Step(10);
+            SaveSystem.SetCurrentProfile(0);
+            SaveSystem.SetCurrentProfile(1);
+            string saveFile = Path.Combine(Application.persistentDataPath, "save_r1.sav");
+            Assert.IsTrue(File.Exists(saveFile));
+
+            foreach (string line in new[] { "press enter", "press downArrow", "press rightArrow", "press enter", "press leftArrow" })
+            {
+                Assert.IsNull(Program.Run(line));
+            }
+            StringAssert.Contains("selected: Yes", Program.Screen());
+            Assert.IsNull(Program.Run("press enter"));
+
+            Assert.IsFalse(File.Exists(saveFile));
+            StringAssert.Contains("2. Empty", Program.Screen());
+            StringAssert.Contains("selected: 2. Empty", Program.Screen());
+            Assert.IsNull(Program.Run("press upArrow"));
+            StringAssert.Contains("selected: 1. ", Program.Screen());
+        }
+
+        [Test]
+        public void ChoosingALanguageShowsTheNoteAndItsOkClosesTheLanguagesMenu()
+        {
+            Scenes.Register();
+            SceneManager.LoadScene(Scenes.First);
+            Engine.Step(10);
+            foreach (string line in new[] { "press downArrow", "press enter", "press enter", "press downArrow", "press downArrow", "press enter", "press enter 10" })
+            {
+                Assert.IsNull(Program.Run(line));
+            }
+            StringAssert.Contains("selected: OK", Program.Screen());
+
+            Assert.IsNull(Program.Run("press enter"));
+            StringAssert.Contains("selected: Language", Program.Screen());
+            StringAssert.DoesNotContain("English | Russian", Program.Screen());
+        }
+
+        [Test]
+        public void FeedbackOpensTheFeedbackMenuWithItsFormSelected()
+        {
+            Scenes.Register();
+            SceneManager.LoadScene(Scenes.First);
+            Engine.Step(10);
+            StringAssert.Contains("v." + Application.version, Program.Screen());
+            foreach (string line in new[] { "press downArrow", "press downArrow", "press downArrow", "press enter" })
+            {
+                Assert.IsNull(Program.Run(line));
+            }
+            StringAssert.Contains("selected: Feedback form", Program.Screen());
+            StringAssert.Contains("Discord", Program.Screen());
         }
 
         [Test]
