@@ -23,8 +23,8 @@ namespace Host
 
         public static readonly Vector2 EdgeEastPosition = new Vector2(8520, 0);
         public static readonly Vector2 DoorFieldsPosition = new Vector2(8300, 0);
-        public static readonly Vector2 TeleporterWestPosition = new Vector2(7850, 20);
-        public static readonly Vector2 TeleporterEastPosition = new Vector2(8100, 20);
+        public static readonly Vector2 TeleporterWestPosition = new Vector2(7850, 1);
+        public static readonly Vector2 TeleporterEastPosition = new Vector2(8100, 1);
 
         /// <summary>Seconds from a level's start until the area title shows the region's name.</summary>
         public const float AreaTitleDelay = .5f;
@@ -101,13 +101,16 @@ namespace Host
             Engine.SetField(door, "setCam", false);
         }
 
-        /// <summary>A teleporter: stepping into its trigger puts the player on the ground below the other one.</summary>
+        /// <summary>
+        /// A teleporter: a pad on the floor (a jump clears it) whose trigger, stepped into, puts the player on the ground
+        /// below the other one.
+        /// </summary>
         internal static void Teleporter(Vector2 position)
         {
             var go = new GameObject("Teleporter");
             go.transform.position = position;
             var teleporter = go.AddComponent<Teleporter>();
-            var trigger = LevelScene.PlayerTrigger(go.transform, new Vector2(30, 60), null, null);
+            var trigger = LevelScene.PlayerTrigger(go.transform, new Vector2(20, 8), null, null);
             trigger.onEveryEnter.AddPersistentCall((System.Action<GameObject>)teleporter.Perform);
         }
 

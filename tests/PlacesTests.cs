@@ -53,7 +53,7 @@ namespace Game.Tests
         [Test]
         public void TeleporterPutsThePlayerAtTheOther()
         {
-            var player = StartAt(PlacesPart.TeleporterWestPosition - new Vector2(40, 20));
+            var player = StartAt(PlacesPart.TeleporterWestPosition - new Vector2(40, 1));
             Program.Run("hold rightArrow 20");
             Assert.That(player.transform.position.x, Is.EqualTo(PlacesPart.TeleporterEastPosition.x).Within(20));
             Assert.That(player.transform.position.y, Is.EqualTo(0).Within(.01f));
