@@ -5,7 +5,8 @@
 // checkpoint and a character to talk to. The player carries its weapon's hit area, its dash stat and the Interactor;
 // the DropSpawner holds the coins a defeated enemy drops. The game works in pixels: the player's box is 14x40 (narrow enough for
 // WallClingDetector's 10 px reach from its centre) and stands on the floor's top at y = 0. The level's words come from
-// the "Level" string table (src/Data/Strings/Level.*.json), the pause menu's from the "UI" table.
+// the "Level" string table (src/Data/Strings/Level.*.json), the pause menu's from the "UI" table. What every level
+// holds (BuildCore) is shared with the second level (SecondLevel.cs); the rest is the first level's own.
 using System.Collections.Generic;
 using Audio;
 using Cinemachine;

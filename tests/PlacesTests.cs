@@ -8,7 +8,7 @@ namespace Game.Tests
     /// <summary>
     /// The places: the first level's east edge and its door lead to the second level and back, arriving at the twin
     /// entrance with the new region's title; a teleporter puts the player at the other one; a marker placed on the
-    /// map is saved with the profile; travel from the map to a visited checkpoint needs CPTeleport.
+    /// map is saved with the profile, and the map reveals the chunk the player is in; travel from the map to a visited checkpoint needs CPTeleport.
     /// </summary>
     public class PlacesTests : ProfileFixture
     {
@@ -66,6 +66,7 @@ namespace Game.Tests
             Program.Run("press m 10");
             Program.Run("press j 10");
             Assert.That(Program.Screen(), Does.Contain("Dreaming Fields | You").And.Contain("Mark"));
+            Assert.That(PlayerProfile.Current.visitedMapChunks, Is.EquivalentTo(new[] { "prologuedream.west" }));
             Program.Run("press m 10");
             Assert.That(Program.Screen(), Does.Not.Contain("You"));
             Assert.That(SaveSystem.GetProfile(Slot).mapMarkers, Has.Count.EqualTo(1));
