@@ -64,9 +64,14 @@ namespace Host
                 BuildMoney(new Vector2(150, 0), 10);
                 BuildTalker(new Vector2(-120, 0));
                 PlacesPart.Build();
+                MasteryPart.Build();
+                SkillMenuPart.Build(player);
                 CameraPart.Build();
                 CinematicsPart.Build();
                 CountersPart.Build();
+                TrialsPart.Build();
+                PropsPart.Build();
+                RunesPart.Build();
             });
         }
 

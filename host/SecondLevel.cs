@@ -1,6 +1,7 @@
 // The second level, built from code as its scene file would be: what every level holds (LevelScene.BuildCore), a
 // floor from x = 0 to 1200 between two walls, its checkpoint, the entrance at its west edge that leads back to the
-// first level's east edge, and the door that leads back to the first level's door.
+// first level's east edge, the door that leads back to the first level's door, and the skill tree's skills with the
+// spells and their menu.
 using StandIn;
 using UnityEngine;
 
@@ -21,7 +22,7 @@ namespace Host
             StringTables.Load();
             Engine.Build(() =>
             {
-                LevelScene.BuildCore(CheckpointPosition);
+                var (_, player, _, _) = LevelScene.BuildCore(CheckpointPosition);
                 float width = FloorRight - FloorLeft;
                 LevelScene.Block("Floor", new Vector2(FloorLeft + width / 2, -20), new Vector2(width, 40));
                 LevelScene.Block("WallLeft", new Vector2(FloorLeft - 20, LevelScene.WallHeight / 2), new Vector2(40, LevelScene.WallHeight));
@@ -29,6 +30,9 @@ namespace Host
                 LevelScene.BuildCheckpoint(CheckpointPosition);
                 PlacesPart.Entrance(PlacesPart.EdgeWest, EdgeWestPosition, faceLeft: false);
                 PlacesPart.Door(PlacesPart.DoorHollow, DoorHollowPosition);
+                // The skill tree's skills (which the first level's MasteryPart adds) and the spells with their menu.
+                SkillTreePart.Build();
+                SkillMenuPart.Build(player);
             });
         }
     }

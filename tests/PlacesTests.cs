@@ -86,14 +86,8 @@ namespace Game.Tests
             Assert.That(LevelManager.ActiveSceneID, Is.EqualTo(SecondLevel.SceneID));
             Program.Run("press m 10");
 
-            // CPTeleport learned through the profile; its Skill object, which the skill tree holds in the running
-            // game, is added to the level's SkillTree.
+            // CPTeleport learned, through the profile.
             profile.skillDatas["CPTeleport"] = new ItemSavableData(false, true, false);
-            Engine.RegisterScene(SecondLevel.SceneID, () => Engine.Build(() =>
-            {
-                SecondLevel.Build();
-                new GameObject("CPTeleport", typeof(Skill)).transform.SetParent(GameObject.Find("SkillTree").transform);
-            }));
             StartAt(SecondLevel.CheckpointPosition);
             Program.Run("press m 10");
             Program.Run("hold leftArrow 40");
