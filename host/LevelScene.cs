@@ -67,11 +67,12 @@ namespace Host
                 MasteryPart.Build();
                 SkillMenuPart.Build(player);
                 CameraPart.Build();
-                CinematicsPart.Build();
                 CountersPart.Build();
                 TrialsPart.Build();
+                CinematicsPart.Build();
                 PropsPart.Build();
                 RunesPart.Build();
+                TutorialsPart.Build(player);
             });
         }
 
