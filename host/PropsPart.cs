@@ -1,6 +1,7 @@
-// The level's props and mechanics in the band from x = 7200 to 7800, built from code as its scene file would hold
-// them: spikes (a hazard whose area hurts the player, who is then sent back to safe ground), and a lift (a moving
-// platform, sunk flush with the floor, that its transform effect carries up and down).
+// The levels' props and mechanics, built from code as their scene files would hold them: in the first level's band
+// from x = 7200 to 7800 a lift (a moving platform, sunk flush with the floor, that its transform effect carries up
+// and down); in the second level, off the first level's way, spikes (a hazard whose area hurts the player, who is
+// then sent back to safe ground).
 using Combat;
 using StandIn;
 using UnityEngine;
@@ -10,18 +11,18 @@ namespace Host
 {
     public static class PropsPart
     {
-        public const float SpikesX = 7300, LiftX = 7500;
+        /// <summary>The spikes' place in the second level, the lift's in the first.</summary>
+        public const float SpikesX = 1000, LiftX = 7500;
 
         /// <summary>How high the lift rises, and the seconds of one trip up and down.</summary>
         public const float LiftRise = 120, LiftPeriod = 4;
 
         public static void Build()
         {
-            BuildSpikes();
             BuildLift();
         }
 
-        private static void BuildSpikes()
+        internal static void BuildSpikes()
         {
             var go = new GameObject("Spikes") { tag = "Hazard", layer = LevelScene.Layer("Trigger") };
             go.transform.position = new Vector2(SpikesX, 0);

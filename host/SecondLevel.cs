@@ -1,7 +1,7 @@
 // The second level, built from code as its scene file would be: what every level holds (LevelScene.BuildCore), a
 // floor from x = 0 to 1200 between two walls, its checkpoint, the entrance at its west edge that leads back to the
-// first level's east edge, the door that leads back to the first level's door, and the skill tree's skills with the
-// spells and their menu.
+// first level's east edge, the door that leads back to the first level's door, the spikes, and the skill tree's
+// skills with the spells and their menu.
 using StandIn;
 using UnityEngine;
 
@@ -30,6 +30,7 @@ namespace Host
                 LevelScene.BuildCheckpoint(CheckpointPosition);
                 PlacesPart.Entrance(PlacesPart.EdgeWest, EdgeWestPosition, faceLeft: false);
                 PlacesPart.Door(PlacesPart.DoorHollow, DoorHollowPosition);
+                PropsPart.BuildSpikes();
                 // The skill tree's skills (which the first level's MasteryPart adds) and the spells with their menu.
                 SkillTreePart.Build();
                 SkillMenuPart.Build(player);

@@ -6,8 +6,8 @@ using UnityEngine;
 namespace Game.Tests
 {
     /// <summary>
-    /// The level's props as the level joins them: the spikes hurt the player and send it back to safe ground; the
-    /// lift carries the player standing on it up and down.
+    /// The levels' props as the levels join them: the second level's spikes hurt the player and send it back to safe
+    /// ground; the first level's lift carries the player standing on it up and down.
     /// </summary>
     public class PropsTests
     {
@@ -36,6 +36,8 @@ namespace Game.Tests
         [Test]
         public void TheSpikesHurtThePlayerAndSendItBackToSafeGround()
         {
+            UnityEngine.SceneManagement.SceneManager.LoadScene(SecondLevel.SceneID);
+            Engine.Step(10);
             var player = LevelManager.Player;
             player.Movement.SetPosition(new Vector2(PropsPart.SpikesX - 60, 0));
             Engine.Step(20);
