@@ -91,6 +91,7 @@ namespace Host
                 CinematicsPart.Build();
                 CountersPart.Build();
                 PropsPart.Build();
+                TrialsPart.Build();
             });
         }
 
