@@ -87,11 +87,15 @@ namespace Host
                 BuildCollectible(new Vector2(300, 0));
                 BuildMoney(new Vector2(150, 0), 10);
                 BuildTalker(new Vector2(-120, 0));
+                MasteryPart.Build();
+                SkillMenuPart.Build(player);
                 CameraPart.Build();
-                CinematicsPart.Build();
                 CountersPart.Build();
-                PropsPart.Build();
                 TrialsPart.Build();
+                CinematicsPart.Build();
+                PropsPart.Build();
+                RunesPart.Build();
+                TutorialsPart.Build(player);
             });
         }
 
