@@ -96,6 +96,7 @@ namespace Host
                 PropsPart.Build();
                 RunesPart.Build();
                 TutorialsPart.Build(player);
+                EffectsPart.Build();
             });
         }
 
