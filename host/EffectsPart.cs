@@ -4,6 +4,7 @@
 // In the band from x = 7600 to 7680 a crossfade moves the player on through a dark screen.
 using System.Collections.Generic;
 using Combat;
+using NodeCanvas.StateMachines;
 using StandIn;
 using UnityEngine;
 using UnityEngine.Rendering;
@@ -40,10 +41,10 @@ namespace Host
         // ---------------------------------------------------------------- player
 
         /// <summary>
-        /// The player's effects: a hit it deals stops the frame for a tick or more by its damage; a hit it takes
-        /// flashes the screen red and pushes its sprite; a dash fades in its trail, plays the dash animation and
-        /// dissolves an afterimage; a heal to full glows its sprite, flashes the bloom and blends in the heal volume;
-        /// its death darkens the screen's edges.
+        /// The player's effects: a hit it deals stops the frame for a tick or more by its damage; its swing plays the
+        /// slash animation; a hit it takes flashes the screen red and pushes its sprite; a dash fades in its trail,
+        /// plays the dash animation and dissolves an afterimage; a heal to full glows its sprite, flashes the bloom
+        /// and blends in the heal volume; its death darkens the screen's edges.
         /// </summary>
         internal static void BuildPlayerEffects(Fjor player)
         {
@@ -57,6 +58,16 @@ namespace Host
             Engine.SetField(overlay, "curve", AnimationCurve.Linear(0, 1, 1, 0));
             player.onHitReceived.AddPersistentCall((System.Action)overlay.Play);
             SpriteOffset(effects, player);
+
+            // The swing's animation: the graph's swing state plays its clip on a copy of this template, which follows
+            // the player's facing until the clip's last frame.
+            var slash = LevelScene.Child<AdvancedAnimationEffect>(effects, "SlashAnimationFX");
+            Engine.SetField(slash, "parentHereOnPlay", true);
+            Engine.SetField(slash, "trackFlipAfterUnparent", true);
+            Engine.SetField(slash, "flippableParent", player.Flippable);
+            var blackboard = player.GetComponent<FSMOwner>().blackboard;
+            blackboard.AddVariable(PlayerGraph.SlashAnimation, slash.gameObject);
+            blackboard.AddVariable(PlayerGraph.SlashClip, new AnimationClip { name = "Slash", length = PlayerGraph.AttackDuration });
 
             var dashStat = player.GetComponent<PlayerDashStat>();
             var trail = LevelScene.Child<TrailEffect>(effects, "DashTrailFX");

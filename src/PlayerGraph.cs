@@ -21,6 +21,11 @@ public static class PlayerGraph
     /// <summary>Seconds a swing lasts; its hit area detects for the whole swing.</summary>
     public const float AttackDuration = .3f;
 
+    /// <summary>
+    /// The blackboard variables of the swing's animation: the player's AdvancedAnimationEffect object and its clip.
+    /// </summary>
+    public const string SlashAnimation = "SlashAnimation", SlashClip = "SlashClip";
+
     /// <summary>Seconds from the block press during which a strike is perfectly blocked.</summary>
     public const float PerfectBlockWindow = .15f;
 
@@ -64,6 +69,11 @@ public static class PlayerGraph
         swingState.AddAction(new PlayerCatchupMelee());
         swingState.AddAction(new ExecuteFunction(typeof(Fjor), nameof(Fjor.SendAttackedEvent)));
         swingState.AddAction(new PlayFX { overrideAgent = swing.gameObject, isContiniousAndStopOnActionEnd = true });
+        swingState.AddAction(new PlayAnimation
+        {
+            agentIsOverride = true, overrideAgent = new BBParameter<UnityEngine.GameObject> { name = SlashAnimation },
+            clip = new BBParameter<UnityEngine.AnimationClip> { name = SlashClip },
+        });
 
         var perfectBlock = fsm.AddState("PerfectBlock", nameof(PlayerStateGroup.Action));
         perfectBlock.AddAction(new PlayerFaceInput());

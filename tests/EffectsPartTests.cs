@@ -9,8 +9,9 @@ using UnityEngine;
 namespace Game.Tests
 {
     /// <summary>
-    /// The effects as the level joins them to the player's and the walker's events: a strike blocked perfectly slows time, which
-    /// then flows again; the walker's death leaves its ghost; the crossfade sets the player down at its place.
+    /// The effects as the level joins them to the player's and the walker's events: a strike blocked perfectly slows
+    /// time, which then flows again; the walker's death leaves its ghost; a swing plays the slash animation on a copy;
+    /// the crossfade sets the player down at its place.
     /// </summary>
     public class EffectsPartTests
     {
@@ -57,6 +58,15 @@ namespace Game.Tests
             }
             Assert.That(walker.IsDead, Is.True);
             Assert.That(Object.FindObjectsOfType<SpriteRenderer>().Count(r => r.name == "Ghost(Clone)"), Is.GreaterThanOrEqualTo(1));
+        }
+
+        [Test]
+        public void ASwingPlaysTheSlashAnimationOnACopyThatIsGoneOnceTheSwingHasEnded()
+        {
+            Program.Run("press j 3");
+            Assert.That(GameObject.Find("SlashAnimationFX_Instance"), Is.Not.Null);
+            Program.Run("wait " + (int)(PlayerGraph.AttackDuration / Engine.FrameTime));
+            Assert.That(GameObject.Find("SlashAnimationFX_Instance"), Is.Null);
         }
 
         [Test]
