@@ -5,6 +5,7 @@
 using System.Collections.Generic;
 using Combat;
 using NodeCanvas.StateMachines;
+using NodeCanvas.Tasks.Actions;
 using StandIn;
 using UnityEngine;
 using UnityEngine.Rendering;
@@ -44,7 +45,8 @@ namespace Host
         /// The player's effects: a hit it deals stops the frame for a tick or more by its damage; its swing plays the
         /// slash animation; a hit it takes flashes the screen red and pushes its sprite; a dash fades in its trail,
         /// plays the dash animation and dissolves an afterimage; a heal to full glows its sprite, flashes the bloom
-        /// and blends in the heal volume; its death darkens the screen's edges.
+        /// and blends in the heal volume; its death darkens the screen's edges; its FlameRise spell ignites what it
+        /// hits.
         /// </summary>
         internal static void BuildPlayerEffects(Fjor player)
         {
@@ -109,6 +111,17 @@ namespace Host
 
             var vignette = LevelScene.Child<VignetteEffect>(effects, "DeathVignetteFX");
             player.onDeath.AddPersistentCall((System.Action)vignette.Play);
+
+            // The FlameRise spell's burst (from SkillMenuPart) sets what it hits alight.
+            foreach (var spawn in player.GetComponent<FSMOwner>().graph.GetAllTasksOfType<SpawnAreaOfEffect>())
+            {
+                if (spawn.areaOfEffect.value && spawn.areaOfEffect.value.name == "FlameRiseBurst")
+                {
+                    var ignite = spawn.areaOfEffect.value.gameObject.AddComponent<IgniteHitEffect>();
+                    Engine.SetField(ignite, "ticks", 3);
+                    Engine.SetField(ignite, "damagePerTick", 1);
+                }
+            }
         }
 
         // ---------------------------------------------------------------- walker
