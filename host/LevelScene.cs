@@ -74,6 +74,7 @@ namespace Host
                 RunesPart.Build();
                 TutorialsPart.Build(player);
                 ShopPart.Build();
+                EffectsPart.Build();
             });
         }
 
