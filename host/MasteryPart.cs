@@ -50,6 +50,14 @@ namespace Host
             return button;
         }
 
+        /// <summary>A key view that shows the key of the given axis (InputSetup.Axes), its icon from InputIcons.</summary>
+        internal static VirtualAxisView Key(string name, Transform parent, Vector2 position, string axis)
+        {
+            var view = LevelScene.AxisView(name, parent, position);
+            Engine.SetField(view, "axis", InputSetup.Axes[axis]);
+            return view;
+        }
+
         // ---------------------------------------------------------------- mastery menu
 
         /// <summary>
@@ -67,7 +75,7 @@ namespace Host
             Engine.SetField(menu, "learnableMovesString", SkillTreePart.Words("mastery_learnable_moves"));
             Engine.SetField(menu, "basicMovesString", SkillTreePart.Words("mastery_basic_moves"));
             Engine.SetField(menu, "toggleViewModeField", Text("ToggleView", root, new Vector2(-120f, -120f), null));
-            LevelScene.Graphic<Image>("ToggleViewKey", root, new Vector2(-180f, -120f), new Vector2(16f, 16f));
+            Key("ToggleViewKey", root, new Vector2(-180f, -120f), "modifierSecondaryWeapon");
 
             var scroll = LevelScene.Rect("Moves", root, new Vector2(-120f, 0f), new Vector2(180f, 200f));
             var scrollRect = scroll.gameObject.AddComponent<ScrollRect>();
@@ -107,7 +115,7 @@ namespace Host
             Engine.SetField(menu, "skillPointCostRoot", CostRoot("SkillPointCost", cost, new Vector2(50f, 0f), out var pointField));
             Engine.SetField(menu, "priceSkillPointField", pointField);
             var learn = LevelScene.Rect("Learn", column, Vector2.zero, new Vector2(200f, 16f));
-            Engine.SetField(menu, "learnPromptButtonImg", LevelScene.Graphic<Image>("LearnKey", learn, new Vector2(-40f, 0f), new Vector2(16f, 16f)).gameObject);
+            Engine.SetField(menu, "learnPromptButtonImg", Key("LearnKey", learn, new Vector2(-40f, 0f), "submit").gameObject);
             Engine.SetField(menu, "learnPromptText", Text("LearnPrompt", learn, Vector2.zero, "mastery_learn").gameObject);
             Engine.SetField(menu, "learnField", Text("LearnField", learn, new Vector2(60f, 0f), null));
             Engine.SetField(menu, "cantBuyColor", new Color(.6f, .6f, .6f));
@@ -183,7 +191,7 @@ namespace Host
             Engine.SetField(view, "weaponContainer", container);
             Engine.SetField(view, "weaponImage", LevelScene.Graphic<Image>("Icon", container, new Vector2(-24f, 0f), new Vector2(12f, 12f)));
             Engine.SetField(view, "text", Text("Name", container, new Vector2(8f, 0f), null));
-            Engine.SetField(view, "buttonImage", LevelScene.Graphic<Image>("SwapKey", root, new Vector2(-44f, 0f), new Vector2(16f, 16f)));
+            Engine.SetField(view, "buttonImage", Key("SwapKey", root, new Vector2(-44f, 0f), "modifierSecondaryWeapon").GetComponent<Image>());
             Engine.SetField(view, "swordIcon", Engine.BlankSprite("SwordIcon"));
             Engine.SetField(view, "spearIcon", Engine.BlankSprite("SpearIcon"));
             Engine.SetField(view, "switchAudioFX", LevelScene.Child<AudioEffect>(root, "SwitchSound"));
@@ -237,7 +245,9 @@ namespace Host
             Engine.SetField(collectible, "displayName", SkillTreePart.Words(PickupSkill));
             Engine.SetField(collectible, "description", SkillTreePart.Words(PickupSkill + "_description"));
             Engine.SetField(collectible, "type", RewardKind.Skill);
-            Engine.SetField(collectible, "collectHint", LevelScene.MakeHint("SkillCollectHint", "hint_new_skill", null, playSound: true, playVFX: true));
+            // The spear's hint names the key that swaps to it.
+            Engine.SetField(collectible, "collectHint", LevelScene.MakeHint("SkillCollectHint", "hint_new_skill",
+                InputSetup.Axes["modifierSecondaryWeapon"], playSound: true, playVFX: true));
             var trigger = LevelScene.PlayerTrigger(go.transform, new Vector2(20, 20), null, null);
             trigger.onFirstEnter.AddPersistentCall((System.Action)collectible.Collect);
             var state = Savable(go, () => go.SetActive(false));

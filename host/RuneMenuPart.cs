@@ -2,8 +2,8 @@
 // (ArtifactUIManager) opens from the checkpoint menu's Runes entry and escape closes it: at the top the five slot
 // containers that the profile's rune slots fill, under them one entry for each rune named by its ID (shown once the
 // rune is collected, with the slot marker named after it), and at the bottom the chosen rune's name, description and
-// cooldown. The cooldown bars lie under the mana bar, one for each rune kind CooldownBar knows; each shows only while
-// its rune is equipped.
+// cooldown. The cooldown bars lie in the mana bar's cooldown group (which PlayerManaBar keeps at the bar's end as the
+// bar grows), one for each rune kind CooldownBar knows; each shows only while its rune is equipped.
 using System.Collections.Generic;
 using Audio;
 using StandIn;
@@ -27,9 +27,10 @@ namespace Host
             runesEntry.onClick.AddListener(menu.Open);
             // The checkpoint menu steps aside while the rune menu is over it, and comes back when it closes.
             Engine.SetField(runesEntry.GetComponentInParent<Zalvavia.UI.CheckpointMenu>(), "hideWhenNotHandlingInput", true);
+            var cooldowns = Engine.GetField<RectTransform>(Object.FindObjectOfType<PlayerManaBar>(true), "cooldownGroup");
             for (int i = 0; i < CooldownBarRunes.Length; i++)
             {
-                BuildCooldownBar(hud, i, new Vector2(-200f, 94f - 6f * i));
+                BuildCooldownBar(cooldowns, i, new Vector2(0f, -6f * i));
             }
         }
 
@@ -107,9 +108,9 @@ namespace Host
         }
 
         /// <summary>A cooldown bar: its background and the fill that shows how far the rune has recharged.</summary>
-        internal static CooldownBar BuildCooldownBar(Transform hud, int kind, Vector2 position)
+        internal static CooldownBar BuildCooldownBar(Transform group, int kind, Vector2 position)
         {
-            var image = LevelScene.Graphic<Image>("CooldownBar_" + CooldownBarRunes[kind], hud, position, new Vector2(40f, 4f));
+            var image = LevelScene.Graphic<Image>("CooldownBar_" + CooldownBarRunes[kind], group, position, new Vector2(40f, 4f));
             var bar = image.gameObject.AddComponent<CooldownBar>();
             Engine.SetField(bar, "barFill", LevelScene.Graphic<Image>("Fill", image.transform, Vector2.zero, new Vector2(40f, 4f)));
             Engine.SetField(bar, "type", kind);

@@ -2,8 +2,8 @@
 // with the objects they use (the bolts, the lightning, the flame and drain bursts, the blink trail, the two ground
 // attacks), the player's ward that the Ward spell fills and its BaseRageCost blackboard variable; the HUD's two
 // SkillNameViews (what Skill 1 and Skill 2 cast); and the skill menu (SkillUIManager) that the checkpoint menu's Skills
-// entry opens, where a collected spell is assigned to Skill 1 or Skill 2, or a fury slot. The key views are left without
-// their axis while the level has no InputIcons to draw them (a VirtualAxisView with an axis asks it for its sprite).
+// entry opens, where a collected spell is assigned to Skill 1 or Skill 2, or a fury slot. The key views show the keys the
+// menu reads (their icons from the level's InputIcons).
 // The menu's words come from the "Spells" string table (src/Data/Strings/Spells.*.json).
 using System.Collections.Generic;
 using Audio;
@@ -205,7 +205,7 @@ namespace Host
             {
                 var root = LevelScene.Rect("SkillName" + (i + 1), hud, new Vector2(-200f, 74f - 14f * i), new Vector2(100f, 12f));
                 var view = root.gameObject.AddComponent<SkillNameView>();
-                var key = LevelScene.AxisView("Key", root, new Vector2(-44f, 0f));
+                var key = MasteryPart.Key("Key", root, new Vector2(-44f, 0f), i == 0 ? "skill1" : "skill2");
                 Engine.SetField(view, "skillID", i);
                 Engine.SetField(view, "text", LevelScene.Graphic<TextMeshProUGUI>("Name", root, new Vector2(8f, 0f), new Vector2(80f, 12f)));
                 Engine.SetField(view, "buttonImage", key.GetComponent<Image>());
@@ -262,15 +262,18 @@ namespace Host
 
             Engine.SetField(menu, "assignTooltip", Tooltip("AssignTooltip", root, new Vector2(0f, -110f), "spell_assign_tooltip"));
             Engine.SetField(menu, "assignToAnotherSetTooltip", Tooltip("AssignToAnotherSetTooltip", root, new Vector2(0f, -124f), "spell_assign_other_set_tooltip"));
-            Engine.SetField(menu, "swordAxes", new[] { Key(root, 0), Key(root, 1) });
-            Engine.SetField(menu, "spearAxes", new[] { Key(root, 2), Key(root, 3) });
-            Engine.SetField(menu, "furyBuffAxes", new[] { Key(root, 4), Key(root, 5) });
+            Engine.SetField(menu, "swordAxes", new[] { Key(root, 0, "skill1"), Key(root, 1, "skill2") });
+            Engine.SetField(menu, "spearAxes", new[] { Key(root, 2, "skill1"), Key(root, 3, "skill2") });
+            Engine.SetField(menu, "furyBuffAxes", new[] { Key(root, 4, "primaryAttack"), Key(root, 5, "dash") });
             Engine.SetField(menu, "assignAudio", LevelScene.Child<AudioEffect>(root, "AssignSound"));
             Engine.SetField(menu, "assignFX", LevelScene.Effect(root, "AssignFX"));
             Engine.SetField(menu, "skillUIPrefab", SkillItemPrefab());
             var indicator = LevelScene.Graphic<Image>("AssignedItemIndicator", root, Vector2.zero, new Vector2(164f, 18f));
             Engine.SetField(menu, "assignedItemIndicator", indicator.gameObject);
-            Engine.SetField(menu, "cancelButton", LevelScene.AxisView("Cancel", root, new Vector2(200f, -124f)));
+            // Back closes the menu; while a spell is being assigned, the cancel key (the alternative) leaves that.
+            var cancel = MasteryPart.Key("Cancel", root, new Vector2(200f, -124f), "cancelUI");
+            Engine.SetField(cancel, "axisAltCancel", InputSetup.Axes["cancel"]);
+            Engine.SetField(menu, "cancelButton", cancel);
 
             GameObject.Find("SkillsBTN").GetComponent<ItemUI>().onClick.AddListener(menu.Open);
             return menu;
@@ -284,9 +287,9 @@ namespace Host
         }
 
         /// <summary>The key that assigns to an equipped slot, beside it (shown while a spell is being assigned).</summary>
-        private static GameObject Key(Transform root, int slot)
+        private static GameObject Key(Transform root, int slot, string axis)
         {
-            return LevelScene.AxisView("Key" + slot, root, new Vector2(10f, 100f - 20f * slot)).gameObject;
+            return MasteryPart.Key("Key" + slot, root, new Vector2(10f, 100f - 20f * slot), axis).gameObject;
         }
 
         /// <summary>A spell's entry in the menu (an ItemUI with its name), copied into each collected slot.</summary>

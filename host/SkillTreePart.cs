@@ -1,12 +1,13 @@
 // The level's skill tree, built as its scene holds it: SkillTree takes one Skill a child object, the skill's ID being
 // the object's name. It holds every skill whose ID the game's code reads: the masteries learned at the checkpoint, the
 // movement skills, the two weapons, the two fury slots and the twelve spells (Heal allocated, as a new profile has it
-// in its second skill slot). Names and descriptions come from the "Skills" string table
-// (src/Data/Strings/Skills.*.json); icons are blank placeholders.
+// in its second skill slot). The moves the mastery menu lists carry the keys it shows for them. Names and descriptions
+// come from the "Skills" string table (src/Data/Strings/Skills.*.json); icons are blank placeholders.
 using Combat;
 using StandIn;
 using UnityEngine;
 using UnityEngine.Localization;
+using Zalvavia.Input;
 
 namespace Host
 {
@@ -31,20 +32,22 @@ namespace Host
         public static void Build()
         {
             Transform tree = GameObject.Find("SkillTree").transform;
+            var axes = InputSetup.Axes;
 
-            // Masteries: learned at the checkpoint for money (CPTeleport for a skill point).
-            Mastery(tree, "DoubleJump", 10, 0, 90);
-            Mastery(tree, "BlockLessMana", 15, 0, 80);
-            Mastery(tree, "DashLessCooldown", 20, 0, 70);
+            // Masteries: learned at the checkpoint for money (CPTeleport for a skill point), each with its keys.
+            Keys(Mastery(tree, "DoubleJump", 10, 0, 90), axes["jump"]);
+            Keys(Mastery(tree, "BlockLessMana", 15, 0, 80), axes["block"]);
+            Keys(Mastery(tree, "DashLessCooldown", 20, 0, 70), axes["dash"]);
             var spear = Add(tree, "WeaponSpear", weapon: 1);
-            Mastery(tree, "DashRestoreAfterCombo", 30, 0, 60, spear);
-            Mastery(tree, "BarrierDash", 25, 0, 50);
-            Mastery(tree, "CPTeleport", 0, 1, 40);
+            Keys(Mastery(tree, "DashRestoreAfterCombo", 30, 0, 60, spear), axes["primaryAttack"], axes["dash"]);
+            Keys(Mastery(tree, "BarrierDash", 25, 0, 50), axes["dash"]);
+            Keys(Mastery(tree, "CPTeleport", 0, 1, 40), axes["map"]);
 
             // The basic moves (the level's player dashes and wall-jumps from the start), then what is found in the world.
             foreach (string id in new[] { "Dash", "WallJump" })
             {
                 var move = Add(tree, id);
+                Keys(move, axes[id == "Dash" ? "dash" : "jump"]);
                 Engine.SetField(move, "viewableBasicMove", true);
                 Engine.SetField(move, "allocated", true);
             }
@@ -73,6 +76,13 @@ namespace Host
             Engine.SetField(skill, "sortPriority", sortPriority);
             Engine.SetField(skill, "prerequisites", prerequisites);
             return skill;
+        }
+
+        /// <summary>The keys the mastery menu shows for a move (the second one after a plus).</summary>
+        private static void Keys(Skill skill, VirtualAxis axis1, VirtualAxis axis2 = null)
+        {
+            Engine.SetField(skill, "axis1", axis1);
+            Engine.SetField(skill, "axis2", axis2);
         }
 
         /// <summary>One skill: its object named by its ID, its name, description, icon and weapon.</summary>

@@ -103,9 +103,9 @@ namespace Game.Tests
         }
 
         [Test]
-        public void CooldownBarsShowOnlyWhileTheirRuneIsEquipped()
+        public void CooldownBarsInTheManaBarsGroupShowOnlyWhileTheirRuneIsEquipped()
         {
-            var hud = GameObject.Find("HUD").transform;
+            var hud = GameObject.Find("PlayerManaBar").transform.Find("Cooldowns");
             var bar = hud.Find("CooldownBar_ShieldOnce");
             Assert.IsFalse(bar.gameObject.activeSelf);
 
@@ -223,6 +223,70 @@ namespace Game.Tests
             Assert.AreEqual(99, beside.Health.CurrentValue, "the bolt hits the enemy beside the one hit");
             Program.Run("press j 20");
             Assert.AreEqual(99, beside.Health.CurrentValue);
+        }
+
+        /// <summary>Learns the spell and puts it on Skill 1 (i), the enemy standing still in view at the given distance.</summary>
+        private void ReadySpell(string spell, float distance)
+        {
+            SkillTree.Learn(spell);
+            PlayerProfile.Current.skillSlots[0] = spell;
+            EventCenter.Invoke(new SkillAssignmentModifiedEvent());
+            _enemy.GetComponent<NodeCanvas.StateMachines.FSMOwner>().enabled = false;
+            _player.Movement.SetPosition(new Vector2(_enemy.transform.position.x - distance, 0));
+            Engine.Step(30);
+        }
+
+        [Test]
+        public void ACastSpellHealsWithHealOnSkillAndHitsHarderWithRampingSpellDamage()
+        {
+            SetEquipped("HealOnSkill", true);
+            SetEquipped("RampingSpellDamage", true);
+            Assert.AreEqual(Fjor.BASE_MAX_HP - ArtifactHealOnSkill.HPReduction, _player.Health.MaxValue);
+            ReadySpell("FlameRise", 30);
+            _player.Health.Reduce(1);
+            int health = _enemy.Health.CurrentValue;
+
+            Program.Run("press i 30");
+            Assert.AreEqual(_player.Health.MaxValue, _player.Health.CurrentValue);
+            Assert.AreEqual(health - Mathf.RoundToInt(SkillMenuPart.SpellDamage * 1.3f), _enemy.Health.CurrentValue);
+
+            SetEquipped("HealOnSkill", false);
+            Assert.AreEqual(Fjor.BASE_MAX_HP, _player.Health.MaxValue);
+        }
+
+        [Test]
+        public void ApotheosisStunsTheEnemiesOnScreenOnlyAtTheLastPointOfHealth()
+        {
+            SetEquipped("StunAllOnLowLife", true);
+            ReadySpell("Apotheosis", 120);
+
+            _player.Health.Set(2);
+            Program.Run("press i 30");
+            Assert.IsFalse(_enemy.Stunned);
+
+            _player.Rage.Set(_player.Rage.MaxValue);
+            _player.Health.Set(1);
+            Program.Run("press i 30");
+            Assert.IsTrue(_enemy.Stunned);
+        }
+
+        [Test]
+        public void ASwapChargesABladeThatOnlyAnAttackWithTheChargedWeaponThrows()
+        {
+            SetEquipped("SwapBuff", true);
+            SkillTree.Learn("WeaponSpear");
+            ReadySpell("Heal", 45);
+            _enemy.Health.SetMaxAndCurrentValue(100);
+
+            Program.Run("press leftShift");
+            Program.Run("press leftShift");
+            Program.Run("press j 30");
+            Assert.AreEqual(100 - LevelScene.SwingDamage, _enemy.Health.CurrentValue, "charged on the spear, thrown by the spear only");
+
+            Program.Run("press leftShift");
+            _player.Movement.SetPosition(new Vector2(_enemy.transform.position.x - 45, 0));
+            Program.Run("press j 30");
+            Assert.AreEqual(100 - 2 * LevelScene.SwingDamage - 3, _enemy.Health.CurrentValue);
         }
     }
 }
