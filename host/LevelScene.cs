@@ -5,7 +5,8 @@
 // checkpoint and a character to talk to. The player carries its weapon's hit area, its dash stat and the Interactor;
 // the DropSpawner holds the coins a defeated enemy drops. The game works in pixels: the player's box is 14x40 (narrow enough for
 // WallClingDetector's 10 px reach from its centre) and stands on the floor's top at y = 0. The level's words come from
-// the "Level" string table (src/Data/Strings/Level.*.json), the pause menu's from the "UI" table.
+// the "Level" string table (src/Data/Strings/Level.*.json), the pause menu's from the "UI" table. What every level
+// holds (BuildCore) is shared with the second level (SecondLevel.cs); the rest is the first level's own.
 using System.Collections.Generic;
 using Audio;
 using Cinemachine;
@@ -55,38 +56,14 @@ namespace Host
             StringTables.Load();
             Engine.Build(() =>
             {
-                var levelManager = new GameObject("LevelManager").AddComponent<LevelManager>();
-                Engine.SetField(levelManager, "layerDamageable", (LayerMask)LayerMask.GetMask("Player", "Enemy", "Damageable"));
-                Engine.SetField(levelManager, "ground", (LayerMask)LayerMask.GetMask("Default", "FG"));
-                Engine.SetField(levelManager, "wallHit", MakeHit("WallHit", levelManager.transform, 1));
-                Engine.SetField(levelManager, "poisonHit", MakeHit("PoisonHit", levelManager.transform, 1));
-
-                InputSetup.BuildInputProvider();
-                InputSetup.BuildEventSystem();
-                new GameObject("GameplayInputHandler").AddComponent<GameplayInputHandler>();
-                new GameObject("GameStateManager").AddComponent<GameStateManager>();
-                new GameObject("ArtifactInventory").AddComponent<ArtifactInventory>();
-                new GameObject("SkillTree").AddComponent<SkillTree>();
-                BuildAudioManager();
-                BuildItemDatabase();
-                BuildInventory();
-                var ingameMenu = BuildIngameMenu();
-
+                var (levelManager, player, ingameMenu, enemyPrefab) = BuildCore(new Vector2(-200, 0));
                 BuildGeometry();
                 BuildCheckpoint(CheckpointPosition);
-                var player = BuildPlayer(new Vector2(-200, 0));
-                BuildDeathReload(player, ingameMenu);
-                Engine.SetField(levelManager, "player", player);
-                Engine.SetField(levelManager, "vCam", BuildCamera(player));
-                BuildHud();
-
-                var enemyPrefab = EnemyPrefab();
-                Engine.SetField(levelManager, "enemyPrefabs", new[] { enemyPrefab });
                 Object.Instantiate(enemyPrefab, EnemyPosition, Quaternion.identity).name = enemyPrefab.name;
-                BuildDropSpawner();
                 BuildCollectible(new Vector2(300, 0));
                 BuildMoney(new Vector2(150, 0), 10);
                 BuildTalker(new Vector2(-120, 0));
+                PlacesPart.Build();
                 MasteryPart.Build();
                 SkillMenuPart.Build(player);
                 CameraPart.Build();
@@ -97,6 +74,44 @@ namespace Host
                 RunesPart.Build();
                 TutorialsPart.Build(player);
             });
+        }
+
+        /// <summary>
+        /// What every level holds: the LevelManager with the scene collection, the managers and the input objects,
+        /// the in-game menu with its map, the player, the camera rig, the HUD with the area title, the enemy prefab
+        /// and the drop spawner. The level's own ground and content are built beside it.
+        /// </summary>
+        internal static (LevelManager, Fjor, UIMenu, Combatant) BuildCore(Vector2 playerPosition)
+        {
+            var levelManager = new GameObject("LevelManager").AddComponent<LevelManager>();
+            Engine.SetField(levelManager, "layerDamageable", (LayerMask)LayerMask.GetMask("Player", "Enemy", "Damageable"));
+            Engine.SetField(levelManager, "ground", (LayerMask)LayerMask.GetMask("Default", "FG"));
+            Engine.SetField(levelManager, "wallHit", MakeHit("WallHit", levelManager.transform, 1));
+            Engine.SetField(levelManager, "poisonHit", MakeHit("PoisonHit", levelManager.transform, 1));
+            Engine.SetField(levelManager, "sceneCollection", PlacesPart.Collection());
+
+            InputSetup.BuildInputProvider();
+            InputSetup.BuildEventSystem();
+            new GameObject("GameplayInputHandler").AddComponent<GameplayInputHandler>();
+            new GameObject("GameStateManager").AddComponent<GameStateManager>();
+            new GameObject("ArtifactInventory").AddComponent<ArtifactInventory>();
+            new GameObject("SkillTree").AddComponent<SkillTree>();
+            BuildAudioManager();
+            BuildItemDatabase();
+            BuildInventory();
+            var ingameMenu = BuildIngameMenu();
+
+            var player = BuildPlayer(playerPosition);
+            BuildDeathReload(player, ingameMenu);
+            Engine.SetField(levelManager, "player", player);
+            Engine.SetField(levelManager, "vCam", BuildCamera(player));
+            BuildHud();
+            PlacesPart.BuildAreaTitle(GameObject.Find("HUD").transform);
+
+            var enemyPrefab = EnemyPrefab();
+            Engine.SetField(levelManager, "enemyPrefabs", new[] { enemyPrefab });
+            BuildDropSpawner();
+            return (levelManager, player, ingameMenu, enemyPrefab);
         }
 
         // ---------------------------------------------------------------- level
@@ -703,18 +718,11 @@ namespace Host
         }
 
         /// <summary>
-        /// The map page of the in-game menu (hidden until opened): its content holds one room per mapped scene, named
-        /// after the scene; this level has none, so the map key shows the "no map" hint.
+        /// The map of the in-game menu: its map menu, on a canvas of its own beside the HUD (host/MapPart.cs).
         /// </summary>
         internal static void BuildMap(Transform menu)
         {
-            var map = Rect("Map", menu, Vector2.zero, new Vector2(400f, 220f));
-            map.gameObject.SetActive(false);
-            map.gameObject.AddComponent<ScrollRect>();
-            var handler = map.gameObject.AddComponent<MapScrollHandler>();
-            var viewport = Rect("Viewport", map, Vector2.zero, new Vector2(400f, 220f));
-            Engine.SetField(handler, "viewport", viewport);
-            Engine.SetField(handler, "content", Rect("Content", viewport, Vector2.zero, new Vector2(1600f, 900f)));
+            MapPart.Build(menu.GetComponent<IngameMenuManager>());
         }
 
         /// <summary>
