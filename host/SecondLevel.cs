@@ -32,8 +32,10 @@ namespace Host
                 PlacesPart.Door(PlacesPart.DoorHollow, DoorHollowPosition);
                 PropsPart.BuildSpikes();
                 // The skill tree's skills (which the first level's MasteryPart adds) and the spells with their menu.
+                // Its key views draw their icons from the level's InputIcons.
                 SkillTreePart.Build();
                 SkillMenuPart.Build(player);
+                TutorialsPart.BuildInputIcons();
             });
         }
     }
