@@ -12,28 +12,16 @@ namespace Game.Tests
     /// while its clip plays and gives it back, then the hero line shows; the FPS counter follows Show FPS; a hit on
     /// the player rumbles.
     /// </summary>
-    public class CameraAndCinematicsTests
+    public class CameraAndCinematicsTests : ProfileFixture
     {
-        private const int Slot = 361;
+        protected override int Slot => 361;
 
         [SetUp]
-        public void SetUp()
+        public void StartTheLevel()
         {
-            Engine.Reset();
-            Engine.RethrowExceptions = true;
-            SaveSystem.DeleteProfile(Slot);
             Scenes.Register();
-            SaveSystem.SetCurrentProfile(Slot);
             LevelManager.LoadAtLastCheckpoint();
             Engine.Step(10);
-        }
-
-        [TearDown]
-        public void TearDown()
-        {
-            Engine.RethrowExceptions = false;
-            Engine.Reset();
-            SaveSystem.DeleteProfile(Slot);
         }
 
         private static Vector3 CameraAfter(float playerX, int frames = 90)

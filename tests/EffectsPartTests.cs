@@ -13,28 +13,16 @@ namespace Game.Tests
     /// time, which then flows again; the walker's death leaves its ghost; a swing plays the slash animation on a copy;
     /// the crossfade sets the player down at its place.
     /// </summary>
-    public class EffectsPartTests
+    public class EffectsPartTests : ProfileFixture
     {
-        private const int Slot = 401;
+        protected override int Slot => 401;
 
         [SetUp]
-        public void SetUp()
+        public void StartTheLevel()
         {
-            Engine.Reset();
-            Engine.RethrowExceptions = true;
-            SaveSystem.DeleteProfile(Slot);
             Scenes.Register();
-            SaveSystem.SetCurrentProfile(Slot);
             LevelManager.LoadAtLastCheckpoint();
             Engine.Step(10);
-        }
-
-        [TearDown]
-        public void TearDown()
-        {
-            Engine.RethrowExceptions = false;
-            Engine.Reset();
-            SaveSystem.DeleteProfile(Slot);
         }
 
         [Test]

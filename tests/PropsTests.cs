@@ -9,28 +9,16 @@ namespace Game.Tests
     /// The levels' props as the levels join them: the second level's spikes hurt the player and send it back to safe
     /// ground; the first level's lift carries the player standing on it up and down.
     /// </summary>
-    public class PropsTests
+    public class PropsTests : ProfileFixture
     {
-        private const int Slot = 381;
+        protected override int Slot => 381;
 
         [SetUp]
-        public void SetUp()
+        public void StartTheLevel()
         {
-            Engine.Reset();
-            Engine.RethrowExceptions = true;
-            SaveSystem.DeleteProfile(Slot);
             Scenes.Register();
-            SaveSystem.SetCurrentProfile(Slot);
             LevelManager.LoadAtLastCheckpoint();
             Engine.Step(10);
-        }
-
-        [TearDown]
-        public void TearDown()
-        {
-            Engine.RethrowExceptions = false;
-            Engine.Reset();
-            SaveSystem.DeleteProfile(Slot);
         }
 
         [Test]
