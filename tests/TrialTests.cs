@@ -13,30 +13,19 @@ namespace Game.Tests
     /// best time, which the menu shows again after a restart; the relics' timer or "Abandon trial" fails a trial with
     /// no reward; the warden's fight shows the boss bar until the warden dies.
     /// </summary>
-    public class TrialTests
+    public class TrialTests : ProfileFixture
     {
-        // Slots no other test uses; DeleteProfile also clears slot + 10.
-        private const int Slot = 301;
+        // A slot no other test uses; DeleteProfile also clears slot + 10.
+        protected override int Slot => 301;
 
         [SetUp]
-        public void SetUp()
+        public void RegisterTheScenes()
         {
-            Engine.Reset();
-            Engine.RethrowExceptions = true;
-            SaveSystem.DeleteProfile(Slot);
             Scenes.Register();
         }
 
-        [TearDown]
-        public void TearDown()
-        {
-            Engine.RethrowExceptions = false;
-            Engine.Reset();
-            SaveSystem.DeleteProfile(Slot);
-        }
-
         /// <summary>Loads the level from the slot's profile and puts the player at the shrine.</summary>
-        private static Fjor StartAt(Vector2 shrine)
+        private Fjor StartAt(Vector2 shrine)
         {
             SaveSystem.SetCurrentProfile(Slot);
             LevelManager.LoadAtLastCheckpoint();
