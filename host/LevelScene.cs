@@ -84,6 +84,7 @@ namespace Host
                 Engine.SetField(levelManager, "enemyPrefabs", new[] { enemyPrefab });
                 Object.Instantiate(enemyPrefab, EnemyPosition, Quaternion.identity).name = enemyPrefab.name;
                 BuildDropSpawner();
+                EnemiesPart.Build();
                 BuildCollectible(new Vector2(300, 0));
                 BuildMoney(new Vector2(150, 0), 10);
                 BuildTalker(new Vector2(-120, 0));

@@ -76,7 +76,7 @@ public static class EnemyPatrolGraph
         return state;
     }
 
-    private static ConditionTask SeesPlayer(GameObject eyes, float radius)
+    internal static ConditionTask SeesPlayer(GameObject eyes, float radius)
     {
         return new CheckLineOfSight
         {

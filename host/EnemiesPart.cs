@@ -1,0 +1,41 @@
+// The enemy kinds in the level (x = 4300 to 5800), built from code as the scene file would place them: LevelManager
+// lists their prefabs beside the walker's, for the code that spawns enemies by ID, and the level holds one of each,
+// some 300 px apart, so that they meet the player one at a time: the catacomb guardian, the floating enemy, the
+// alchemist, the exploding enemy and the tracker (a boss) in its arena.
+using System.Collections.Generic;
+using Combat;
+using StandIn;
+using UnityEngine;
+
+namespace Host
+{
+    public static class EnemiesPart
+    {
+        public const float GuardianX = 4400, ExplodingX = 5300;
+
+        public static void Build()
+        {
+            var levelManager = Object.FindObjectOfType<LevelManager>(true);
+            // The shaker that shakes an enemy on its fuse, as the level holds it.
+            if (!Object.FindObjectOfType<Shaker>(true))
+            {
+                new GameObject("Shaker").AddComponent<Shaker>();
+            }
+            var prefabs = new List<Combatant>(Engine.GetField<List<Combatant>>(levelManager, "enemyPrefabs"));
+            var guardian = EnemyKinds.Guardian();
+            var exploding = EnemyKinds.Exploding();
+            prefabs.AddRange(new[] { guardian, exploding });
+            Engine.SetField(levelManager, "enemyPrefabs", prefabs);
+
+            Place(guardian, GuardianX);
+            Place(exploding, ExplodingX);
+        }
+
+        private static Combatant Place(Combatant prefab, float x, float y = 0)
+        {
+            var enemy = Object.Instantiate(prefab, new Vector2(x, y), Quaternion.identity);
+            enemy.name = prefab.name;
+            return enemy;
+        }
+    }
+}

@@ -1,0 +1,107 @@
+// The enemy kinds the game's code names, as prefabs built from code as their prefab files would be: each with its
+// body (box, movement, animator, facing), health, poise, centre, money drop, display name and spawn effect, the
+// behaviour graph its FSMOwner runs (src/<Kind>Graph.cs) and the attack, projectile and effect prefabs its tasks
+// spawn. Art is blank: renderers keep no sprite. Their names come from the "Enemies" string table
+// (src/Data/Strings/Enemies.en.json).
+using Combat;
+using NodeCanvas.StateMachines;
+using StandIn;
+using UnityEngine;
+using UnityEngine.Localization;
+
+namespace Host
+{
+    public static class EnemyKinds
+    {
+        /// <summary>The string table of the enemies' names (src/Data/Strings/Enemies.*.json).</summary>
+        public const string Table = "Enemies";
+
+        internal static LocalizedString Words(string entry) => new LocalizedString(Table, entry);
+
+        /// <summary>
+        /// What every enemy kind has: its body on the Enemy layer, health, poise, the behaviour owner, its centre (the
+        /// eyes its graph looks from) and the combatant of the given kind with its money drop, name and spawn effect.
+        /// The caller gives the owner its graph and makes the object a prefab.
+        /// </summary>
+        internal static T Body<T>(string name, Vector2 size, int health, int poise, int money, string entry) where T : Combatant
+        {
+            var go = new GameObject(name) { layer = LevelScene.Layer("Enemy") };
+            var center = new GameObject("Center").transform;
+            center.SetParent(go.transform, false);
+            center.localPosition = new Vector3(0, size.y / 2, 0);
+            LevelScene.AddCharacterBody(go, size, isPlayer: false);
+            go.AddComponent<Health>().SetMaxAndCurrentValue(health);
+            go.AddComponent<Poise>().SetMaxAndCurrentValue(poise);
+            go.AddComponent<FSMOwner>();
+            var enemy = go.AddComponent<T>();
+            Engine.SetField(enemy, "center", center);
+            Engine.SetField(enemy, "moneyDrop", money);
+            enemy.displayName = Words(entry);
+            Engine.SetField(enemy, "spawnFXPrefab", SpawnFX());
+            return enemy;
+        }
+
+        /// <summary>The effect a summoned or spawned enemy plays as it appears: its sprite dissolves in.</summary>
+        internal static SpriteDissolveEffect SpawnFX()
+        {
+            var go = new GameObject("SpawnFX");
+            var effect = go.AddComponent<SpriteDissolveEffect>();
+            go.AddComponent<AutoDestroy>().duration = new MinMaxRange(Combatant.SpawnFXDuration, Combatant.SpawnFXDuration);
+            Engine.MakePrefab(go);
+            return effect;
+        }
+
+        /// <summary>
+        /// An area that hits once when it begins and then goes: the given faction's hit of the given damage over a box
+        /// on the Trigger layer, checking the given layers as soon as it appears.
+        /// </summary>
+        internal static AreaOfEffect Blast(string name, Vector2 size, Vector2 offset, int damage, Faction faction, params string[] targets)
+        {
+            var go = new GameObject(name) { layer = LevelScene.Layer("Trigger") };
+            var box = go.AddComponent<BoxCollider2D>();
+            box.isTrigger = true;
+            box.size = size;
+            box.offset = offset;
+            var hit = go.AddComponent<Hit>();
+            hit.damage = damage;
+            hit.knockback = new Vector2(120, 80);
+            var area = go.AddComponent<AreaOfEffect>();
+            Engine.SetField(area, "faction", faction);
+            Engine.SetField(area, "targetLayers", (LayerMask)LayerMask.GetMask(targets));
+            Engine.SetField(area, "startDetectingAutomatically", true);
+            go.AddComponent<AutoDestroy>().duration = new MinMaxRange(.5f, .5f);
+            Engine.MakePrefab(go);
+            return area;
+        }
+
+        // ---------------------------------------------------------------- guardian
+
+        /// <summary>
+        /// The catacomb guardian: a big, slow enemy whose CatacombGuardian parries a swing from the side it faces while
+        /// it stands guard; it stands facing left, the way the player comes.
+        /// </summary>
+        internal static Combatant Guardian()
+        {
+            var guardian = Body<CatacombGuardian>("ENEMY_CataGuardian", new Vector2(28, 40), 12, 20, 15, "guardian_name");
+            guardian.transform.localScale = new Vector3(-1, 1, 1);
+            guardian.GetComponent<FSMOwner>().graph = GuardianGraph.Create(guardian, LevelScene.StrikePrefab(), guardian.Center.gameObject);
+            Engine.MakePrefab(guardian.gameObject);
+            return guardian;
+        }
+
+        // ---------------------------------------------------------------- exploding
+
+        /// <summary>Damage of the exploding enemy's blast (a hazard's: ten times that to the enemies it catches).</summary>
+        public const int ExplosionDamage = 2;
+
+        /// <summary>The exploding enemy: small and quick, it runs at the player and bursts, its blast killing it too.</summary>
+        internal static Combatant Exploding()
+        {
+            var enemy = Body<Combatant>("ENEMY_Exploding", new Vector2(18, 20), 6, 3, 5, "exploding_name");
+            var blast = Blast("ExplodingBlast", new Vector2(80, 60), Vector2.zero, ExplosionDamage, Faction.Hazards, "Player", "Enemy");
+            enemy.GetComponent<FSMOwner>().graph = ExplodingEnemyGraph.Create(blast.gameObject, enemy.Center.gameObject);
+            Engine.MakePrefab(enemy.gameObject);
+            return enemy;
+        }
+    }
+}

@@ -1,0 +1,64 @@
+using Combat;
+using NodeCanvas.Framework;
+using NodeCanvas.StateMachines;
+using NodeCanvas.Tasks;
+using NodeCanvas.Tasks.Actions;
+using NodeCanvas.Tasks.Conditions;
+using ParadoxNotion;
+using UnityEngine;
+
+/// <summary>
+/// The behaviour graph of the catacomb guardian (the data its FSMOwner runs): it stands guard ("Idle") facing the
+/// way it faces, and a second later answers a player in its reach: it turns to it, winds up under super armor and
+/// strikes, then stands in its "Delay" before it guards again. In its Idle and Delay states CatacombGuardian parries
+/// a swing from the side it faces, so only a swing from behind hurts it there. Below half health, with no player in
+/// its reach, it holds up its guard for a while and parries from every side.
+/// </summary>
+public static class GuardianGraph
+{
+    private const float GuardDuration = 1;
+    private const float DelayDuration = 1;
+    private const float HeldGuardDuration = 1.5f;
+
+    /// <summary>How close the player must be (from the eyes) for the guardian to strike.</summary>
+    public const float StrikeReach = 45;
+
+    public const float WindupDuration = .5f;
+
+    public static FSM Create(Combatant self, AreaOfEffect attack, GameObject eyes)
+    {
+        var fsm = new FSM { name = "Guardian" };
+
+        var idle = fsm.AddState("Idle", "Idle");
+        idle.AddAction(new StopForces());
+
+        var windup = fsm.AddState("Windup", "Attack");
+        windup.AddAction(new StopForces());
+        windup.AddAction(new FaceTarget { mode = FaceTarget.FaceTargetMode.GameObject, target = { name = "Target" } });
+        windup.AddAction(new ApplySuperArmor());
+
+        var strike = fsm.AddState("Attack", "Attack");
+        strike.AddAction(new SpawnAreaOfEffect { areaOfEffect = attack, flipToFacing = true });
+
+        var delay = fsm.AddState("Delay", "Delay");
+        delay.AddAction(new StopForces());
+
+        var guard = fsm.AddState("Guard", "Guard");
+        guard.AddAction(new StopForces());
+        guard.AddAction(new AnticipateBlock { continious = true });
+
+        fsm.AddTransition(idle, windup, new ConditionList { checkMode = ConditionList.ConditionsCheckMode.AllTrueRequired }
+            .AddCondition(new Timeout { timeout = GuardDuration })
+            .AddCondition(EnemyPatrolGraph.SeesPlayer(eyes, StrikeReach)));
+        fsm.AddTransition(idle, guard, new ConditionList { checkMode = ConditionList.ConditionsCheckMode.AllTrueRequired }
+            .AddCondition(new Timeout { timeout = GuardDuration })
+            .AddCondition(new CheckHPPercentage { valueA = self, checkType = CompareMethod.LessThan, valueB = .5f }));
+        fsm.AddTransition(windup, strike, new Timeout { timeout = WindupDuration });
+        fsm.AddFinishTransition(strike, delay);
+        fsm.AddTransition(delay, idle, new Timeout { timeout = DelayDuration });
+        fsm.AddTransition(guard, idle, new Timeout { timeout = HeldGuardDuration });
+
+        fsm.SetStartState(idle);
+        return fsm;
+    }
+}

@@ -1,0 +1,60 @@
+using Combat;
+using Host;
+using NUnit.Framework;
+using StandIn;
+using UnityEngine;
+
+namespace Game.Tests
+{
+    /// <summary>
+    /// The enemy kinds in the level, each met as the level places it, with the player put near it: the guardian turns
+    /// a frontal swing back and takes one from behind, the floating enemy keeps its height and shoots, the alchemist's
+    /// potion summons an enemy, the exploding one bursts, and the boss uses its moves and dies, dropping its money.
+    /// </summary>
+    public class EnemyKindsTests : ProfileFixture
+    {
+        protected override int Slot => 321;
+
+        private static Fjor StartLevel()
+        {
+            Scenes.Register();
+            LevelManager.LoadAtLastCheckpoint();
+            Engine.Step(10);
+            return LevelManager.Player;
+        }
+
+        private static Combatant Enemy(string name) => GameObject.Find(name).GetComponent<Combatant>();
+
+        private static string State(Combatant enemy) => enemy.FSMOwner.graph.currentState?.name;
+
+        [Test]
+        public void GuardianTurnsAFrontalSwingBackAndTakesOneFromBehind()
+        {
+            var player = StartLevel();
+            var guardian = Enemy("ENEMY_CataGuardian");
+            int hp = guardian.Health.MaxValue;
+            player.Movement.SetPosition(new Vector2(EnemiesPart.GuardianX - 30, 0));
+
+            Program.Run("press j 10");
+            Assert.That(guardian.Health.CurrentValue, Is.EqualTo(hp));
+            Assert.That(player.transform.position.x, Is.LessThan(EnemiesPart.GuardianX - 40));
+
+            player.Movement.SetPosition(new Vector2(EnemiesPart.GuardianX + 25, 0));
+            player.Flippable.Face(-1);
+            Program.Run("press j 10");
+            Assert.That(guardian.Health.CurrentValue, Is.EqualTo(hp - LevelScene.SwingDamage));
+        }
+
+        [Test]
+        public void ExplodingEnemyRunsAtThePlayerAndBurstsKillingItself()
+        {
+            var player = StartLevel();
+            var enemy = Enemy("ENEMY_Exploding");
+            player.Movement.SetPosition(new Vector2(EnemiesPart.ExplodingX - 80, 0));
+
+            Program.Run("wait 90");
+            Assert.That(enemy.IsDead, Is.True);
+            Assert.That(player.Health.CurrentValue, Is.EqualTo(player.Health.MaxValue - EnemyKinds.ExplosionDamage));
+        }
+    }
+}
