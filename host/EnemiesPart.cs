@@ -11,7 +11,10 @@ namespace Host
 {
     public static class EnemiesPart
     {
-        public const float GuardianX = 4400, ExplodingX = 5300;
+        public const float GuardianX = 4400, FloatingX = 4700, ExplodingX = 5300;
+
+        /// <summary>The floating enemy hovers this high above the floor.</summary>
+        public const float FloatingHeight = 50;
 
         public static void Build()
         {
@@ -23,11 +26,13 @@ namespace Host
             }
             var prefabs = new List<Combatant>(Engine.GetField<List<Combatant>>(levelManager, "enemyPrefabs"));
             var guardian = EnemyKinds.Guardian();
+            var floating = EnemyKinds.Floating();
             var exploding = EnemyKinds.Exploding();
-            prefabs.AddRange(new[] { guardian, exploding });
+            prefabs.AddRange(new[] { guardian, floating, exploding });
             Engine.SetField(levelManager, "enemyPrefabs", prefabs);
 
             Place(guardian, GuardianX);
+            Place(floating, FloatingX, FloatingHeight);
             Place(exploding, ExplodingX);
         }
 

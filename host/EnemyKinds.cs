@@ -103,5 +103,55 @@ namespace Host
             Engine.MakePrefab(enemy.gameObject);
             return enemy;
         }
+
+        // ---------------------------------------------------------------- floating
+
+        /// <summary>Damage of the floating enemy's shot.</summary>
+        public const int ShotDamage = 1;
+
+        /// <summary>
+        /// The floating enemy (tagged FloatingEnemy, as the fights' waves tell it apart): a flier that hovers, aims a
+        /// ray with its gun and shoots.
+        /// </summary>
+        internal static Combatant Floating()
+        {
+            var enemy = Body<Combatant>("ENEMY_Floater", new Vector2(20, 20), 6, 3, 5, "floating_name");
+            enemy.gameObject.tag = "FloatingEnemy";
+            Engine.SetField(enemy, "flying", true);
+            var gun = new GameObject("Gun").transform;
+            gun.SetParent(enemy.Center, false);
+            var shot = Projectile<ProjectileSimple>("FloaterShot", ShotDamage, 0);
+            Engine.SetField(shot, "maxVelocity", 400f);
+            var ray = new GameObject("AimRay");
+            ray.AddComponent<SpriteRenderer>();
+            Engine.MakePrefab(ray);
+            enemy.GetComponent<FSMOwner>().graph = FloatingEnemyGraph.Create(enemy, shot, ray, gun);
+            Engine.MakePrefab(enemy.gameObject);
+            return enemy;
+        }
+
+        /// <summary>
+        /// A projectile: a small body on the Projectile layer that moves once activated (falling under the given
+        /// gravity), its area hitting the player once and taking the projectile away; unspent, it goes after a while.
+        /// </summary>
+        internal static T Projectile<T>(string name, int damage, float gravity) where T : ProjectileBase
+        {
+            var go = new GameObject(name) { layer = LevelScene.Layer("Projectile") };
+            var body = go.AddComponent<Rigidbody2D>();
+            body.gravityScale = gravity;
+            var circle = go.AddComponent<CircleCollider2D>();
+            circle.isTrigger = true;
+            circle.radius = 4;
+            go.AddComponent<Hit>().damage = damage;
+            var area = go.AddComponent<AreaOfEffect>();
+            Engine.SetField(area, "targetLayers", (LayerMask)LayerMask.GetMask("Player"));
+            Engine.SetField(area, "startDetectingAutomatically", true);
+            var autoDestroy = go.AddComponent<AutoDestroy>();
+            autoDestroy.duration = new MinMaxRange(3, 3);
+            area.OnAppliedHit.AddPersistentCall((System.Action)autoDestroy.ActivateImmediately);
+            var projectile = go.AddComponent<T>();
+            Engine.MakePrefab(go);
+            return projectile;
+        }
     }
 }

@@ -56,5 +56,20 @@ namespace Game.Tests
             Assert.That(enemy.IsDead, Is.True);
             Assert.That(player.Health.CurrentValue, Is.EqualTo(player.Health.MaxValue - EnemyKinds.ExplosionDamage));
         }
+
+        [Test]
+        public void FloatingEnemyKeepsItsHeightAndItsShotHitsUnlessBlocked()
+        {
+            var player = StartLevel();
+            var enemy = Enemy("ENEMY_Floater");
+            player.Movement.SetPosition(new Vector2(EnemiesPart.FloatingX - 100, 0));
+            int hp = player.Health.MaxValue;
+
+            Program.Run("hold k 100");
+            Assert.That(player.Health.CurrentValue, Is.EqualTo(hp));
+            Program.Run("wait 180");
+            Assert.That(player.Health.CurrentValue, Is.EqualTo(hp - EnemyKinds.ShotDamage));
+            Assert.That(enemy.transform.position.y, Is.EqualTo(EnemiesPart.FloatingHeight).Within(.01f));
+        }
     }
 }

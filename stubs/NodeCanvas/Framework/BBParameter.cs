@@ -126,6 +126,16 @@ namespace NodeCanvas.Framework
             {
                 _value = (T)HierarchyRemap.Remap(_value, original, copy);
             }
+            else if (_value is System.Collections.IList && typeof(T).IsGenericType && typeof(UnityEngine.Object).IsAssignableFrom(typeof(T).GetGenericArguments()[0]))
+            {
+                // A list of references gets its own list, each reference into the original pointed at the copy's.
+                var items = (System.Collections.IList)System.Activator.CreateInstance(typeof(T));
+                foreach (object item in (System.Collections.IList)_value)
+                {
+                    items.Add(HierarchyRemap.Remap(item, original, copy));
+                }
+                _value = (T)items;
+            }
         }
 
         public static implicit operator BBParameter<T>(T value)
