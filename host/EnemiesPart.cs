@@ -11,7 +11,7 @@ namespace Host
 {
     public static class EnemiesPart
     {
-        public const float GuardianX = 4400, FloatingX = 4700, ExplodingX = 5300;
+        public const float GuardianX = 4400, FloatingX = 4700, AlchemistX = 5000, ExplodingX = 5300;
 
         /// <summary>The floating enemy hovers this high above the floor.</summary>
         public const float FloatingHeight = 50;
@@ -27,12 +27,14 @@ namespace Host
             var prefabs = new List<Combatant>(Engine.GetField<List<Combatant>>(levelManager, "enemyPrefabs"));
             var guardian = EnemyKinds.Guardian();
             var floating = EnemyKinds.Floating();
+            var alchemist = EnemyKinds.Alchemist(prefabs.Find(x => x.name == "ENEMY_Walker"));
             var exploding = EnemyKinds.Exploding();
-            prefabs.AddRange(new[] { guardian, floating, exploding });
+            prefabs.AddRange(new[] { guardian, floating, alchemist, exploding });
             Engine.SetField(levelManager, "enemyPrefabs", prefabs);
 
             Place(guardian, GuardianX);
             Place(floating, FloatingX, FloatingHeight);
+            Place(alchemist, AlchemistX);
             Place(exploding, ExplodingX);
         }
 

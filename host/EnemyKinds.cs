@@ -132,7 +132,8 @@ namespace Host
 
         /// <summary>
         /// A projectile: a small body on the Projectile layer that moves once activated (falling under the given
-        /// gravity), its area hitting the player once and taking the projectile away; unspent, it goes after a while.
+        /// gravity); with damage, its area hits the player once and takes the projectile away. Unspent, it goes after
+        /// a while.
         /// </summary>
         internal static T Projectile<T>(string name, int damage, float gravity) where T : ProjectileBase
         {
@@ -142,16 +143,41 @@ namespace Host
             var circle = go.AddComponent<CircleCollider2D>();
             circle.isTrigger = true;
             circle.radius = 4;
-            go.AddComponent<Hit>().damage = damage;
-            var area = go.AddComponent<AreaOfEffect>();
-            Engine.SetField(area, "targetLayers", (LayerMask)LayerMask.GetMask("Player"));
-            Engine.SetField(area, "startDetectingAutomatically", true);
             var autoDestroy = go.AddComponent<AutoDestroy>();
             autoDestroy.duration = new MinMaxRange(3, 3);
-            area.OnAppliedHit.AddPersistentCall((System.Action)autoDestroy.ActivateImmediately);
+            if (damage > 0)
+            {
+                go.AddComponent<Hit>().damage = damage;
+                var area = go.AddComponent<AreaOfEffect>();
+                Engine.SetField(area, "targetLayers", (LayerMask)LayerMask.GetMask("Player"));
+                Engine.SetField(area, "startDetectingAutomatically", true);
+                area.OnAppliedHit.AddPersistentCall((System.Action)autoDestroy.ActivateImmediately);
+            }
             var projectile = go.AddComponent<T>();
             Engine.MakePrefab(go);
             return projectile;
+        }
+
+        // ---------------------------------------------------------------- alchemist
+
+        /// <summary>The potion falls under this much of the world's gravity.</summary>
+        public const float PotionGravity = 16;
+
+        /// <summary>
+        /// The alchemist: it lobs potions that summon one of the given enemies where they land, each summon fighting
+        /// for it.
+        /// </summary>
+        internal static Combatant Alchemist(params Combatant[] summons)
+        {
+            var enemy = Body<Combatant>("ENEMY_Alchemist", new Vector2(20, 32), 8, 5, 10, "alchemist_name");
+            var potion = Projectile<ProjectileSimple>("AlchemistPotion", 0, PotionGravity);
+            var summon = potion.gameObject.AddComponent<SummonFromProjectile>();
+            Engine.SetField(summon, "proj", potion);
+            Engine.SetField(summon, "summonPrefabs", summons);
+            Engine.GetField<UltEvents.UltEvent>(summon, "onTrigger").AddPersistentCall((System.Action)potion.GetComponent<AutoDestroy>().ActivateImmediately);
+            enemy.GetComponent<FSMOwner>().graph = AlchemistGraph.Create(enemy, potion);
+            Engine.MakePrefab(enemy.gameObject);
+            return enemy;
         }
     }
 }

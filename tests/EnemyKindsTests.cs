@@ -71,5 +71,19 @@ namespace Game.Tests
             Assert.That(player.Health.CurrentValue, Is.EqualTo(hp - EnemyKinds.ShotDamage));
             Assert.That(enemy.transform.position.y, Is.EqualTo(EnemiesPart.FloatingHeight).Within(.01f));
         }
+
+        [Test]
+        public void AlchemistsPotionSummonsAnEnemyThatFightsThePlayer()
+        {
+            var player = StartLevel();
+            var alchemist = Enemy("ENEMY_Alchemist");
+            player.Movement.SetPosition(new Vector2(EnemiesPart.AlchemistX - 120, 0));
+
+            Program.Run("wait 130");
+            Assert.That(alchemist.SummonCount, Is.EqualTo(1));
+            var summon = System.Array.Find(Object.FindObjectsOfType<Combatant>(), c => c.name.StartsWith("ENEMY_Walker") && c.Target);
+            Assert.That(summon.Target, Is.EqualTo(player.gameObject));
+            Assert.That(summon.transform.position.x, Is.LessThan(EnemiesPart.AlchemistX - 100));
+        }
     }
 }
