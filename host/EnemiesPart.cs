@@ -13,6 +13,9 @@ namespace Host
     {
         public const float GuardianX = 4400, FloatingX = 4700, AlchemistX = 5000, ExplodingX = 5300;
 
+        /// <summary>The tracker stands in its arena between two low blocks (the player jumps over them).</summary>
+        public const float TrackerX = 5600, ArenaLeftX = 5420, ArenaRightX = 5780, ArenaBlockHeight = 24;
+
         /// <summary>The floating enemy hovers this high above the floor.</summary>
         public const float FloatingHeight = 50;
 
@@ -29,13 +32,33 @@ namespace Host
             var floating = EnemyKinds.Floating();
             var alchemist = EnemyKinds.Alchemist(prefabs.Find(x => x.name == "ENEMY_Walker"));
             var exploding = EnemyKinds.Exploding();
-            prefabs.AddRange(new[] { guardian, floating, alchemist, exploding });
+            var tracker = EnemyKinds.Tracker(prefabs.Find(x => x.name == "ENEMY_Walker"));
+            prefabs.AddRange(new[] { guardian, floating, alchemist, exploding, tracker });
             Engine.SetField(levelManager, "enemyPrefabs", prefabs);
 
             Place(guardian, GuardianX);
             Place(floating, FloatingX, FloatingHeight);
             Place(alchemist, AlchemistX);
             Place(exploding, ExplodingX);
+            BuildArena();
+            Place(tracker, TrackerX);
+        }
+
+        /// <summary>
+        /// The tracker's arena: a low block on each side, the walls its moves find; and, where the level has no boss
+        /// bar yet, a plain one, since a dying boss restores the bar's colours.
+        /// </summary>
+        private static void BuildArena()
+        {
+            foreach (float x in new[] { ArenaLeftX, ArenaRightX })
+            {
+                LevelScene.Block("ArenaBlock", new Vector2(x, ArenaBlockHeight / 2), new Vector2(20, ArenaBlockHeight));
+            }
+            if (!Object.FindObjectOfType<BossStatBar>(true))
+            {
+                var bar = new GameObject("BossStatBar").AddComponent<BossStatBar>();
+                Engine.SetField(bar, "colorsToSet", new UnityEngine.UI.Image[0]);
+            }
         }
 
         private static Combatant Place(Combatant prefab, float x, float y = 0)

@@ -55,7 +55,21 @@ namespace Host
         /// An area that hits once when it begins and then goes: the given faction's hit of the given damage over a box
         /// on the Trigger layer, checking the given layers as soon as it appears.
         /// </summary>
-        internal static AreaOfEffect Blast(string name, Vector2 size, Vector2 offset, int damage, Faction faction, params string[] targets)
+        internal static AreaOfEffect Blast(string name, Vector2 size, Vector2 offset, int damage, Faction faction, params string[] targets) =>
+            Blast(name, size, offset, damage, faction, .5f, 0, targets);
+
+        /// <summary>An area as above that lasts the given seconds and begins to hit after the given delay.</summary>
+        internal static AreaOfEffect Blast(string name, Vector2 size, Vector2 offset, int damage, Faction faction, float lifetime, float delay, params string[] targets)
+        {
+            var area = Area(name, size, offset, damage, faction, targets);
+            area.delayBeforeAutoDetect = delay;
+            area.gameObject.AddComponent<AutoDestroy>().duration = new MinMaxRange(lifetime, lifetime);
+            Engine.MakePrefab(area.gameObject);
+            return area;
+        }
+
+        /// <summary>The area itself: the box, the hit and the detection that begins as soon as it appears.</summary>
+        internal static AreaOfEffect Area(string name, Vector2 size, Vector2 offset, int damage, Faction faction, params string[] targets)
         {
             var go = new GameObject(name) { layer = LevelScene.Layer("Trigger") };
             var box = go.AddComponent<BoxCollider2D>();
@@ -69,8 +83,6 @@ namespace Host
             Engine.SetField(area, "faction", faction);
             Engine.SetField(area, "targetLayers", (LayerMask)LayerMask.GetMask(targets));
             Engine.SetField(area, "startDetectingAutomatically", true);
-            go.AddComponent<AutoDestroy>().duration = new MinMaxRange(.5f, .5f);
-            Engine.MakePrefab(go);
             return area;
         }
 
@@ -178,6 +190,84 @@ namespace Host
             enemy.GetComponent<FSMOwner>().graph = AlchemistGraph.Create(enemy, potion);
             Engine.MakePrefab(enemy.gameObject);
             return enemy;
+        }
+
+        // ---------------------------------------------------------------- tracker (boss)
+
+        /// <summary>Damage of each of the tracker's moves.</summary>
+        public const int TrackerHitDamage = 1;
+
+        /// <summary>
+        /// The tracker, a boss (AchievementManager names it by its prefab's name): it teleports about its arena and
+        /// calls blasts, shockwaves, blades and wall spikes on the player, pulls the player in and summons the given
+        /// enemy. Its vacuum's area, the pusher that pulls and the effect its blades come with are its children.
+        /// </summary>
+        internal static Combatant Tracker(Combatant summon)
+        {
+            var boss = Body<Combatant>("ENEMY_EmpireTracker", new Vector2(24, 44), 24, 30, 30, "tracker_name");
+            boss.isBoss = true;
+            var parts = new TrackerGraph.Parts
+            {
+                wallSpike = Blast("TrackerWallSpike", new Vector2(16, 60), new Vector2(0, 30), TrackerHitDamage, Faction.Enemy, 2, .3f, "Player").gameObject,
+                blast = Blast("TrackerBlast", new Vector2(40, 40), Vector2.zero, TrackerHitDamage, Faction.Enemy, .7f, .4f, "Player").gameObject,
+                blade = Blast("TrackerBlade", new Vector2(16, 40), Vector2.zero, TrackerHitDamage, Faction.Enemy, .6f, .1f, "Player").gameObject,
+                beam = Beam(),
+                shockwave = Shockwave(),
+                teleportProjectile = Projectile<ProjectileSimple>("TrackerTeleportShot", 0, 0),
+                summon = summon,
+                dashFX = LevelScene.Effect(boss.transform, "DashFX"),
+            };
+            parts.teleportProjectile.InitialSpeed = new MinMaxRange(200, 200);
+            Engine.SetField(parts.teleportProjectile, "maxVelocity", 400f);
+
+            var vacuum = new GameObject("VacuumArea") { layer = LevelScene.Layer("Trigger") };
+            vacuum.transform.SetParent(boss.transform, false);
+            var box = vacuum.AddComponent<BoxCollider2D>();
+            box.isTrigger = true;
+            box.size = new Vector2(300, 60);
+            box.offset = new Vector2(0, 30);
+            parts.vacuumArea = box;
+            var pusher = LevelScene.Child<PushCharacterTowards>(boss.transform, "VacuumPusher");
+            pusher.charMovements = new System.Collections.Generic.List<Zalvavia.Physics.CharacterMovement>();
+            Engine.SetField(pusher, "maxDistance", 150f);
+            Engine.SetField(pusher, "forceByDistance", AnimationCurve.Linear(0, 1, 1, .3f));
+            Engine.SetField(pusher, "varyOverTime", true);
+            Engine.SetField(pusher, "force", 8f);
+            Engine.SetField(pusher, "duration", 1f);
+            Engine.SetField(pusher, "forceOverTime", AnimationCurve.Linear(0, 1, 1, 1));
+            parts.vacuumPusher = pusher;
+
+            boss.GetComponent<FSMOwner>().graph = TrackerGraph.Create(boss, parts);
+            Engine.MakePrefab(boss.gameObject);
+            return boss;
+        }
+
+        /// <summary>The beam a blast comes down with: a strike effect with its particles, gone soon after.</summary>
+        internal static LightningStrikeEffect Beam()
+        {
+            var go = new GameObject("TrackerBeam");
+            var beam = go.AddComponent<LightningStrikeEffect>();
+            Engine.SetField(beam, "pfx", LevelScene.Child<ParticleSystem>(go.transform, "Particles"));
+            Engine.SetField(beam, "playOnAwake", true);
+            go.AddComponent<AutoDestroy>().duration = new MinMaxRange(.5f, .5f);
+            Engine.MakePrefab(go);
+            return beam;
+        }
+
+        /// <summary>A shockwave that runs along the floor until the floor ends or a wall stops it, hitting the player.</summary>
+        internal static Transform Shockwave()
+        {
+            var go = new GameObject("TrackerShockwave");
+            var body = go.AddComponent<Rigidbody2D>();
+            body.bodyType = RigidbodyType2D.Kinematic;
+            body.gravityScale = 0;
+            var ailment = go.AddComponent<GroundAilment>();
+            Engine.SetField(ailment, "velocity", 150f);
+            var area = Area("Area", new Vector2(16, 16), new Vector2(0, 8), TrackerHitDamage, Faction.Enemy, "Player");
+            area.transform.SetParent(go.transform, false);
+            Engine.SetField(ailment, "childAreas", new[] { area });
+            Engine.MakePrefab(go);
+            return go.transform;
         }
     }
 }

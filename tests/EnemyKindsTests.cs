@@ -85,5 +85,29 @@ namespace Game.Tests
             Assert.That(summon.Target, Is.EqualTo(player.gameObject));
             Assert.That(summon.transform.position.x, Is.LessThan(EnemiesPart.AlchemistX - 100));
         }
+
+        [Test]
+        public void BossUsesItsMovesAndDiesToSwingsDroppingItsMoney()
+        {
+            var player = StartLevel();
+            player.Health.SetMaxAndCurrentValue(99);
+            var boss = Enemy("ENEMY_EmpireTracker");
+            player.Movement.SetPosition(new Vector2(EnemiesPart.TrackerX - 120, 0));
+
+            Program.Run("wait 400");
+            Assert.That(boss.transform.position.x, Is.Not.EqualTo(EnemiesPart.TrackerX));
+            Assert.That(boss.SummonCount, Is.EqualTo(1));
+            Assert.That(player.Health.CurrentValue, Is.LessThan(99));
+
+            int coins = Object.FindObjectsOfType<MoneyCollectible>().Length;
+            for (int i = 0; i < 60 && !boss.IsDead; i++)
+            {
+                player.Movement.SetPosition(boss.transform.position + new Vector3(-20, 0));
+                player.Flippable.Face(1);
+                Program.Run("press j 10");
+            }
+            Assert.That(boss.IsDead, Is.True);
+            Assert.That(Object.FindObjectsOfType<MoneyCollectible>().Length, Is.GreaterThan(coins));
+        }
     }
 }

@@ -25,13 +25,13 @@ namespace NodeCanvas.Tasks
 		protected override void OnExecute()
 		{
 			if(!customWallObjectPrefab.isNoneOrNull){
-				leftCustomObjectSaveAs = Object.Instantiate(customWallObjectPrefab.value, agent.ArenaL.PlusX(customWallObjectXOffsetFromWall), Quaternion.identity);
-				rightCustomObjectSaveAs = Object.Instantiate(customWallObjectPrefab.value, agent.ArenaL.PlusX(-customWallObjectXOffsetFromWall), Quaternion.identity);
+				leftCustomObjectSaveAs.value = Object.Instantiate(customWallObjectPrefab.value, agent.ArenaL.PlusX(customWallObjectXOffsetFromWall), Quaternion.identity);
+				rightCustomObjectSaveAs.value = Object.Instantiate(customWallObjectPrefab.value, agent.ArenaL.PlusX(-customWallObjectXOffsetFromWall), Quaternion.identity);
 			}
 
 			if(!customWallObjectPrefab.isNoneOrNull){
-				leftCustomObjectSaveAs = Object.Instantiate(customWallObjectPrefab.value, agent.ArenaL.PlusX(customWallObjectXOffsetFromWall), Quaternion.identity);
-				rightCustomObjectSaveAs = Object.Instantiate(customWallObjectPrefab.value, agent.ArenaL.PlusX(-customWallObjectXOffsetFromWall), Quaternion.identity);
+				leftCustomObjectSaveAs.value = Object.Instantiate(customWallObjectPrefab.value, agent.ArenaL.PlusX(customWallObjectXOffsetFromWall), Quaternion.identity);
+				rightCustomObjectSaveAs.value = Object.Instantiate(customWallObjectPrefab.value, agent.ArenaL.PlusX(-customWallObjectXOffsetFromWall), Quaternion.identity);
 			}
 		}
 

@@ -1,5 +1,5 @@
 // Stand-in for NodeCanvas.Tasks.Actions.ExecuteFunction (NodeCanvas library): calls a method of a component on the
-// agent's object with the given arguments, then ends.
+// agent's object with the given arguments (an argument bound to a blackboard variable is read when it runs), then ends.
 using System;
 using System.Reflection;
 using NodeCanvas.Framework;
@@ -31,7 +31,8 @@ namespace NodeCanvas.Tasks.Actions
 
         protected override string OnInit()
         {
-            _method = _componentType?.GetMethod(_methodName, Flags, null, Array.ConvertAll(_arguments, a => a.GetType()), null);
+            _method = _componentType?.GetMethod(_methodName, Flags, null,
+                Array.ConvertAll(_arguments, a => a is BBParameter p ? p.GetType().GetGenericArguments()[0] : a.GetType()), null);
             return _method == null ? "no method " + _methodName : null;
         }
 
@@ -40,9 +41,15 @@ namespace NodeCanvas.Tasks.Actions
             Component target = agent.GetComponent(_componentType);
             if (target)
             {
-                _method.Invoke(target, _arguments);
+                _method.Invoke(target, Array.ConvertAll(_arguments, a => a is BBParameter p ? Value(p) : a));
             }
             EndAction();
+        }
+
+        private object Value(BBParameter parameter)
+        {
+            parameter.bb = blackboard;
+            return parameter.GetType().GetProperty("value").GetValue(parameter);
         }
     }
 }
