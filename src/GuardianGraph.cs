@@ -9,10 +9,11 @@ using UnityEngine;
 
 /// <summary>
 /// The behaviour graph of the catacomb guardian (the data its FSMOwner runs): it stands guard ("Idle") facing the
-/// way it faces, and a second later answers a player in its reach: it turns to it, winds up under super armor and
-/// strikes, then stands in its "Delay" before it guards again. In its Idle and Delay states CatacombGuardian parries
-/// a swing from the side it faces, so only a swing from behind hurts it there. Below half health, with no player in
-/// its reach, it holds up its guard for a while and parries from every side.
+/// way it faces until the player comes within its reach; then it turns to the player, winds up under super armor and
+/// strikes, and stands in its "Delay" before it guards again. In its Idle and Delay states CatacombGuardian parries
+/// a swing from the side it faces, so only a swing from behind hurts it there (or one while it winds up). Below half
+/// health, once it has stood guard a second with no player in its reach, it holds up its guard for a while and
+/// parries from every side.
 /// </summary>
 public static class GuardianGraph
 {
@@ -21,7 +22,7 @@ public static class GuardianGraph
     private const float HeldGuardDuration = 1.5f;
 
     /// <summary>How close the player must be (from the eyes) for the guardian to strike.</summary>
-    public const float StrikeReach = 45;
+    public const float StrikeReach = 40;
 
     public const float WindupDuration = .5f;
 
@@ -47,9 +48,7 @@ public static class GuardianGraph
         guard.AddAction(new StopForces());
         guard.AddAction(new AnticipateBlock { continious = true });
 
-        fsm.AddTransition(idle, windup, new ConditionList { checkMode = ConditionList.ConditionsCheckMode.AllTrueRequired }
-            .AddCondition(new Timeout { timeout = GuardDuration })
-            .AddCondition(EnemyPatrolGraph.SeesPlayer(eyes, StrikeReach)));
+        fsm.AddTransition(idle, windup, EnemyPatrolGraph.SeesPlayer(eyes, StrikeReach));
         fsm.AddTransition(idle, guard, new ConditionList { checkMode = ConditionList.ConditionsCheckMode.AllTrueRequired }
             .AddCondition(new Timeout { timeout = GuardDuration })
             .AddCondition(new CheckHPPercentage { valueA = self, checkType = CompareMethod.LessThan, valueB = .5f }));

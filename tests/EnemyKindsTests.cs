@@ -33,13 +33,13 @@ namespace Game.Tests
             var player = StartLevel();
             var guardian = Enemy("ENEMY_CataGuardian");
             int hp = guardian.Health.MaxValue;
-            player.Movement.SetPosition(new Vector2(EnemiesPart.GuardianX - 30, 0));
+            player.Movement.SetPosition(new Vector2(EnemiesPart.GuardianX - 50, 0));
 
             Program.Run("press j 10");
             Assert.That(guardian.Health.CurrentValue, Is.EqualTo(hp));
-            Assert.That(player.transform.position.x, Is.LessThan(EnemiesPart.GuardianX - 40));
+            Assert.That(player.transform.position.x, Is.LessThan(EnemiesPart.GuardianX - 55));
 
-            player.Movement.SetPosition(new Vector2(EnemiesPart.GuardianX + 25, 0));
+            player.Movement.SetPosition(new Vector2(EnemiesPart.GuardianX + 50, 0));
             player.Flippable.Face(-1);
             Program.Run("press j 10");
             Assert.That(guardian.Health.CurrentValue, Is.EqualTo(hp - LevelScene.SwingDamage));
