@@ -96,7 +96,8 @@ namespace Host
         {
             var guardian = Body<CatacombGuardian>("ENEMY_CataGuardian", new Vector2(28, 40), 12, 20, 15, "guardian_name");
             guardian.transform.localScale = new Vector3(-1, 1, 1);
-            guardian.GetComponent<FSMOwner>().graph = GuardianGraph.Create(guardian, LevelScene.StrikePrefab(), guardian.Center.gameObject);
+            var shadow = LevelScene.Child<SpriteRenderer>(guardian.transform, "Shadow");
+            guardian.GetComponent<FSMOwner>().graph = GuardianGraph.Create(guardian, LevelScene.StrikePrefab(), guardian.Center.gameObject, shadow);
             Engine.MakePrefab(guardian.gameObject);
             return guardian;
         }
@@ -200,7 +201,8 @@ namespace Host
         /// <summary>
         /// The tracker, a boss (AchievementManager names it by its prefab's name): it teleports about its arena and
         /// calls blasts, shockwaves, blades and wall spikes on the player, pulls the player in and summons the given
-        /// enemy. Its vacuum's area, the pusher that pulls and the effect its blades come with are its children.
+        /// enemy. Its vacuum's area, the pusher that pulls, the effect its blades come with and its cast animation (a
+        /// blank clip) are its children.
         /// </summary>
         internal static Combatant Tracker(Combatant summon)
         {
@@ -216,6 +218,8 @@ namespace Host
                 teleportProjectile = Projectile<ProjectileSimple>("TrackerTeleportShot", 0, 0),
                 summon = summon,
                 dashFX = LevelScene.Effect(boss.transform, "DashFX"),
+                castAnimation = LevelScene.Child<AdvancedAnimationEffect>(boss.transform, "CastAnimation"),
+                castClip = new AnimationClip { name = "TrackerCast" },
             };
             parts.teleportProjectile.InitialSpeed = new MinMaxRange(200, 200);
             Engine.SetField(parts.teleportProjectile, "maxVelocity", 400f);

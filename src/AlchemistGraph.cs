@@ -10,13 +10,18 @@ using UnityEngine;
 /// <summary>
 /// The behaviour graph of the alchemist (the data its FSMOwner runs): it keeps its place, and when it sees the
 /// player, while fewer than two of its summons live, it turns to the player, winds up and lobs a potion at it; where
-/// the potion lands an enemy is summoned to fight for it. Then it rests before it throws again.
+/// the potion lands an enemy is summoned to fight for it. Then it rests before it throws again. While it waits or rests, a
+/// player who rushes in on it close by makes it hop back, to a point on its own side of the player.
 /// </summary>
 public static class AlchemistGraph
 {
     private const float SightRadius = 200;
     private const float RestDuration = 3;
     private const int MaxSummons = 2;
+    private const float RushReach = 70;
+    private const float RushSpeed = 60;
+    private const float RetreatDistance = 140;
+    private const float RetreatDuration = .6f;
 
     public const float WindupDuration = .5f;
 
@@ -39,12 +44,23 @@ public static class AlchemistGraph
 
         var rest = fsm.AddState("Rest", "Idle");
 
+        var retreat = fsm.AddState("Retreat", "Idle");
+        retreat.AddAction(new GetClosestOffsetFromTarget { target = { name = "Target" }, xOffset = -RetreatDistance, writeYFromSelf = true, result = { name = "RetreatPoint" } });
+        retreat.AddAction(new EnemyJump { targetVector = { name = "RetreatPoint" } });
+
+        foreach (var state in new[] { idle, rest })
+        {
+            fsm.AddTransition(state, retreat, new ConditionList { checkMode = ConditionList.ConditionsCheckMode.AllTrueRequired }
+                .AddCondition(EnemyPatrolGraph.SeesPlayer(self.Center.gameObject, RushReach))
+                .AddCondition(new CheckCombatantVelocity { combatant = { name = "Target" }, direction = CheckCombatantVelocity.VelocityDirection.Inward, absValue = RushSpeed }));
+        }
         fsm.AddTransition(idle, windup, new ConditionList { checkMode = ConditionList.ConditionsCheckMode.AllTrueRequired }
             .AddCondition(EnemyPatrolGraph.SeesPlayer(self.Center.gameObject, SightRadius))
             .AddCondition(new CheckProperty(typeof(Combatant), nameof(Combatant.SummonCount), MaxSummons, CompareMethod.LessThan)));
         fsm.AddTransition(windup, toss, new Timeout { timeout = WindupDuration });
         fsm.AddFinishTransition(toss, rest);
         fsm.AddTransition(rest, idle, new Timeout { timeout = RestDuration });
+        fsm.AddTransition(retreat, idle, new Timeout { timeout = RetreatDuration });
 
         fsm.SetStartState(idle);
         return fsm;

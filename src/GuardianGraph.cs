@@ -10,10 +10,10 @@ using UnityEngine;
 /// <summary>
 /// The behaviour graph of the catacomb guardian (the data its FSMOwner runs): it stands guard ("Idle") facing the
 /// way it faces until the player comes within its reach; then it turns to the player, winds up under super armor and
-/// strikes, and stands in its "Delay" before it guards again. In its Idle and Delay states CatacombGuardian parries
+/// strikes (rearing up, its facing locked), and stands in its "Delay" before it guards again. In its Idle and Delay states CatacombGuardian parries
 /// a swing from the side it faces, so only a swing from behind hurts it there (or one while it winds up). Below half
 /// health, once it has stood guard a second with no player in its reach, it holds up its guard for a while and
-/// parries from every side.
+/// parries from every side, its shadow spread wider.
 /// </summary>
 public static class GuardianGraph
 {
@@ -26,7 +26,7 @@ public static class GuardianGraph
 
     public const float WindupDuration = .5f;
 
-    public static FSM Create(Combatant self, AreaOfEffect attack, GameObject eyes)
+    public static FSM Create(Combatant self, AreaOfEffect attack, GameObject eyes, SpriteRenderer shadow)
     {
         var fsm = new FSM { name = "Guardian" };
 
@@ -36,7 +36,9 @@ public static class GuardianGraph
         var windup = fsm.AddState("Windup", "Attack");
         windup.AddAction(new StopForces());
         windup.AddAction(new FaceTarget { mode = FaceTarget.FaceTargetMode.GameObject, target = { name = "Target" } });
+        windup.AddAction(new FlipLock());
         windup.AddAction(new ApplySuperArmor());
+        windup.AddAction(new ModifyCharacterBox { offset = new Vector2(0, 22), size = new Vector2(28, 44), restoreOnStop = true });
 
         var strike = fsm.AddState("Attack", "Attack");
         strike.AddAction(new SpawnAreaOfEffect { areaOfEffect = attack, flipToFacing = true });
@@ -47,6 +49,7 @@ public static class GuardianGraph
         var guard = fsm.AddState("Guard", "Guard");
         guard.AddAction(new StopForces());
         guard.AddAction(new AnticipateBlock { continious = true });
+        guard.AddAction(new ModifyCharacterShadow { agentIsOverride = true, overrideAgent = shadow.gameObject, posOffset = new Vector2(0, -1), sizeChange = new Vector2(6, 0), restoreOnStop = true });
 
         fsm.AddTransition(idle, windup, EnemyPatrolGraph.SeesPlayer(eyes, StrikeReach));
         fsm.AddTransition(idle, guard, new ConditionList { checkMode = ConditionList.ConditionsCheckMode.AllTrueRequired }

@@ -11,15 +11,17 @@ using UnityEngine;
 /// The behaviour graph of the tracker, a boss (the data its FSMOwner runs). It waits until it sees the player, then
 /// takes the player as its target and marks its arena's wall. Then, round after round, it phases and teleports to a
 /// random spot away from the player, calls a blast down on the player (a beam from its centre, the blast a moment
-/// later), sends a shockwave along the floor each way, pulls the player towards it, summons an enemy while it has
-/// none, spawns blades over its arena one after another, raises a spike at the farther wall, and sends a projectile
-/// to a spot away from the player, teleporting there when it arrives; then it rests.
+/// later) as it plays its cast, sends a shockwave along the floor each way, pulls the player towards it, summons an
+/// enemy between itself and the player while it has none, spawns blades over its arena one after another, raises a
+/// spike at the farther wall, and sends a projectile to a spot away from the player, teleporting there when it
+/// arrives; then it rests.
 /// </summary>
 public static class TrackerGraph
 {
     private const float SightRadius = 200;
     private const float InitDuration = .5f;
-    private const float BlastRecovery = 1;
+    private const float CastDuration = .5f;
+    private const float BlastRecovery = .5f;
     private const float VacuumDuration = 1.2f;
     private const float BladesDuration = 1.6f;
     private const float RestDuration = 1.5f;
@@ -38,6 +40,8 @@ public static class TrackerGraph
         public Collider2D vacuumArea;
         public PushCharacterTowards vacuumPusher;
         public GenericEffect dashFX;
+        public AdvancedAnimationEffect castAnimation;
+        public AnimationClip castClip;
     }
 
     public static FSM Create(Combatant self, Parts parts)
@@ -58,6 +62,7 @@ public static class TrackerGraph
 
         var blast = fsm.AddState("Blast", "Attack");
         blast.AddAction(new FaceTarget { mode = FaceTarget.FaceTargetMode.GameObject, target = { name = "Target" } });
+        blast.AddAction(new PlayAnimation { agentIsOverride = true, overrideAgent = parts.castAnimation.gameObject, clip = parts.castClip });
         blast.AddAction(new SpawnBlast { blast = parts.blast, beam = parts.beam, target = target, castOrigin = self.Center });
 
         var recover = fsm.AddState("Recover", "Idle");
@@ -72,12 +77,15 @@ public static class TrackerGraph
         vacuum.AddAction(new VacuumCombatants { areaOfEffect = parts.vacuumArea, pusher = parts.vacuumPusher, filter = filter, maxCount = 4 });
 
         var summon = fsm.AddState("Summon", "Attack");
-        summon.AddAction(new SpawnEnemy { enemyPrefab = parts.summon, targetPos = { name = "TeleportPoint" }, randomOnHorizontalLine = true, length = 120 });
+        summon.AddAction(new GetClosestOffsetFromTarget { target = { name = "Target" }, xOffset = 60, writeYFromSelf = true, result = { name = "BeyondTarget" } });
+        summon.AddAction(new LerpVector2 { v1 = { name = "TeleportPoint" }, v2 = { name = "BeyondTarget" }, factor = .5f, result = { name = "SummonPoint" } });
+        summon.AddAction(new SpawnEnemy { enemyPrefab = parts.summon, targetPos = { name = "SummonPoint" } });
 
         var blades = fsm.AddState("Blades", "Attack");
         blades.AddAction(new TrackerDashSpawnBlade { height = 30, prefab = parts.blade, dashFX = parts.dashFX, timeBetweenSpawns = .4f, spawnCount = 3 });
 
         var wall = fsm.AddState("Wall", "Attack");
+        wall.AddAction(new StopFX { overrideAgent = parts.dashFX.gameObject });
         wall.AddAction(new InstantiateAtFarthestWall { prefab = parts.wallSpike, saveAsLeft = { name = "LeftSpike" }, saveAsRight = { name = "RightSpike" }, flipInstanceTowardCenter = true });
 
         var projected = fsm.AddState("ProjectedTeleport", "Attack");
@@ -93,7 +101,7 @@ public static class TrackerGraph
         fsm.AddTransition(wait, init, EnemyPatrolGraph.SeesPlayer(self.Center.gameObject, SightRadius));
         fsm.AddTransition(init, teleport, new Timeout { timeout = InitDuration });
         fsm.AddFinishTransition(teleport, blast);
-        fsm.AddFinishTransition(blast, recover);
+        fsm.AddTransition(blast, recover, new Timeout { timeout = CastDuration });
         fsm.AddTransition(recover, shockwave, new Timeout { timeout = BlastRecovery });
         fsm.AddFinishTransition(shockwave, vacuum);
         fsm.AddTransition(vacuum, summon, new ConditionList { checkMode = ConditionList.ConditionsCheckMode.AllTrueRequired }

@@ -1,5 +1,5 @@
 // Part of the NodeCanvas stand-in: the conversions a blackboard variable allows when it is read or written
-// as another type (GameObject and its components, Vector2 and Vector3, numbers).
+// as another type (GameObject and its components, a component of a GameObject, Vector2 and Vector3, numbers).
 using System;
 using UnityEngine;
 
@@ -34,6 +34,10 @@ namespace NodeCanvas.Framework
             if (type == typeof(Transform) && value is Component other)
             {
                 return other ? other.transform : null;
+            }
+            if (typeof(Component).IsAssignableFrom(type) && value is GameObject owner)
+            {
+                return owner ? owner.GetComponent(type) : null;
             }
             if (type == typeof(Vector2) && value is Vector3 v3)
             {
