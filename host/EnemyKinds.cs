@@ -124,7 +124,8 @@ namespace Host
 
         /// <summary>
         /// The floating enemy (tagged FloatingEnemy, as the fights' waves tell it apart): a flier that hovers, aims a
-        /// ray with its gun and shoots.
+        /// ray with its gun and shoots; its shot steers towards the point it was aimed at, and a perfect block sends it
+        /// back.
         /// </summary>
         internal static Combatant Floating()
         {
@@ -133,8 +134,13 @@ namespace Host
             Engine.SetField(enemy, "flying", true);
             var gun = new GameObject("Gun").transform;
             gun.SetParent(enemy.Center, false);
-            var shot = Projectile<ProjectileSimple>("FloaterShot", ShotDamage, 0);
-            Engine.SetField(shot, "maxVelocity", 400f);
+            var shot = Projectile<ProjectileHoming>("FloaterShot", ShotDamage, 0);
+            shot.MoveSpeedMax = FloatingEnemyGraph.ShotSpeed;
+            shot.MoveAcceleration = 200;
+            shot.RotationSpeed = 2;
+            shot.gameObject.AddComponent<ProjectileReflectableMod>();
+            // Its faction keeps it off enemies until a reflection turns it the player's.
+            Engine.SetField(shot.GetComponent<AreaOfEffect>(), "targetLayers", (LayerMask)LayerMask.GetMask("Player", "Enemy"));
             var ray = new GameObject("AimRay");
             ray.AddComponent<SpriteRenderer>();
             Engine.MakePrefab(ray);
