@@ -1,7 +1,7 @@
 // The enemy kinds in the level (x = 4300 to 5800), built from code as the scene file would place them: LevelManager
 // lists their prefabs beside the walker's, for the code that spawns enemies by ID, and the level holds one of each,
-// some 300 px apart, so that they meet the player one at a time: the catacomb guardian, the floating enemy, the
-// alchemist, the exploding enemy and the tracker (a boss) in its arena.
+// some 250 to 300 px apart, so that they meet the player one at a time: first the tracker (a boss) in its arena,
+// then the catacomb guardian, the floating enemy, the alchemist and the exploding enemy.
 using System.Collections.Generic;
 using Combat;
 using StandIn;
@@ -11,10 +11,10 @@ namespace Host
 {
     public static class EnemiesPart
     {
-        public const float GuardianX = 4400, FloatingX = 4700, AlchemistX = 5000, ExplodingX = 5300;
+        public const float GuardianX = 4980, FloatingX = 5250, AlchemistX = 5510, ExplodingX = 5760;
 
         /// <summary>The tracker stands in its arena between two low blocks (the player jumps over them).</summary>
-        public const float TrackerX = 5600, ArenaLeftX = 5420, ArenaRightX = 5780, ArenaBlockHeight = 24;
+        public const float TrackerX = 4520, ArenaLeftX = 4330, ArenaRightX = 4710, ArenaBlockHeight = 24;
 
         /// <summary>The floating enemy hovers this high above the floor.</summary>
         public const float FloatingHeight = 50;
@@ -36,12 +36,12 @@ namespace Host
             prefabs.AddRange(new[] { guardian, floating, alchemist, exploding, tracker });
             Engine.SetField(levelManager, "enemyPrefabs", prefabs);
 
+            BuildArena();
+            Place(tracker, TrackerX);
             Place(guardian, GuardianX);
             Place(floating, FloatingX, FloatingHeight);
             Place(alchemist, AlchemistX);
             Place(exploding, ExplodingX);
-            BuildArena();
-            Place(tracker, TrackerX);
         }
 
         /// <summary>

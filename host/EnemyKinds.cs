@@ -212,7 +212,7 @@ namespace Host
         /// </summary>
         internal static Combatant Tracker(Combatant summon)
         {
-            var boss = Body<Combatant>("ENEMY_EmpireTracker", new Vector2(24, 44), 24, 30, 30, "tracker_name");
+            var boss = Body<Combatant>("ENEMY_EmpireTracker", new Vector2(24, 44), 10, 30, 30, "tracker_name");
             boss.isBoss = true;
             var parts = new TrackerGraph.Parts
             {

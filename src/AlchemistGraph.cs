@@ -11,17 +11,18 @@ using UnityEngine;
 /// The behaviour graph of the alchemist (the data its FSMOwner runs): it keeps its place, and when it sees the
 /// player, while fewer than two of its summons live, it turns to the player, winds up and lobs a potion at it; where
 /// the potion lands an enemy is summoned to fight for it. Then it rests before it throws again. While it waits or rests, a
-/// player who rushes in on it close by makes it hop back, to a point on its own side of the player.
+/// player who rushes in on it close by makes it hop back, to a point on its own side of the player (once in a while).
 /// </summary>
 public static class AlchemistGraph
 {
-    private const float SightRadius = 200;
+    private const float SightRadius = 160;
     private const float RestDuration = 3;
     private const int MaxSummons = 2;
     private const float RushReach = 70;
     private const float RushSpeed = 60;
     private const float RetreatDistance = 140;
     private const float RetreatDuration = .6f;
+    private const float RetreatInterval = 4;
 
     public const float WindupDuration = .5f;
 
@@ -52,7 +53,8 @@ public static class AlchemistGraph
         {
             fsm.AddTransition(state, retreat, new ConditionList { checkMode = ConditionList.ConditionsCheckMode.AllTrueRequired }
                 .AddCondition(EnemyPatrolGraph.SeesPlayer(self.Center.gameObject, RushReach))
-                .AddCondition(new CheckCombatantVelocity { combatant = { name = "Target" }, direction = CheckCombatantVelocity.VelocityDirection.Inward, absValue = RushSpeed }));
+                .AddCondition(new CheckCombatantVelocity { combatant = { name = "Target" }, direction = CheckCombatantVelocity.VelocityDirection.Inward, absValue = RushSpeed })
+                .AddCondition(new CheckTimePassedSince { origin = { name = "LastRetreat" }, difference = RetreatInterval, setToCurrentIfTrue = true }));
         }
         fsm.AddTransition(idle, windup, new ConditionList { checkMode = ConditionList.ConditionsCheckMode.AllTrueRequired }
             .AddCondition(EnemyPatrolGraph.SeesPlayer(self.Center.gameObject, SightRadius))
