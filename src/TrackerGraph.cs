@@ -82,7 +82,7 @@ public static class TrackerGraph
         summon.AddAction(new SpawnEnemy { enemyPrefab = parts.summon, targetPos = { name = "SummonPoint" } });
 
         var blades = fsm.AddState("Blades", "Attack");
-        blades.AddAction(new TrackerDashSpawnBlade { height = 30, prefab = parts.blade, dashFX = parts.dashFX, timeBetweenSpawns = .4f, spawnCount = 3 });
+        blades.AddAction(new TrackerDashSpawnBlade { height = 62, prefab = parts.blade, dashFX = parts.dashFX, timeBetweenSpawns = .4f, spawnCount = 3 });
 
         var wall = fsm.AddState("Wall", "Attack");
         wall.AddAction(new StopFX { overrideAgent = parts.dashFX.gameObject });
