@@ -212,10 +212,11 @@ namespace Host
         /// </summary>
         internal static Combatant Tracker(Combatant summon)
         {
-            var boss = Body<Combatant>("ENEMY_EmpireTracker", new Vector2(24, 44), 10, 30, 30, "tracker_name");
+            var boss = Body<Combatant>("ENEMY_EmpireTracker", new Vector2(24, 44), 8, 30, 30, "tracker_name");
             boss.isBoss = true;
             var parts = new TrackerGraph.Parts
             {
+                wallMark = WallMark(),
                 wallSpike = Blast("TrackerWallSpike", new Vector2(16, 60), new Vector2(0, 30), TrackerHitDamage, Faction.Enemy, 2, .3f, "Player").gameObject,
                 blast = Blast("TrackerBlast", new Vector2(40, 40), Vector2.zero, TrackerHitDamage, Faction.Enemy, .7f, .4f, "Player").gameObject,
                 blade = Blast("TrackerBlade", new Vector2(16, 40), Vector2.zero, TrackerHitDamage, Faction.Enemy, .6f, .1f, "Player").gameObject,
@@ -250,6 +251,15 @@ namespace Host
             boss.GetComponent<FSMOwner>().graph = TrackerGraph.Create(boss, parts);
             Engine.MakePrefab(boss.gameObject);
             return boss;
+        }
+
+        /// <summary>The mark the tracker sets on its arena's wall as the fight begins (blank art).</summary>
+        internal static GameObject WallMark()
+        {
+            var go = new GameObject("TrackerWallMark");
+            go.AddComponent<SpriteRenderer>();
+            Engine.MakePrefab(go);
+            return go;
         }
 
         /// <summary>The beam a blast comes down with: a strike effect with its particles, gone soon after.</summary>

@@ -32,7 +32,7 @@ public static class TrackerGraph
     /// <summary>What the boss's moves spawn, and the parts of it they use.</summary>
     public class Parts
     {
-        public GameObject wallSpike, blast, blade;
+        public GameObject wallMark, wallSpike, blast, blade;
         public LightningStrikeEffect beam;
         public Transform shockwave;
         public ProjectileBase teleportProjectile;
@@ -54,7 +54,7 @@ public static class TrackerGraph
 
         var init = fsm.AddState("Init", "Idle");
         init.AddAction(new ExecuteFunction(typeof(Combatant), nameof(Combatant.TrySetTargetToPlayer)));
-        init.AddAction(new ArenaBossInit { customWallObjectPrefab = parts.wallSpike, leftCustomObjectSaveAs = { name = "LeftSpike" }, rightCustomObjectSaveAs = { name = "RightSpike" } });
+        init.AddAction(new ArenaBossInit { customWallObjectPrefab = parts.wallMark, leftCustomObjectSaveAs = { name = "LeftMark" }, rightCustomObjectSaveAs = { name = "RightMark" } });
 
         var teleport = fsm.AddState("Teleport", "Attack");
         teleport.AddAction(new ApplyPhasing { applyForSeconds = true, seconds = .3f });
@@ -82,7 +82,7 @@ public static class TrackerGraph
         summon.AddAction(new SpawnEnemy { enemyPrefab = parts.summon, targetPos = { name = "SummonPoint" } });
 
         var blades = fsm.AddState("Blades", "Attack");
-        blades.AddAction(new TrackerDashSpawnBlade { height = 62, prefab = parts.blade, dashFX = parts.dashFX, timeBetweenSpawns = .4f, spawnCount = 3 });
+        blades.AddAction(new TrackerDashSpawnBlade { height = 90, prefab = parts.blade, dashFX = parts.dashFX, timeBetweenSpawns = .4f, spawnCount = 3 });
 
         var wall = fsm.AddState("Wall", "Attack");
         wall.AddAction(new StopFX { overrideAgent = parts.dashFX.gameObject });
