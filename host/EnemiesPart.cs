@@ -61,11 +61,9 @@ namespace Host
             }
         }
 
-        private static Combatant Place(Combatant prefab, float x, float y = 0)
+        private static void Place(Combatant prefab, float x, float y = 0)
         {
-            var enemy = Object.Instantiate(prefab, new Vector2(x, y), Quaternion.identity);
-            enemy.name = prefab.name;
-            return enemy;
+            Object.Instantiate(prefab, new Vector2(x, y), Quaternion.identity).name = prefab.name;
         }
     }
 }
