@@ -73,6 +73,8 @@ namespace Host
                 PropsPart.Build();
                 RunesPart.Build();
                 TutorialsPart.Build(player);
+                ShopPart.Build();
+                EffectsPart.Build();
                 EnemiesPart.Build();
             });
         }
