@@ -75,6 +75,7 @@ namespace Host
                 TutorialsPart.Build(player);
                 ShopPart.Build();
                 EffectsPart.Build();
+                EnemiesPart.Build();
             });
         }
 
