@@ -94,6 +94,7 @@ namespace Host
                 CountersPart.Build();
                 TrialsPart.Build();
                 PropsPart.Build();
+                MechanicsPart.Build();
                 RunesPart.Build();
                 TutorialsPart.Build(player);
             });

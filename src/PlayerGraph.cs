@@ -27,6 +27,9 @@ public static class PlayerGraph
     /// <summary>The dash: a push along the faced direction, with gravity off, for its duration.</summary>
     public const float DashForce = 500, DashDuration = .2f;
 
+    /// <summary>The speed of a climb up a climb area.</summary>
+    public const float ClimbSpeed = 80;
+
     /// <summary>
     /// Builds the graph over the input axes it reads and the swing effect whose play and stop turn the weapon's
     /// hit area on and off.
@@ -131,6 +134,16 @@ public static class PlayerGraph
         fsm.AddTransition(fall, doubleJump, AirJump(jump));
         fsm.AddTransition(doubleJump, ground, All(new Timeout { timeout = .1f }, Grounded(true)));
         fsm.AddTransition(doubleJump, cling, All(new Timeout { timeout = .1f }, TowardWall(horizontal)));
+
+        // Climbing: in a ClimbArea (which sets Fjor.Climbable) up held lifts the player with gravity off, until up
+        // is let go or the area is left at its top.
+        var climb = fsm.AddState("Climb", nameof(PlayerStateGroup.Aerial));
+        climb.AddAction(new CharacterDisableGravity());
+        climb.AddAction(Stand());
+        climb.AddAction(new AddForce { forceX = 0f, forceY = ClimbSpeed, once = true });
+        fsm.AddTransition(ground, climb, Climb(vertical, true));
+        fsm.AddTransition(fall, climb, Climb(vertical, true));
+        fsm.AddTransition(climb, fall, Climb(vertical, false));
 
         fsm.SetStartState(ground);
         return fsm;
@@ -266,6 +279,12 @@ public static class PlayerGraph
     private static ConditionTask AirJump(VirtualAxis jump) =>
         All(new CheckProperty(typeof(Fjor), nameof(Fjor.MaxJumps), 2),
             new CheckProperty(typeof(Fjor), nameof(Fjor.JumpsLeft), 0, CompareMethod.GreaterThan), Press(jump));
+
+    /// <summary>Up held in a climb area (true), or either of them gone (false).</summary>
+    private static ConditionTask Climb(VirtualAxis vertical, bool climbing) =>
+        new ConditionList { checkMode = climbing ? ConditionList.ConditionsCheckMode.AllTrueRequired : ConditionList.ConditionsCheckMode.AnyTrueSuffice }
+            .AddCondition(new CheckProperty(typeof(Fjor), nameof(Fjor.Climbable), null, climbing ? CompareMethod.NotEqualTo : CompareMethod.EqualTo))
+            .AddCondition(new CheckInputValue { axis = vertical, value = 0f, checkType = climbing ? CompareMethod.GreaterThan : CompareMethod.LessOrEqualTo });
 
     private static ConditionTask Grounded(bool grounded) =>
         new CheckProperty(typeof(CharacterMovement), nameof(CharacterMovement.IsGrounded), grounded);
