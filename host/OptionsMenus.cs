@@ -279,6 +279,7 @@ namespace Host
             menu.onCancelPressed.AddListener(menu.Close);
             menu.onClose.AddListener(menu.SaveBindsToDisk);
 
+            UIHelpersPart.BuildDuplicateBindPopup(canvas, menu);
             Engine.SetField(manager, "kbBindContainer", kbContainer);
             Engine.SetField(manager, "gamepadBindContainer", gamepadContainer);
             Engine.SetField(menu, "defaultButton", first);

@@ -1,6 +1,7 @@
 // Stand-in for UnityEngine.InputSystem.Samples.RebindUI.RebindActionUI (the Input System's rebinding
 // sample): a menu entry for one binding of an action that shows the binding in its text, rebinds it
-// interactively (a composite part by part) and resets it to its default.
+// interactively (a composite part by part), asks the game's duplicate-bind popup when the new control is another
+// action's too, and resets it to its default.
 using System;
 using TMPro;
 
@@ -14,6 +15,14 @@ namespace UnityEngine.InputSystem.Samples.RebindUI
         [SerializeField] private TMP_Text _bindingText;
 
         private InputActionRebindingExtensions.RebindingOperation _rebindOperation;
+
+        /// <summary>
+        /// Asked when a rebind ends on a control that another action of the same map already reads: the new binding,
+        /// that action's name, then what keeps the new binding and what reverts it. The game's copy of the sample
+        /// calls its duplicate-bind popup here (UIDuplicateBindHandler.ShowBindOverridePopup, whose parameters these
+        /// are); this stand-in, outside the game's assembly, reaches it through this field, which the scene sets.
+        /// </summary>
+        public static Action<InputBinding, string, Action, Action> duplicateBindFound;
 
         /// <summary>What the entry's binding text shows.</summary>
         public string bindingDisplayString { get; private set; } = string.Empty;
@@ -100,6 +109,7 @@ namespace UnityEngine.InputSystem.Samples.RebindUI
                 _rebindOperation = null;
             }
 
+            string previousOverride = action.bindings[bindingIndex].overridePath;
             _rebindOperation = action.PerformInteractiveRebinding(bindingIndex)
                 .WithCancelingThrough("<Keyboard>/escape")
                 .OnCancel(operation =>
@@ -111,13 +121,56 @@ namespace UnityEngine.InputSystem.Samples.RebindUI
                 {
                     UpdateBindingDisplay();
                     CleanUp();
-                    int nextBindingIndex = bindingIndex + 1;
-                    if (allCompositeParts && nextBindingIndex < action.bindings.Count && action.bindings[nextBindingIndex].isPartOfComposite)
+                    void Next()
                     {
-                        PerformInteractiveRebind(action, nextBindingIndex, true);
+                        int nextBindingIndex = bindingIndex + 1;
+                        if (allCompositeParts && nextBindingIndex < action.bindings.Count && action.bindings[nextBindingIndex].isPartOfComposite)
+                        {
+                            PerformInteractiveRebind(action, nextBindingIndex, true);
+                        }
                     }
+                    void Revert()
+                    {
+                        if (previousOverride == null)
+                        {
+                            action.RemoveBindingOverride(bindingIndex);
+                        }
+                        else
+                        {
+                            action.ApplyBindingOverride(bindingIndex, previousOverride);
+                        }
+                        UpdateBindingDisplay();
+                    }
+                    InputBinding newBind = action.bindings[bindingIndex];
+                    InputAction other = ActionAlsoBound(action, newBind.effectivePath);
+                    if (other != null && duplicateBindFound != null)
+                    {
+                        duplicateBindFound(newBind, other.name, Next, Revert);
+                        return;
+                    }
+                    Next();
                 });
             _rebindOperation.Start();
+        }
+
+        /// <summary>The first other action of the action's map that has a binding on the path.</summary>
+        private static InputAction ActionAlsoBound(InputAction action, string path)
+        {
+            foreach (InputAction other in action.actionMap.actions)
+            {
+                if (other == action)
+                {
+                    continue;
+                }
+                foreach (InputBinding binding in other.bindings)
+                {
+                    if (binding.effectivePath == path)
+                    {
+                        return other;
+                    }
+                }
+            }
+            return null;
         }
 
         private void OnEnable()
