@@ -6,7 +6,9 @@ using UnityEngine;
 namespace Game.Tests
 {
     /// <summary>
-    /// The level's mechanics as the level joins them: the climb area lets the player climb its ledge.
+    /// The level's mechanics as the level joins them: the climb area lets the player climb its ledge; the shrine
+    /// calls the collector, whose chaos bind leaves a mana shard; the dash anchor's barrier sends the player back to
+    /// the spawn point it passed.
     /// </summary>
     public class MechanicsTests
     {
@@ -45,6 +47,39 @@ namespace Game.Tests
             Program.Run("hold rightArrow 20");
             Engine.Step(30);
             Assert.That(player.transform.position.y, Is.EqualTo(MechanicsPart.LedgeHeight).Within(1f));
+        }
+    
+        [Test]
+        public void TheShrineCallsTheCollectorWhoseChaosBindLeavesAManaShard()
+        {
+            var player = LevelManager.Player;
+            player.Movement.SetPosition(new Vector2(MechanicsPart.ShrineX, MechanicsPart.LedgeHeight));
+            Engine.Step(20);
+            StringAssert.Contains("Call the collector", Program.Screen());
+            var collector = Object.FindObjectOfType<Collector>(true);
+            Assert.That(collector.gameObject.activeSelf, Is.False);
+
+            Program.Run("press k 30");
+            StringAssert.DoesNotContain("Call the collector", Program.Screen());
+            Engine.Step((int)(CollectorGraph.SmokeDuration / Engine.FrameTime));
+            Assert.That(collector.gameObject.activeSelf, Is.True);
+            Engine.Step((int)(CollectorGraph.BindDuration / Engine.FrameTime));
+            int shards = PlayerProfile.Current.manaShardsCollected;
+            player.Movement.SetPosition(new Vector2(MechanicsPart.ShardX, MechanicsPart.LedgeHeight));
+            Engine.Step(10);
+            Assert.That(PlayerProfile.Current.manaShardsCollected, Is.EqualTo(shards + 1));
+        }
+
+        [Test]
+        public void TheDashAnchorSendsThePlayerBackToItsSpawnPoint()
+        {
+            var player = LevelManager.Player;
+            player.Movement.SetPosition(new Vector2(MechanicsPart.SpawnPointX - 10, MechanicsPart.LedgeHeight));
+            Engine.Step(10);
+            player.Movement.SetPosition(new Vector2(MechanicsPart.BarrierX, MechanicsPart.LedgeHeight));
+            Engine.Step(10);
+            Program.Run("hold space 20");
+            Assert.That(player.transform.position.x, Is.EqualTo(MechanicsPart.SpawnPointX).Within(1f));
         }
     }
 }

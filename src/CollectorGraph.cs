@@ -1,0 +1,34 @@
+using NodeCanvas.StateMachines;
+using NodeCanvas.Tasks.Actions;
+using NodeCanvas.Tasks.Conditions;
+
+/// <summary>
+/// The collector's behaviour graphs (the data their FSMOwners run): the smoke it appears from, which after its
+/// puff fires its signal (the scene wires that to Collector.Materialize), and the collector itself, which binds the
+/// chaos a while after it has materialized and then announces it (Collector.InvokeAfterChaosBind).
+/// </summary>
+public static class CollectorGraph
+{
+    /// <summary>Seconds of the smoke's puff, and of the chaos bind.</summary>
+    public const float SmokeDuration = 1, BindDuration = 1.5f;
+
+    public static FSM Smoke()
+    {
+        var fsm = new FSM { name = "CollectorSmoke" };
+        var puff = fsm.AddState("Puff");
+        var signal = fsm.AddState("Signal");
+        signal.AddAction(new ExecuteFunction(typeof(SignalUltEventWrapper), nameof(SignalUltEventWrapper.Fire)));
+        fsm.AddTransition(puff, signal, new Timeout { timeout = SmokeDuration });
+        return fsm;
+    }
+
+    public static FSM Collector()
+    {
+        var fsm = new FSM { name = "Collector" };
+        var bind = fsm.AddState("ChaosBind");
+        var bound = fsm.AddState("Bound");
+        bound.AddAction(new ExecuteFunction(typeof(Collector), nameof(global::Collector.InvokeAfterChaosBind)));
+        fsm.AddTransition(bind, bound, new Timeout { timeout = BindDuration });
+        return fsm;
+    }
+}
