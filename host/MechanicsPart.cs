@@ -1,7 +1,9 @@
 // The level's mechanics, built from code as its scene file would hold them. In the band from x = 7680 to 7800: a
 // ledge with a climb area on its left face (up held there climbs it); on the ledge, a shrine whose interaction calls
 // the collector: its smoke puffs, it materializes, binds the chaos, and a mana shard appears; above the ledge, a dash
-// anchor's barrier that sends a player jumping into it back to its spawn point at the ledge's edge.
+// anchor's barrier that sends a player jumping into it back to its spawn point at the ledge's edge. At the ledge's
+// foot, a boulder the player's strikes send sliding into a cracked rock, which breaks into rubble and announces the
+// changed geometry. The coins an enemy drops carry a sensor that magnets them to the player when they land on a hazard.
 using NodeCanvas.StateMachines;
 using StandIn;
 using UltEvents;
@@ -19,11 +21,16 @@ namespace Host
         /// <summary>The dash anchor's barrier over the ledge (its bottom a jump above it), and its spawn point.</summary>
         public const float BarrierX = 7765, BarrierBottom = 105, SpawnPointX = 7730;
 
+        /// <summary>The boulder at the ledge's foot, and the cracked rock it breaks.</summary>
+        public const float BoulderX = 7684, RockX = 7702;
+
         public static void Build()
         {
             BuildClimbLedge();
             BuildCollectorShrine();
             BuildDashAnchor();
+            BuildBoulder();
+            BuildHazardCoins();
         }
 
         /// <summary>
@@ -63,6 +70,30 @@ namespace Host
             smoke.AddComponent<SignalUltEventWrapper>().e = new UltEvent();
             smoke.GetComponent<SignalUltEventWrapper>().e.AddPersistentCall((System.Action)collector.Materialize);
             Engine.SetField(collector, "smokeAppearFSM", smokeFsm);
+            Engine.SetField(smoke.AddComponent<ChildActivator>(), "beginOnEnable", true);
+            new GameObject("Puff").transform.SetParent(smoke.transform, false);
+
+            // While it binds the chaos, its runes flicker on and off, and it pulls the player in.
+            var runes = new GameObject("ChaosRunes");
+            runes.transform.SetParent(collectorGo.transform, false);
+            for (int i = 0; i < 3; i++)
+            {
+                LevelScene.Child<SpriteRenderer>(runes.transform, "Rune" + i);
+            }
+            Engine.SetField(runes.AddComponent<ToggleGameobjectsRandomly>(), "doOnEnable", true);
+            var pull = new GameObject("Pull").AddComponent<PushCharacterTowards>();
+            pull.transform.SetParent(collectorGo.transform, false);
+            pull.charMovements = new System.Collections.Generic.List<Zalvavia.Physics.CharacterMovement> { Object.FindObjectOfType<Fjor>().GetComponent<Zalvavia.Physics.CharacterMovement>() };
+            Engine.SetField(pull, "playOnEnable", true);
+            Engine.SetField(pull, "varyOverTime", true);
+            Engine.SetField(pull, "maxDistance", 80f);
+            Engine.SetField(pull, "forceByDistance", AnimationCurve.EaseInOut(0, 1, 1, 0));
+            Engine.SetField(pull, "duration", CollectorGraph.BindDuration);
+            Engine.SetField(pull, "forceOverTime", AnimationCurve.EaseInOut(0, 1, 1, 0));
+            var orbit = new GameObject("Orbit");
+            orbit.transform.SetParent(collectorGo.transform, false);
+            orbit.AddComponent<ParticleSystem>();
+            orbit.AddComponent<OrbitingParticles>();
 
             var shrineGo = new GameObject("Shrine");
             shrineGo.transform.position = new Vector2(ShrineX, LedgeHeight);
@@ -71,6 +102,7 @@ namespace Host
             Engine.SetField(shrine, "setCam", false);
             var trigger = LevelScene.PlayerTrigger(shrineGo.transform, new Vector2(30, 40), shrine.OnPlayerEntered, shrine.OnPlayerExited);
             shrine.onInteractionBegan = new UltEvent();
+            shrine.onInteractionBegan.AddPersistentCall((System.Action)shrineGo.AddComponent<Shakable>().Shake);
             shrine.onInteractionBegan.AddPersistentCall((System.Action)Activator(shrineGo, smoke).Do);
             shrine.onInteractionBegan.AddPersistentCall((System.Action)collector.StartAppear);
             shrine.onInteractionEnded = new UltEvent();
@@ -105,6 +137,83 @@ namespace Host
             barrier.transform.position = new Vector2(BarrierX, BarrierBottom);
             LevelScene.PlayerTrigger(barrier.transform, new Vector2(10, 40), null, null)
                 .onEveryEnter.AddPersistentCall((System.Action<GameObject>)barrier.SendHit);
+        }
+
+        /// <summary>
+        /// The boulder (a body without gravity, on the Damageable layer so that the player's strikes reach it and it
+        /// doesn't stand in the way) whose hit responder slides it along the strike, and its contact trigger, which
+        /// hits the cracked rock; the rock's hit responder throws its rubble, shakes it and announces the change.
+        /// </summary>
+        private static void BuildBoulder()
+        {
+            var go = new GameObject("Boulder") { layer = LevelScene.Layer("Damageable") };
+            go.transform.position = new Vector2(BoulderX, 0);
+            var body = go.AddComponent<Rigidbody2D>();
+            body.gravityScale = 0;
+            var circle = go.AddComponent<CircleCollider2D>();
+            circle.radius = 8;
+            circle.offset = new Vector2(0, 8);
+            var boulder = go.AddComponent<Boulder>();
+            Engine.SetField(boulder, "xForceMultiplier", 100f);
+            Engine.SetField(boulder, "stopPoint", 1000f);
+            Engine.SetField(boulder, "hit", LevelScene.MakeHit("BoulderHit", go.transform, 1));
+            var responder = go.AddComponent<HitResponder>();
+            Engine.GetField<HitEvent>(responder, "onHit").AddPersistentCall((System.Action<Combat.Hit>)boulder.OnHit);
+            var contact = LevelScene.PlayerTrigger(go.transform, new Vector2(18, 16), null, null);
+            Engine.SetField(contact, "reactTo", System.Enum.Parse(typeof(Trigger).GetNestedType("TriggerTargets", System.Reflection.BindingFlags.NonPublic), "Tag"));
+            Engine.SetField(contact, "tag", "BoulderTarget");
+            contact.onEveryEnter.AddPersistentCall((System.Action<GameObject>)boulder.OnContact);
+
+            var rock = new GameObject("CrackedRock") { tag = "BoulderTarget", layer = LevelScene.Layer("Trigger") };
+            rock.transform.position = new Vector2(RockX, 0);
+            var box = rock.AddComponent<BoxCollider2D>();
+            box.isTrigger = true;
+            box.size = new Vector2(8, 16);
+            box.offset = new Vector2(0, 8);
+            var rubble = new GameObject("Rubble");
+            rubble.transform.SetParent(rock.transform, false);
+            for (int i = 0; i < 3; i++)
+            {
+                var piece = LevelScene.Child<PhysicsParticle>(rubble.transform, "Piece" + i);
+                piece.gameObject.AddComponent<Rigidbody2D>();
+                Engine.SetField(piece, "destroyCollisionCount", 2);
+            }
+            rubble.SetActive(false);
+            var emitter = rock.AddComponent<Rigidbody2DEmitter>();
+            Engine.SetField(emitter, "corpseGroup", rubble.transform);
+            Engine.SetField(emitter, "baseForceX", new MinMaxRange(-20, 20));
+            Engine.SetField(emitter, "baseForceY", new MinMaxRange(40, 60));
+            var rockResponder = rock.AddComponent<HitResponder>();
+            var onHit = Engine.GetField<HitEvent>(rockResponder, "onHit");
+            onHit.AddPersistentCall((System.Action<Combat.Hit>)emitter.EmitCorpse);
+            onHit.AddPersistentCall((System.Action)rock.AddComponent<Shakable>().Shake);
+            onHit.AddPersistentCall((System.Action)rock.AddComponent<ChangeableLevelGeometry>().Changed);
+        }
+
+        /// <summary>
+        /// The drop spawner's coins (built by the level) each get a hazard sensor and the homing that flies them: a
+        /// coin landing on a hazard flies to the player.
+        /// </summary>
+        private static void BuildHazardCoins()
+        {
+            var spawner = Object.FindObjectOfType<DropSpawner>(true);
+            foreach (int amount in new[] { 1, 5, 15 })
+            {
+                var coin = Engine.GetField<Rigidbody2D>(spawner, "money" + amount);
+                var sensor = new GameObject("HazardSensor") { layer = LevelScene.Layer("Trigger") };
+                sensor.transform.SetParent(coin.transform, false);
+                var box = sensor.AddComponent<BoxCollider2D>();
+                box.isTrigger = true;
+                box.size = new Vector2(8, 8);
+                Engine.SetField(sensor.AddComponent<MoneyOnHazardTrigger>(), "money", coin.GetComponent<MoneyCollectible>());
+                var homing = coin.gameObject.AddComponent<Combat.ProjectileHoming>();
+                Engine.SetField(homing, "initialVelocity", new MinMaxRange(60, 60));
+                Engine.SetField(homing, "moveSpeedMax", 300f);
+                Engine.SetField(homing, "moveAcceleration", 600f);
+                Engine.SetField(homing, "rotationSpeed", 360f);
+                Engine.SetField(homing, "rotationSpeedMax", 720f);
+                Engine.SetField(coin.GetComponent<MoneyCollectible>(), "onMagnetBegin", homing);
+            }
         }
 
         /// <summary>What shows an object when asked: an ActivateRandomObject with that one object.</summary>

@@ -8,7 +8,8 @@ namespace Game.Tests
     /// <summary>
     /// The level's mechanics as the level joins them: the climb area lets the player climb its ledge; the shrine
     /// calls the collector, whose chaos bind leaves a mana shard; the dash anchor's barrier sends the player back to
-    /// the spawn point it passed.
+    /// the spawn point it passed; a struck boulder breaks the cracked rock; a dropped coin on a hazard flies to the
+    /// player.
     /// </summary>
     public class MechanicsTests
     {
@@ -80,6 +81,31 @@ namespace Game.Tests
             Engine.Step(10);
             Program.Run("hold space 20");
             Assert.That(player.transform.position.x, Is.EqualTo(MechanicsPart.SpawnPointX).Within(1f));
+        }
+    
+        [Test]
+        public void AStruckBoulderSlidesIntoTheCrackedRockAndBreaksIt()
+        {
+            var player = LevelManager.Player;
+            player.Movement.SetPosition(new Vector2(MechanicsPart.BoulderX - 20, 0));
+            Engine.Step(10);
+            bool changed = false;
+            EventCenter.AddListener<LevelGeometryChangedEvent>(e => changed = true);
+            Program.Run("press j 60");
+            Assert.That(GameObject.Find("Boulder").transform.position.x, Is.GreaterThan(MechanicsPart.BoulderX + 5));
+            Assert.That(changed, Is.True);
+            Assert.That(GameObject.Find("Rubble").activeSelf, Is.True);
+        }
+
+        [Test]
+        public void ADroppedCoinOnAHazardFliesToThePlayer()
+        {
+            LevelManager.Player.Movement.SetPosition(new Vector2(PropsPart.SpikesX - 100, 0));
+            var spawner = Object.FindObjectOfType<DropSpawner>(true);
+            Object.Instantiate(Engine.GetField<Rigidbody2D>(spawner, "money5"), new Vector2(PropsPart.SpikesX, 5), Quaternion.identity);
+            int money = Inventory.Amount;
+            Engine.Step(120);
+            Assert.That(Inventory.Amount, Is.EqualTo(money + 5));
         }
     }
 }
