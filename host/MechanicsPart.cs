@@ -31,6 +31,7 @@ namespace Host
             BuildDashAnchor();
             BuildBoulder();
             BuildHazardCoins();
+            DecorPart.Build();
         }
 
         /// <summary>
