@@ -32,6 +32,7 @@ namespace Host
             BuildBoulder();
             BuildHazardCoins();
             DecorPart.Build();
+            UIHelpersPart.BuildHud(Object.FindObjectOfType<Fjor>());
         }
 
         /// <summary>
