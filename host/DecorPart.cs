@@ -1,6 +1,7 @@
 // The level's decoration, built from code as its scene file would hold it (blank sprites stand for the missing art):
 // the background layers that lag behind the camera (parallax), the scrolling clouds and the blinking eyes in them, the
-// pond by the checkpoint (its water material, its stripes, and the reeds mirrored in it), swaying, spinning and
+// pond by the checkpoint (its water material, its stripes, the reeds mirrored in it, and its sparkles, which a breeze
+// starts lifting after a while), swaying, spinning and
 // randomized props, the ledge's corner pieces, and what follows the player: its shadow on the ground, a firefly that
 // trails it and a glow that keeps to it.
 using StandIn;
@@ -55,6 +56,18 @@ namespace Host
             var reeds = LevelScene.Child<SpriteRenderer>(null, "Reeds");
             reeds.transform.position = new Vector2(PondX + 30, 0);
             Engine.SetField(reeds.gameObject.AddComponent<CopyForWaterReflection>(), "horizonY", 2 * PondY);
+
+            var sparkles = new GameObject("Sparkles");
+            sparkles.SetActive(false);
+            sparkles.transform.SetParent(water.transform, false);
+            var particles = sparkles.AddComponent<ParticleSystem>().main;
+            particles.playOnAwake = false;
+            var emitter = sparkles.AddComponent<AreaParticleEmitter>();
+            emitter.areaSize = new Vector2(60, 10);
+            emitter.playOnEnable = false;
+            sparkles.AddComponent<ParticleSystemForceField>();
+            sparkles.AddComponent<ForceFieldSetGravity>().gravity = -.2f;
+            sparkles.SetActive(true);
         }
 
         /// <summary>

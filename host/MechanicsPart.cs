@@ -3,7 +3,9 @@
 // the collector: its smoke puffs, it materializes, binds the chaos, and a mana shard appears; above the ledge, a dash
 // anchor's barrier that sends a player jumping into it back to its spawn point at the ledge's edge. At the ledge's
 // foot, a boulder the player's strikes send sliding into a cracked rock, which breaks into rubble and announces the
-// changed geometry. The coins an enemy drops carry a sensor that magnets them to the player when they land on a hazard.
+// changed geometry. Birds on the ledge fly off as the player comes up. The coins an enemy drops carry a sensor that
+// magnets them to the player when they land on a hazard. Left of the checkpoint, an amulet stone whose activation
+// lights the pond's sparkles; the walker enemy wakes by distance.
 using NodeCanvas.StateMachines;
 using StandIn;
 using UltEvents;
@@ -31,7 +33,10 @@ namespace Host
             BuildDashAnchor();
             BuildBoulder();
             BuildHazardCoins();
+            BuildBirds();
+            GameObject.Find("ENEMY_Walker")?.AddComponent<ActivatableByDistance>();
             DecorPart.Build();
+            BuildAmuletStone();
             UIHelpersPart.BuildHud(Object.FindObjectOfType<Fjor>());
         }
 
@@ -117,12 +122,23 @@ namespace Host
             Engine.SetField(collectible, "type", RewardKind.MaxMana);
             LevelScene.PlayerTrigger(shard.transform, new Vector2(20, 20), null, null)
                 .onFirstEnter.AddPersistentCall((System.Action)collectible.Collect);
+            // The shard's two halves drift apart, shake and join as it appears.
+            var conjunctor = shard.AddComponent<CollectiblesConjunctor>();
+            var halves = new[] { Half(shard.transform, "HalfA", -4), Half(shard.transform, "HalfB", 4) };
+            Engine.SetField(conjunctor, "collectiblePartsParents", halves);
+            Engine.SetField(conjunctor, "shakableCollectibleParts", halves);
+            foreach (string curve in new[] { "dragCurve", "joinCurve", "whileChargingShakeCurve" })
+            {
+                Engine.SetField(conjunctor, curve, AnimationCurve.EaseInOut(0, 0, 1, 1));
+            }
             shard.SetActive(false);
 
             var appeared = shrineGo.AddComponent<CollectorAppearedEventListener>();
             Engine.SetField(appeared, "action", Persistent(shrine.Interrupt));
             var bound = shrineGo.AddComponent<ChaosBindCompleteEventListener>();
-            Engine.SetField(bound, "action", Persistent(Activator(shrineGo, shard).Do));
+            var onBound = Persistent(Activator(shrineGo, shard).Do);
+            onBound.AddPersistentCall((System.Action)conjunctor.StartShow);
+            Engine.SetField(bound, "action", onBound);
         }
 
         /// <summary>
@@ -216,6 +232,51 @@ namespace Host
                 Engine.SetField(homing, "rotationSpeedMax", 720f);
                 Engine.SetField(coin.GetComponent<MoneyCollectible>(), "onMagnetBegin", homing);
             }
+        }
+
+        private static Transform Half(Transform shard, string name, float x)
+        {
+            var half = LevelScene.Child<SpriteRenderer>(shard, name).transform;
+            half.localPosition = new Vector2(x, 0);
+            return half;
+        }
+
+        /// <summary>Two birds at the ledge's far end, and the trigger on the ledge that startles them.</summary>
+        private static void BuildBirds()
+        {
+            var flock = new GameObject("Birds").transform;
+            flock.position = new Vector2(7790, LedgeHeight);
+            var scare = LevelScene.PlayerTrigger(flock, new Vector2(80, 40), null, null);
+            scare.transform.position = new Vector2(7760, LedgeHeight);
+            for (int i = 0; i < 2; i++)
+            {
+                var bird = LevelScene.Child<Bird>(flock, "Bird" + i);
+                bird.transform.localPosition = new Vector2(4 * i, 2 + 2 * i);
+                var body = bird.gameObject.AddComponent<Rigidbody2D>();
+                body.gravityScale = 0;
+                Engine.SetField(bird, "center", scare.transform);
+                Engine.SetField(bird, "body", body);
+                Engine.SetField(bird, "flyAnim", new AnimationClip());
+                Engine.SetField(bird, "anim", bird.gameObject.AddComponent<SimpleAnimation>());
+                Engine.SetField(bird, "fxOnFly", LevelScene.Effect(bird.transform, "FlyFX"));
+                scare.onFirstEnter.AddPersistentCall((System.Action)bird.Fly);
+            }
+        }
+
+        /// <summary>
+        /// The amulet stone left of the checkpoint (a CheckpointActivator): the player's interaction raises the amulet,
+        /// and the stone's activation lights the sparkles over the pond.
+        /// </summary>
+        private static void BuildAmuletStone()
+        {
+            var stone = new GameObject("AmuletStone");
+            stone.transform.position = new Vector2(-330, 0);
+            var activator = stone.AddComponent<CheckpointActivator>();
+            Engine.SetField(activator, "promptText", Words("amulet_prompt"));
+            Engine.SetField(activator, "setCam", false);
+            LevelScene.PlayerTrigger(stone.transform, new Vector2(20, 40), activator.OnPlayerEntered, activator.OnPlayerExited);
+            activator.onInteractionBegan = Persistent(Object.FindObjectOfType<AreaParticleEmitter>().Play);
+            activator.onInteractionEnded = new UltEvent();
         }
 
         /// <summary>What shows an object when asked: an ActivateRandomObject with that one object.</summary>

@@ -9,7 +9,7 @@ namespace Game.Tests
     /// The level's mechanics as the level joins them: the climb area lets the player climb its ledge; the shrine
     /// calls the collector, whose chaos bind leaves a mana shard; the dash anchor's barrier sends the player back to
     /// the spawn point it passed; a struck boulder breaks the cracked rock; a dropped coin on a hazard flies to the
-    /// player.
+    /// player; the birds fly off as the player comes up the ledge; the amulet stone lights the pond's sparkles.
     /// </summary>
     public class MechanicsTests
     {
@@ -106,6 +106,28 @@ namespace Game.Tests
             int money = Inventory.Amount;
             Engine.Step(120);
             Assert.That(Inventory.Amount, Is.EqualTo(money + 5));
+        }
+    
+        [Test]
+        public void TheBirdsFlyOffAsThePlayerComesUpTheLedge()
+        {
+            var bird = GameObject.Find("Bird0").transform;
+            var start = bird.position;
+            LevelManager.Player.Movement.SetPosition(new Vector2(MechanicsPart.LedgeX + 10, MechanicsPart.LedgeHeight));
+            Engine.Step(60);
+            Assert.That((bird.position - start).magnitude, Is.GreaterThan(20f));
+        }
+
+        [Test]
+        public void TheAmuletStoneLightsThePondsSparkles()
+        {
+            LevelManager.Player.Movement.SetPosition(new Vector2(-320, 0));
+            Engine.Step(10);
+            StringAssert.Contains("Raise the amulet", Program.Screen());
+            var sparkles = Object.FindObjectOfType<AreaParticleEmitter>().GetComponent<ParticleSystem>();
+            Assert.That(sparkles.particleCount, Is.Zero);
+            Program.Run("press k 60");
+            Assert.That(sparkles.particleCount, Is.GreaterThan(0));
         }
     }
 }
