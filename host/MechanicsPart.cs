@@ -1,11 +1,12 @@
 // The level's mechanics, built from code as its scene file would hold them. In the band from x = 7680 to 7800: a
 // ledge with a climb area on its left face (up held there climbs it); on the ledge, a shrine whose interaction calls
-// the collector: its smoke puffs, it materializes, binds the chaos, and a mana shard appears; above the ledge, a dash
+// the collector: its smoke puffs, it materializes, holds the player while it binds the chaos, and a mana shard appears; above the ledge, a dash
 // anchor's barrier that sends a player jumping into it back to its spawn point at the ledge's edge. At the ledge's
 // foot, a boulder the player's strikes send sliding into a cracked rock, which breaks into rubble and announces the
 // changed geometry. Birds on the ledge fly off as the player comes up. The coins an enemy drops carry a sensor that
 // magnets them to the player when they land on a hazard. Left of the checkpoint, an amulet stone whose activation
 // lights the pond's sparkles; the walker enemy wakes by distance.
+using Combat;
 using NodeCanvas.StateMachines;
 using StandIn;
 using UltEvents;
@@ -19,6 +20,9 @@ namespace Host
         public const float LedgeX = 7720, LedgeHeight = 60;
 
         public const float ShrineX = 7785, CollectorX = 7755, ShardX = 7735;
+
+        /// <summary>How high over the ledge the collector floats: what its catcher holds hangs 24 below it.</summary>
+        public const float CollectorHover = 26;
 
         /// <summary>The dash anchor's barrier over the ledge (its bottom a jump above it), and its spawn point.</summary>
         public const float BarrierX = 7765, BarrierBottom = 105, SpawnPointX = 7730;
@@ -65,9 +69,23 @@ namespace Host
         private static void BuildCollectorShrine()
         {
             var collectorGo = new GameObject("Collector");
-            collectorGo.transform.position = new Vector2(CollectorX, LedgeHeight);
+            collectorGo.transform.position = new Vector2(CollectorX, LedgeHeight + CollectorHover);
             collectorGo.AddComponent<FSMOwner>().graph = CollectorGraph.Collector();
             var collector = collectorGo.AddComponent<Collector>();
+            // Its catcher's area reaches the shrine; what it catches hangs just over the ledge until the bind is done.
+            var catcher = collectorGo.AddComponent<CharacterCatcher>();
+            var reach = LevelScene.Child<AreaOfEffect>(collectorGo.transform, "CatchArea");
+            reach.gameObject.layer = LevelScene.Layer("Trigger");
+            var area = reach.gameObject.AddComponent<BoxCollider2D>();
+            area.isTrigger = true;
+            area.size = new Vector2(80, 80);
+            Engine.SetField(reach, "startDetectingAutomatically", true);
+            Engine.SetField(reach, "hitContinuously", true);
+            Engine.SetField(reach, "tickDuration", .1f);
+            Engine.SetField(reach, "dealAttachedHitAutomatically", false);
+            Engine.SetField(reach, "faction", Faction.Neutral);
+            Engine.SetField(reach, "targetLayers", (LayerMask)LayerMask.GetMask("Player"));
+            Engine.SetField(catcher, "aoe", reach);
 
             var smoke = new GameObject("CollectorSmoke");
             smoke.SetActive(false);

@@ -4,8 +4,8 @@ using NodeCanvas.Tasks.Conditions;
 
 /// <summary>
 /// The collector's behaviour graphs (the data their FSMOwners run): the smoke it appears from, which after its
-/// puff fires its signal (the scene wires that to Collector.Materialize), and the collector itself, which binds the
-/// chaos a while after it has materialized and then announces it (Collector.InvokeAfterChaosBind).
+/// puff fires its signal (the scene wires that to Collector.Materialize), and the collector itself, whose catcher holds
+/// what it catches while it binds the chaos, and which then lets go and announces it (Collector.InvokeAfterChaosBind).
 /// </summary>
 public static class CollectorGraph
 {
@@ -26,7 +26,9 @@ public static class CollectorGraph
     {
         var fsm = new FSM { name = "Collector" };
         var bind = fsm.AddState("ChaosBind");
+        bind.AddAction(new SetProperty(typeof(CharacterCatcher), nameof(CharacterCatcher.Active), true));
         var bound = fsm.AddState("Bound");
+        bound.AddAction(new SetProperty(typeof(CharacterCatcher), nameof(CharacterCatcher.Active), false));
         bound.AddAction(new ExecuteFunction(typeof(Collector), nameof(global::Collector.InvokeAfterChaosBind)));
         fsm.AddTransition(bind, bound, new Timeout { timeout = BindDuration });
         return fsm;

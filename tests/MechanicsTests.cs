@@ -64,6 +64,8 @@ namespace Game.Tests
             StringAssert.DoesNotContain("Call the collector", Program.Screen());
             Engine.Step((int)(CollectorGraph.SmokeDuration / Engine.FrameTime));
             Assert.That(collector.gameObject.activeSelf, Is.True);
+            Engine.Step(10);
+            Assert.That(player.transform.position.x, Is.EqualTo(MechanicsPart.CollectorX).Within(1f), "caught");
             Engine.Step((int)(CollectorGraph.BindDuration / Engine.FrameTime));
             int shards = PlayerProfile.Current.manaShardsCollected;
             player.Movement.SetPosition(new Vector2(MechanicsPart.ShardX, MechanicsPart.LedgeHeight));
