@@ -86,7 +86,7 @@ namespace Host
             stone.transform.position = new Vector2(-260, 0);
             stone.gameObject.AddComponent<RandomizeRotation>();
             var grass = LevelScene.Child<SpriteRenderer>(null, "Grass");
-            grass.transform.position = new Vector2(-240, 0);
+            grass.transform.position = new Vector2(-255, 0);
             var randomize = grass.gameObject.AddComponent<RandomizeSprite>();
             Engine.SetField(randomize, "sprites", new[] { Engine.BlankSprite("Grass") });
             Engine.SetField(randomize, "rens", new[] { grass });

@@ -28,7 +28,7 @@ namespace Host
         public const float BarrierX = 7765, BarrierBottom = 105, SpawnPointX = 7730;
 
         /// <summary>The boulder at the ledge's foot, and the cracked rock it breaks.</summary>
-        public const float BoulderX = 7684, RockX = 7702;
+        public const float BoulderX = 7688, RockX = 7708;
 
         public static void Build()
         {
@@ -195,7 +195,7 @@ namespace Host
             Engine.SetField(boulder, "hit", LevelScene.MakeHit("BoulderHit", go.transform, 1));
             var responder = go.AddComponent<HitResponder>();
             Engine.GetField<HitEvent>(responder, "onHit").AddPersistentCall((System.Action<Combat.Hit>)boulder.OnHit);
-            var contact = LevelScene.PlayerTrigger(go.transform, new Vector2(18, 16), null, null);
+            var contact = LevelScene.PlayerTrigger(go.transform, new Vector2(16, 16), null, null);
             Engine.SetField(contact, "reactTo", System.Enum.Parse(typeof(Trigger).GetNestedType("TriggerTargets", System.Reflection.BindingFlags.NonPublic), "Tag"));
             Engine.SetField(contact, "tag", "BoulderTarget");
             contact.onEveryEnter.AddPersistentCall((System.Action<GameObject>)boulder.OnContact);
