@@ -21,6 +21,11 @@ public static class PlayerGraph
     /// <summary>Seconds a swing lasts; its hit area detects for the whole swing.</summary>
     public const float AttackDuration = .3f;
 
+    /// <summary>
+    /// The blackboard variables of the swing's animation: the player's AdvancedAnimationEffect object and its clip.
+    /// </summary>
+    public const string SlashAnimation = "SlashAnimation", SlashClip = "SlashClip";
+
     /// <summary>Seconds from the block press during which a strike is perfectly blocked.</summary>
     public const float PerfectBlockWindow = .15f;
 
@@ -67,6 +72,11 @@ public static class PlayerGraph
         swingState.AddAction(new PlayerCatchupMelee());
         swingState.AddAction(new ExecuteFunction(typeof(Fjor), nameof(Fjor.SendAttackedEvent)));
         swingState.AddAction(new PlayFX { overrideAgent = swing.gameObject, isContiniousAndStopOnActionEnd = true });
+        swingState.AddAction(new PlayAnimation
+        {
+            agentIsOverride = true, overrideAgent = new BBParameter<UnityEngine.GameObject> { name = SlashAnimation },
+            clip = new BBParameter<UnityEngine.AnimationClip> { name = SlashClip },
+        });
 
         var perfectBlock = fsm.AddState("PerfectBlock", nameof(PlayerStateGroup.Action));
         perfectBlock.AddAction(new PlayerFaceInput());
@@ -135,6 +145,16 @@ public static class PlayerGraph
         fsm.AddTransition(doubleJump, ground, All(new Timeout { timeout = .1f }, Grounded(true)));
         fsm.AddTransition(doubleJump, cling, All(new Timeout { timeout = .1f }, TowardWall(horizontal)));
 
+        // Travel: TP_OUT takes the player out of any state; it stands still until TP_IN says it has arrived.
+        var tpOut = fsm.AddState("TP_OUT", nameof(PlayerStateGroup.Priority));
+        tpOut.AddAction(new SetProperty(typeof(Fjor), nameof(Fjor.TP_IN), false));
+        tpOut.AddAction(Stand());
+        foreach (var state in new FSMState[] { ground, jumping, fall, cling, wallJump, swingState, perfectBlock, blocking, dashing, dashEnd, doubleJump })
+        {
+            fsm.AddTransition(state, tpOut, new CheckEvent { eventName = "TP_OUT" });
+        }
+        fsm.AddTransition(tpOut, fall, new CheckProperty(typeof(Fjor), nameof(Fjor.TP_IN), true));
+
         // Climbing: in a ClimbArea (which sets Fjor.Climbable) up held lifts the player with gravity off, until up
         // is let go or the area is left at its top.
         var climb = fsm.AddState("Climb", nameof(PlayerStateGroup.Aerial));
@@ -144,6 +164,7 @@ public static class PlayerGraph
         fsm.AddTransition(ground, climb, Climb(vertical, true));
         fsm.AddTransition(fall, climb, Climb(vertical, true));
         fsm.AddTransition(climb, fall, Climb(vertical, false));
+        fsm.AddTransition(climb, tpOut, new CheckEvent { eventName = "TP_OUT" });
 
         fsm.SetStartState(ground);
         return fsm;

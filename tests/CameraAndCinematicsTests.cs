@@ -9,30 +9,19 @@ namespace Game.Tests
     /// <summary>
     /// The level's camera parts, cutscene, FPS counter and rumble as the level joins them: the attractor pulls the
     /// camera and lets it go, the offsetter shifts it, the look key raises it; the cutscene's timeline slows time
-    /// while its clip plays and gives it back; the FPS counter follows Show FPS; a hit on the player rumbles.
+    /// while its clip plays and gives it back, then the hero line shows; the FPS counter follows Show FPS; a hit on
+    /// the player rumbles.
     /// </summary>
-    public class CameraAndCinematicsTests
+    public class CameraAndCinematicsTests : ProfileFixture
     {
-        private const int Slot = 361;
+        protected override int Slot => 361;
 
         [SetUp]
-        public void SetUp()
+        public void StartTheLevel()
         {
-            Engine.Reset();
-            Engine.RethrowExceptions = true;
-            SaveSystem.DeleteProfile(Slot);
             Scenes.Register();
-            SaveSystem.SetCurrentProfile(Slot);
             LevelManager.LoadAtLastCheckpoint();
             Engine.Step(10);
-        }
-
-        [TearDown]
-        public void TearDown()
-        {
-            Engine.RethrowExceptions = false;
-            Engine.Reset();
-            SaveSystem.DeleteProfile(Slot);
         }
 
         private static Vector3 CameraAfter(float playerX, int frames = 90)
@@ -81,6 +70,7 @@ namespace Game.Tests
             Assert.That(Time.timeScale, Is.EqualTo(1f));
             Assert.That(LevelManager.Player.Renderer.enabled, Is.True);
             Assert.That(CinematicModeController.Active, Is.False);
+            StringAssert.Contains("A hero wakes", Program.Screen(), "not a demo: the hero line");
         }
 
         [Test]

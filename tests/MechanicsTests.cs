@@ -11,28 +11,16 @@ namespace Game.Tests
     /// the spawn point it passed; a struck boulder breaks the cracked rock; a dropped coin on a hazard flies to the
     /// player; the birds fly off as the player comes up the ledge; the amulet stone lights the pond's sparkles.
     /// </summary>
-    public class MechanicsTests
+    public class MechanicsTests : ProfileFixture
     {
-        private const int Slot = 421;
+        protected override int Slot => 421;
 
         [SetUp]
-        public void SetUp()
+        public void StartTheLevel()
         {
-            Engine.Reset();
-            Engine.RethrowExceptions = true;
-            SaveSystem.DeleteProfile(Slot);
             Scenes.Register();
-            SaveSystem.SetCurrentProfile(Slot);
             LevelManager.LoadAtLastCheckpoint();
             Engine.Step(10);
-        }
-
-        [TearDown]
-        public void TearDown()
-        {
-            Engine.RethrowExceptions = false;
-            Engine.Reset();
-            SaveSystem.DeleteProfile(Slot);
         }
 
         [Test]
@@ -102,14 +90,17 @@ namespace Game.Tests
         [Test]
         public void ADroppedCoinOnAHazardFliesToThePlayer()
         {
-            LevelManager.Player.Movement.SetPosition(new Vector2(PropsPart.SpikesX - 100, 0));
+            var hazard = new GameObject("Hazard") { tag = "Hazard", layer = LayerMask.NameToLayer("Trigger") };
+            hazard.transform.position = new Vector2(1000, 0);
+            hazard.AddComponent<BoxCollider2D>().isTrigger = true;
+            LevelManager.Player.Movement.SetPosition(new Vector2(900, 0));
             var spawner = Object.FindObjectOfType<DropSpawner>(true);
-            Object.Instantiate(Engine.GetField<Rigidbody2D>(spawner, "money5"), new Vector2(PropsPart.SpikesX, 5), Quaternion.identity);
+            Object.Instantiate(Engine.GetField<Rigidbody2D>(spawner, "money5"), new Vector2(1000, 0), Quaternion.identity);
             int money = Inventory.Amount;
             Engine.Step(120);
             Assert.That(Inventory.Amount, Is.EqualTo(money + 5));
         }
-    
+
         [Test]
         public void TheBirdsFlyOffAsThePlayerComesUpTheLedge()
         {
