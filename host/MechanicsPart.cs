@@ -1,11 +1,13 @@
 // The level's mechanics, built from code as its scene file would hold them. In the band from x = 7680 to 7800: a
 // ledge with a climb area on its left face (up held there climbs it); on the ledge, a shrine whose interaction calls
-// the collector: its smoke puffs, it materializes, holds the player while it binds the chaos, and a mana shard appears; above the ledge, a dash
-// anchor's barrier that sends a player jumping into it back to its spawn point at the ledge's edge. At the ledge's
+// the collector: its smoke puffs, it materializes, holds the player while it binds the chaos, and a mana shard
+// appears; above the ledge, a dash anchor's barrier that sends a player jumping into it back to its spawn point at the
+// ledge's edge. At the ledge's
 // foot, a boulder the player's strikes send sliding into a cracked rock, which breaks into rubble and announces the
 // changed geometry. Birds on the ledge fly off as the player comes up. The coins an enemy drops carry a sensor that
 // magnets them to the player when they land on a hazard. Left of the checkpoint, an amulet stone whose activation
-// lights the pond's sparkles; the walker enemy wakes by distance.
+// lights the pond's sparkles. The walker enemy's prefab gets its activation distance. Then the decoration and the
+// HUD's helpers (DecorPart, UIHelpersPart).
 using Combat;
 using NodeCanvas.StateMachines;
 using StandIn;
@@ -38,7 +40,11 @@ namespace Host
             BuildBoulder();
             BuildHazardCoins();
             BuildBirds();
-            GameObject.Find("ENEMY_Walker")?.AddComponent<ActivatableByDistance>();
+            // The walker enemy's prefab wakes by distance.
+            foreach (var enemy in Engine.GetField<System.Collections.Generic.List<Combatant>>(Object.FindObjectOfType<LevelManager>(), "enemyPrefabs"))
+            {
+                enemy.gameObject.AddComponent<ActivatableByDistance>();
+            }
             DecorPart.Build();
             BuildAmuletStone();
             UIHelpersPart.BuildHud(Object.FindObjectOfType<Fjor>());
