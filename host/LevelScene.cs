@@ -71,6 +71,7 @@ namespace Host
                 TrialsPart.Build();
                 CinematicsPart.Build();
                 PropsPart.Build();
+                MechanicsPart.Build();
                 RunesPart.Build();
                 TutorialsPart.Build(player);
                 ShopPart.Build();
