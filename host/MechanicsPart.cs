@@ -236,7 +236,7 @@ namespace Host
         /// The drop spawner's coins (built by the level) each get a hazard sensor and the homing that flies them: a
         /// coin landing on a hazard flies to the player.
         /// </summary>
-        private static void BuildHazardCoins()
+        internal static void BuildHazardCoins()
         {
             var spawner = Object.FindObjectOfType<DropSpawner>(true);
             foreach (int amount in new[] { 1, 5, 15 })

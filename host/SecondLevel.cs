@@ -1,6 +1,6 @@
 // The second level, built from code as its scene file would be: what every level holds (LevelScene.BuildCore), a
 // floor from x = 0 to 1200 between two walls, its checkpoint, the entrance at its west edge that leads back to the
-// first level's east edge, the door that leads back to the first level's door, the spikes, and the skill tree's
+// first level's east edge, the door that leads back to the first level's door, the spikes (a coin landing on them flies to the player), and the skill tree's
 // skills with the spells and their menu.
 using StandIn;
 using UnityEngine;
@@ -31,6 +31,7 @@ namespace Host
                 PlacesPart.Entrance(PlacesPart.EdgeWest, EdgeWestPosition, faceLeft: false);
                 PlacesPart.Door(PlacesPart.DoorHollow, DoorHollowPosition);
                 PropsPart.BuildSpikes();
+                MechanicsPart.BuildHazardCoins();
                 // The skill tree's skills (which the first level's MasteryPart adds) and the spells with their menu.
                 // Its key views draw their icons from the level's InputIcons.
                 SkillTreePart.Build();
