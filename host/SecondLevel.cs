@@ -1,7 +1,7 @@
 // The second level, built from code as its scene file would be: what every level holds (LevelScene.BuildCore), a
 // floor from x = 0 to 1200 between two walls, its checkpoint, the entrance at its west edge that leads back to the
-// first level's east edge, the door that leads back to the first level's door, the spikes (a coin landing on them flies to the player), and the skill tree's
-// skills with the spells and their menu.
+// first level's east edge, the door that leads back to the first level's door, the spikes (a coin landing on them
+// flies to the player), and the skill tree's skills with the spells and their menu.
 using StandIn;
 using UnityEngine;
 
