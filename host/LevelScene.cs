@@ -77,6 +77,7 @@ namespace Host
                 ShopPart.Build();
                 EffectsPart.Build();
                 EnemiesPart.Build();
+                EnemyExtrasPart.Build();
             });
         }
 

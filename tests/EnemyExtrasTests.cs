@@ -1,0 +1,57 @@
+using Combat;
+using Host;
+using NUnit.Framework;
+using StandIn;
+using UnityEngine;
+
+namespace Game.Tests
+{
+    /// <summary>
+    /// The enemies' extra parts as the level joins them: the sentinel takes the player coming in as its target and
+    /// sends a shockwave at it; an upward knockback eases its gravity only where the damper's rules allow.
+    /// </summary>
+    public class EnemyExtrasTests : ProfileFixture
+    {
+        protected override int Slot => 461;
+
+        private static Fjor StartLevel()
+        {
+            Scenes.Register();
+            LevelManager.LoadAtLastCheckpoint();
+            Engine.Step(10);
+            return LevelManager.Player;
+        }
+
+        private static Combatant Sentinel() => GameObject.Find("ENEMY_Sentinel").GetComponent<Combatant>();
+
+        [Test]
+        public void SentinelTakesThePlayerAsTargetAndSendsAShockwave()
+        {
+            var player = StartLevel();
+            var sentinel = Sentinel();
+            player.Movement.SetPosition(new Vector2(EnemyExtrasPart.SentinelX + 15, 0));
+
+            Program.Run("wait 60");
+            Assert.That(sentinel.Target, Is.EqualTo(player.gameObject));
+            Assert.That(player.Health.CurrentValue, Is.LessThan(player.Health.MaxValue));
+        }
+
+        [Test]
+        public void UpwardKnockbackEasesGravityOnlyInTheAirOrOnALaunch()
+        {
+            StartLevel();
+            var sentinel = Sentinel();
+            float gravity = sentinel.Movement.Gravity;
+
+            sentinel.onKnockedBack.Invoke(new Vector2(0, 100));
+            Engine.Step(2);
+            Assert.That(sentinel.Movement.Gravity, Is.EqualTo(gravity), "grounded, weak");
+
+            sentinel.onKnockedBack.Invoke(new Vector2(0, 200));
+            Engine.Step(2);
+            Assert.That(sentinel.Movement.Gravity, Is.GreaterThan(gravity), "launch");
+            Engine.Step(60);
+            Assert.That(sentinel.Movement.Gravity, Is.EqualTo(gravity), "restored");
+        }
+    }
+}
