@@ -1,7 +1,9 @@
 // The enemies' extra parts, built from code as the scene file would place them, in the band from x = -350 to -300: a
 // sentinel (an enemy kind's body) standing guard facing right. Its aggro trigger takes the player, the first combatant that comes
 // in, as its target (AggroToNeutral) and, on that first entry, sends a shockwave along the floor (ShockwaveInstantiator);
-// an upward knockback makes it hang at the top of its arc (KnockbackGravityDamper).
+// an upward knockback makes it hang at the top of its arc (KnockbackGravityDamper). Beside it, an ambush: a fight whose
+// graph, once the player comes near the floor's end, starts its wave (a walker) and shuts the gate at the band's
+// right edge behind the player, and opens it again when the walker is dead (StartWave, ToggleGate, CheckWaveKillCount).
 using Combat;
 using StandIn;
 using UnityEngine;
@@ -15,7 +17,16 @@ namespace Host
         /// <summary>The width of the sentinel's aggro trigger, centred on it.</summary>
         public const float AggroWidth = 30;
 
+        /// <summary>The ambush's gate (open until the ambush), its eyes and how far they see, and its walker.</summary>
+        public const float GateX = -302, AmbushEyesX = -385, AmbushSight = 30, AmbushWalkerX = -390;
+
         public static void Build()
+        {
+            BuildSentinel();
+            BuildAmbush();
+        }
+
+        private static void BuildSentinel()
         {
             var sentinel = EnemyKinds.Body<Combatant>("ENEMY_Sentinel", new Vector2(20, 30), 6, 5, 5, "sentinel_name");
             sentinel.transform.position = new Vector2(SentinelX, 0);
@@ -38,6 +49,28 @@ namespace Host
             var trigger = aggro.AddComponent<AggroToNeutral>();
             Engine.SetField(trigger, "owner", sentinel);
             trigger.onFirstEnter.AddPersistentCall((System.Action)shockwave.Activate);
+        }
+
+        /// <summary>
+        /// The ambush: a fight (not a trial of the shrine: nothing begins it but its graph) with its one wave as its
+        /// child, the FSMOwner running its graph, its eyes, and the gate it toggles.
+        /// </summary>
+        private static void BuildAmbush()
+        {
+            var gate = GatePart.BuildGate(new Vector2(GateX, 0));
+            gate.name = "AmbushGate";
+            Engine.SetField(gate, "startClosed", false);
+            var go = new GameObject("Ambush");
+            go.SetActive(false);
+            go.transform.position = new Vector2(AmbushEyesX, 0);
+            var fight = go.AddComponent<Fight>();
+            var wave = ArenaPart.Wave(fight, "AmbushWave", true, ("ENEMY_Walker", AmbushWalkerX));
+            var eyes = new GameObject("Eyes");
+            eyes.transform.SetParent(go.transform, false);
+            eyes.transform.localPosition = new Vector3(0, 20, 0);
+            go.AddComponent<NodeCanvas.StateMachines.FSMOwner>().graph =
+                AmbushGraph.Create(wave, new System.Collections.Generic.List<Gate> { gate }, eyes, AmbushSight, 1);
+            go.SetActive(true);
         }
     }
 }

@@ -53,5 +53,20 @@ namespace Game.Tests
             Engine.Step(60);
             Assert.That(sentinel.Movement.Gravity, Is.EqualTo(gravity), "restored");
         }
+
+        [Test]
+        public void AmbushShutsTheGateForItsWaveAndOpensItOnceTheWaveIsDead()
+        {
+            var player = StartLevel();
+            var gate = GameObject.Find("AmbushGate").GetComponent<Collider2D>();
+            Assert.That(gate.enabled, Is.False);
+            player.Movement.SetPosition(new Vector2(EnemyExtrasPart.AmbushWalkerX + 20, 0));
+
+            Program.Run("wait 30");
+            Assert.That(gate.enabled, Is.True);
+            Program.Run("press leftArrow 2");
+            for (int i = 0; i < 4; i++) Program.Run("press j 20");
+            Assert.That(gate.enabled, Is.False);
+        }
     }
 }
