@@ -4,6 +4,9 @@
 // an upward knockback makes it hang at the top of its arc (KnockbackGravityDamper). Beside it, an ambush: a fight whose
 // graph, once the player comes near the floor's end, starts its wave (a walker) and shuts the gate at the band's
 // right edge behind the player, and opens it again when the walker is dead (StartWave, ToggleGate, CheckWaveKillCount).
+// Over the band, a crystal that, while the player stands in the band, fires its energy alongside the player's attacks
+// (CoordinatedAttackSource); the energy breaks the crystal blocker it meets, which stays broken (CrystalEnergyProjectileMod,
+// its SavableState), and is spent there, splitting into shards that hit enemies (ProjectileSplitMod).
 using Combat;
 using StandIn;
 using UnityEngine;
@@ -20,10 +23,21 @@ namespace Host
         /// <summary>The ambush's gate (open until the ambush), its eyes and how far they see, and its walker.</summary>
         public const float GateX = -302, AmbushEyesX = -385, AmbushSight = 30, AmbushWalkerX = -390;
 
+        /// <summary>The crystal (the energy's source, at the height of an enemy's centre) and the blocker it breaks.</summary>
+        public const float CrystalX = -300, CrystalY = 15, BlockerX = -340;
+
+        /// <summary>The world flag the blocker's SavableState raises once it is broken.</summary>
+        public const string BlockerFlag = "crystal_blocker_broken";
+
+        public const string BlockerTag = "CrystalBlocker";
+
+        public const int ShardCount = 3;
+
         public static void Build()
         {
             BuildSentinel();
             BuildAmbush();
+            BuildCrystal();
         }
 
         private static void BuildSentinel()
@@ -71,6 +85,53 @@ namespace Host
             go.AddComponent<NodeCanvas.StateMachines.FSMOwner>().graph =
                 AmbushGraph.Create(wave, new System.Collections.Generic.List<Gate> { gate }, eyes, AmbushSight, 1);
             go.SetActive(true);
+        }
+
+        /// <summary>
+        /// The crystal, shown only while the player is in the band; its energy (no hit of its own) and the shards it
+        /// splits into; the blocker, whose broken state is saved and takes it away on load.
+        /// </summary>
+        private static void BuildCrystal()
+        {
+            var blocker = new GameObject("CrystalBlocker");
+            blocker.transform.position = new Vector2(BlockerX, 0);
+            var savable = blocker.AddComponent<SavableState>();
+            Engine.SetField(savable, "useProfileStringID", true);
+            Engine.SetField(savable, "stringID", BlockerFlag);
+            Engine.GetField<UltEvents.UltEvent>(savable, "onLoaded1").DynamicCalls += () => blocker.SetActive(false);
+            var crystal = new GameObject("Crystal") { tag = BlockerTag, layer = LevelScene.Layer("Trigger") };
+            crystal.transform.SetParent(blocker.transform, false);
+            var box = crystal.AddComponent<BoxCollider2D>();
+            box.isTrigger = true;
+            box.size = new Vector2(10, 60);
+            box.offset = new Vector2(0, 30);
+
+            var shard = EnemyKinds.Projectile<ProjectileSimple>("CrystalShard", 1, 0);
+            shard.InitialSpeed = new MinMaxRange(150, 150);
+            var shardArea = shard.GetComponent<AreaOfEffect>();
+            Engine.SetField(shardArea, "faction", Faction.Player);
+            Engine.SetField(shardArea, "targetLayers", (LayerMask)LayerMask.GetMask("Enemy"));
+            var energy = EnemyKinds.Projectile<ProjectileSimple>("CrystalEnergy", 0, 0);
+            energy.InitialSpeed = new MinMaxRange(300, 300);
+            Engine.SetField(energy, "maxVelocity", 400f);
+            var mod = energy.gameObject.AddComponent<CrystalEnergyProjectileMod>();
+            Engine.SetField(mod, "blockerTag", BlockerTag);
+            Engine.GetField<UltEvents.UltEvent>(mod, "onHitBlocker").AddPersistentCall((System.Action)energy.GetComponent<AutoDestroy>().ActivateImmediately);
+            var split = energy.gameObject.AddComponent<ProjectileSplitMod>();
+            Engine.SetField(split, "count", ShardCount);
+            Engine.SetField(split, "projectile", (ProjectileBase)shard);
+
+            var source = new GameObject("CrystalSource");
+            source.SetActive(false);
+            source.transform.position = new Vector2(CrystalX, CrystalY);
+            var attack = source.AddComponent<CoordinatedAttackSource>();
+            Engine.SetField(attack, "projectile", (ProjectileBase)energy);
+            Engine.SetField(attack, "onSpawnFX", LevelScene.Child<ParticleSystem>(source.transform, "SpawnFX"));
+            var zone = new GameObject("CrystalZone");
+            zone.transform.position = new Vector2((CrystalX + BlockerX) / 2, 0);
+            var trigger = LevelScene.PlayerTrigger(zone.transform, new Vector2(CrystalX - BlockerX, 60), null, null);
+            trigger.onEveryEnter.DynamicCalls += _ => source.SetActive(true);
+            trigger.onEveryExit.DynamicCalls += _ => source.SetActive(false);
         }
     }
 }

@@ -68,5 +68,20 @@ namespace Game.Tests
             for (int i = 0; i < 4; i++) Program.Run("press j 20");
             Assert.That(gate.enabled, Is.False);
         }
+
+        [Test]
+        public void CrystalEnergyBreaksTheBlockerForGoodAndSplitsIntoShards()
+        {
+            var player = StartLevel();
+            var blocker = GameObject.Find("CrystalBlocker");
+            player.Movement.SetPosition(new Vector2(EnemyExtrasPart.CrystalX - 15, 0));
+            Program.Run("press leftArrow 2");
+
+            Program.Run("press j 10");
+            Assert.That(blocker.activeSelf, Is.False);
+            Assert.That(PlayerProfile.HasWorldFlag(EnemyExtrasPart.BlockerFlag), Is.True);
+            int shards = System.Array.FindAll(Object.FindObjectsOfType<ProjectileSimple>(), x => x.name.StartsWith("CrystalShard")).Length;
+            Assert.That(shards, Is.EqualTo(EnemyExtrasPart.ShardCount));
+        }
     }
 }
