@@ -6,7 +6,9 @@
 // right edge behind the player, and opens it again when the walker is dead (StartWave, ToggleGate, CheckWaveKillCount).
 // Over the band, a crystal that, while the player stands in the band, fires its energy alongside the player's attacks
 // (CoordinatedAttackSource); the energy breaks the crystal blocker it meets, which stays broken (CrystalEnergyProjectileMod,
-// its SavableState), and is spent there, splitting into shards that hit enemies (ProjectileSplitMod).
+// its SavableState), and is spent there, splitting into shards that hit enemies (ProjectileSplitMod). The player's
+// first step into the band wakes a wisp behind the sentinel that homes on the player (ProjectileRefactored); the
+// sentinel's ward sends a projectile coming at it back out (ProjectileReflector).
 using Combat;
 using StandIn;
 using UnityEngine;
@@ -32,6 +34,9 @@ namespace Host
         public const string BlockerTag = "CrystalBlocker";
 
         public const int ShardCount = 3;
+
+        /// <summary>Where the wisp rests, behind the sentinel, and the radius of the sentinel's ward.</summary>
+        public const float WispX = -390, WispY = 15, WardRadius = 12;
 
         public static void Build()
         {
@@ -132,6 +137,50 @@ namespace Host
             var trigger = LevelScene.PlayerTrigger(zone.transform, new Vector2(CrystalX - BlockerX, 60), null, null);
             trigger.onEveryEnter.DynamicCalls += _ => source.SetActive(true);
             trigger.onEveryExit.DynamicCalls += _ => source.SetActive(false);
+            trigger.onFirstEnter.AddPersistentCall((System.Action)BuildWisp().Activate);
+            BuildWard(GameObject.Find("ENEMY_Sentinel").GetComponent<Combatant>());
+        }
+
+        /// <summary>The wisp: a projectile at rest above the floor's end until activated, then homing on the player until it reaches
+        /// the player and goes.</summary>
+        private static ProjectileRefactored BuildWisp()
+        {
+            var go = new GameObject("Wisp") { layer = LevelScene.Layer("Projectile") };
+            go.transform.position = new Vector2(WispX, WispY);
+            var body = go.AddComponent<Rigidbody2D>();
+            body.gravityScale = 0;
+            var circle = go.AddComponent<CircleCollider2D>();
+            circle.isTrigger = true;
+            circle.radius = 4;
+            var wisp = go.AddComponent<ProjectileRefactored>();
+            Engine.SetField(wisp, "body", body);
+            Engine.SetField(wisp, "active", false);
+            Engine.SetField(wisp, "aimMode", ProjectileRefactored.AimMode.Homing);
+            Engine.SetField(wisp, "target", LevelManager.Player.Center);
+            Engine.SetField(wisp, "initialMoveSpeed", new MinMaxRange(60, 60));
+            Engine.SetField(wisp, "moveAcceleration", 200f);
+            Engine.SetField(wisp, "moveSpeedMax", 150f);
+            Engine.SetField(wisp, "rotationSpeed", 4f);
+            Engine.SetField(wisp, "rotationSpeedMax", 10f);
+            Engine.SetField(wisp, "rotationAcceleration", 4f);
+            Engine.GetField<UltEvents.UltEvent>(wisp, "onReachTarget").DynamicCalls += () => go.SetActive(false);
+            return wisp;
+        }
+
+        /// <summary>The sentinel's ward: a ring about its centre that reflects the projectiles entering it.</summary>
+        private static void BuildWard(Combatant sentinel)
+        {
+            var go = new GameObject("Ward") { layer = LevelScene.Layer("Trigger") };
+            go.transform.SetParent(sentinel.Center, false);
+            var circle = go.AddComponent<CircleCollider2D>();
+            circle.isTrigger = true;
+            circle.radius = WardRadius;
+            var reflector = go.AddComponent<ProjectileReflector>();
+            Engine.SetField(reflector, "center", sentinel.Center);
+            var ward = go.AddComponent<Trigger>();
+            Engine.SetField(ward, "reactTo", System.Enum.Parse(typeof(Trigger).GetNestedType("TriggerTargets", System.Reflection.BindingFlags.NonPublic), "LayerMask"));
+            ward.SetLayerMask(LayerMask.GetMask("Projectile"));
+            ward.onEveryEnter.AddPersistentCall((System.Action<GameObject>)reflector.Reflect);
         }
     }
 }

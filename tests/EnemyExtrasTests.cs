@@ -83,5 +83,23 @@ namespace Game.Tests
             int shards = System.Array.FindAll(Object.FindObjectsOfType<ProjectileSimple>(), x => x.name.StartsWith("CrystalShard")).Length;
             Assert.That(shards, Is.EqualTo(EnemyExtrasPart.ShardCount));
         }
+
+        [Test]
+        public void WispWakesAndHomesUntilTheSentinelsWardSendsItBack()
+        {
+            var player = StartLevel();
+            var wisp = GameObject.Find("Wisp").GetComponent<ProjectileRefactored>();
+            player.Movement.SetPosition(new Vector2(EnemyExtrasPart.CrystalX - 15, 0));
+
+            bool sentBack = false;
+            float last = 0;
+            for (int i = 0; i < 40; i++)
+            {
+                Engine.Step(1);
+                sentBack |= last > 100 && wisp.velocity.x < 10;
+                last = wisp.velocity.x;
+            }
+            Assert.That(sentBack, Is.True);
+        }
     }
 }
