@@ -78,6 +78,7 @@ namespace Host
                 EffectsPart.Build();
                 EnemiesPart.Build();
                 EnemyExtrasPart.Build();
+                LevelExtrasPart.Build();
             });
         }
 
