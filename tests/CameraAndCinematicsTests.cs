@@ -17,12 +17,7 @@ namespace Game.Tests
         protected override int Slot => 361;
 
         [SetUp]
-        public void StartTheLevel()
-        {
-            Scenes.Register();
-            LevelManager.LoadAtLastCheckpoint();
-            Engine.Step(10);
-        }
+        public void StartTheLevel() => StartLevel();
 
         private static Vector3 CameraAfter(float playerX, int frames = 90)
         {

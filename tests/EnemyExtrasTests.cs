@@ -14,14 +14,6 @@ namespace Game.Tests
     {
         protected override int Slot => 461;
 
-        private static Fjor StartLevel()
-        {
-            Scenes.Register();
-            LevelManager.LoadAtLastCheckpoint();
-            Engine.Step(10);
-            return LevelManager.Player;
-        }
-
         private static Combatant Sentinel() => GameObject.Find("ENEMY_Sentinel").GetComponent<Combatant>();
 
         [Test]

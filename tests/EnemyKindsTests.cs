@@ -15,14 +15,6 @@ namespace Game.Tests
     {
         protected override int Slot => 321;
 
-        private static Fjor StartLevel()
-        {
-            Scenes.Register();
-            LevelManager.LoadAtLastCheckpoint();
-            Engine.Step(10);
-            return LevelManager.Player;
-        }
-
         private static Combatant Enemy(string name) => GameObject.Find(name).GetComponent<Combatant>();
 
         private static string State(Combatant enemy) => enemy.FSMOwner.graph.currentState?.name;

@@ -16,12 +16,7 @@ namespace Game.Tests
         protected override int Slot => 421;
 
         [SetUp]
-        public void StartTheLevel()
-        {
-            Scenes.Register();
-            LevelManager.LoadAtLastCheckpoint();
-            Engine.Step(10);
-        }
+        public void StartTheLevel() => StartLevel();
 
         [Test]
         public void TheClimbAreaLetsThePlayerClimbItsLedge()

@@ -30,6 +30,15 @@ namespace Game.Tests
             SaveSystem.DeleteProfile(Slot);
         }
 
+        /// <summary>The first level, loaded from the slot's profile as the start loads it, and its player.</summary>
+        protected static Fjor StartLevel()
+        {
+            Host.Scenes.Register();
+            LevelManager.LoadAtLastCheckpoint();
+            Engine.Step(10);
+            return LevelManager.Player;
+        }
+
         /// <summary>
         /// The LevelManager and its player, built inactive: the game's code only looks them up here.
         /// </summary>

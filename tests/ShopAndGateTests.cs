@@ -14,14 +14,6 @@ namespace Game.Tests
     {
         protected override int Slot => 261;
 
-        private static Fjor StartLevel()
-        {
-            Scenes.Register();
-            LevelManager.LoadAtLastCheckpoint();
-            Engine.Step(10);
-            return LevelManager.Player;
-        }
-
         private static void PutPlayerAt(Vector2 position)
         {
             LevelManager.Player.Movement.SetPosition(position);

@@ -15,14 +15,6 @@ namespace Game.Tests
     {
         protected override int Slot => 221;
 
-        private static Fjor StartLevel()
-        {
-            Scenes.Register();
-            LevelManager.LoadAtLastCheckpoint();
-            Engine.Step(10);
-            return LevelManager.Player;
-        }
-
         [Test]
         public void SkillMenuAssignsACollectedSpellToSkill1AndTheHudNamesIt()
         {

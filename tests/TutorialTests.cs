@@ -61,13 +61,6 @@ namespace Game.Tests
             EventCenter.Invoke(new IngameControlsDisplayModeChangedEvent());
         }
 
-        private static Fjor StartLevel()
-        {
-            Scenes.Register();
-            LevelManager.LoadAtLastCheckpoint();
-            Engine.Step(10);
-            return LevelManager.Player;
-        }
 
         private static Image Key(int line) =>
             Object.FindObjectOfType<TutorialPresenter>().transform.Find($"TextContainer/Line{line}/Key").GetComponent<Image>();
