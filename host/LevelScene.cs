@@ -656,10 +656,8 @@ namespace Host
         /// </summary>
         internal static void BuildCheckpointMenu(Transform hud)
         {
-            var root = Rect("CheckpointMenu", hud, Vector2.zero, new Vector2(200f, 120f));
-            var menu = root.gameObject.AddComponent<CheckpointMenu>();
-            Engine.SetField(menu, "canvasGroup", root.gameObject.AddComponent<CanvasGroup>());
-            Engine.SetField(menu, "selectionType", SelectionUI.IndicatorType.Marker);
+            var menu = HudMenu<CheckpointMenu>("CheckpointMenu", hud, new Vector2(200f, 120f));
+            var root = (RectTransform)menu.transform;
             TitleScene.Label("Title", root, new Vector2(0f, 50f), Table, "checkpoint_title");
             var mastery = MenuItem("MasteryBTN", root, new Vector2(0f, 20f), "checkpoint_masteries");
             var skills = MenuItem("SkillsBTN", root, new Vector2(0f, 0f), "checkpoint_skills");
@@ -685,6 +683,19 @@ namespace Host
             var exclaim = Graphic<Image>("Exclaim", item.transform, new Vector2(90f, 0f), new Vector2(6f, 12f));
             Engine.SetField(item, "exclaimIndicator", exclaim);
             return item;
+        }
+
+        /// <summary>
+        /// A menu on the HUD, centred, with its CanvasGroup and the marker selection: built active, as an
+        /// InteractionMenu hides itself in its Awake.
+        /// </summary>
+        internal static T HudMenu<T>(string name, Transform hud, Vector2 size) where T : UIMenu
+        {
+            var root = Rect(name, hud, Vector2.zero, size);
+            var menu = root.gameObject.AddComponent<T>();
+            Engine.SetField(menu, "canvasGroup", root.gameObject.AddComponent<CanvasGroup>());
+            Engine.SetField(menu, "selectionType", SelectionUI.IndicatorType.Marker);
+            return menu;
         }
 
         internal static RectTransform Rect(string name, Transform parent, Vector2 position, Vector2 size) =>

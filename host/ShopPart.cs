@@ -93,10 +93,8 @@ namespace Host
         /// </summary>
         internal static ShopMenu BuildShopMenu(Transform hud)
         {
-            var root = LevelScene.Rect("ShopMenu", hud, Vector2.zero, new Vector2(400f, 220f));
-            var menu = root.gameObject.AddComponent<ShopMenu>();
-            Engine.SetField(menu, "canvasGroup", root.gameObject.AddComponent<CanvasGroup>());
-            Engine.SetField(menu, "selectionType", SelectionUI.IndicatorType.Marker);
+            var menu = LevelScene.HudMenu<ShopMenu>("ShopMenu", hud, new Vector2(400f, 220f));
+            var root = (RectTransform)menu.transform;
             Engine.SetField(menu, "shopName", LevelScene.Graphic<TextMeshProUGUI>("ShopName", root, new Vector2(0f, 100f), new Vector2(200f, 16f)));
 
             var scrollView = LevelScene.Rect("ScrollView", root, new Vector2(-100f, 0f), new Vector2(180f, 160f));

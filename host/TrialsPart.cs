@@ -224,10 +224,8 @@ namespace Host
         /// </summary>
         private static void BuildTrialMenu(Transform hud)
         {
-            var root = LevelScene.Rect("TrialMenu", hud, Vector2.zero, new Vector2(440f, 240f));
-            var menu = root.gameObject.AddComponent<TrialMenu>();
-            Engine.SetField(menu, "canvasGroup", root.gameObject.AddComponent<CanvasGroup>());
-            Engine.SetField(menu, "selectionType", SelectionUI.IndicatorType.Marker);
+            var menu = LevelScene.HudMenu<TrialMenu>("TrialMenu", hud, new Vector2(440f, 240f));
+            var root = (RectTransform)menu.transform;
             menu.onCancelPressed.AddListener(menu.GoBack);
 
             var list = LevelScene.Rect("TrialList", root, Vector2.zero, new Vector2(440f, 240f));
