@@ -136,7 +136,10 @@ namespace Host
             Engine.SetField(Rune<ArtifactIceOnDamageTaken>("IceOnDamageTaken"), "projectile", Projectile("IceShard", 2));
             var swap = Rune<ArtifactSwapBuff>("SwapBuff");
             Engine.SetField(swap, "swordProjectile", Projectile("SwordBlade", 3));
-            Engine.SetField(swap, "spearProjectile", Projectile("SpearBlade", 3));
+            // The player's spear blade gives the dash back when it hits, once DashRestoreAfterCombo is learned.
+            var spear = Projectile("SpearBlade", 3);
+            spear.GetComponent<AreaOfEffect>().OnAppliedHit.AddPersistentCall((Action)spear.gameObject.AddComponent<PlayerSpearProjectileDashResetter>().Do);
+            Engine.SetField(swap, "spearProjectile", spear);
 
             var lightning = Rune<ArtifactLightningOnHit>("LightningOnHit");
             lightning.targetMask = enemies;

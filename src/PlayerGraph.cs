@@ -287,8 +287,9 @@ public static class PlayerGraph
     private static ConditionTask Press(VirtualAxis axis) =>
         new ConsumeReleasedIfPressed { axis = axis, mode = ConsumeReleasedIfPressed.Mode.Press };
 
+    /// <summary>The key let go: time has passed since its release.</summary>
     private static ConditionTask Released(VirtualAxis axis) =>
-        new CheckInputValue { axis = axis, value = 0f, checkType = CompareMethod.EqualTo };
+        new CheckTimeSinceReleased { axis = axis, value = 0f };
 
     /// <summary>
     /// The dash key while a dash is left (they come back after a cooldown).
@@ -301,11 +302,11 @@ public static class PlayerGraph
         All(new CheckProperty(typeof(Fjor), nameof(Fjor.MaxJumps), 2),
             new CheckProperty(typeof(Fjor), nameof(Fjor.JumpsLeft), 0, CompareMethod.GreaterThan), Press(jump));
 
-    /// <summary>Up held in a climb area (true), or either of them gone (false).</summary>
+    /// <summary>Up held in a climb area (true), or the area left or up let go (false).</summary>
     private static ConditionTask Climb(VirtualAxis vertical, bool climbing) =>
         new ConditionList { checkMode = climbing ? ConditionList.ConditionsCheckMode.AllTrueRequired : ConditionList.ConditionsCheckMode.AnyTrueSuffice }
             .AddCondition(new CheckProperty(typeof(Fjor), nameof(Fjor.Climbable), null, climbing ? CompareMethod.NotEqualTo : CompareMethod.EqualTo))
-            .AddCondition(new CheckInputValue { axis = vertical, value = 0f, checkType = climbing ? CompareMethod.GreaterThan : CompareMethod.LessOrEqualTo });
+            .AddCondition(climbing ? new CheckInputSign { axis = vertical, valueB = 1f } : new ConsumeReleased { axis = vertical });
 
     private static ConditionTask Grounded(bool grounded) =>
         new CheckProperty(typeof(CharacterMovement), nameof(CharacterMovement.IsGrounded), grounded);
@@ -314,8 +315,7 @@ public static class PlayerGraph
     /// Touching a wall while holding a direction: the player faces the way it is held.
     /// </summary>
     private static ConditionTask TowardWall(VirtualAxis horizontal) =>
-        All(new CheckProperty(typeof(Fjor), nameof(Fjor.TouchingWall), true),
-            new CheckInputValue { axis = horizontal, value = 0f, checkType = CompareMethod.NotEqualTo });
+        All(new CheckProperty(typeof(Fjor), nameof(Fjor.TouchingWall), true), new CheckHold { axis = horizontal, value = 0f });
 
     private static ConditionList All(params ConditionTask[] conditions)
     {

@@ -26,6 +26,10 @@ namespace Game.Tests
             Engine.Step(20);
             Program.Run("hold rightArrow 20");
             Assert.That(player.Climbable, Is.Not.Null);
+            Program.Run("hold upArrow 10");
+            Assert.That(player.transform.position.y, Is.GreaterThan(0));
+            Program.Run("wait 60");
+            Assert.That(player.transform.position.y, Is.EqualTo(0).Within(1f), "up let go: the player falls back");
             Program.Run("hold upArrow 60");
             Assert.That(player.transform.position.y, Is.GreaterThan(MechanicsPart.LedgeHeight));
             Program.Run("hold rightArrow 20");

@@ -288,5 +288,19 @@ namespace Game.Tests
             Program.Run("press j 30");
             Assert.AreEqual(100 - 2 * LevelScene.SwingDamage - 3, _enemy.Health.CurrentValue);
         }
+
+        [Test]
+        public void TheSpearBladeGivesTheDashBackWhenItHitsOnceDashRestoreAfterComboIsLearned()
+        {
+            SetEquipped("SwapBuff", true);
+            SkillTree.Learn("WeaponSpear");
+            SkillTree.Learn("DashRestoreAfterCombo");
+            ReadySpell("Heal", 45);
+
+            Program.Run("press leftShift");
+            _player.Dash.SpendDash(1);
+            Program.Run("press j 30");
+            Assert.AreEqual(1, _player.Dash.DashesLeft);
+        }
     }
 }
