@@ -138,7 +138,8 @@ namespace Host
             Engine.SetField(swap, "swordProjectile", Projectile("SwordBlade", 3));
             // The player's spear blade gives the dash back when it hits, once DashRestoreAfterCombo is learned.
             var spear = Projectile("SpearBlade", 3);
-            spear.GetComponent<AreaOfEffect>().OnAppliedHit.AddPersistentCall((Action)spear.gameObject.AddComponent<PlayerSpearProjectileDashResetter>().Do);
+            var resetter = spear.gameObject.AddComponent<PlayerSpearProjectileDashResetter>();
+            spear.GetComponent<AreaOfEffect>().OnAppliedHit.AddPersistentCall((Action)resetter.Do);
             Engine.SetField(swap, "spearProjectile", spear);
 
             var lightning = Rune<ArtifactLightningOnHit>("LightningOnHit");
