@@ -99,7 +99,6 @@ namespace Host
             shade.color = new Color(0f, 0f, 0f, 0.6f);
             Engine.SetField(menu, "shade", shade);
 
-            TitleScene.Label("Title", menu.transform, new Vector2(0f, 300f), TitleScene.Table, "options_game");
             var rows = new (string name, string entry, string field)[]
             {
                 ("ControlsDisplayBTN", "options_controls_display", "controlsDisplayModeTextField"),
@@ -110,10 +109,7 @@ namespace Host
                 ("TypingSoundsBTN", "options_typing_sounds", "typingSoundsField"),
                 ("BrightnessBTN", "options_brightness", "brightnessTextField"),
             };
-            var buttons = Rows(menu, rows);
-            var back = TitleScene.Button<MenuButton>("BackBTN", menu.transform, new Vector2(0f, 180f - rows.Length * RowHeight), "menu_back");
-            back.onClick.AddListener(menu.Close);
-            menu.onCancelPressed.AddListener(menu.Close);
+            var buttons = Rows(menu, "options_game", rows);
             buttons["LanguageBTN"].onClick.AddListener(BuildLanguages(canvas).Open);
 
             SetString(menu, "controlsShowAllString", "options_controls_show_all");
@@ -136,7 +132,6 @@ namespace Host
         internal static GraphicsOptionsMenu BuildGraphicsOptions(Transform canvas, Audio.AudioEffect arrows)
         {
             var menu = TitleScene.Menu<GraphicsOptionsMenu>("GraphicsOptionsMenu", canvas);
-            TitleScene.Label("Title", menu.transform, new Vector2(0f, 300f), TitleScene.Table, "options_graphics");
             var rows = new (string name, string entry, string field)[]
             {
                 ("VsyncBTN", "options_vsync", "vsyncTextField"),
@@ -144,10 +139,7 @@ namespace Host
                 ("DisplayModeBTN", "options_display_mode", "displayModeTextField"),
                 ("ResolutionBTN", "options_resolution", "resolutionTextField"),
             };
-            var buttons = Rows(menu, rows);
-            var back = TitleScene.Button<MenuButton>("BackBTN", menu.transform, new Vector2(0f, 180f - rows.Length * RowHeight), "menu_back");
-            back.onClick.AddListener(menu.Close);
-            menu.onCancelPressed.AddListener(menu.Close);
+            var buttons = Rows(menu, "options_graphics", rows);
 
             SetString(menu, "offAndFPSCapString", "options_vsync_off_capped");
             SetString(menu, "windowedString", "options_windowed");
@@ -300,11 +292,12 @@ namespace Host
         }
 
         /// <summary>
-        /// A row of each (button name, label entry, value field): a button with its label, and the value's text to
-        /// its right, set as the menu's field.
+        /// The menu's title, a row of each (button name, label entry, value field): a button with its label, and the
+        /// value's text to its right, set as the menu's field; then a Back button that, like cancel, closes the menu.
         /// </summary>
-        internal static Dictionary<string, MenuButton> Rows(UIMenu menu, (string name, string entry, string field)[] rows)
+        internal static Dictionary<string, MenuButton> Rows(UIMenu menu, string title, (string name, string entry, string field)[] rows)
         {
+            TitleScene.Label("Title", menu.transform, new Vector2(0f, 300f), TitleScene.Table, title);
             var buttons = new Dictionary<string, MenuButton>();
             for (int i = 0; i < rows.Length; i++)
             {
@@ -313,6 +306,9 @@ namespace Host
                 Engine.SetField(menu, rows[i].field, value);
                 buttons[rows[i].name] = button;
             }
+            var back = TitleScene.Button<MenuButton>("BackBTN", menu.transform, new Vector2(0f, 180f - rows.Length * RowHeight), "menu_back");
+            back.onClick.AddListener(menu.Close);
+            menu.onCancelPressed.AddListener(menu.Close);
             return buttons;
         }
 
