@@ -61,7 +61,7 @@ namespace Host
                 BuildCheckpoint(CheckpointPosition);
                 Object.Instantiate(enemyPrefab, EnemyPosition, Quaternion.identity).name = enemyPrefab.name;
                 BuildCollectible(new Vector2(300, 0));
-                BuildMoney(new Vector2(150, 0), 10);
+                BuildPlacedMoney(new Vector2(150, 0), 10);
                 BuildTalker(new Vector2(-120, 0));
                 PlacesPart.Build();
                 MasteryPart.Build();
@@ -153,6 +153,28 @@ namespace Host
             if (onEnter != null) trigger.onEveryEnter.AddPersistentCall(onEnter);
             if (onExit != null) trigger.onEveryExit.AddPersistentCall(onExit);
             return trigger;
+        }
+
+        /// <summary>
+        /// What keeps an object's use in the profile (a world flag named after the scene and the object, so the object's
+        /// name must be its own in the scene): an object used before loads as used. Its calls take constant arguments,
+        /// which the UltEvents stand-in's persistent calls don't, so they are added as the events' dynamic calls.
+        /// </summary>
+        internal static SavableState Savable(GameObject go, System.Action onLoadedAsUsed)
+        {
+            var state = go.AddComponent<SavableState>();
+            Engine.SetField(state, "useProfileStringID", true);
+            Engine.SetField(state, "useNameAsStringID", true);
+            Engine.SetField(state, "appendSceneName", true);
+            Engine.GetField<UltEvent>(state, "onLoaded1").DynamicCalls += onLoadedAsUsed;
+            return state;
+        }
+
+        /// <summary>A one-time pickup: the first touch of its trigger marks it used, and once used it loads gone.</summary>
+        internal static void SavedPickup(GameObject go, Trigger trigger)
+        {
+            var state = Savable(go, () => go.SetActive(false));
+            trigger.onFirstEnter.DynamicCalls += _ => state.SetAndSaveState(1);
         }
 
         internal static void BuildCheckpoint(Vector2 position)
@@ -341,6 +363,20 @@ namespace Host
             Engine.SetField(collectible, "type", RewardKind.MaxHP);
             var trigger = PlayerTrigger(go.transform, new Vector2(20, 20), null, null);
             trigger.onFirstEnter.AddPersistentCall((System.Action)collectible.Collect);
+            SavedPickup(go, trigger);
+        }
+
+        /// <summary>
+        /// A coin the level places (not one the drop spawner spawns): named after its x, as its saved state is, it
+        /// loads gone once collected.
+        /// </summary>
+        internal static GameObject BuildPlacedMoney(Vector2 position, int amount)
+        {
+            var go = BuildMoney(position, amount);
+            go.name = "Money_" + position.x;
+            var state = Savable(go, () => go.SetActive(false));
+            Engine.GetField<UltEvent>(go.GetComponent<MoneyCollectible>(), "onCollect").DynamicCalls += () => state.SetAndSaveState(1);
+            return go;
         }
 
         /// <summary>The generic entries of the item kinds that a pickup names in its hint.</summary>

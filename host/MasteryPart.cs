@@ -225,7 +225,7 @@ namespace Host
             Engine.SetField(shrine, "manaRegenNearby", new StatChangeOverTimeSettings(true, 10, .1f));
             Engine.SetField(shrine, "skillID", ShrineSkill);
             Engine.GetField<UltEvent>(shrine, "onFirstInteracted").AddPersistentCall((System.Action)shrine.Activate);
-            var state = Savable(go, () => shrine.AlreadyActivated = true);
+            var state = LevelScene.Savable(go, () => shrine.AlreadyActivated = true);
             Engine.GetField<UltEvent>(shrine, "onActivated").DynamicCalls += () => state.SetAndSaveState(1);
 
             var menu = TitleScene.Menu<SkillAcquisitionPointMenu>("SkillAcquisitionPointMenu", hud);
@@ -250,8 +250,7 @@ namespace Host
                 InputSetup.Axes["modifierSecondaryWeapon"], playSound: true, playVFX: true));
             var trigger = LevelScene.PlayerTrigger(go.transform, new Vector2(20, 20), null, null);
             trigger.onFirstEnter.AddPersistentCall((System.Action)collectible.Collect);
-            var state = Savable(go, () => go.SetActive(false));
-            trigger.onFirstEnter.DynamicCalls += _ => state.SetAndSaveState(1);
+            LevelScene.SavedPickup(go, trigger);
             return collectible;
         }
 
@@ -265,24 +264,8 @@ namespace Host
             Engine.SetField(collectible, "type", RewardKind.SkillPoint);
             var trigger = LevelScene.PlayerTrigger(go.transform, new Vector2(20, 20), null, null);
             trigger.onFirstEnter.AddPersistentCall((System.Action)collectible.Collect);
-            var state = Savable(go, () => go.SetActive(false));
-            trigger.onFirstEnter.DynamicCalls += _ => state.SetAndSaveState(1);
+            LevelScene.SavedPickup(go, trigger);
             return collectible;
-        }
-
-        /// <summary>
-        /// What keeps an object's use in the profile (a world flag named after the scene and the object): an object
-        /// used before loads as used. Its calls take constant arguments, which the UltEvents stand-in's persistent
-        /// calls don't, so they are added as the events' dynamic calls.
-        /// </summary>
-        private static SavableState Savable(GameObject go, System.Action onLoadedAsUsed)
-        {
-            var state = go.AddComponent<SavableState>();
-            Engine.SetField(state, "useProfileStringID", true);
-            Engine.SetField(state, "useNameAsStringID", true);
-            Engine.SetField(state, "appendSceneName", true);
-            Engine.GetField<UltEvent>(state, "onLoaded1").DynamicCalls += onLoadedAsUsed;
-            return state;
         }
     }
 }

@@ -144,8 +144,10 @@ namespace Host
             Engine.SetField(collectible, "displayName", LevelScene.Words("item_mana_shard"));
             Engine.SetField(collectible, "description", LevelScene.Words("item_mana_shard_description"));
             Engine.SetField(collectible, "type", RewardKind.MaxMana);
-            LevelScene.PlayerTrigger(shard.transform, new Vector2(20, 20), null, null)
-                .onFirstEnter.AddPersistentCall((System.Action)collectible.Collect);
+            var shardTrigger = LevelScene.PlayerTrigger(shard.transform, new Vector2(20, 20), null, null);
+            shardTrigger.onFirstEnter.AddPersistentCall((System.Action)collectible.Collect);
+            // Built hidden, the shard wakes as it appears, and hides again then if it was taken before.
+            LevelScene.SavedPickup(shard, shardTrigger);
             // The shard's two halves drift apart, shake and join as it appears.
             var conjunctor = shard.AddComponent<CollectiblesConjunctor>();
             var halves = new[] { Half(shard.transform, "HalfA", -4), Half(shard.transform, "HalfB", 4) };

@@ -225,6 +225,7 @@ namespace Host
             Engine.SetField(pickup, "collectHint", LevelScene.MakeHint("RuneCollectHint_" + id, "hint_new_rune", null, playSound: true, playVFX: true));
             var trigger = LevelScene.PlayerTrigger(go.transform, new Vector2(20, 20), null, null);
             trigger.onFirstEnter.AddPersistentCall((Action)pickup.Collect);
+            LevelScene.SavedPickup(go, trigger);
         }
 
         private static void BuildRuneSlotPickup(Vector2 position)
@@ -237,6 +238,7 @@ namespace Host
             Engine.SetField(pickup, "type", RewardKind.RuneSlot);
             var trigger = LevelScene.PlayerTrigger(go.transform, new Vector2(20, 20), null, null);
             trigger.onFirstEnter.AddPersistentCall((Action)pickup.Collect);
+            LevelScene.SavedPickup(go, trigger);
         }
     }
 }

@@ -47,7 +47,7 @@ namespace Host
         {
             Transform hud = GameObject.Find("HUD").transform;
             BuildShopkeeper(ShopkeeperPosition);
-            LevelScene.BuildMoney(MoneyPosition, MoneyAmount);
+            LevelScene.BuildPlacedMoney(MoneyPosition, MoneyAmount);
             BuildShopMenu(hud);
             GatePart.Build(hud);
         }

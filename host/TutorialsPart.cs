@@ -219,6 +219,7 @@ namespace Host
             var trigger = LevelScene.PlayerTrigger(go.transform, new Vector2(20, 20), null, null);
             trigger.onFirstEnter.AddPersistentCall((Action)collectible.Collect);
             trigger.onFirstEnter.AddPersistentCall((Action)presenter.ShowMapHint);
+            LevelScene.SavedPickup(go, trigger);
             return collectible;
         }
 

@@ -15,7 +15,8 @@ namespace Game.Tests
     /// The first level: a new profile starts it at its checkpoint with the profile's stats, the player runs and jumps
     /// under the keys, clings to a wall, rests at the checkpoint and talks to the villager (the interact key is the
     /// Block action's, k); j swings the weapon at the enemy until it dies and drops its money, k blocks its strike
-    /// and f dashes; escape pauses the game under the in-game menu, and a dead player comes back at the checkpoint.
+    /// and f dashes; escape pauses the game under the in-game menu, and a dead player comes back at the checkpoint. The coin
+    /// and the life shard picked up stay gone once the saved game is continued.
     /// </summary>
     public class LevelTests
     {
@@ -242,6 +243,24 @@ namespace Game.Tests
             Assert.That(respawned.IsDead, Is.False);
             Assert.That(respawned.Health.CurrentValue, Is.EqualTo(respawned.Health.MaxValue));
             Assert.That(respawned.transform.position.x, Is.EqualTo(LevelScene.CheckpointPosition.x).Within(.01f));
+        }
+
+        [Test]
+        public void ThePickedUpCoinAndLifeShardAreGoneWhenTheSavedGameLoadsAgain()
+        {
+            StartNewGame();
+            Program.Run("hold rightArrow 150");
+            Assert.That((PlayerProfile.Current.currency, PlayerProfile.Current.lifeShardsCollected), Is.EqualTo((10, 1)));
+
+            // A restart: the profile is read again from its file.
+            Engine.Reset();
+            SaveSystem.ResetCurrentProfile();
+            Scenes.Register();
+            StartNewGame();
+            Assert.That(GameObject.Find("Money_150"), Is.Null);
+            Assert.That(Object.FindObjectOfType<CollectibleMaxHP>(), Is.Null);
+            Program.Run("hold rightArrow 150");
+            Assert.That((PlayerProfile.Current.currency, PlayerProfile.Current.lifeShardsCollected), Is.EqualTo((10, 1)));
         }
     }
 }
