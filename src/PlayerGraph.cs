@@ -109,6 +109,7 @@ public static class PlayerGraph
 
         fsm.AddTransition(jumping, ground, All(new Timeout { timeout = .1f }, Grounded(true)));
         fsm.AddTransition(jumping, cling, All(new Timeout { timeout = .1f }, TowardWall(horizontal)));
+        fsm.AddTransition(jumping, swingState, Press(attack));
 
         fsm.AddTransition(fall, ground, Grounded(true));
         fsm.AddTransition(fall, swingState, Press(attack));
