@@ -356,8 +356,10 @@ namespace Host
         }
 
         /// <summary>
-        /// What spawns the money a defeated enemy drops: coins of 1, 5 and 15 as prefabs, kinematic like the level's
-        /// money pickup, so they stay where they appear until the player walks over them.
+        /// What spawns the money a defeated enemy drops: coins of 1, 5 and 15 as prefabs, dynamic bodies that the
+        /// spawner throws, each with the solid collider the coin turns off as it flies (on a layer the characters' rays
+        /// pass) and a magnet trigger reaching 80 around it that flies the coin to the player (with the homing that
+        /// MechanicsPart.BuildHazardCoins gives it).
         /// </summary>
         internal static void BuildDropSpawner()
         {
@@ -366,6 +368,16 @@ namespace Host
             {
                 var coin = BuildMoney(Vector2.zero, amount);
                 coin.name = "Money" + amount;
+                coin.layer = Layer("Ignore Raycast");
+                coin.GetComponent<Rigidbody2D>().bodyType = RigidbodyType2D.Dynamic;
+                var money = coin.GetComponent<MoneyCollectible>();
+                var solid = coin.AddComponent<CircleCollider2D>();
+                solid.radius = 4;
+                Engine.SetField(money, "col", solid);
+                var magnet = PlayerTrigger(coin.transform, new Vector2(160, 160), money.Magnet, null);
+                magnet.transform.localPosition = new Vector2(0, -80);
+                magnet.gameObject.SetActive(false);
+                Engine.SetField(money, "magnetTrigger", magnet.gameObject);
                 Engine.MakePrefab(coin);
                 Engine.SetField(spawner, "money" + amount, coin.GetComponent<Rigidbody2D>());
             }

@@ -8,8 +8,9 @@ namespace Game.Tests
 {
     /// <summary>
     /// The enemy kinds in the level, each met as the level places it, with the player put near it: the guardian turns
-    /// a frontal swing back and takes one from behind, the floating enemy keeps its height and shoots, the alchemist's
-    /// potion summons an enemy, the exploding one bursts, and the boss uses its moves and dies, dropping its money.
+    /// a frontal swing back and takes one from behind, the floating enemy keeps its height and shoots, and dies to
+    /// swings from a jump, its coins flying to the player; the alchemist's potion summons an enemy, the exploding one
+    /// bursts, and the boss uses its moves and dies, dropping its money.
     /// </summary>
     public class EnemyKindsTests : ProfileFixture
     {
@@ -62,6 +63,24 @@ namespace Game.Tests
             Program.Run("wait 180");
             Assert.That(player.Health.CurrentValue, Is.EqualTo(hp - EnemyKinds.ShotDamage));
             Assert.That(enemy.transform.position.y, Is.EqualTo(EnemiesPart.FloatingHeight).Within(.01f));
+        }
+
+        [Test]
+        public void SwingsFromARisingJumpKillTheFloatingEnemyAndItsCoinsFlyToThePlayer()
+        {
+            var player = StartLevel();
+            var enemy = Enemy("ENEMY_Floater");
+            player.Movement.SetPosition(new Vector2(EnemiesPart.FloatingX - 30, 0));
+            int money = PlayerProfile.Current.currency;
+
+            for (int i = 0; i < 5 && !enemy.IsDead; i++)
+            {
+                Program.Run("hold space 10");
+                Program.Run("press j 40");
+            }
+            Assert.That(enemy.IsDead, Is.True);
+            Program.Run("wait 60");
+            Assert.That(PlayerProfile.Current.currency, Is.EqualTo(money + enemy.MoneyDrop));
         }
 
         [Test]
