@@ -65,7 +65,6 @@ namespace Host
                 BuildTalker(new Vector2(-120, 0));
                 PlacesPart.Build();
                 MasteryPart.Build();
-                SkillMenuPart.Build(player);
                 CameraPart.Build();
                 CountersPart.Build();
                 TrialsPart.Build();
@@ -84,8 +83,9 @@ namespace Host
 
         /// <summary>
         /// What every level holds: the LevelManager with the scene collection, the managers and the input objects,
-        /// the in-game menu with its map, the player, the camera rig, the HUD with the area title, the enemy prefab
-        /// and the drop spawner. The level's own ground and content are built beside it.
+        /// the in-game menu with its map, the player, the camera rig, the HUD with the area title, the skill tree with
+        /// the spells, the player's runes, the mastery, skill and rune menus that the checkpoint menu opens, the enemy
+        /// prefab and the drop spawner. The level's own ground and content are built beside it.
         /// </summary>
         internal static (LevelManager, Fjor, UIMenu, Combatant) BuildCore(Vector2 playerPosition)
         {
@@ -113,6 +113,10 @@ namespace Host
             Engine.SetField(levelManager, "vCam", BuildCamera(player));
             BuildHud();
             PlacesPart.BuildAreaTitle(GameObject.Find("HUD").transform);
+            SkillTreePart.Build();
+            SkillMenuPart.Build(player);
+            MasteryPart.BuildMasteryMenu(GameObject.Find("HUD").transform);
+            RunesPart.BuildPlayerRunes();
 
             var enemyPrefab = EnemyPrefab();
             Engine.SetField(levelManager, "enemyPrefabs", new[] { enemyPrefab });

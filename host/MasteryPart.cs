@@ -1,9 +1,10 @@
-// The level's masteries and skills, built as the scene holds them: the skill tree's skills (SkillTreePart), the mastery
-// menu that the checkpoint menu's Masteries entry opens (with its learn-confirm menu and the ItemUI prefab of its
-// list), the weapon view in the HUD that names the weapon under the keys once the spear is learned, the item database
-// entries of a skill point and a rune slot, and, in this part's band of the level (x = 1300 to 2000), a shrine that
-// grants a spell (its equipment menu on later uses), a skill pickup (the spear) and a skill point pickup, each kept as
-// used in the profile. The words come from the "Skills" string table (src/Data/Strings/Skills.*.json).
+// The level's masteries and skills, built as the scene holds them: the mastery menu that the checkpoint menu's
+// Masteries entry opens (with its learn-confirm menu and the ItemUI prefab of its list; every level holds it, and the
+// skill tree's skills of SkillTreePart: LevelScene.BuildCore builds both), the weapon view in the HUD that names the
+// weapon under the keys once the spear is learned, the item database entries of a skill point and a rune slot, and, in
+// this part's band of the level (x = 1300 to 2000), a shrine that grants a spell (its equipment menu on later uses), a
+// skill pickup (the spear) and a skill point pickup, each kept as used in the profile. The words come from the
+// "Skills" string table (src/Data/Strings/Skills.*.json).
 using System.Collections.Generic;
 using Audio;
 using Combat;
@@ -30,9 +31,7 @@ namespace Host
         /// <summary>Builds the part into the level (call inside Engine.Build, after the HUD).</summary>
         public static void Build()
         {
-            SkillTreePart.Build();
             Transform hud = GameObject.Find("HUD").transform;
-            BuildMasteryMenu(hud);
             BuildWeaponView(hud);
             AddItemDatabaseEntries();
             BuildShrine(hud, ShrinePosition);

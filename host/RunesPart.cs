@@ -3,7 +3,7 @@
 // rune class, named by the rune's ID, its words from the "Runes" string table (src/Data/Strings/Runes.en.json), a blank
 // icon, its cooldown, and the prefabs and settings it spawns or applies; the EnemiesOnScreenDetector under the camera,
 // the Shaker, and in the band x = 2000 to 2500 two rune pickups and a rune slot pickup. The rune menu and the HUD's
-// cooldown bars are built in RuneMenuPart.
+// cooldown bars are built in RuneMenuPart. All but the pickups are what every level holds (LevelScene.BuildCore).
 using System;
 using System.Collections.Generic;
 using Combat;
@@ -67,7 +67,11 @@ namespace Host
 
         internal static LocalizedString Words(string entry) => new LocalizedString(Table, entry);
 
-        public static void Build()
+        /// <summary>
+        /// The player's runes, the EnemiesOnScreenDetector, the Shaker, the rune menu and the cooldown bars: what every
+        /// level holds (called from LevelScene.BuildCore, after the HUD).
+        /// </summary>
+        internal static void BuildPlayerRunes()
         {
             var player = GameObject.Find("Player").GetComponent<Fjor>();
             var inventory = GameObject.Find("ArtifactInventory");
@@ -86,15 +90,18 @@ namespace Host
             screen.size = new Vector2(480f, 270f);
             detector.AddComponent<EnemiesOnScreenDetector>();
             new GameObject("Shaker").AddComponent<Shaker>();
+            RuneMenuPart.Build(GameObject.Find("HUD").transform, inventory.transform);
+        }
 
+        /// <summary>The first level's rune pickups, and the item database's entry of a rune slot.</summary>
+        public static void Build()
+        {
             var database = GameObject.Find("ItemDatabase").GetComponent<ItemDatabase>();
             Engine.GetField<List<ItemData>>(database, "items")
                 .Add(new ItemData(RewardKind.RuneSlot, null, Words("rune_slot"), Words("rune_slot_description"), null));
             BuildRunePickup("ShieldOnce", ShieldRunePosition);
             BuildRunePickup("DamageWave", WaveRunePosition);
             BuildRuneSlotPickup(RuneSlotPosition);
-
-            RuneMenuPart.Build(GameObject.Find("HUD").transform, inventory.transform);
         }
 
         private static void BuildRune(Transform inventory, string id, Type type, float cooldown, Artifact.DescriptionTags[] tags)

@@ -1,7 +1,7 @@
 // The second level, built from code as its scene file would be: what every level holds (LevelScene.BuildCore), a
 // floor from x = 0 to 1200 between two walls, its checkpoint, the entrance at its west edge that leads back to the
 // first level's east edge, the door that leads back to the first level's door, the spikes (a coin landing on them
-// flies to the player), and the skill tree's skills with the spells and their menu.
+// flies to the player), and the InputIcons that the menus' key views draw from.
 using StandIn;
 using UnityEngine;
 
@@ -22,7 +22,7 @@ namespace Host
             StringTables.Load();
             Engine.Build(() =>
             {
-                var (_, player, _, _) = LevelScene.BuildCore(CheckpointPosition);
+                LevelScene.BuildCore(CheckpointPosition);
                 float width = FloorRight - FloorLeft;
                 LevelScene.Block("Floor", new Vector2(FloorLeft + width / 2, -20), new Vector2(width, 40));
                 LevelScene.Block("WallLeft", new Vector2(FloorLeft - 20, LevelScene.WallHeight / 2), new Vector2(40, LevelScene.WallHeight));
@@ -32,10 +32,7 @@ namespace Host
                 PlacesPart.Door(PlacesPart.DoorHollow, DoorHollowPosition);
                 PropsPart.BuildSpikes();
                 MechanicsPart.BuildHazardCoins();
-                // The skill tree's skills (which the first level's MasteryPart adds) and the spells with their menu.
-                // Its key views draw their icons from the level's InputIcons.
-                SkillTreePart.Build();
-                SkillMenuPart.Build(player);
+                // The menus' key views draw their icons from the level's InputIcons.
                 TutorialsPart.BuildInputIcons();
             });
         }

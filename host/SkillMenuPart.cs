@@ -38,7 +38,7 @@ namespace Host
 
         internal static string Word(string entry) => new LocalizedString(Table, entry).GetLocalizedString();
 
-        /// <summary>Builds the part into the level (call inside LevelScene.Build, after the HUD).</summary>
+        /// <summary>Builds the part into the level (call inside LevelScene.BuildCore, after the HUD).</summary>
         public static void Build(Fjor player)
         {
             BuildSpells(player);

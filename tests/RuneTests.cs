@@ -9,7 +9,8 @@ namespace Game.Tests
     /// <summary>
     /// The runes as the first level joins them: the pickups in the band x = 2000 to 2500 collect a rune (with its hint)
     /// and a rune slot, the checkpoint menu's Runes entry opens the rune menu where enter equips into a free slot and
-    /// unequips, and the equipped runes act in the fight through the game's own events, their cooldown bars on the HUD.
+    /// unequips, and the equipped runes act in the fight through the game's own events, their cooldown bars on the HUD;
+    /// the second level finds the runes equipped in the first.
     /// </summary>
     public class RuneTests : ProfileFixture
     {
@@ -77,6 +78,15 @@ namespace Game.Tests
             Program.Run("press escape 10");
             Program.Run("press escape 10");
             LevelManager.LoadAtLastCheckpoint();
+            Engine.Step(10);
+            Assert.IsTrue(ArtifactInventory.IsActive<ArtifactShieldOnce>());
+        }
+
+        [Test]
+        public void TheSecondLevelFindsTheRuneEquippedInTheFirst()
+        {
+            SetEquipped("ShieldOnce", true);
+            UnityEngine.SceneManagement.SceneManager.LoadScene(SecondLevel.SceneID);
             Engine.Step(10);
             Assert.IsTrue(ArtifactInventory.IsActive<ArtifactShieldOnce>());
         }
