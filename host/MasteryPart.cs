@@ -2,9 +2,9 @@
 // Masteries entry opens (with its learn-confirm menu and the ItemUI prefab of its list; every level holds it, and the
 // skill tree's skills of SkillTreePart: LevelScene.BuildCore builds both), the weapon view in the HUD that names the
 // weapon under the keys once the spear is learned, the item database entries of a skill point and a rune slot, and, in
-// this part's band of the level (x = 1300 to 2000), a shrine that grants a spell (its equipment menu on later uses), a
-// skill pickup (the spear) and a skill point pickup, each kept as used in the profile. The words come from the
-// "Skills" string table (src/Data/Strings/Skills.*.json).
+// this part's band of the level (x = 1300 to 2000), a shrine that grants a spell (on later uses its equipment menu,
+// whose Skills and Runes open the skill and rune menus), a skill pickup (the spear) and a skill point pickup, each kept
+// as used in the profile. The words come from the "Skills" string table (src/Data/Strings/Skills.*.json).
 using System.Collections.Generic;
 using Audio;
 using Combat;
@@ -209,7 +209,8 @@ namespace Host
 
         /// <summary>
         /// The shrine: the block key near it grants its spell the first time (onFirstInteracted calls Activate), and
-        /// opens its equipment menu after that; nearby it regenerates mana. Escape closes the menu.
+        /// opens its equipment menu after that, whose Skills and Runes entries open the level's skill and rune menus;
+        /// nearby it regenerates mana. Escape closes the menu.
         /// </summary>
         internal static SkillAcquisitionPoint BuildShrine(Transform hud, Vector2 position)
         {
@@ -230,6 +231,13 @@ namespace Host
             var menu = TitleScene.Menu<SkillAcquisitionPointMenu>("SkillAcquisitionPointMenu", hud);
             menu.gameObject.SetActive(true);
             Text("Title", menu.transform, new Vector2(0f, 60f), "shrine_menu_title");
+            var skills = LevelScene.MenuItem("SkillsBTN", menu.transform, new Vector2(0f, 20f), "checkpoint_skills");
+            var runes = LevelScene.MenuItem("RunesBTN", menu.transform, new Vector2(0f, 0f), "checkpoint_runes");
+            skills.onClick.AddListener(Object.FindObjectOfType<SkillUIManager>(true).Open);
+            runes.onClick.AddListener(Object.FindObjectOfType<ArtifactUIManager>(true).Open);
+            Engine.SetField(menu, "defaultButton", skills);
+            // The menu steps aside while the rune menu is over it, as the checkpoint menu does.
+            Engine.SetField(menu, "hideWhenNotHandlingInput", true);
             menu.onCancelPressed.AddListener(menu.Close);
             return shrine;
         }

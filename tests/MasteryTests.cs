@@ -8,7 +8,8 @@ namespace Game.Tests
     /// <summary>
     /// The level's masteries and skills: a mastery learned through the checkpoint's mastery menu (refused without the
     /// money, then learned once it is picked up, kept over a reload), the shrine that grants its spell once and then
-    /// opens its equipment menu, the skill and skill point pickups, and the weapon swap once the spear is learned.
+    /// opens its equipment menu, whose Skills entry opens the skill menu, the skill and skill point pickups, and the
+    /// weapon swap once the spear is learned.
     /// </summary>
     public class MasteryTests : ProfileFixture
     {
@@ -97,6 +98,23 @@ namespace Game.Tests
             StartLevel(MasteryPart.ShrinePosition.x - 20);
             Program.Run("press k 10");
             Assert.That(Program.Screen(), Does.Contain("Equipment").And.Not.Contain("New skill"));
+        }
+
+        [Test]
+        public void TheShrinesMenuOpensTheSkillMenuWhereItsSpellGoesOnSkill2()
+        {
+            StartLevel(MasteryPart.ShrinePosition.x - 20);
+            Program.Run("press k 10");
+            Program.Run("wait 200");
+            Program.Run("press enter 10");
+            Program.Run("wait 60");
+            Program.Run("press k 10");
+            Assert.That(Program.Screen(), Does.Contain("Equipment | Skills | Runes"));
+            Program.Run("press enter 10");
+            Program.Run("press downArrow");
+            Program.Run("press enter");
+            Program.Run("press l");
+            Assert.That(PlayerProfile.Current.skillSlots, Is.EqualTo(new[] { "", MasteryPart.ShrineSkill }));
         }
 
         [Test]
