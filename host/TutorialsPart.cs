@@ -2,9 +2,9 @@
 // masks, the text container and its anchors, the lines with their key icons, the continue indicator, the video
 // player, the effects and slow motions; the heal and map hints), InputIcons with a blank sprite for each key and
 // button, the Tutorial assets of what shows one, the interactive tutorials beside the walker (their hooks on the
-// walker's strike, as the scene's persistent calls would be), the tutorials of the skill and rune pickups and the
-// shrine, and in this part's band of the level a map pickup whose collect tutorial names the map key. The words come
-// from the "Tutorials" table (src/Data/Strings/Tutorials.*.json).
+// walker's strike and its wind-up, as the scene's persistent calls would be), the tutorials of the skill and rune
+// pickups and the shrine, and in this part's band of the level a map pickup whose collect tutorial names the map key.
+// The words come from the "Tutorials" table (src/Data/Strings/Tutorials.*.json).
 using System;
 using System.Collections.Generic;
 using System.Reflection;
@@ -249,34 +249,48 @@ namespace Host
 
         /// <summary>
         /// The interactive tutorials left of the walker, each on its own area between x = 450 and 500 (dash, heal, then
-        /// block nearest the walker). The walker strikes with a strike of its own, whose activation has each area look
-        /// for the player for a frame; an area that finds the player (a detection that deals no hit) calls its
-        /// tutorial's OnBeforeHitDealt, and the block area's activation its OnAttackBegun. The fury tutorial stands
-        /// beside them, with the level's skill menu where it has one.
+        /// block nearest the walker). The walker strikes with a strike of its own, whose activation has the dash and
+        /// heal areas look for the player for a frame; an area that finds the player (a detection that deals no hit)
+        /// calls its tutorial's OnBeforeHitDealt. The block area is timed by the walker's wind-up instead, which starts
+        /// its timer: the area looks for the player from the attack's start (OnAttackBegun) until the moment before
+        /// the strike lands (OnBeforeHitDealt), so that the prompt stops the game in time and the block key then blocks
+        /// the strike. The fury tutorial stands beside them, with the level's skill menu where it has one.
         /// </summary>
         internal static void BuildInteractiveTutorials()
         {
             var root = new GameObject("InteractiveTutorials").transform;
             var strike = WalkerStrike();
 
-            var dashArea = TutorialArea(root, "DashTutorial", 450, 465, strike);
+            var dashArea = TutorialArea(root, "DashTutorial", 450, 465);
+            strike.OnActivated.AddPersistentCall((Action)dashArea.DetectOverlapsOneFrame);
             var dash = dashArea.gameObject.AddComponent<InteractiveTutorialDash>();
             Engine.SetField(dash, "tutorial", MakeTutorial("DashTutorial", new[] { "tutorial_dash_1" }, InputSetup.Axes["dash"], interactive: true));
             Detected(dashArea).AddPersistentCall((Action)dash.OnBeforeHitDealt);
 
-            var healArea = TutorialArea(root, "HealTutorialTrigger", 465, 480, strike);
+            var healArea = TutorialArea(root, "HealTutorialTrigger", 465, 480);
+            strike.OnActivated.AddPersistentCall((Action)healArea.DetectOverlapsOneFrame);
             var heal = healArea.gameObject.AddComponent<HealTutorialTrigger>();
             var healTutorial = MakeTutorial("HealTutorial", new[] { "tutorial_heal_1" }, InputSetup.Axes["heal"]);
             Engine.SetField(heal, "tutorial", healTutorial);
             Engine.SetField(Object.FindObjectOfType<TutorialPresenter>(true), "healTutorial", healTutorial);
             Detected(healArea).AddPersistentCall((Action)heal.OnBeforeHitDealt);
 
-            var blockArea = TutorialArea(root, "BlockTutorial", BlockAreaLeft, BlockAreaRight, strike);
+            var blockArea = TutorialArea(root, "BlockTutorial", BlockAreaLeft, BlockAreaRight);
             var block = blockArea.gameObject.AddComponent<InteractiveTutorialBlock>();
             Engine.SetField(block, "tutorial",
                 MakeTutorial("BlockTutorial", new[] { "tutorial_block_1", "tutorial_block_2" }, InputSetup.Axes["block"], 1, true));
-            blockArea.OnActivated.AddPersistentCall((Action)block.OnAttackBegun);
-            Detected(blockArea).AddPersistentCall((Action)block.OnBeforeHitDealt);
+            var timer = blockArea.gameObject.AddComponent<Timer>();
+            Engine.SetField(timer, "time", EnemyPatrolGraph.WindupDuration - PlayerGraph.PerfectBlockWindow / 2);
+            Engine.SetField(timer, "beginOnEnable", false);
+            var attackBegun = Engine.GetField<UltEvents.UltEvent>(timer, "onBegin");
+            attackBegun.AddPersistentCall((Action)blockArea.BeginOverlapDetection);
+            attackBegun.AddPersistentCall((Action)block.OnAttackBegun);
+            var beforeHit = Engine.GetField<UltEvents.UltEvent>(timer, "onComplete");
+            beforeHit.AddPersistentCall((Action)block.OnBeforeHitDealt);
+            beforeHit.AddPersistentCall((Action)blockArea.EndOverlapDetection);
+            var startTimer = new ExecuteFunction(typeof(Timer), nameof(Timer.StartTimer)) { agentIsOverride = true };
+            startTimer.overrideAgent.value = timer.gameObject;
+            WalkerWindup().AddAction(startTimer);
 
             var fury = LevelScene.Child<InteractiveTutorialFury>(root, "FuryTutorial");
             Engine.SetField(fury, "tutorial", MakeTutorial("FuryTutorial", new[] { "tutorial_fury_1" }));
@@ -290,11 +304,8 @@ namespace Host
         /// </summary>
         public const float BlockAreaLeft = 480, BlockAreaRight = 500;
 
-        /// <summary>
-        /// An area on the Trigger layer that looks for the player for a frame whenever the walker's strike activates,
-        /// and deals no hit of its own.
-        /// </summary>
-        private static AreaOfEffect TutorialArea(Transform parent, string name, float left, float right, AreaOfEffect strike)
+        /// <summary>An area on the Trigger layer that looks for the player when told, and deals no hit of its own.</summary>
+        private static AreaOfEffect TutorialArea(Transform parent, string name, float left, float right)
         {
             var go = new GameObject(name) { layer = LevelScene.Layer("Trigger") };
             go.transform.SetParent(parent, false);
@@ -307,7 +318,6 @@ namespace Host
             var area = go.AddComponent<AreaOfEffect>();
             Engine.SetField(area, "targetLayers", (LayerMask)LayerMask.GetMask("Player"));
             Engine.SetField(area, "dealAttachedHitAutomatically", false);
-            strike.OnActivated.AddPersistentCall((Action)area.DetectOverlapsOneFrame);
             return area;
         }
 
@@ -327,6 +337,17 @@ namespace Host
             Engine.MakePrefab(strike.gameObject);
             spawn.areaOfEffect.value = strike;
             return strike;
+        }
+
+        /// <summary>
+        /// The wind-up of the walker's graph, where its attack begins (EnemyPatrolGraph: the chase is the first way out
+        /// of its start state, and the wind-up the chase's first).
+        /// </summary>
+        private static ActionState WalkerWindup()
+        {
+            var graph = GameObject.Find("ENEMY_Walker").GetComponent<FSMOwner>().graph;
+            var chase = graph.primeNode.outConnections[0].targetNode;
+            return (ActionState)chase.outConnections[0].targetNode;
         }
     }
 }

@@ -16,9 +16,9 @@ namespace Game.Tests
     /// <summary>
     /// The level's achievements, tutorials and hints (host/AchievementsPart.cs, TutorialsPart.cs, HintsPart.cs): killing
     /// the walker unlocks its achievement once, saved and loaded again; the map pickup shows its tutorial with the map
-    /// key until enter, and none with tutorials off; the walker's strike shows the block prompt until the block key; the
-    /// controls display follows its option. Each test runs in its own empty working directory, as the achievement file
-    /// and the options are shared by all profiles.
+    /// key until enter, and none with tutorials off; the walker's wind-up shows the block prompt before its strike,
+    /// and the block key then blocks it; the controls display follows its option. Each test runs in its own empty
+    /// working directory, as the achievement file and the options are shared by all profiles.
     /// </summary>
     public class TutorialTests : ProfileFixture
     {
@@ -120,7 +120,7 @@ namespace Game.Tests
         }
 
         [Test]
-        public void TheWalkersStrikeShowsTheBlockPromptUntilTheBlockKey()
+        public void TheWalkersWindupShowsTheBlockPromptBeforeTheStrikeAndTheBlockKeyBlocksIt()
         {
             var player = StartLevel();
             player.Movement.SetPosition(new Vector2(TutorialsPart.BlockAreaRight - 5, 0));
@@ -129,12 +129,15 @@ namespace Game.Tests
             Assert.That(Time.timeScale, Is.EqualTo(0));
             Assert.That(Program.Screen(), Does.Contain("It is about to strike! | Block with | Continue"));
             Assert.That(Key(2).sprite, Is.SameAs(InputIcons.GetSprite("k")));
+            Assert.That(player.Health.CurrentValue, Is.EqualTo(player.Health.MaxValue), "the prompt comes before the strike");
 
             Program.Run("press enter 5");
             Assert.That(Time.timeScale, Is.EqualTo(0), "the block key, not enter, goes on");
             Program.Run("press k 1");
             Assert.That(Time.timeScale, Is.EqualTo(1));
             Assert.That(((FSMState)player.FSMOwner.GetCurrentState()).name, Is.EqualTo("PerfectBlock"));
+            Program.Run("wait 30");
+            Assert.That(player.Health.CurrentValue, Is.EqualTo(player.Health.MaxValue), "the strike is blocked");
         }
 
         [Test]
