@@ -1,7 +1,8 @@
 // The second level, built from code as its scene file would be: what every level holds (LevelScene.BuildCore), a
 // floor from x = 0 to 1200 between two walls, its checkpoint, the entrance at its west edge that leads back to the
 // first level's east edge, the door that leads back to the first level's door, the spikes (a coin landing on them
-// flies to the player), and the skill tree's skills with the spells and their menu.
+// flies to the player), the skill tree's skills with the spells and their menu, the AchievementManager, and the sword
+// the player receives, which raises the world flag RECEIVED_SWORD once and saves it.
 using StandIn;
 using UnityEngine;
 
@@ -16,6 +17,13 @@ namespace Host
         public static readonly Vector2 CheckpointPosition = new Vector2(600, 0);
         public static readonly Vector2 EdgeWestPosition = new Vector2(80, 0);
         public static readonly Vector2 DoorHollowPosition = new Vector2(300, 0);
+        public static readonly Vector2 SwordPosition = new Vector2(450, 0);
+
+        /// <summary>
+        /// The world flag of the sword received: the Firestorm hint, the getSword achievement and the save's completion
+        /// read it.
+        /// </summary>
+        public const string SwordFlag = "RECEIVED_SWORD";
 
         public static void Build()
         {
@@ -37,6 +45,11 @@ namespace Host
                 SkillTreePart.Build();
                 SkillMenuPart.Build(player);
                 TutorialsPart.BuildInputIcons();
+                AchievementsPart.Build();
+                // The sword, received as the first level's emblems are picked up: walking onto it raises its flag
+                // (the manager unlocks getSword on it) and saves it; its SavableState, on that flag, takes it away on
+                // load.
+                GatePart.BuildEmblem(SwordPosition, SwordFlag);
             });
         }
     }

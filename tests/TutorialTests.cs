@@ -17,8 +17,10 @@ namespace Game.Tests
     /// The level's achievements, tutorials and hints (host/AchievementsPart.cs, TutorialsPart.cs, HintsPart.cs): killing
     /// the walker unlocks its achievement once, saved and loaded again; the map pickup shows its tutorial with the map
     /// key until enter, and none with tutorials off; the walker's wind-up shows the block prompt before its strike,
-    /// and the block key then blocks it; the controls display follows its option. Each test runs in its own empty
-    /// working directory, as the achievement file and the options are shared by all profiles.
+    /// and the block key then blocks it; the sword in the second level raises its flag once, saved, and unlocks
+    /// getSword, after which the Firestorm hint shows while the player is at it; the controls display follows its
+    /// option. Each test runs in its own empty working directory, as the achievement file and the options are shared
+    /// by all profiles.
     /// </summary>
     public class TutorialTests : ProfileFixture
     {
@@ -138,6 +140,34 @@ namespace Game.Tests
             Assert.That(((FSMState)player.FSMOwner.GetCurrentState()).name, Is.EqualTo("PerfectBlock"));
             Program.Run("wait 30");
             Assert.That(player.Health.CurrentValue, Is.EqualTo(player.Health.MaxValue), "the strike is blocked");
+        }
+
+        [Test]
+        public void TheSwordInTheSecondLevelRaisesItsFlagOnceSavedAndUnlocksGetSword()
+        {
+            PlayerProfile.Current.sceneOfLatestCheckpoint = SecondLevel.SceneID;
+            var player = StartLevel();
+            player.Movement.SetPosition(SecondLevel.SwordPosition - new Vector2(20, 0));
+            Program.Run("hold rightArrow 20");
+            Assert.That(SaveSystem.GetProfile(Slot).worldFlags, Does.Contain("received_sword"));
+
+            Engine.Reset();
+            StartLevel();
+            Assert.That(GameObject.Find("MiscCollect_" + SecondLevel.SwordFlag), Is.Null, "gone on load once received");
+            Assert.That(_log.ToString().Split('\n').Count(l => l.Trim() == "Achievement Unlocked! getSword"), Is.EqualTo(1));
+        }
+
+        [Test]
+        public void OnceTheSwordIsReceivedTheFirestormHintShowsAtItsTriggerAndGoesWhenThePlayerWalksOn()
+        {
+            PlayerProfile.AddWorldFlag(SecondLevel.SwordFlag);
+            var player = StartLevel();
+            var hint = GameObject.Find("FirestormHint").GetComponentInChildren<CanvasGroup>();
+            player.Movement.SetPosition(HintsPart.FirestormHintPosition - new Vector2(80, 0));
+            Program.Run("hold rightArrow 30");
+            Assert.That(hint.alpha, Is.EqualTo(1));
+            Program.Run("hold rightArrow 90");
+            Assert.That(hint.alpha, Is.EqualTo(0));
         }
 
         [Test]
