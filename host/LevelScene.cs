@@ -85,7 +85,8 @@ namespace Host
         /// What every level holds: the LevelManager with the scene collection, the managers and the input objects,
         /// the in-game menu with its map, the player, the camera rig, the HUD with the area title, the skill tree with
         /// the spells, the player's runes, the mastery, skill and rune menus that the checkpoint menu opens, the enemy
-        /// prefab and the drop spawner. The level's own ground and content are built beside it.
+        /// prefab, the drop spawner, the AchievementManager and the InputIcons that the menus' key views draw from. The
+        /// level's own ground and content are built beside it.
         /// </summary>
         internal static (LevelManager, Fjor, UIMenu, Combatant) BuildCore(Vector2 playerPosition)
         {
@@ -121,6 +122,8 @@ namespace Host
             var enemyPrefab = EnemyPrefab();
             Engine.SetField(levelManager, "enemyPrefabs", new[] { enemyPrefab });
             BuildDropSpawner();
+            AchievementsPart.Build();
+            TutorialsPart.BuildInputIcons();
             return (levelManager, player, ingameMenu, enemyPrefab);
         }
 

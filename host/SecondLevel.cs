@@ -1,8 +1,8 @@
 // The second level, built from code as its scene file would be: what every level holds (LevelScene.BuildCore), a
 // floor from x = 0 to 1200 between two walls, its checkpoint, the entrance at its west edge that leads back to the
 // first level's east edge, the door that leads back to the first level's door, the spikes (a coin landing on them
-// flies to the player), the InputIcons that the menus' key views draw from, the AchievementManager, and the sword the
-// player receives, which raises the world flag RECEIVED_SWORD once and saves it.
+// flies to the player), and the sword the player receives, which raises the world flag RECEIVED_SWORD once and saves
+// it.
 using StandIn;
 using UnityEngine;
 
@@ -40,9 +40,6 @@ namespace Host
                 PlacesPart.Door(PlacesPart.DoorHollow, DoorHollowPosition);
                 PropsPart.BuildSpikes();
                 MechanicsPart.BuildHazardCoins();
-                // The menus' key views draw their icons from the level's InputIcons.
-                TutorialsPart.BuildInputIcons();
-                AchievementsPart.Build();
                 // The sword, received as the first level's emblems are picked up: walking onto it raises its flag
                 // (the manager unlocks getSword on it) and saves it; its SavableState, on that flag, takes it away on
                 // load.

@@ -39,14 +39,12 @@ namespace Host
         internal static LocalizedString Words(string entry) => new LocalizedString(Table, entry);
 
         /// <summary>
-        /// Builds the achievements, the tutorials and the hints of the level (called once from LevelScene.Build, after
-        /// the HUD, the player and the walker).
+        /// Builds the tutorials and the hints of the level (called once from LevelScene.Build, after the HUD, the player,
+        /// the walker and the InputIcons).
         /// </summary>
         public static void Build(Fjor player)
         {
-            AchievementsPart.Build();
             Transform hud = GameObject.Find("HUD").transform;
-            BuildInputIcons();
             var presenter = BuildPresenter(hud);
             BuildMapPickup(MapPickupPosition, presenter);
             SetPickupTutorials();
