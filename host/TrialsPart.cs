@@ -263,9 +263,17 @@ namespace Host
             start.SetTextIfAvailable(Words("crucible_start").GetLocalizedString());
             start.onClick.AddListener(menu.OpenTrialList);
             Engine.SetField(menu, "crucibleFirstButton", start);
-            Engine.SetField(menu, "masteryBtn", LevelScene.MenuItem("MasteryBTN", crucible, new Vector2(0f, 0f), "checkpoint_masteries"));
-            Engine.SetField(menu, "skillsBtn", LevelScene.MenuItem("SkillsBTN", crucible, new Vector2(0f, -20f), "checkpoint_skills"));
-            Engine.SetField(menu, "runesBtn", LevelScene.MenuItem("RunesBTN", crucible, new Vector2(0f, -40f), "checkpoint_runes"));
+            var mastery = LevelScene.MenuItem("MasteryBTN", crucible, new Vector2(0f, 0f), "checkpoint_masteries");
+            var skills = LevelScene.MenuItem("SkillsBTN", crucible, new Vector2(0f, -20f), "checkpoint_skills");
+            var runes = LevelScene.MenuItem("RunesBTN", crucible, new Vector2(0f, -40f), "checkpoint_runes");
+            mastery.onClick.AddListener(Object.FindObjectOfType<MasteryMenu>(true).Open);
+            skills.onClick.AddListener(Object.FindObjectOfType<SkillUIManager>(true).Open);
+            runes.onClick.AddListener(Object.FindObjectOfType<ArtifactUIManager>(true).Open);
+            Engine.SetField(menu, "masteryBtn", mastery);
+            Engine.SetField(menu, "skillsBtn", skills);
+            Engine.SetField(menu, "runesBtn", runes);
+            // The page steps aside while one of those menus is over it, as the checkpoint menu does.
+            Engine.SetField(menu, "hideWhenNotHandlingInput", true);
         }
 
         /// <summary>A trial's entry: its name, and the lock and completed icons beside it.</summary>

@@ -11,7 +11,8 @@ namespace Game.Tests
     /// The level's shrines of trials: k at the shrine lists its trials; the arena fight closes the arena, spawns its
     /// waves, and once they are defeated announces "Trial complete", opens the arena, drops the reward and saves the
     /// best time, which the menu shows again after a restart; the relics' timer or "Abandon trial" fails a trial with
-    /// no reward; the warden's fight shows the boss bar until the warden dies.
+    /// no reward; the Crucible's Masteries, Skills and Runes open their menus; the warden's fight shows the boss bar
+    /// until the warden dies.
     /// </summary>
     public class TrialTests : ProfileFixture
     {
@@ -80,6 +81,21 @@ namespace Game.Tests
             Program.Run("press upArrow 5");
             StringAssert.Contains("Reward received", Program.Screen());
             StringAssert.Contains($"Best time: {System.Math.Round(saved.recordTime, 2)}s", Program.Screen());
+        }
+
+        [Test]
+        public void TheCruciblesEntriesOpenTheMasterySkillAndRuneMenusAndEscapeComesBack()
+        {
+            StartAt(TrialsPart.CruciblePosition);
+            Program.Run("press k 10");
+            foreach (var opened in new[] { "selected: Double jump", "selected: Heal", "Heal | Runes |" })
+            {
+                Program.Run("press downArrow 3");
+                Program.Run("press enter 10");
+                StringAssert.Contains(opened, Program.Screen());
+                Program.Run("press escape 10");
+                StringAssert.Contains("Enter the crucible", Program.Screen());
+            }
         }
 
         [Test]
