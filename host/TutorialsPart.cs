@@ -248,12 +248,14 @@ namespace Host
 
         /// <summary>
         /// The interactive tutorials left of the walker, each on its own area between x = 450 and 500 (dash, heal, then
-        /// block nearest the walker). The walker strikes with a strike of its own, whose activation has the dash and
-        /// heal areas look for the player for a frame; an area that finds the player (a detection that deals no hit)
-        /// calls its tutorial's OnBeforeHitDealt. The block area is timed by the walker's wind-up instead, which starts
-        /// its timer: the area looks for the player from the attack's start (OnAttackBegun) until the moment before
-        /// the strike lands (OnBeforeHitDealt), so that the prompt stops the game in time and the block key then blocks
-        /// the strike. The fury tutorial stands beside them, with the level's skill menu where it has one.
+        /// block nearest the walker). The walker strikes with a strike of its own, whose activation has the heal area
+        /// look for the player for a frame; an area that finds the player (a detection that deals no hit) calls its
+        /// tutorial's OnBeforeHitDealt. The block and dash areas are timed by the walker's wind-up instead, which starts
+        /// the block area's timer: the dash area looks for the player for a frame as the wind-up begins, so that the
+        /// dash then carries the player past the walker before the strike; the block area looks for the player from the
+        /// attack's start (OnAttackBegun) until the moment before the strike lands (OnBeforeHitDealt), so that the
+        /// prompt stops the game in time and the block key then blocks the strike. The fury tutorial stands beside
+        /// them, with the level's skill menu where it has one.
         /// </summary>
         internal static void BuildInteractiveTutorials()
         {
@@ -261,7 +263,6 @@ namespace Host
             var strike = WalkerStrike();
 
             var dashArea = TutorialArea(root, "DashTutorial", 450, 465);
-            strike.OnActivated.AddPersistentCall((Action)dashArea.DetectOverlapsOneFrame);
             var dash = dashArea.gameObject.AddComponent<InteractiveTutorialDash>();
             Engine.SetField(dash, "tutorial", MakeTutorial("DashTutorial", new[] { "tutorial_dash_1" }, InputSetup.Axes["dash"], interactive: true));
             Detected(dashArea).AddPersistentCall((Action)dash.OnBeforeHitDealt);
@@ -284,6 +285,7 @@ namespace Host
             var attackBegun = Engine.GetField<UltEvents.UltEvent>(timer, "onBegin");
             attackBegun.AddPersistentCall((Action)blockArea.BeginOverlapDetection);
             attackBegun.AddPersistentCall((Action)block.OnAttackBegun);
+            attackBegun.AddPersistentCall((Action)dashArea.DetectOverlapsOneFrame);
             var beforeHit = Engine.GetField<UltEvents.UltEvent>(timer, "onComplete");
             beforeHit.AddPersistentCall((Action)block.OnBeforeHitDealt);
             beforeHit.AddPersistentCall((Action)blockArea.EndOverlapDetection);

@@ -17,7 +17,7 @@ namespace Game.Tests
     /// The level's achievements, tutorials and hints (host/AchievementsPart.cs, TutorialsPart.cs, HintsPart.cs): killing
     /// the walker unlocks its achievement once, saved and loaded again; the map pickup shows its tutorial with the map
     /// key until enter, and none with tutorials off; the walker's wind-up shows the block prompt before its strike,
-    /// and the block key then blocks it; the sword in the second level raises its flag once, saved, and unlocks
+    /// and the block key then blocks it, and the dash prompt, after which the dash goes through the strike; the sword in the second level raises its flag once, saved, and unlocks
     /// getSword, after which the Firestorm hint shows while the player is at it; the controls display follows its
     /// option. Each test runs in its own empty working directory, as the achievement file and the options are shared
     /// by all profiles.
@@ -140,6 +140,26 @@ namespace Game.Tests
             Assert.That(((FSMState)player.FSMOwner.GetCurrentState()).name, Is.EqualTo("PerfectBlock"));
             Program.Run("wait 30");
             Assert.That(player.Health.CurrentValue, Is.EqualTo(player.Health.MaxValue), "the strike is blocked");
+        }
+
+        [Test]
+        public void TheWalkersWindupShowsTheDashPromptBeforeTheStrikeAndTheDashGoesThroughIt()
+        {
+            var player = StartLevel();
+            var walker = GameObject.Find("ENEMY_Walker").GetComponent<Combat.Combatant>();
+            player.Movement.SetPosition(new Vector2(455, 0));
+            walker.Movement.SetPosition(new Vector2(500, 0));
+            Program.Run("wait 60");
+
+            Assert.That(Time.timeScale, Is.EqualTo(0));
+            Assert.That(Program.Screen(), Does.Contain("Dash through its strikes with"));
+            Assert.That(player.Health.CurrentValue, Is.EqualTo(player.Health.MaxValue), "the prompt comes before the strike");
+
+            Program.Run("wait 120");
+            Program.Run("press f");
+            Program.Run("wait 40");
+            Assert.That(player.transform.position.x, Is.GreaterThan(walker.transform.position.x), "past the walker");
+            Assert.That(player.Health.CurrentValue, Is.EqualTo(player.Health.MaxValue), "the dash goes through the strike");
         }
 
         [Test]
