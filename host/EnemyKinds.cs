@@ -180,7 +180,7 @@ namespace Host
         // ---------------------------------------------------------------- alchemist
 
         /// <summary>The potion falls under this much of the world's gravity.</summary>
-        public const float PotionGravity = 16;
+        public const float PotionGravity = .5f;
 
         /// <summary>
         /// The alchemist: it lobs potions that summon one of the given enemies where they land, each summon fighting

@@ -9,9 +9,10 @@ namespace Game.Tests
 {
     /// <summary>
     /// The level's shrines of trials: k at the shrine lists its trials; the arena fight closes the arena, spawns its
-    /// waves, and once they are defeated announces "Trial complete", opens the arena, drops the reward and saves the
-    /// best time, which the menu shows again after a restart; the relics' timer or "Abandon trial" fails a trial with
-    /// no reward; the warden's fight shows the boss bar until the warden dies.
+    /// waves, and once they are defeated announces "Trial complete", opens the arena, drops the reward (its coins come
+    /// to rest at the shrine and all reach the player) and saves the best time, which the menu shows again after a
+    /// restart; the relics' timer or "Abandon trial" fails a trial with no reward; the warden's fight shows the boss bar
+    /// until the warden dies.
     /// </summary>
     public class TrialTests : ProfileFixture
     {
@@ -80,6 +81,39 @@ namespace Game.Tests
             Program.Run("press upArrow 5");
             StringAssert.Contains("Reward received", Program.Screen());
             StringAssert.Contains($"Best time: {System.Math.Round(saved.recordTime, 2)}s", Program.Screen());
+        }
+
+        [Test]
+        public void TheArenaFightsMoneyComesToRestAtTheShrineAndAllOfItReachesThePlayerComingBack()
+        {
+            var player = StartAt(TrialsPart.ShrinePosition);
+            int money = PlayerProfile.Current.currency, drops = 0;
+            Program.Run("press k 10");
+            Program.Run("press enter 90");
+            // Out of the coins' magnet reach while the money drops.
+            player.Movement.SetPosition(TrialsPart.ShrinePosition + new Vector2(200, 0));
+            for (int wave = 0; wave < 2; wave++)
+            {
+                foreach (var enemy in ArenaEnemies())
+                {
+                    // The trial banks 80% of each enemy's drop (Fight.OnEnemyDied).
+                    drops += Mathf.RoundToInt(enemy.MoneyDrop * .8f);
+                    enemy.Die(null);
+                }
+                Program.Run("wait 90");
+            }
+            var coins = Object.FindObjectsOfType<MoneyCollectible>().Where(c => c.name.EndsWith("(Clone)")).ToArray();
+            Assert.That(coins, Is.Not.Empty);
+            foreach (var coin in coins)
+            {
+                Assert.That(coin.GetComponent<Rigidbody2D>().velocity, Is.EqualTo(Vector2.zero));
+                Assert.That(coin.GetComponent<CircleCollider2D>().bounds.min.y, Is.EqualTo(0).Within(.01f), "on the floor");
+                Assert.That(coin.transform.position.x, Is.EqualTo(TrialsPart.ShrinePosition.x).Within(40));
+            }
+
+            Program.Run("hold leftArrow 90");
+            Program.Run("wait 60");
+            Assert.That(PlayerProfile.Current.currency, Is.EqualTo(money + TrialsPart.ArenaFightReward + drops));
         }
 
         [Test]

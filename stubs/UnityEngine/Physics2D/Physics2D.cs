@@ -1,6 +1,6 @@
 // Stand-in for UnityEngine.Physics2D (Unity engine): raycasts, casts and overlap queries against the live
-// colliders (boxes and circles in world space), gravity, and the fixed step that moves the bodies and sends
-// the trigger and collision messages.
+// colliders (boxes and circles in world space), gravity, and the fixed step that moves the bodies, sends
+// the trigger and collision messages and keeps dynamic bodies out of the bodiless solid colliders.
 using System.Collections.Generic;
 
 namespace UnityEngine
@@ -251,6 +251,56 @@ namespace UnityEngine
             foreach (var pair in order)
             {
                 Dispatch(pair.Item1, pair.Item2, current[pair], previous.ContainsKey(pair) ? "Stay2D" : "Enter2D");
+            }
+
+            Separate();
+        }
+
+        /// <summary>
+        /// The one collision response: a dynamic body's solid collider that overlaps a solid collider of no body (the
+        /// level's geometry) moves out of it the shorter way along x or y (the shapes taken as their bounding boxes);
+        /// its speed into it stops, and friction takes that speed times the mixed friction off its speed along it. It
+        /// runs after the messages, so that a collision's relative velocity is the one it hit with.
+        /// </summary>
+        private static void Separate()
+        {
+            var cols = Collider2D.Live();
+            foreach (var col in cols)
+            {
+                var body = col.attachedRigidbody;
+                if (col.isTrigger || !IsDynamic(body))
+                {
+                    continue;
+                }
+
+                foreach (var other in cols)
+                {
+                    if (other.isTrigger || other.attachedRigidbody != null || !col.Overlaps(other))
+                    {
+                        continue;
+                    }
+
+                    col.GetWorldShape(out Vector2 c1, out Vector2 h1, out float r1);
+                    other.GetWorldShape(out Vector2 c2, out Vector2 h2, out float r2);
+                    Vector2 d = c1 - c2;
+                    float px = h1.x + h2.x + r1 + r2 - Mathf.Abs(d.x);
+                    float py = h1.y + h2.y + r1 + r2 - Mathf.Abs(d.y);
+                    if (px <= 0f || py <= 0f)
+                    {
+                        continue;
+                    }
+
+                    Vector2 normal = px < py ? new Vector2(Mathf.Sign(d.x), 0f) : new Vector2(0f, Mathf.Sign(d.y));
+                    body.position += normal * Mathf.Min(px, py);
+                    float into = Vector2.Dot(body.velocity, normal);
+                    if (into < 0f)
+                    {
+                        Vector2 along = body.velocity - into * normal;
+                        float slide = along.magnitude;
+                        float friction = Mathf.Sqrt(col.friction * other.friction);
+                        body.velocity = slide > 0f ? along * (Mathf.Max(0f, slide + into * friction) / slide) : Vector2.zero;
+                    }
+                }
             }
         }
 
