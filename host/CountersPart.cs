@@ -1,7 +1,8 @@
 // The level's counters and rumble, built from code as its scene file would hold them: the FPS counter on the HUD
 // with the PlayerPreferences that turn it on and off as the Show FPS option says when the level loads, a training
 // dummy at x = 7150 with its DPS counter above it, and the gamepad rumble that a hit on the player plays (the
-// player's hit event calling the vibration effect, as the scene's persistent call would).
+// player's hit event calling the vibration effect, as the scene's persistent call would). All but the dummy are what
+// every level holds (LevelScene.BuildCore).
 using Combat;
 using StandIn;
 using TMPro;
@@ -18,8 +19,6 @@ namespace Host
             TitleScene.BuildFPSCounter(GameObject.Find("HUD").transform);
             TitleScene.BuildPlayerPreferences();
 
-            BuildDummy();
-
             new GameObject("GamepadVibration").AddComponent<GamepadVibration>();
             var player = LevelManager.Player;
             var rumble = LevelScene.Child<GamepadVibrationEffect>(player.transform, "HitRumble");
@@ -34,7 +33,7 @@ namespace Host
         }
 
         /// <summary>A target that takes hits and does nothing else, the damage it took a second shown above it.</summary>
-        private static void BuildDummy()
+        internal static void BuildDummy()
         {
             var go = new GameObject("TrainingDummy") { layer = LevelScene.Layer("Enemy") };
             go.transform.position = new Vector2(DummyX, 0);

@@ -1,7 +1,8 @@
 // The level's hints and controls, as its scene holds them: the controls display at the bottom left of the HUD (the
 // skill keys, and attack, dash, block and weapon swap when the "Controls shown in game" option shows all), the popup
-// of an important item collected, the flash where the player blocks a strike, and in this part's band of the level
-// the Firestorm hint, a trigger with its world-space hint above it. The words come from the "Tutorials" table.
+// of an important item collected, the flash where the player blocks a strike (these three every level holds:
+// LevelScene.BuildCore), and in this part's band of the level the Firestorm hint, a trigger with its world-space hint
+// above it. The words come from the "Tutorials" table.
 using System;
 using Audio;
 using Combat;
@@ -23,7 +24,6 @@ namespace Host
             BuildControlsDisplay(hud);
             BuildCollectItemPresenter(hud);
             BuildBlockPresenter(player);
-            BuildFirestormHint(FirestormHintPosition);
         }
 
         /// <summary>

@@ -66,13 +66,13 @@ namespace Host
                 PlacesPart.Build();
                 MasteryPart.Build();
                 CameraPart.Build();
-                CountersPart.Build();
+                CountersPart.BuildDummy();
                 TrialsPart.Build();
                 CinematicsPart.Build();
                 PropsPart.Build();
                 MechanicsPart.Build();
                 RunesPart.Build();
-                TutorialsPart.Build(player);
+                TutorialsPart.Build();
                 ShopPart.Build();
                 EffectsPart.Build();
                 EnemiesPart.Build();
@@ -85,8 +85,9 @@ namespace Host
         /// What every level holds: the LevelManager with the scene collection, the managers and the input objects,
         /// the in-game menu with its map, the player, the camera rig, the HUD with the area title, the skill tree with
         /// the spells, the player's runes, the mastery, skill and rune menus that the checkpoint menu opens, the enemy
-        /// prefab, the drop spawner, the AchievementManager and the InputIcons that the menus' key views draw from. The
-        /// level's own ground and content are built beside it.
+        /// prefab, the drop spawner, the AchievementManager, the InputIcons that the menus' key views draw from, the
+        /// weapon view, the counters and rumble, the HUD's helpers, the tutorial presenter and the hints. The level's
+        /// own ground and content are built beside it.
         /// </summary>
         internal static (LevelManager, Fjor, UIMenu, Combatant) BuildCore(Vector2 playerPosition)
         {
@@ -124,6 +125,11 @@ namespace Host
             BuildDropSpawner();
             AchievementsPart.Build();
             TutorialsPart.BuildInputIcons();
+            MasteryPart.BuildWeaponView(GameObject.Find("HUD").transform);
+            CountersPart.Build();
+            UIHelpersPart.BuildHud(player);
+            TutorialsPart.BuildPresenter(GameObject.Find("HUD").transform);
+            HintsPart.Build(GameObject.Find("HUD").transform, player);
             return (levelManager, player, ingameMenu, enemyPrefab);
         }
 

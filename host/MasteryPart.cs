@@ -1,6 +1,6 @@
 // The level's masteries and skills, built as the scene holds them: the mastery menu that the checkpoint menu's
 // Masteries entry opens (with its learn-confirm menu and the ItemUI prefab of its list; every level holds it, and the
-// skill tree's skills of SkillTreePart: LevelScene.BuildCore builds both), the weapon view in the HUD that names the
+// skill tree's skills of SkillTreePart: LevelScene.BuildCore builds both), the weapon view (BuildCore's too) naming the
 // weapon under the keys once the spear is learned, the item database entries of a skill point and a rune slot, and, in
 // this part's band of the level (x = 1300 to 2000), a shrine that grants a spell (on later uses its equipment menu,
 // whose Skills and Runes open the skill and rune menus), a skill pickup (the spear) and a skill point pickup, each kept
@@ -32,7 +32,6 @@ namespace Host
         public static void Build()
         {
             Transform hud = GameObject.Find("HUD").transform;
-            BuildWeaponView(hud);
             AddItemDatabaseEntries();
             BuildShrine(hud, ShrinePosition);
             BuildSkillPickup(SkillPickupPosition);

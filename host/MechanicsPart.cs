@@ -6,8 +6,8 @@
 // foot, a boulder the player's strikes send sliding into a cracked rock, which breaks into rubble and announces the
 // changed geometry. Birds on the ledge fly off as the player comes up. The coins an enemy drops carry a sensor that
 // magnets them to the player when they land on a hazard. Left of the checkpoint, an amulet stone whose activation
-// lights the pond's sparkles. The walker enemy's prefab gets its activation distance. Then the decoration and the
-// HUD's helpers (DecorPart, UIHelpersPart).
+// lights the pond's sparkles. The walker enemy's prefab gets its activation distance. Then the decoration
+// (DecorPart).
 using Combat;
 using NodeCanvas.StateMachines;
 using StandIn;
@@ -47,7 +47,6 @@ namespace Host
             }
             DecorPart.Build();
             BuildAmuletStone();
-            UIHelpersPart.BuildHud(Object.FindObjectOfType<Fjor>());
         }
 
         /// <summary>

@@ -93,12 +93,9 @@ namespace Host
             RuneMenuPart.Build(GameObject.Find("HUD").transform, inventory.transform);
         }
 
-        /// <summary>The first level's rune pickups, and the item database's entry of a rune slot.</summary>
+        /// <summary>The first level's rune pickups.</summary>
         public static void Build()
         {
-            var database = GameObject.Find("ItemDatabase").GetComponent<ItemDatabase>();
-            Engine.GetField<List<ItemData>>(database, "items")
-                .Add(new ItemData(RewardKind.RuneSlot, null, Words("rune_slot"), Words("rune_slot_description"), null));
             BuildRunePickup("ShieldOnce", ShieldRunePosition);
             BuildRunePickup("DamageWave", WaveRunePosition);
             BuildRuneSlotPickup(RuneSlotPosition);

@@ -44,6 +44,9 @@ namespace Host
                 // (the manager unlocks getSword on it) and saves it; its SavableState, on that flag, takes it away on
                 // load.
                 GatePart.BuildEmblem(SwordPosition, SwordFlag);
+                // Its entry in the item database, which the collected-item popup shows.
+                Engine.GetField<System.Collections.Generic.List<ItemData>>(Object.FindObjectOfType<ItemDatabase>(), "items").Add(
+                    new ItemData(RewardKind.Misc, SwordFlag, SkillTreePart.Words("WeaponSword"), SkillTreePart.Words("WeaponSword_description"), null));
             });
         }
     }

@@ -39,17 +39,15 @@ namespace Host
         internal static LocalizedString Words(string entry) => new LocalizedString(Table, entry);
 
         /// <summary>
-        /// Builds the tutorials and the hints of the level (called once from LevelScene.Build, after the HUD, the player,
-        /// the walker and the InputIcons).
+        /// Builds the level's own tutorials and the Firestorm hint (called once from LevelScene.Build, after the walker
+        /// and what BuildCore builds: the presenter, the InputIcons and the HUD's hints).
         /// </summary>
-        public static void Build(Fjor player)
+        public static void Build()
         {
-            Transform hud = GameObject.Find("HUD").transform;
-            var presenter = BuildPresenter(hud);
-            BuildMapPickup(MapPickupPosition, presenter);
+            BuildMapPickup(MapPickupPosition, Object.FindObjectOfType<TutorialPresenter>(true));
             SetPickupTutorials();
             BuildInteractiveTutorials();
-            HintsPart.Build(hud, player);
+            HintsPart.BuildFirestormHint(HintsPart.FirestormHintPosition);
         }
 
         // ---------------------------------------------------------------- input icons

@@ -16,7 +16,8 @@ namespace Game.Tests
     /// under the keys, clings to a wall, rests at the checkpoint and talks to the villager (the interact key is the
     /// Block action's, k); j swings the weapon at the enemy until it dies and drops its money, k blocks its strike
     /// and f dashes; escape pauses the game under the in-game menu, and a dead player comes back at the checkpoint. The coin
-    /// and the life shard picked up stay gone once the saved game is continued.
+    /// and the life shard picked up stay gone once the saved game is continued. The second level's HUD shows the controls
+    /// and its checkpoint menu the shard counts, as the first level's do.
     /// </summary>
     public class LevelTests
     {
@@ -261,6 +262,19 @@ namespace Game.Tests
             Assert.That(Object.FindObjectOfType<CollectibleMaxHP>(), Is.Null);
             Program.Run("hold rightArrow 150");
             Assert.That((PlayerProfile.Current.currency, PlayerProfile.Current.lifeShardsCollected), Is.EqualTo((10, 1)));
+        }
+
+        [Test]
+        public void TheSecondLevelShowsTheControlsAndItsCheckpointMenuTheShardCounts()
+        {
+            SaveSystem.SetCurrentProfile(Slot);
+            PlayerProfile.Current.sceneOfLatestCheckpoint = SecondLevel.SceneID;
+            LevelManager.LoadAtLastCheckpoint();
+            Engine.Step(10);
+            Assert.That(Program.Screen(), Does.Contain("scene: " + SecondLevel.SceneID).And.Contain("Heal | Skill 1 | Skill 2"));
+
+            Program.Run("press k 10");
+            Assert.That(Program.Screen(), Does.Contain("Runes | Heal | 0 / 3 | 0 / 2"));
         }
     }
 }
