@@ -275,6 +275,7 @@ namespace Game.Tests
 
             Program.Run("press k 10");
             Assert.That(Program.Screen(), Does.Contain("Runes | Heal | 0 / 3 | 0 / 2"));
+            Program.Run("press escape 10");
         }
     }
 }
