@@ -207,8 +207,8 @@ namespace Host
         // ---------------------------------------------------------------- crossfade
 
         /// <summary>
-        /// A trigger that plays the crossfade: the screen fades out, the player is set down at the effect's place
-        /// facing right, and the screen fades in again.
+        /// A trigger that plays the crossfade the first time it is entered: the screen fades out, the player is set
+        /// down at the effect's place facing right, and the screen fades in again.
         /// </summary>
         private static void BuildCrossfade()
         {
@@ -218,7 +218,7 @@ namespace Host
             Engine.SetField(crossfade, "writeFacing", true);
             var gate = new GameObject("CrossfadeGate").transform;
             gate.position = new Vector2(CrossfadeTriggerX, 0);
-            LevelScene.PlayerTrigger(gate, new Vector2(10, 40), crossfade.Play, null);
+            LevelScene.PlayerTrigger(gate, new Vector2(10, 40), null, null).onFirstEnter.AddPersistentCall((System.Action)crossfade.Play);
         }
     }
 }

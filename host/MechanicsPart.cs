@@ -1,5 +1,5 @@
 // The level's mechanics, built from code as its scene file would hold them. In the band from x = 7680 to 7800: a
-// ledge with a climb area on its left face (up held there climbs it); on the ledge, a shrine whose interaction calls
+// ledge with a climb area on each face (up held there climbs it); on the ledge, a shrine whose interaction calls
 // the collector: its smoke puffs, it materializes, holds the player while it binds the chaos, and a mana shard
 // appears; above the ledge, a dash anchor's barrier that sends a player jumping into it back to its spawn point at the
 // ledge's edge. At the ledge's
@@ -18,7 +18,7 @@ namespace Host
 {
     public static class MechanicsPart
     {
-        /// <summary>The ledge's left face and its height; the climb area stands against that face.</summary>
+        /// <summary>The ledge's left face and its height; a climb area stands against each of its faces.</summary>
         public const float LedgeX = 7720, LedgeHeight = 60;
 
         public const float ShrineX = 7785, CollectorX = 7755, ShardX = 7735;
@@ -51,19 +51,24 @@ namespace Host
         }
 
         /// <summary>
-        /// A block from the ledge's face to the band's end, and the climb area at the face's top whose trigger covers
-        /// the face: the player entering it may climb if nothing blocks the space above.
+        /// A block from the ledge's face to the band's end, and a climb area at the top of each of its two faces whose
+        /// trigger covers the face (the east one mirrored): the player entering it may climb if nothing blocks the
+        /// space above.
         /// </summary>
         private static void BuildClimbLedge()
         {
             LevelScene.Block("Ledge", new Vector2((LedgeX + 7800) / 2, LedgeHeight / 2), new Vector2(7800 - LedgeX, LedgeHeight));
-            var go = new GameObject("ClimbArea");
-            go.transform.position = new Vector2(LedgeX - 10, LedgeHeight);
-            var area = go.AddComponent<ClimbArea>();
-            var trigger = LevelScene.PlayerTrigger(go.transform, new Vector2(20, LedgeHeight), null, null);
-            trigger.transform.localPosition = new Vector2(0, -LedgeHeight);
-            trigger.onEveryEnter.AddPersistentCall((System.Action<GameObject>)area.OnPlayerEntered);
-            trigger.onEveryExit.AddPersistentCall((System.Action<GameObject>)area.OnPlayerExited);
+            foreach (float side in new[] { 1f, -1f })
+            {
+                var go = new GameObject("ClimbArea");
+                go.transform.position = new Vector2(side > 0 ? LedgeX - 10 : 7800 + 10, LedgeHeight);
+                go.transform.localScale = new Vector3(side, 1, 1);
+                var area = go.AddComponent<ClimbArea>();
+                var trigger = LevelScene.PlayerTrigger(go.transform, new Vector2(20, LedgeHeight), null, null);
+                trigger.transform.localPosition = new Vector2(0, -LedgeHeight);
+                trigger.onEveryEnter.AddPersistentCall((System.Action<GameObject>)area.OnPlayerEntered);
+                trigger.onEveryExit.AddPersistentCall((System.Action<GameObject>)area.OnPlayerExited);
+            }
         }
     
 

@@ -6,10 +6,11 @@ using UnityEngine;
 namespace Game.Tests
 {
     /// <summary>
-    /// The level's mechanics as the level joins them: the climb area lets the player climb its ledge; the shrine
-    /// calls the collector, whose chaos bind leaves a mana shard; the dash anchor's barrier sends the player back to
-    /// the spawn point it passed; a struck boulder breaks the cracked rock; a dropped coin on a hazard flies to the
-    /// player; the birds fly off as the player comes up the ledge; the amulet stone lights the pond's sparkles.
+    /// The level's mechanics as the level joins them: the climb areas let the player climb its ledge from either
+    /// side, so that the way back west passes it and the crossfade, played once; the shrine calls the collector,
+    /// whose chaos bind leaves a mana shard; the dash anchor's barrier sends the player back to the spawn point it
+    /// passed; a struck boulder breaks the cracked rock; a dropped coin on a hazard flies to the player; the birds fly
+    /// off as the player comes up the ledge; the amulet stone lights the pond's sparkles.
     /// </summary>
     public class MechanicsTests : ProfileFixture
     {
@@ -35,6 +36,19 @@ namespace Game.Tests
             Program.Run("hold rightArrow 20");
             Engine.Step(30);
             Assert.That(player.transform.position.y, Is.EqualTo(MechanicsPart.LedgeHeight).Within(1f));
+        }
+
+        [Test]
+        public void WalkingBackWestThePlayerClimbsTheLedgeFromTheEastAndPassesTheCrossfade()
+        {
+            var player = LevelManager.Player;
+            player.Movement.SetPosition(new Vector2(7825, 0));
+            Engine.Step(10);
+            Program.Run("hold leftArrow 20");
+            Program.Run("hold upArrow 60");
+            Assert.That(player.transform.position.y, Is.GreaterThan(MechanicsPart.LedgeHeight));
+            Program.Run("hold leftArrow 300");
+            Assert.That(player.transform.position.x, Is.LessThan(EffectsPart.CrossfadeTriggerX - 200));
         }
     
         [Test]
