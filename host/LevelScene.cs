@@ -114,10 +114,11 @@ namespace Host
             Engine.SetField(levelManager, "player", player);
             Engine.SetField(levelManager, "vCam", BuildCamera(player));
             BuildHud();
-            PlacesPart.BuildAreaTitle(GameObject.Find("HUD").transform);
+            Transform hud = GameObject.Find("HUD").transform;
+            PlacesPart.BuildAreaTitle(hud);
             SkillTreePart.Build();
             SkillMenuPart.Build(player);
-            MasteryPart.BuildMasteryMenu(GameObject.Find("HUD").transform);
+            MasteryPart.BuildMasteryMenu(hud);
             RunesPart.BuildPlayerRunes();
 
             var enemyPrefab = EnemyPrefab();
@@ -125,11 +126,11 @@ namespace Host
             BuildDropSpawner();
             AchievementsPart.Build();
             TutorialsPart.BuildInputIcons();
-            MasteryPart.BuildWeaponView(GameObject.Find("HUD").transform);
+            MasteryPart.BuildWeaponView(hud);
             CountersPart.Build();
             UIHelpersPart.BuildHud(player);
-            TutorialsPart.BuildPresenter(GameObject.Find("HUD").transform);
-            HintsPart.Build(GameObject.Find("HUD").transform, player);
+            TutorialsPart.BuildPresenter(hud);
+            HintsPart.Build(hud, player);
             return (levelManager, player, ingameMenu, enemyPrefab);
         }
 

@@ -17,10 +17,10 @@ namespace Game.Tests
     /// The level's achievements, tutorials and hints (host/AchievementsPart.cs, TutorialsPart.cs, HintsPart.cs): killing
     /// the walker unlocks its achievement once, saved and loaded again; the map pickup shows its tutorial with the map
     /// key until enter, and none with tutorials off; the walker's wind-up shows the block prompt before its strike,
-    /// and the block key then blocks it, and the dash prompt, after which the dash goes through the strike; the sword in the second level raises its flag once, saved, and unlocks
-    /// getSword, after which the Firestorm hint shows while the player is at it; the controls display follows its
-    /// option. Each test runs in its own empty working directory, as the achievement file and the options are shared
-    /// by all profiles.
+    /// and the block key then blocks it, and the dash prompt, after which the dash goes through the strike; the sword
+    /// in the second level raises its flag once, saved, and unlocks getSword, after which the Firestorm hint shows
+    /// while the player is at it; the controls display follows its option. Each test runs in its own empty working
+    /// directory, as the achievement file and the options are shared by all profiles.
     /// </summary>
     public class TutorialTests : ProfileFixture
     {
