@@ -414,6 +414,7 @@ namespace Host
         internal static void BuildDropSpawner()
         {
             var spawner = new GameObject("DropSpawner").AddComponent<DropSpawner>();
+            Engine.SetField(spawner, "spawnSound", Child<AudioEffect>(spawner.transform, "SpawnSound"));
             foreach (int amount in new[] { 1, 5, 15 })
             {
                 var coin = BuildMoney(Vector2.zero, amount);

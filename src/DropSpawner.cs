@@ -37,7 +37,7 @@ public class DropSpawner : Singleton<DropSpawner>
     public static void DropMoney(int count, Vector2 pos, float randomizeRadius = 2, bool playSpawnAudio = false)
     {
         if (count <= 0) return;
-        Instance.DropInternal(count, pos, new Vector2(Random.Range(-1.75f, 1.75f), 2.75f), randomizeRadius);
+        Instance.DropInternal(count, pos, new Vector2(Random.Range(-1.75f, 1.75f), 2.75f), randomizeRadius, playSpawnAudio);
     }
 
     public static void DropMoney(int count, Vector2 pos, Hit hit, float randomizeRadius = 2f)

@@ -81,6 +81,8 @@ namespace Game.Tests
             Assert.That(enemy.IsDead, Is.True);
             Program.Run("wait 60");
             Assert.That(PlayerProfile.Current.currency, Is.EqualTo(money + enemy.MoneyDrop));
+            var spawnSound = Engine.GetField<Audio.AudioEffect>(Object.FindObjectOfType<DropSpawner>(), "spawnSound");
+            Assert.That(Engine.GetField<bool>(spawnSound, "_playedHere"), Is.False, "an enemy's drop asks for no sound");
         }
 
         [Test]

@@ -126,6 +126,9 @@ namespace Game.Tests
                 Assert.That(coin.transform.position.x, Is.EqualTo(TrialsPart.ShrinePosition.x).Within(40));
             }
 
+            var spawnSound = Engine.GetField<Audio.AudioEffect>(Object.FindObjectOfType<DropSpawner>(), "spawnSound");
+            Assert.That(Engine.GetField<bool>(spawnSound, "_playedHere"), Is.True, "the reward's spawn sound");
+
             Program.Run("hold leftArrow 90");
             Program.Run("wait 60");
             Assert.That(PlayerProfile.Current.currency, Is.EqualTo(money + TrialsPart.ArenaFightReward + drops));
