@@ -1,7 +1,8 @@
-// The level's camera parts, built from code as its scene file would hold them: the offset blender on the follow
-// proxy, the look up/down handler, target injector and noise on the virtual camera, the default blend initializer
-// and aspect enforcer on the main camera, the player's screen shakes, the parallax layers behind the level, and,
-// in the band from x = 6600 to 7200, a camera attractor (its pull ends at x = 6880) and a camera offsetter.
+// The level's camera parts, built from code as its scene file would hold them. Every level's camera rig gets the
+// offset blender on the follow proxy, the look up/down handler, target injector and noise on the virtual camera, the
+// default blend initializer and aspect enforcer on the main camera, and the player's screen shakes. The first level
+// adds the parallax layers behind it, and, in the band from x = 6600 to 7200, a camera attractor (its pull ends at
+// x = 6880) and a camera offsetter.
 using Cinemachine;
 using StandIn;
 using UnityEngine;
@@ -19,7 +20,7 @@ namespace Host
         /// <summary>How far the offsetter shifts the camera up (the blender averages it with the base offset).</summary>
         public const float OffsetterShift = 60;
 
-        public static void Build()
+        public static void BuildRig()
         {
             var proxy = Object.FindObjectOfType<CameraFollowProxy>();
             proxy.gameObject.AddComponent<CameraOffsetterBlender>();
@@ -39,7 +40,10 @@ namespace Host
             var player = LevelManager.Player;
             Engine.SetField(Engine.GetField<ScreenShakeEffect>(player, "_screenShakeOnHitLow"), "settings", Shake(.2f, 2f));
             Engine.SetField(Engine.GetField<ScreenShakeEffect>(player, "_screenShakeOnHitMedium"), "settings", Shake(.35f, 4f));
+        }
 
+        public static void Build()
+        {
             BuildParallax();
             BuildAttractor();
             BuildOffsetter();

@@ -1,6 +1,7 @@
 // The effects that the player's and the walker's events play, built from code as their prefabs' children and the
 // scene's persistent calls would hold them: each character carries an "Effects" object (two levels under the
 // character, where the ghosts and the shake look for it) with the effects of its hits, stun, death, dash and heal.
+// The player's are built for every level (LevelScene.BuildCore), the walker's with the first level.
 // In the band from x = 7600 to 7680 a crossfade moves the player on through a dark screen.
 using System.Collections.Generic;
 using Combat;
@@ -25,7 +26,6 @@ namespace Host
 
         public static void Build()
         {
-            BuildPlayerEffects(LevelManager.Player);
             var walkerPrefab = Engine.GetField<List<Combatant>>(Object.FindObjectOfType<LevelManager>(), "enemyPrefabs")[0];
             BuildWalkerEffects(walkerPrefab);
             // The scene's walker is a copy of the prefab made before this part: it gets the same children.

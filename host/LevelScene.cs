@@ -86,8 +86,8 @@ namespace Host
         /// the in-game menu with its map, the player, the camera rig, the HUD with the area title, the skill tree with
         /// the spells, the player's runes, the mastery, skill and rune menus that the checkpoint menu opens, the enemy
         /// prefab, the drop spawner, the AchievementManager, the InputIcons that the menus' key views draw from, the
-        /// weapon view, the counters and rumble, the HUD's helpers, the tutorial presenter and the hints. The level's
-        /// own ground and content are built beside it.
+        /// weapon view, the counters and rumble, the HUD's helpers, the tutorial presenter, the hints, the camera rig's
+        /// parts and the player's effects. The level's own ground and content are built beside it.
         /// </summary>
         internal static (LevelManager, Fjor, UIMenu, Combatant) BuildCore(Vector2 playerPosition)
         {
@@ -131,6 +131,8 @@ namespace Host
             UIHelpersPart.BuildHud(player);
             TutorialsPart.BuildPresenter(hud);
             HintsPart.Build(hud, player);
+            CameraPart.BuildRig();
+            EffectsPart.BuildPlayerEffects(player);
             return (levelManager, player, ingameMenu, enemyPrefab);
         }
 

@@ -17,7 +17,8 @@ namespace Game.Tests
     /// Block action's, k); j swings the weapon at the enemy until it dies and drops its money, k blocks its strike
     /// and f dashes; escape pauses the game under the in-game menu, and a dead player comes back at the checkpoint. The coin
     /// and the life shard picked up stay gone once the saved game is continued. The second level's HUD shows the controls
-    /// and its checkpoint menu the shard counts, as the first level's do.
+    /// and its checkpoint menu the shard counts, its swing plays the slash and holding up raises its camera, as the first
+    /// level's do.
     /// </summary>
     public class LevelTests
     {
@@ -276,6 +277,22 @@ namespace Game.Tests
             Program.Run("press k 10");
             Assert.That(Program.Screen(), Does.Contain("Runes | Heal | 0 / 3 | 0 / 2"));
             Program.Run("press escape 10");
+        }
+
+        [Test]
+        public void TheSecondLevelsSwingPlaysItsSlashAndHoldingUpRaisesTheCamera()
+        {
+            SaveSystem.SetCurrentProfile(Slot);
+            PlayerProfile.Current.sceneOfLatestCheckpoint = SecondLevel.SceneID;
+            LevelManager.LoadAtLastCheckpoint();
+            Engine.Step(30);
+            float resting = Camera.main.transform.position.y;
+            Assert.That(resting, Is.GreaterThan(0), "the blender's base offset");
+
+            Program.Run("press j 3");
+            Assert.That(GameObject.Find("SlashAnimationFX_Instance"), Is.Not.Null);
+            Program.Run("hold upArrow 90");
+            Assert.That(Camera.main.transform.position.y, Is.GreaterThan(resting + 50f));
         }
     }
 }
