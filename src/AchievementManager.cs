@@ -164,6 +164,7 @@ public class AchievementManager : Singleton<AchievementManager>
         // These short-lived counters are never saved, so they are cleared on every Start,
         // including when the profile was already loaded.
         prf.perfectBlocksRecently = 0;
+        prf.stunsRecently = 0;
         prf.hitsTakenThisEncounter = 0;
         prf.killedThisFrame = 0;
     }
