@@ -18,6 +18,11 @@ public class AdaptiveCanvasScaler : MonoBehaviour
         EventCenter.AddListener<DisplaySettingsChangedEvent>(OnDisplaySettingsChange);
     }
 
+    void OnDestroy()
+    {
+        EventCenter.RemoveListener<DisplaySettingsChangedEvent>(OnDisplaySettingsChange);
+    }
+
     // =========================================================
     // HANDLERS
     // =========================================================
