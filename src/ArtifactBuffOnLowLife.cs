@@ -13,6 +13,7 @@ public class ArtifactBuffOnLowLife : Artifact
     protected override void OnDeactivate()
     {
         LevelManager.Player.Health.ProportionChanged -= OnHPChanged;
+        LevelManager.Player.RemoveSpeedMultiplier(nameof(ArtifactBuffOnLowLife));
     }
 
     void OnHPChanged(float p)
