@@ -10,6 +10,7 @@ public class ArtifactDamageWave : Artifact
     [SerializeField] private Hit aoe;
     [SerializeField] private Transform origin;
     [SerializeField] private float delay;
+    private Coroutine pending;
     
     protected override void OnActivate()
     {
@@ -19,6 +20,11 @@ public class ArtifactDamageWave : Artifact
     protected override void OnDeactivate()
     {
         EventCenter.RemoveListener<PlayerUsedAttackEvent>(OnPlayerUsedAttack);
+        if (pending != null)
+        {
+            StopCoroutine(pending);
+            pending = null;
+        }
     }
 
     private void OnPlayerUsedAttack(PlayerUsedAttackEvent e)
@@ -26,17 +32,20 @@ public class ArtifactDamageWave : Artifact
         if (!Equipped)
             return;
         
-        if (!IsReady)
+        if (!IsReady || pending != null)
             return;
 
-        // Readiness is checked here but the cooldown starts only after the delay, so attacks
-        // inside the delay can each start another wave.
-        StartCoroutine(Cor());
+        // Readiness is checked here but the cooldown starts only after the delay, so only one
+        // wave may be pending at a time.
+        pending = StartCoroutine(Cor());
     }
 
     IEnumerator Cor()
     {
         yield return new WaitForSeconds(delay);
+        pending = null;
+        if (!Equipped)
+            yield break;
         var spawned = Instantiate(aoe, origin.position, Quaternion.identity);
         // Flipping X by facing direction mirrors the area to the side the player faces when it
         // spawns, not when the attack began.
