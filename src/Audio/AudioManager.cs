@@ -235,6 +235,7 @@ namespace Audio
         public void FadeOutMainMusic()
         {
             _playingMainMusic?.FadeOutAndStop(2);
+            _playingMainMusic = null;
             _playingCombatMusic?.FadeOut(2);
         }
         
@@ -251,6 +252,7 @@ namespace Audio
         public void FadeOutMainMusic(float duration)
         {
             _playingMainMusic?.FadeOutAndStop(duration);
+            _playingMainMusic = null;
             _playingCombatMusic?.FadeOut(duration);
         }
 
