@@ -54,7 +54,7 @@ public class Boulder : MonoBehaviour
     {
         // Horizontal speed below stopPoint decays by stopFactor each physics step, e.g. 0.95 per
         // step.
-        if(!body.velocity.x.Approximately(0f) && body.velocity.x < stopPoint)
+        if(!body.velocity.x.Approximately(0f) && Mathf.Abs(body.velocity.x) < stopPoint)
         {
             body.velocity = body.velocity.WithX(body.velocity.x * stopFactor);
         }
