@@ -34,7 +34,8 @@ public class CharacterCatcher : MonoBehaviour
 
     private void Catch(IHittable c)
     {
-        if(!Active) 
+        // Only one combatant is held at a time.
+        if(!Active || _target) 
             return;
         
         _target = c.GameObject.GetComponent<Combatant>();
