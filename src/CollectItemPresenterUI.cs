@@ -58,6 +58,11 @@ public class CollectItemPresenterUI : MonoBehaviour, IInputHandler
         canvasGroup.alpha = 0;
     }
 
+    private void OnDestroy()
+    {
+        EventCenter.RemoveListener<ImportantItemCollectedEvent>(OnImportantItemCollected);
+    }
+
     private void OnImportantItemCollected(ImportantItemCollectedEvent e)
     {
         _itemID = e.ID;
