@@ -1075,10 +1075,8 @@ namespace Combat
             {
                 if (!col) continue;
                 var ch = col.GetComponent<CharacterMovement>();
-                // A collider without CharacterMovement ends the whole method before
-                // SetCharacterPushDir, so the previous push direction stays and the slots are not
-                // cleared this frame.
-                if (!ch) return;
+                // A collider without CharacterMovement is skipped and adds no push.
+                if (!ch) continue;
                 if (!_pushableByAerialChars && ch is CharacterMovementNative) continue;
                 if (!ch.Collision.DoesntPushOtherCharacters)
                     pushVector += (Vector2) (transform.position - col.transform.position).normalized;
