@@ -61,7 +61,7 @@ namespace Combat
             // This sets the meter one below max, so onBecomeFull does not fire and start a second
             // fury at base duration.
             Set(MaxValue-1);
-            EnterFury(durationBonus);
+            EnterFury(FURY_BASE_DURATION + durationBonus);
         }
 
         public bool IsFuryEffectActive(FuryModeEffect effect)
@@ -101,15 +101,17 @@ namespace Combat
         {
             if (!AnyFuryAssigned)
                 return;
+            if (_furyModeActive)
+                return;
             if (_furyCoroutine != null)
                 StopCoroutine(_furyCoroutine);
-            // The previous fury coroutine is stopped before starting a new one. FuryMode itself
-            // exits at once if fury is already active.
             _furyCoroutine = StartCoroutine(FuryMode(FURY_BASE_DURATION));
         }
         private void EnterFury(float duration)
         {
             if (!AnyFuryAssigned)
+                return;
+            if (_furyModeActive)
                 return;
             if (_furyCoroutine != null)
                 StopCoroutine(_furyCoroutine);
