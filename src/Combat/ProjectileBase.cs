@@ -136,8 +136,7 @@ namespace Combat
 			
 			if (targetObject)
 			{
-				// The offset is added again on every evaluation; with no target object that
-				// changes the stored point each time.
+				// The stored point holds no offset; the offset is added to the aim only.
 				_targetPoint = targetObject.position;
 			}
 			else if(_targetPoint == Vector2.zero)
@@ -145,9 +144,7 @@ namespace Combat
 				_targetPoint = (Vector2) transform.position + LocalForwardVector * 1000;
 			}
 			
-			_targetPoint += TargetOffset;
-
-			_diff = _targetPoint - (Vector2) _transform.position;
+			_diff = _targetPoint + TargetOffset - (Vector2) _transform.position;
 			_directionToTarget = _diff.normalized;
 		}
 
