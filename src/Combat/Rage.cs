@@ -19,15 +19,23 @@ namespace Combat
 
         /// <summary>
         /// Subscribed on enable and removed on disable, so the handler is only attached while
-        /// enabled. Every enable starts a new regeneration.
+        /// enabled. Every enable starts a new regeneration unless ArtifactManaGainIncrease is active,
+        /// and every disable stops the current one.
         /// </summary>
         void OnEnable() {
             ArtifactManaGainIncrease.onEquipStatusModified += OnEquipManaGainIncrease;
-            BeginRegen();
+            if (FindObjectOfType<ArtifactInventory>(true))
+                OnEquipManaGainIncrease();
+            else
+                BeginRegen();
         }
         
         void OnDisable() {
             ArtifactManaGainIncrease.onEquipStatusModified -= OnEquipManaGainIncrease;
+            if (_regen) {
+                _regen.Stop();
+            }
+            _regen = null;
         }
 
         /// <summary>
