@@ -82,6 +82,14 @@ public class CooldownBar : MonoBehaviour {
         _observedArtifact.onTriggered -= UpdateColor;
     }
 
+    void OnDestroy() {
+        if (_observedArtifact == null) return;
+        _observedArtifact.onUnequip -= HideUI;
+        _observedArtifact.onEquip -= ShowUI;
+        _observedArtifact.onBecomeReady -= UpdateColor;
+        _observedArtifact.onTriggered -= UpdateColor;
+    }
+
     enum CooldownType {
         ShieldOnce,
         StunAll,
