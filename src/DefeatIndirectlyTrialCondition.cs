@@ -30,7 +30,7 @@ public class DefeatIndirectlyTrialCondition : TrialCondition
 	{
 		// Only kills whose last hit came from a non-player faction count, such as one enemy
 		// hitting another.
-		if (c.LastHitReceived.Faction == Faction.Player)
+		if (c.LastHitReceived != null && c.LastHitReceived.Faction == Faction.Player)
 		{
 			return;
 		}
