@@ -29,7 +29,7 @@ public class DefeatWithDeflectsTrialCondition : TrialCondition
 	{
 		// All three checks must pass: the last hit was a projectile, it was reflectable, and it
 		// belongs to the player faction.
-		if (!c.LastHitReceived.IsProjectile)
+		if (c.LastHitReceived == null || !c.LastHitReceived.IsProjectile)
 		{
 			return;
 		}
