@@ -130,8 +130,8 @@ public class Dialogue : MonoBehaviour
             StartCoroutine(StartDelayed());
         else
         {
-            // Set only on the immediate path; with initialDelay the start time keeps its previous
-            // value.
+            // Set here on the immediate path; with initialDelay StartDelayed sets it after the
+            // wait.
             timeDialogueStarted = Time.time;
             ProceedFirst();
         }
@@ -140,6 +140,7 @@ public class Dialogue : MonoBehaviour
     private IEnumerator StartDelayed()
     {
         yield return new WaitForSeconds(initialDelay);
+        timeDialogueStarted = Time.time;
         ProceedFirst();
     }
 
