@@ -32,6 +32,7 @@ public class EmergingWall : ToggleableBase
 
 	private SpriteRenderer _latestRen;
 	private int _midSectionsSpawned;
+	private bool _emerging;
 
 	public bool StartOn
 	{
@@ -41,9 +42,9 @@ public class EmergingWall : ToggleableBase
 
 	public override void TurnOn()
 	{
-		// _active is set only when the top segment finishes. Until then this check does not block
-		// a repeat TurnOn, and TurnOff returns early.
-		if (_active)
+		// _active is set only when the top segment finishes. Until then _emerging blocks a repeat
+		// TurnOn and lets TurnOff remove the partial wall.
+		if (_active || _emerging)
 		{
 			return;
 		}
@@ -62,12 +63,13 @@ public class EmergingWall : ToggleableBase
 		}
 		
 		_midSectionsSpawned = 0;
+		_emerging = true;
 		AddBotSection();
 	}
 
 	public override void TurnOff()
 	{
-		if (!_active)
+		if (!_active && !_emerging)
 		{
 			return;
 		}
@@ -78,6 +80,8 @@ public class EmergingWall : ToggleableBase
 		}
 		
 		_active = false;
+		_emerging = false;
+		EmergeSilent = false;
 		
 		if (_botInstance)
 		{
@@ -181,6 +185,7 @@ public class EmergingWall : ToggleableBase
 	{
 		_latestCol.enabled = true;
 
+		_emerging = false;
 		_active = true;
 		// Silent mode applies to one emergence only.
 		EmergeSilent = false;
