@@ -73,15 +73,17 @@ public class FightController : MonoBehaviour
 
     private void OnComplete()
     {
-        // Listeners receive the fight index before Cleanup resets it to -1.
-        OnFightComplete?.Invoke(_currentFightID);
+        // Listeners receive the fight index captured before Cleanup resets it to -1.
+        int id = _currentFightID;
         Cleanup();
+        OnFightComplete?.Invoke(id);
     }
 
     private void OnLose()
     {
-        OnFightLose?.Invoke(_currentFightID);
+        int id = _currentFightID;
         Cleanup();
+        OnFightLose?.Invoke(id);
     }
 
     private void Cleanup()
