@@ -58,6 +58,7 @@ public class FightWave : MonoBehaviour
 
     private Combatant _trackedBoss;
     private int _lastSummonedWaveId;
+    private readonly HashSet<Combatant> _deathHandlerAttached = new();
     
     [ReadOnly] public List<Combatant> instantiatedCombatants = new();
 
@@ -89,8 +90,9 @@ public class FightWave : MonoBehaviour
     {
         if (bossWithSummonsMode)
         {
-            // Assumes a boss was spawned; ending before any spawn leaves _trackedBoss null.
-            _trackedBoss.onDamageReceived -= OnTrackedBossDamaged;
+            // Ending before any spawn leaves _trackedBoss null.
+            if (_trackedBoss != null)
+                _trackedBoss.onDamageReceived -= OnTrackedBossDamaged;
 
             foreach (var x in summonWaves)
             {
@@ -268,12 +270,15 @@ public class FightWave : MonoBehaviour
 
         enemy.DefaultFacingDirection = enemy.Flippable.FacingDirection;
 
-        enemy.onDeath.DynamicCalls += _ =>
-                                      {
-                                          deadCount++;
-                                          onEnemyDied?.Invoke();
-                                          onEnemyDiedCmb?.Invoke(enemy);
-                                      };
+        if (!activateInsteadOfInstantiate || _deathHandlerAttached.Add(enemy))
+        {
+            enemy.onDeath.DynamicCalls += _ =>
+                                          {
+                                              deadCount++;
+                                              onEnemyDied?.Invoke();
+                                              onEnemyDiedCmb?.Invoke(enemy);
+                                          };
+        }
 
         if (!activateInsteadOfInstantiate)
         {
