@@ -24,6 +24,7 @@ public class GenericEffect : EffectBase
 
     private ParticleSystem _particleSystem;
     private float _cachedParticleSpeed;
+    private Coroutine _wait;
 
     private void Awake()
     {
@@ -85,7 +86,7 @@ public class GenericEffect : EffectBase
         
         if (delay > 0)
         {
-            StartCoroutine(WaitBeforePlay());
+            _wait = StartCoroutine(WaitBeforePlay());
         }
         else
         {
@@ -177,10 +178,17 @@ public class GenericEffect : EffectBase
         }
 
         onPlay.Invoke();
+
+        if (autoDestroy || autoDisable)
+        {
+            StartCoroutine(AutoDestroyOrDisable());
+        }
     }
 
     protected override void OnStop()
     {
+        if (_wait != null) StopCoroutine(_wait);
+        _wait = null;
         onStop.Invoke();
     }
 
