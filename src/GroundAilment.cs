@@ -100,9 +100,9 @@ public class GroundAilment : MonoBehaviour {
             origin.x += offset;
             r = RayCastDown(origin);
             // If there is no floor on that side, try the same distance on the opposite side of the
-            // original spawn point.
+            // neighbour.
             if(!r) {
-                origin.x -= 2 * offset;
+                origin.x -= 2 * Mathf.Sign(offset) * _minDistance;
                 r = RayCastDown(origin);
             }
         }
