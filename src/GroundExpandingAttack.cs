@@ -194,7 +194,8 @@ public class GroundExpandingAttack : MonoBehaviour {
             yield return new WaitForSeconds(.1f);
         }
 
-        Destroy(crackForward);
-        Destroy(crackBack);
+        Destroy(crackForward.gameObject);
+        if (crackBack)
+            Destroy(crackBack.gameObject);
     }
 }
