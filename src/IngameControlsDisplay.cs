@@ -32,6 +32,10 @@ public class IngameControlsDisplay : Singleton<IngameControlsDisplay> {
 		OnChange();
 	}
 
+	void OnDestroy() {
+		EventCenter.RemoveListener<IngameControlsDisplayModeChangedEvent>(OnChange);
+	}
+
 	void OnChange(IngameControlsDisplayModeChangedEvent e = null) {
 		switch (PlayerPreferences.controlsIngameDisplayMode) {
 			case ControlsIngameDisplayMode.ShowAll:
