@@ -21,7 +21,7 @@ public class InteractableEntrance : Interactable
     /// </summary>
     public override void OnPlayerEntered()
     {
-        if (_transitioning) return;
+        if (_transitioning || closed) return;
         
         EventCenter.Invoke(new InteractableInRangeEvent(this));
     }
