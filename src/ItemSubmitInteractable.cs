@@ -69,6 +69,11 @@ public class ItemSubmitInteractable : Interactable
         EventCenter.AddListener<ItemSubmittedEvent>(OnItemSubmitted);
     }
 
+    private void OnDestroy()
+    {
+        EventCenter.RemoveListener<ItemSubmittedEvent>(OnItemSubmitted);
+    }
+
     private void OnItemSubmitted(ItemSubmittedEvent e)
     {
         onItemSubmitted.Invoke();
