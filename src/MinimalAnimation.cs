@@ -108,9 +108,15 @@ public class MinimalAnimation : EffectBase
 
         if (setSpriteToNullOnStop)
         {
-            // This writes the SpriteRenderer directly, so with only an Image it fails when no
-            // SpriteRenderer is found.
-            Ren.sprite = null;
+            // This clears the SpriteRenderer when one is found, otherwise the Image.
+            if (Ren)
+            {
+                Ren.sprite = null;
+            }
+            else
+            {
+                Img.sprite = null;
+            }
         }
     }
 
