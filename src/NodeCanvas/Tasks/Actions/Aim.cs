@@ -83,10 +83,11 @@ public class Aim : ActionTask<Transform>
 
         _timeActive += Time.deltaTime;
 
-        // Reaching maxStateDuration finalizes without a hit. _timeStartedFinalizing is then still
-        // 0, so the event goes once Time.time exceeds finalDelay.
-        if (_timeActive >= maxStateDuration)
+        // Reaching maxStateDuration finalizes without a hit. The finalize start time is recorded
+        // here, so the event goes once finalDelay has passed.
+        if (!_finalizing && _timeActive >= maxStateDuration)
         {
+            _timeStartedFinalizing = Time.time;
             _finalizing = true;
         }
         
