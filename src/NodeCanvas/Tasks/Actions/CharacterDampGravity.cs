@@ -11,9 +11,11 @@ namespace NodeCanvas.Tasks.Actions
     {
         public bool stopYForces = true;
         public bool onlyIfAerial;
+        private bool dampingApplied;
 
         protected override void OnExecute()
         {
+            dampingApplied = false;
             if (agent.IsGrounded && onlyIfAerial)
             {
                 return;
@@ -25,13 +27,13 @@ namespace NodeCanvas.Tasks.Actions
             }
 
             agent.GravityDamping = true;
+            dampingApplied = true;
         }
 
         protected override void OnStop()
         {
-            // This grounded check runs again at stop, so landing during the task leaves damping
-            // switched on.
-            if (agent.IsGrounded && onlyIfAerial)
+            // Only switch damping off if this task switched it on at execute.
+            if (!dampingApplied)
             {
                 return;
             }
