@@ -122,10 +122,20 @@ namespace NodeCanvas.Tasks.Actions
 
         private void OnReachTarget()
         {
-            SendEvent("ReadyToTeleport");
             _projInstance.DeactivateAndOverrideVelocity();
+            _projInstance.onReachTarget -= OnReachTarget;
             Destroy(_projInstance.gameObject);
+            _projInstance = null;
+            SendEvent("ReadyToTeleport");
             EndAction();
+        }
+
+        protected override void OnStop()
+        {
+            if (_projInstance == null) return;
+            _projInstance.onReachTarget -= OnReachTarget;
+            Destroy(_projInstance.gameObject);
+            _projInstance = null;
         }
 
 
