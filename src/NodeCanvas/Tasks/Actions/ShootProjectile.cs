@@ -60,8 +60,7 @@ namespace NodeCanvas.Tasks.Actions {
 
 		private void Shoot(ProjectileBase prefab, int _snapAngle)
 		{
-			// An unset sourcePosition falls back to the agent, but the closest-hittable branch
-			// below still reads sourcePosition.value directly.
+			// An unset sourcePosition falls back to the agent.
 			Vector2 sourcePos = sourcePosition.isNull ? agent.position : sourcePosition.value.position;
 
 			for (int i = 0; i < amount; i++)
@@ -80,7 +79,7 @@ namespace NodeCanvas.Tasks.Actions {
 
 				// Mirrors the rotation below by facing, so a positive rotation is the same turn on
 				// both sides; it grows 2.5x when a hittable target is found.
-				float mirroredRoationFactor = combatant.FacingDirection;
+				float mirroredRoationFactor = combatant ? combatant.FacingDirection : 1;
 				
 				if (setTargetToClosestDamageable)
 				{
@@ -92,7 +91,7 @@ namespace NodeCanvas.Tasks.Actions {
 						projInstance.SetTarget( closestHittable );
 						mirroredRoationFactor *= 2.5f;
 						
-						Vector2 toTarget = (Vector2)closestHittable.position - (Vector2)sourcePosition.value.position;
+						Vector2 toTarget = (Vector2)closestHittable.position - sourcePos;
 
 						// Blends the aim at the target evenly with the player's directional input,
 						// then adds the offset, so the result is not normalized.
