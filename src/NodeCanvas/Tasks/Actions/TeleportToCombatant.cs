@@ -19,6 +19,7 @@ namespace NodeCanvas.Tasks.Actions
 		protected override void OnExecute() {
 			if (!Fjor.VisibleClosestCombatant)
 			{
+				EndAction(false);
 				return;
 			}
 
@@ -62,6 +63,7 @@ namespace NodeCanvas.Tasks.Actions
 			Vector2 playerFxMovePos = teleportPos.PlusX(LevelManager.Player.FacingDirection * -16).PlusY(16);
 			f.SetMoveTarget(playerFxMovePos);
 			f.Play();
+			EndAction(true);
 		}
 	}
 }
