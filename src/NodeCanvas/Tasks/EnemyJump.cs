@@ -68,7 +68,7 @@ namespace NodeCanvas.Tasks
 
 				if(accountForVelocity && target != null && !target.isNoneOrNull){
 					Combat.Combatant _c = target.value.GetComponent<Combat.Combatant>();
-					_targetVector.x += Mathf.Clamp(_c.Movement.TotalVelocity.x / 4.5f, -30f, 30f);
+					if(_c) _targetVector.x += Mathf.Clamp(_c.Movement.TotalVelocity.x / 4.5f, -30f, 30f);
 				}
 			}
 			
