@@ -32,9 +32,9 @@ namespace NodeCanvas.Tasks
 		protected override void OnExecute()
 		{
 			if(conditional){
-				// Casts 55 units down from atPosition. A hit means the ground is near, so the
-				// effect is skipped.
-				if(condition50pxAboveGround && Physics2DUtility.RaycastForDefault(atPosition.value.position, Vector2.down, 55)){
+				// Casts 55 units down from atPosition, or from the agent when it is unset. A hit
+				// means the ground is near, so the effect is skipped.
+				if(condition50pxAboveGround && Physics2DUtility.RaycastForDefault(atPosition.isNoneOrNull ? agent.transform.position : atPosition.value.position, Vector2.down, 55)){
 					EndAction();
 					return;
 				}
