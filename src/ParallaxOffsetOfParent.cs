@@ -39,6 +39,12 @@ public class ParallaxOffsetOfParent : MonoBehaviour
         transform.localPosition = totalOffset.WithZ(z);
     }
 
+    void OnEnable()
+    {
+        if (mainCam != null)
+            lastCamPos = mainCam.transform.position;
+    }
+
     void OnDisable()
     {
         // Offset is relative to the parent, so re-enabling restarts from the parent's origin.
