@@ -112,6 +112,7 @@ public class PhysicsParticle : MonoBehaviour
 
         body.bodyType = RigidbodyType2D.Dynamic;
         _becameStationary = false;
+        _timeStationary = 0f;
 
         enabled = true;
     }
