@@ -94,6 +94,26 @@ public class PlayerPreferences : Singleton<PlayerPreferences>
         EventCenter.Invoke<DisplaySettingsChangedEvent>();
     }
 
+    static void ApplyFrameRateMode()
+    {
+        switch(_frameRateMode)
+        {
+            case FrameRateMode.SyncEveryVBlank:
+                QualitySettings.vSyncCount = 1;
+                Application.targetFrameRate = 0;
+                break;
+            case FrameRateMode.Capped:
+                QualitySettings.vSyncCount = 0;
+                // Capped mode turns vsync off and limits the frame rate to 144.
+                Application.targetFrameRate = 144;
+                break;
+            case FrameRateMode.Unlimited:
+                QualitySettings.vSyncCount = 0;
+                Application.targetFrameRate = 0;
+                break;
+        }
+    }
+
     public static bool firstLaunchHappened
     {
         get => _firstLaunchHappened;
@@ -264,24 +284,7 @@ public class PlayerPreferences : Singleton<PlayerPreferences>
             // Assigning the current mode returns early, so nothing is applied or saved.
             if(_frameRateMode == value) return;
             _frameRateMode = value;
-            switch(_frameRateMode)
-            {
-                case FrameRateMode.SyncEveryVBlank:
-                    QualitySettings.vSyncCount = 1;
-                    Application.targetFrameRate = 0;
-                    break;
-                case FrameRateMode.Capped:
-                    QualitySettings.vSyncCount = 0;
-                    // Capped mode turns vsync off and limits the frame rate to 144.
-                    Application.targetFrameRate = 144;
-                    break;
-                case FrameRateMode.Unlimited:
-                    QualitySettings.vSyncCount = 0;
-                    Application.targetFrameRate = 0;
-                    break;
-                default:
-                    throw new ArgumentOutOfRangeException();
-            }
+            ApplyFrameRateMode();
             
             SaveToDisk();
         }
@@ -448,6 +451,7 @@ public class PlayerPreferences : Singleton<PlayerPreferences>
             ParseWeaponSwapMode("weaponSwapMode", ref _weaponSwapMode);
             ParseDisplayMode("displayMode", ref _displayMode);
             ParseFrameRateMode("frameRateMode", ref _frameRateMode);
+            ApplyFrameRateMode();
 
             ParseInt("screenshakeIntensity", ref _screenshakeIntensity);
             ParseInt("brightness", ref _brightness);
