@@ -16,14 +16,15 @@ public class ResourceView : MonoBehaviour
     private DisplayType type;
     private void OnEnable()
     {
+        Inventory.HasChanged -= UpdateView;
         Inventory.HasChanged += UpdateView;
         UpdateView();
     }
 
     private void OnDisable()
     {
-		// During a level transition the handler stays subscribed; OnEnable subscribes again with
-		// no matching removal.
+		// During a level transition the handler stays subscribed; OnEnable removes it before
+		// subscribing again.
 		if (LevelManager.IsTransitioning) {
             return;
 		}
