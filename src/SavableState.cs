@@ -105,7 +105,8 @@ public sealed class SavableState : MonoBehaviour {
             // Seeds a 0 entry so the Saved[IDTuple] read in State cannot miss the key on a first
             // visit.
             Saved.TryAdd(IDTuple, 0);
-            switch (State) {
+            state = State;
+            switch (state) {
                 case 0:
                     onLoaded0.Invoke();
                     break;
@@ -114,7 +115,8 @@ public sealed class SavableState : MonoBehaviour {
                     break;
             }
         } else {
-            if (WorldFlagState == 1)
+            state = WorldFlagState;
+            if (state == 1)
                 onLoaded1.Invoke();
             else
                 onLoaded0.Invoke();
