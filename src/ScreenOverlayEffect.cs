@@ -7,6 +7,7 @@ public class ScreenOverlayEffect : EffectBase
     #region Fields
 
     private Tween<float> _tween;
+    private Coroutine _wait;
 
     [SerializeField] private float duration = 0.5f;
     [SerializeField] private bool unscaledTime = true;
@@ -34,7 +35,7 @@ public class ScreenOverlayEffect : EffectBase
     protected override void OnPlay()
     {
         if (delay > 0)
-            StartCoroutine(DelayOnPlay());
+            _wait = StartCoroutine(DelayOnPlay());
         else
             DoPlay();
     }
@@ -53,15 +54,17 @@ public class ScreenOverlayEffect : EffectBase
     }
     protected override void OnStop()
     {
+        if (_wait != null) StopCoroutine(_wait);
+        _wait = null;
         // The tween is null until the first play.
         if (_tween) _tween.Stop();
     }
     /// <summary>
-    /// WaitForSeconds uses scaled time, so the delay waits while the game is paused.
+    /// The delay uses real time when unscaledTime is set; otherwise scaled time, which waits while the game is paused.
     /// </summary>
     private IEnumerator DelayOnPlay()
     {
-        yield return new WaitForSeconds(delay);
+        yield return unscaledTime ? (object)new WaitForSecondsRealtime(delay) : new WaitForSeconds(delay);
         DoPlay();
     }
 
