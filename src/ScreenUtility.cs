@@ -447,14 +447,17 @@ public class ScreenUtility : Singleton<ScreenUtility>
 				{
 					// Cameras that are no longer live are reset to rest values before they are
 					// dropped, so an old shake does not stay on them if they become live again. A
-					// camera with no Perlin component is never removed from either list.
+					// camera with no Perlin component is dropped without a reset.
 					perlin.m_AmplitudeGain = 0;
 					perlin.m_FrequencyGain = 60;
 					NoiseModules.Remove(perlin);
-					ActiveCameras.Remove(toRemove);
 				}
 			}
+
+			ActiveCameras.Remove(toRemove);
 		}
+
+		NoiseModules.RemoveAll(n => !n);
 	}
 
 	public static void Shake(Screenshake settings)
