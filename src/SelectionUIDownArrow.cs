@@ -27,8 +27,8 @@ public class SelectionUIDownArrow : MonoBehaviour
     {
         Vector3 pos = buttonRectTransform.transform.position;
         Vector2 sizedown = _mainCanvasTransform.InverseTransformPoint(pos);
-        // Half the target's height in world scale, added to lift the arrow to the top edge.
-        float offset = (buttonRectTransform.rect.height * 0.5f) * buttonRectTransform.lossyScale.y;
+        // Half the target's height in canvas-local scale, added to lift the arrow to the top edge.
+        float offset = (buttonRectTransform.rect.height * 0.5f) * buttonRectTransform.lossyScale.y / _mainCanvasTransform.lossyScale.y;
         pos = sizedown.PlusY(offset);
         return pos;
     }
