@@ -15,7 +15,13 @@ public class Shaker : Singleton<Shaker>
     public static void ShakeOnePixelRadius(SpriteRenderer target, int shakeCount, int ticksBetweenShakes, System.Action callback = null, float delay = 0f, bool unscaledTime = false)
     {
         if (shakeCount > 0)
-            Instance.StartCoroutine(Instance.ShakeCoroutine(target, shakeCount, ticksBetweenShakes, unscaledTime, delay));
+            Instance.StartCoroutine(Instance.RunThen(Instance.ShakeCoroutine(target, shakeCount, ticksBetweenShakes, unscaledTime, delay), callback));
+    }
+
+    private IEnumerator RunThen(IEnumerator routine, System.Action callback)
+    {
+        yield return routine;
+        callback?.Invoke();
     }
     
     public static void ShakeWithRadiusFromCurve(Transform target, AnimationCurve curve, float duration, float strength = 1f, bool unscaledTime = false, System.Action callback = null)
@@ -33,9 +39,9 @@ public class Shaker : Singleton<Shaker>
 
         while (currentTime < duration)
         {
-            // Uses scaled deltaTime even when unscaledTime is set, so progress stalls while
+            // Uses unscaled deltaTime when unscaledTime is set, so progress continues while
             // timeScale is 0.
-            currentTime += Time.deltaTime;
+            currentTime += unscaledTime ? Time.unscaledDeltaTime : Time.deltaTime;
             float factor = curve.Evaluate(currentTime / duration) * strength;
             // Negative curve values would flip the Random.Range bounds, so they are clamped to 0.
             factor = Mathf.Max(factor, 0);
@@ -126,9 +132,10 @@ public class Shaker : Singleton<Shaker>
 
             for (int j = 0; j < ticksBetweenShakes; j++)
             {
-                // Disabling the main renderer ends the shake early without restoring its alpha.
+                // Disabling the main renderer ends the shake early and restores its alpha.
                 if (!mainRen.enabled)
                 {
+                    mainRen.color = mainRen.color.WithA(originalA);
                     Destroy(cloneTf.gameObject);
                     yield break;
                 }
