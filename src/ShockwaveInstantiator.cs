@@ -114,9 +114,8 @@ public class ShockwaveInstantiator : MonoBehaviour
             var offsetX = initialSpacing;
 
             var sourcePos = transform.position;
-            // When alternating, the first effect is the down one regardless of startFromUp,
-            // because nextIsUp starts false and flips after each spawn.
-            var nextIsUp = !upAndDown && startFromUp;
+            // The first effect follows startFromUp; when alternating, nextIsUp flips after each spawn.
+            var nextIsUp = startFromUp;
 
             int i;
             for (i = 0; i < count; ++i)
@@ -126,13 +125,9 @@ public class ShockwaveInstantiator : MonoBehaviour
                 var pos2 = new Vector3(sourcePos.x - offsetX * _flippable.FacingDirection, sourcePos.y);
 
                 // Only the facing-side position is checked; once it leaves the arena the wave
-                // stops and count is shrunk to the number actually spawned.
+                // stops.
                 if (limitWithinArena && Mathf.Abs(ArenaCenter.x - pos1.x) > maxDistanceFromArenaCenter)
                 {
-                    // This overwrites the serialized count, so later Activate calls and EndPoint
-                    // use the shorter value.
-                    count = i; 
-                    
                     break;
                 }
                 
