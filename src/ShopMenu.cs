@@ -140,9 +140,9 @@ public class ShopMenu : InteractionMenu<Shopkeeper>
             // both steps.
             scrollView.SetActive(false);
             itemCanvasGroup.alpha = 0f;
-            // Stored as an index into the list, matched by item ID, so confirm and cancel can find
+            // Stored as an index into the list, matched by button, so confirm and cancel can find
             // the same button again.
-            _itemSelected = _itemButtons.FindIndex(x => x.Data.ID == opt.Data.ID);
+            _itemSelected = _itemButtons.IndexOf(opt);
             itemBuyConfirmText.text = buyString.GetLocalizedString()+ "\n\n" +  opt.Data.DisplayName + "\n\n <color=#CCAED3>" + opt.Data.Price + "</color> "+ sanctiteString.GetLocalizedString()+"";
             itemBuyConfirmMenu.Open();
             confirmMenuButtonToSelect.Select();
