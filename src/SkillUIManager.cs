@@ -150,9 +150,8 @@ public class SkillUIManager : UIMenu
             bool already = false;
             foreach (var data in _itemDataList)
             {
-                // Contains rather than equality, so an ID that is a substring of another spell's
-                // ID can match that slot.
-                if (PlayerProfile.Current.skillSlots[i].Contains(data.ID))
+                // The saved slot must equal the spell ID exactly.
+                if (PlayerProfile.Current.skillSlots[i] == data.ID)
                 {
                     var idx = _itemDataList.Find(x => x.ID == data.ID);
 
@@ -180,12 +179,14 @@ public class SkillUIManager : UIMenu
 
             foreach (var data in _itemDataList)
             {
-                // Every spell whose fury effect equals the saved one is equipped; SetEquipped
+                // The first spell whose fury effect equals the saved one is equipped; SetEquipped
                 // returns early when the same ID is already there.
-                if (PlayerProfile.Current.FuryModeEffectA == data.FuryModeEffect)
+                if (PlayerProfile.Current.FuryModeEffectA != FuryModeEffect.None &&
+                    PlayerProfile.Current.FuryModeEffectA == data.FuryModeEffect)
                 {
                     var idx = _itemDataList.Find(x => x.ID == data.ID);
                     SetEquipped(idx, 4);
+                    break;
                 }
             }
         }
@@ -198,10 +199,12 @@ public class SkillUIManager : UIMenu
             _equippedFuryUIs[1] = spot;
             foreach (var data in _itemDataList)
             {
-                if (PlayerProfile.Current.FuryModeEffectB == data.FuryModeEffect)
+                if (PlayerProfile.Current.FuryModeEffectB != FuryModeEffect.None &&
+                    PlayerProfile.Current.FuryModeEffectB == data.FuryModeEffect)
                 {
                     var idx = _itemDataList.Find(x => x.ID == data.ID);
                     SetEquipped(idx, 5);
+                    break;
                 }
             }
         }
