@@ -17,6 +17,7 @@ public class SpriteOffsetEffect : EffectBase
     private static readonly int offsetPropID = Shader.PropertyToID("_WorldOffset");
     private Material _mat;
     private Tween<float> activeTweenX;
+    private Tween<Vector2> _shakeTween;
     private Vector2 _offsetFromShakePrevious;
     private Vector2 _offsetFromShake;
     private Vector2 _offsetFromShakeSmooth;
@@ -86,10 +87,16 @@ public class SpriteOffsetEffect : EffectBase
         _shouldShake = false;
         if (_shakeCor != null)
         {
-            // Stopping the coroutine here skips its reset lines, so the last smoothed shake offset
-            // stays in place after unstun.
+            // Stopping the coroutine here skips its reset lines, so the shake offset is cleared
+            // here instead.
             StopCoroutine(_shakeCor);
             _shakeCor = null;
+            if (_shakeTween)
+            {
+                _shakeTween.Stop();
+            }
+            _offsetFromShakeSmooth = Vector2.zero;
+            _offsetFromShake = Vector2.zero;
         }
     }
 
@@ -117,7 +124,7 @@ public class SpriteOffsetEffect : EffectBase
 
             // The tween lasts exactly as long as the wait, so each step finishes just as the next
             // begins.
-            Tween<Vector2>.From(_offsetFromShakePrevious).To(_offsetFromShake).ForTime(delayBetweenShakes)
+            _shakeTween = Tween<Vector2>.From(_offsetFromShakePrevious).To(_offsetFromShake).ForTime(delayBetweenShakes)
                 .WithType(TweenType.EaseInOut)
                 .ForValue(x => _offsetFromShakeSmooth = x)
                 .Begin();
