@@ -24,6 +24,7 @@ public class TransformEffect : EffectBase
 
     Tween<float> _tween;
     Vector3 _origin;
+    Coroutine _wait;
 
     //a bit of an issue: if the local position changes, we do not update _origin
     //just as well JUST DON'T ANIMATE LOCAL POSITION THESE WAY ALONG WITH SOMETHING ELSE
@@ -40,17 +41,16 @@ public class TransformEffect : EffectBase
 
     protected override void OnPlay()
     {
-        // WaitForSeconds counts scaled time whatever unscaledTime says, and the wait ends without
-        // playing if the GameObject is deactivated.
+        // The wait ends without playing if the GameObject is deactivated.
         if (delay > 0)
-            StartCoroutine(Wait());
+            _wait = StartCoroutine(Wait());
         else
             DoPlay();
     }
 
     IEnumerator Wait()
     {
-        yield return new WaitForSeconds(delay);
+        yield return unscaledTime ? (object)new WaitForSecondsRealtime(delay) : new WaitForSeconds(delay);
         DoPlay();
     }
 
@@ -79,6 +79,8 @@ public class TransformEffect : EffectBase
 
     protected override void OnStop()
     {
+        if (_wait != null) StopCoroutine(_wait);
+        _wait = null;
         if (_tween) _tween.Stop();
         if (restoreOnStop)
             transform.localPosition = _origin;
