@@ -54,10 +54,12 @@ public class Trigger : TriggerBase
 
 	private float _lastEnteredTime;
 	/// <summary>
-	/// A set, so a second collider on the same object adds no extra entry; one exit removes it even
-	/// while another collider still overlaps.
+	/// A set, so a second collider on the same object adds no extra entry; an object is removed
+	/// only once none of its colliders still overlaps.
 	/// </summary>
 	private readonly HashSet<GameObject> _objectsInside = new HashSet<GameObject>();
+
+	private readonly Dictionary<GameObject, int> _colliderCounts = new Dictionary<GameObject, int>();
 
 	[UsedImplicitly]
 	private void SimulateEnter()
@@ -145,6 +147,11 @@ public class Trigger : TriggerBase
 	private void CountEntered(GameObject obj)
 	{
 		_objectsInside.Add(obj);
+		if (!ReferenceEquals(obj, null))
+		{
+			_colliderCounts.TryGetValue(obj, out int count);
+			_colliderCounts[obj] = count + 1;
+		}
 		// Only the first occupant starts the timer; later arrivals leave it unchanged.
 		if (_objectsInside.Count == 1)
 		{
@@ -165,7 +172,23 @@ public class Trigger : TriggerBase
 	{
 		// Removing an object that was never added is harmless, but the exit counters and events
 		// still run.
-		_objectsInside.Remove(obj);
+		int remaining = 0;
+		if (!ReferenceEquals(obj, null) && _colliderCounts.TryGetValue(obj, out remaining))
+		{
+			remaining--;
+			if (remaining > 0)
+			{
+				_colliderCounts[obj] = remaining;
+			}
+			else
+			{
+				_colliderCounts.Remove(obj);
+			}
+		}
+		if (remaining <= 0)
+		{
+			_objectsInside.Remove(obj);
+		}
 		if (_exitedTimes == 0)
 		{
 			onFirstExit.Invoke(obj);
