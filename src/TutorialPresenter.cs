@@ -65,6 +65,7 @@ public class TutorialPresenter : Singleton<TutorialPresenter>, IInputHandler
     float _delayBeforeShow;
     float _originalShadeAlpha;
     Tutorial _tutorial;
+    bool _isShowing;
 
     Coroutine _delayedShowCor;
     int _lineToShow;
@@ -123,6 +124,11 @@ public class TutorialPresenter : Singleton<TutorialPresenter>, IInputHandler
     /// </summary>
     public static void HideCurrent()
     {
+        if (!Instance._isShowing)
+        {
+            return;
+        }
+
         Instance.FadeOut();
     }
 
@@ -192,8 +198,7 @@ public class TutorialPresenter : Singleton<TutorialPresenter>, IInputHandler
         // Positioning
         switch (_tutorial.Masking)
         {
-            // Only None and MiddleTopTransparent reset every mask; the other cases leave masks
-            // they do not mention as the previous tutorial set them.
+            // Every case sets each mask, so none is left as the previous tutorial set it.
             case TutorialMaskingType.None:
                 // pos + Mask
                 textContainer.position = _tutorial.Video ? leftTextAnchor.position : middleTextAnchor.position;
@@ -211,6 +216,8 @@ public class TutorialPresenter : Singleton<TutorialPresenter>, IInputHandler
                 manaMask.SetActive(true);
                 screenRightMask.SetActive(false);
                 screenLeftMask.SetActive(false);
+                screenTopLeftSkills.SetActive(false);
+                screenBotRightFury.SetActive(false);
                 topMiddleShade.enabled = false;
                 middleShade.enabled = true;
                 break;
@@ -219,6 +226,8 @@ public class TutorialPresenter : Singleton<TutorialPresenter>, IInputHandler
                 textContainer.position = middleTextAnchor.position;
                 screenLeftMask.SetActive(true);
                 manaMask.SetActive(true);
+                screenTopLeftSkills.SetActive(false);
+                screenBotRightFury.SetActive(false);
                 screenRightMask.SetActive(false);
                 topMiddleShade.enabled = false;
                 middleShade.enabled = true;
@@ -229,6 +238,8 @@ public class TutorialPresenter : Singleton<TutorialPresenter>, IInputHandler
                 screenLeftMask.SetActive(false);
                 manaMask.SetActive(false);
                 screenRightMask.SetActive(true);
+                screenTopLeftSkills.SetActive(false);
+                screenBotRightFury.SetActive(false);
                 topMiddleShade.enabled = false;
                 middleShade.enabled = true;
                 break;
@@ -291,6 +302,7 @@ public class TutorialPresenter : Singleton<TutorialPresenter>, IInputHandler
 
         startEffect.Play();
 
+        _isShowing = true;
         FadeIn();
     }
 
@@ -333,6 +345,8 @@ public class TutorialPresenter : Singleton<TutorialPresenter>, IInputHandler
         {
             _fadeTween.Stop();
         }
+
+        _isShowing = false;
 
         // Restores time only if ShowInternal paused it; the same tutorial flags must still hold
         // when this runs.
