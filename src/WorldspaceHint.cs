@@ -27,10 +27,8 @@ public class WorldspaceHint : MonoBehaviour
     {
         if (_currentAlphaTween)
         {
-            // Reversing a running fade turns it around from its current alpha instead of
-            // restarting.
-            _currentAlphaTween.Reverse();
-            return;
+            // Stopping a running fade lets the fade in below continue from its current alpha.
+            _currentAlphaTween.Stop();
         }
 
         // At starts the tween part way in, so fading from alpha 0.4 begins at 40 percent progress.
