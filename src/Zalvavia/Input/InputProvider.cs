@@ -317,9 +317,9 @@ namespace Zalvavia.Input {
     }
 
     private void SetSkill1(string spellID) {
+      // When both buttons last got the same axis, this slot lets go of it without unbinding it.
+      if (LastAssignedToSkill1 && LastAssignedToSkill1 == LastAssignedToSkill2) LastAssignedToSkill1 = null;
       if (LastAssignedToSkill1) {
-        // When both buttons last got the same axis, neither slot is rebound.
-        if (LastAssignedToSkill1 == LastAssignedToSkill2) return;
         // Reassigning the same spell keeps the binding and its state untouched.
         if (!string.IsNullOrEmpty(spellID) && LastAssignedToSkill1 == GetSpellAxisByID(spellID)) return;
         LastAssignedToSkill1.SetActionReference(null);
@@ -334,8 +334,8 @@ namespace Zalvavia.Input {
     }
 
     private void SetSkill2(string spellID) {
+      if (LastAssignedToSkill2 && LastAssignedToSkill1 == LastAssignedToSkill2) LastAssignedToSkill2 = null;
       if (LastAssignedToSkill2) {
-        if (LastAssignedToSkill1 == LastAssignedToSkill2) return;
         if (!string.IsNullOrEmpty(spellID) && LastAssignedToSkill2 == GetSpellAxisByID(spellID)) return;
         LastAssignedToSkill2.SetActionReference(null);
         LastAssignedToSkill2.SilentReset();
@@ -421,7 +421,7 @@ namespace Zalvavia.Input {
       
       if (device is Gamepad) {
         // Sony pads not recognised as DualShock are matched by manufacturer name.
-        var deviceIsPS = device is DualShockGamepad || device.description.manufacturer.ToLower().Contains("sony");
+        var deviceIsPS = device is DualShockGamepad || (device.description.manufacturer ?? "").ToLower().Contains("sony");
         if (CurrentControllerIsPS != deviceIsPS) SwapControllerType();
         inputSource = CurrentControllerIsPS ? InputSources.PSController : InputSources.XBOXController;
       } else {
