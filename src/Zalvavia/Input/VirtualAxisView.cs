@@ -90,6 +90,7 @@ namespace Zalvavia.Input
             {
                 InputProvider.OnInputSourceUpdated.DynamicCalls -= UpdateView;
                 EventCenter.RemoveListener<RebindedActionsEvent>(OnRebindActions);
+                EventCenter.RemoveListener<SkillAssignmentModifiedEvent>(OnAssignmentModified);
             }
             catch (NullReferenceException)
             {
@@ -109,6 +110,9 @@ namespace Zalvavia.Input
                 
                 return;
             }
+
+            if (!gameObject.activeSelf)
+                gameObject.SetActive(true);
             
 
             img.sprite = Axis.GetIconForActiveControl(showPositiveValue);
