@@ -50,6 +50,7 @@ namespace Zalvavia.Input
         {
             LocalizationSettings.SelectedLocaleChanged -= OnLocaleChanged;
             EventCenter.RemoveListener<SkillAssignmentModifiedEvent>(UpdateView);
+            EventCenter.RemoveListener<PlayerSwitchedWeaponEvent>(OnWeaponSwitched);
         }
 
         private void OnWeaponSwitched(PlayerSwitchedWeaponEvent e)
