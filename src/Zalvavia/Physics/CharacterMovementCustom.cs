@@ -314,11 +314,10 @@ namespace Zalvavia.Physics
             base.Init();
 
             FallBeginY = transform.position.y;
+            _nextPosition = _currentPosition = transform.position;
             UpdateGroundedState();
             // Root motion must be applied through OnAnimatorMove, which drives all movement here.
             animator.applyRootMotion = true;
-
-            _nextPosition = _currentPosition = transform.position;
 
             // Forces are rebuilt on every enable, which clears any previous force.
             externalForce = new(Collision, maxExternalForce);
