@@ -100,12 +100,13 @@ namespace Zalvavia.Physics {
       Collision.Update(transform.position);
 
       // Is grounded
-      if (!groundedPoint) return;
-      var below = Collision.Below;
-      if (below && !IsGrounded)
-        IsGrounded = true;
-      else if (!below && IsGrounded)
-        IsGrounded = false;
+      if (groundedPoint) {
+        var below = Collision.Below;
+        if (below && !IsGrounded)
+          IsGrounded = true;
+        else if (!below && IsGrounded)
+          IsGrounded = false;
+      }
 
       // Applies one impulse per frame, so the total pushed is force times frames; the callback
       // fires once, on the frame the count reaches zero.
