@@ -144,6 +144,9 @@ namespace Zalvavia {
         /// </summary>
         public void ForceFinalize() {
             // Runs even if the tween never started, so a value delegate must already be set.
+            if(_finalized) {
+                return;
+            }
             progress = 1f;
             T v = LerpUnclamped(start, end, 1f);
             valueRef(v);
