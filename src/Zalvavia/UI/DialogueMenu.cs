@@ -250,7 +250,7 @@ namespace Zalvavia.UI
             if (_charRevealTime == null || _visibleCharacterCount >= _charRevealTime.Length)
                 return;
 
-            _charRevealTime[_visibleCharacterCount] = Time.time;
+            _charRevealTime[_visibleCharacterCount] = Time.unscaledTime;
             _visibleCharacterCount++;
         }
 
@@ -265,7 +265,7 @@ namespace Zalvavia.UI
             if (_charRevealTime == null || _charRevealTime.Length == 0)
                 return;
 
-            var now = Time.time;
+            var now = Time.unscaledTime;
             for (var i = 0; i < textInfo.characterCount; i++)
             {
                 // This guards against textInfo changing after SetText, for example when the text
