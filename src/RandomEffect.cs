@@ -17,6 +17,7 @@ public class RandomEffect : EffectBase
 
     [ReadOnly, SerializeField]
     private List<EffectBase> effects;
+    private Coroutine _wait;
 
     #endregion
 
@@ -44,7 +45,7 @@ public class RandomEffect : EffectBase
             return;
 
         if (delay > 0)
-            StartCoroutine(WaitBeforePlay());
+            _wait = StartCoroutine(WaitBeforePlay());
         else
             DoPlay();
     }
@@ -62,6 +63,8 @@ public class RandomEffect : EffectBase
     }
     protected override void OnStop()
     {
+        if (_wait != null) StopCoroutine(_wait);
+        _wait = null;
         onStop.Invoke();
     }
 
