@@ -135,12 +135,10 @@ public class InteractionPrompt : MonoBehaviour
     private void FadeIn()
     {
         
-        // Reversing a running tween flips its direction from the current alpha instead of starting
-        // again.
+        // Stopping a running fade lets the fade in below continue from its current alpha.
         if (currentAlphaTween)
         {
-            currentAlphaTween.Reverse();
-            return;
+            currentAlphaTween.Stop();
         }
 
         currentAlphaTween = Tween.From(0f)
