@@ -131,12 +131,16 @@ namespace Game.Tests
         {
             SetEquipped("DamageWave", true);
             _player.Movement.SetPosition(new Vector2(_enemy.transform.position.x - 45, 0));
-            int health = _enemy.Health.CurrentValue;
+            int health = _enemy.Health.CurrentValue, waves = 0;
+            ArtifactInventory.GetArtifactByID("DamageWave").onTriggered.DynamicCalls += () => waves++;
 
             Program.Run("press j 0");
+            // A second attack inside the delay starts no second wave.
+            EventCenter.Invoke<PlayerUsedAttackEvent>();
             Assert.AreEqual(health - LevelScene.SwingDamage, _enemy.Health.CurrentValue);
             Engine.Step(Frames(RunesPart.WaveDelay) + 2);
             Assert.AreEqual(health - LevelScene.SwingDamage - RunesPart.WaveDamage, _enemy.Health.CurrentValue);
+            Assert.AreEqual(1, waves);
 
             Program.Run("press j 30");
             Assert.AreEqual(health - 2 * LevelScene.SwingDamage - RunesPart.WaveDamage, _enemy.Health.CurrentValue);
