@@ -265,10 +265,10 @@ public sealed class Fjor : Combatant
         // The double jump lets the full minimum ticks pass before release can cut it short; the
         // first jump allows release two ticks earlier.
         var ticksThatShouldNaturallyPass = IsDoubleJump? _jumpMinTicks : _jumpMinTicks - 2;
-        var stopNow = IsDoubleJump? 155 : 175;
+        var baseJumpSpeed = IsDoubleJump? 155 : 175;
         // The upward speed decays as damping grows each frame: at damping 1 a first jump gives 175
         // - 10 = 165, and at damping 2 it gives 77.5; it never goes negative.
-        float jumpValue = Mathf.Max(0, stopNow / _jumpDamping - 10);
+        float jumpValue = Mathf.Max(0, baseJumpSpeed / _jumpDamping - 10);
         Movement.SetControlledMovementY(jumpValue);
         
         _jumpDamping += Time.deltaTime * (IsDoubleJump ? 20 : 19) * 1;
@@ -819,7 +819,7 @@ public sealed class Fjor : Combatant
     {
         //Check if there's a target we can target
         Collider2D[] results = new Collider2D[10];
-        int num = Physics2D.OverlapBoxNonAlloc(Center.position, _targetingSize, 0, results, damageables);
+        int hitCount = Physics2D.OverlapBoxNonAlloc(Center.position, _targetingSize, 0, results, damageables);
         
         //Check which target is closest and whose is visible
         float currentBestScore = float.MinValue; 
@@ -831,7 +831,7 @@ public sealed class Fjor : Combatant
         Vector2 moveDir = InputProvider.MovementDirection.normalized;
         bool hasMovementInput = moveDir.sqrMagnitude > 0.01f;
         
-        for (int i = 0; i < num; i++)
+        for (int i = 0; i < hitCount; i++)
         {
             if (results[i] == null)
                 continue;
@@ -944,15 +944,15 @@ public sealed class Fjor : Combatant
         
         ZalvaviaDebug.DrawBox(feetPos, size, Color.green, .2f);
         
-        int num = Physics2D.OverlapBoxNonAlloc(_catchupBoxDetectCenter, _catchupBoxDetectSize, 0, results, damageables);
+        int hitCount = Physics2D.OverlapBoxNonAlloc(_catchupBoxDetectCenter, _catchupBoxDetectSize, 0, results, damageables);
         
-        if (num == 0)
+        if (hitCount == 0)
         {
             return;
         }
         var currentBestScore = float.PositiveInfinity;
         Collider2D bestResult = null;
-        for (var i = 0; i < num; i++)
+        for (var i = 0; i < hitCount; i++)
         {
             
             var result = results[i];

@@ -533,10 +533,10 @@ namespace Combat
             //spear shop artifact
             if (this is Fjor && hit.type != HitSourceType.Hazard && ArtifactInventory.IsActive<ArtifactShieldOnce>())
             {
-                var art2 = (ArtifactShieldOnce) ArtifactInventory.GetArtifactByID("ShieldOnce");
-                if (art2.IsReady)
+                var shieldOnce = (ArtifactShieldOnce) ArtifactInventory.GetArtifactByID("ShieldOnce");
+                if (shieldOnce.IsReady)
                 {
-                    art2.Trigger();
+                    shieldOnce.Trigger();
                     StartGracePeriod(gracePeriod / 2);
                     return HitResult.Blocked;
                 }
@@ -688,10 +688,10 @@ namespace Combat
             //HP loss (shield)
             if (this is Fjor && hit.type == HitSourceType.Hazard && ArtifactInventory.IsActive<ArtifactShieldOnce>())
             {
-                var art = (ArtifactShieldOnce) ArtifactInventory.GetArtifactByID("ShieldOnce");
-                if (art.IsReady)
+                var shieldOnce = (ArtifactShieldOnce) ArtifactInventory.GetArtifactByID("ShieldOnce");
+                if (shieldOnce.IsReady)
                 {
-                    art.Trigger();
+                    shieldOnce.Trigger();
                     StartGracePeriod(gracePeriod / 2);
                 }
                 else this.Health.Reduce(dmg);
@@ -1178,10 +1178,9 @@ namespace Combat
             {
                 // A positive x knockback is raised to at least minimumKnockback.x; negative values
                 // pass through unchanged.
-                var kbk = hit.knockback.x > 0 ? Mathf.Max(minimumKnockback.x, hit.knockback.x) : hit.knockback.x;
-                // kbkx holds the vertical knockback; a small upward value in [0, 20) is raised to
-                // at least minimumKnockback.y.
-                var kbkx = (hit.knockback.y < 20 && hit.knockback.y >= 0)
+                var knockbackX = hit.knockback.x > 0 ? Mathf.Max(minimumKnockback.x, hit.knockback.x) : hit.knockback.x;
+                // A small upward value in [0, 20) is raised to at least minimumKnockback.y.
+                var knockbackY = (hit.knockback.y < 20 && hit.knockback.y >= 0)
                     ? Mathf.Max(minimumKnockback.y, hit.knockback.y)
                     : hit.knockback.y;
 
@@ -1189,14 +1188,14 @@ namespace Combat
                 {
                     // An uppercut on an airborne target loses lift the longer it has been in the
                     // air: after 3.2 s of TimeMidAir it is down to a third.
-                    kbkx = Mathf.Lerp(kbkx, kbkx * 0.33f, Movement.TimeMidAir / 3.2f);
+                    knockbackY = Mathf.Lerp(knockbackY, knockbackY * 0.33f, Movement.TimeMidAir / 3.2f);
                     var hitFloor = Physics2DUtility.RaycastForDefault(transform.position, Vector2.down, 300);
                     // This writes knockback.y, which is replaced on the next line, so only the
-                    // kbkx scaling above changes the result.
+                    // knockbackY scaling above changes the result.
                     if (hitFloor) knockback.y = Mathf.Lerp(knockback.y, 0.33f, hitFloor.distance / 300);
                 }
 
-                knockback = new Vector2(kbk, kbkx);
+                knockback = new Vector2(knockbackX, knockbackY);
 
                 // Only the Fjor combatant gets a knockback boost on a lethal hit: at least 350
                 // horizontally and 125 vertically.
