@@ -145,7 +145,7 @@ public sealed class Fjor : Combatant
         base.Awake();
         VisibleClosestCombatant = null;
         VisibleClosestHittable = null;
-        Poise.MaxValue = 3;
+        Poise.MaxValue = BASE_MAX_POISE;
         
         _pushableByAerialChars = false;
         
@@ -1134,7 +1134,7 @@ public sealed class Fjor : Combatant
 
     public void RestoreMaxPoise()
     {
-        Poise.SetMaxAndCurrentValue(3);
+        Poise.SetMaxAndCurrentValue(BASE_MAX_POISE);
     }
     
     #endregion

@@ -444,7 +444,7 @@ namespace Combat
                     else
                     {
                         // Example: max poise 50 at 0.2 gives 6 + 10 = 16 poise damage.
-                        var poiseDamage = 6 + Mathf.RoundToInt(Poise.MaxValue * poiseReducedPercentOnGotBlocked);
+                        var poiseDamage = BasePoiseReducedOnGotBlocked + Mathf.RoundToInt(Poise.MaxValue * poiseReducedPercentOnGotBlocked);
                         ReceivePoiseDamage(poiseDamage);
                     }
 
