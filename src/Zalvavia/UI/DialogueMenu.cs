@@ -167,10 +167,10 @@ namespace Zalvavia.UI
         
         public static void SetRightSpeakerVisible()
         {
-            Instance.SetRighSetRightSpeakerVisible();
+            Instance.SetRightSpeakerVisibleI();
         }
 
-        private void SetRighSetRightSpeakerVisible()
+        private void SetRightSpeakerVisibleI()
         {
             if(ShowAtScreenBottom)
                 return;
