@@ -48,10 +48,10 @@ public class SelectionUIMarker : MonoBehaviour
     }
 
     /// <summary>
-    /// Returns a point in the main canvas's local space, not world space, despite the name; it is
-    /// assigned to localPosition, so the marker's parent is assumed to share that space.
+    /// Returns a point in the main canvas's local space, not world space; it is assigned to
+    /// localPosition, so the marker's parent is assumed to share that space.
     /// </summary>
-    private Vector2 GetLeftCenterWorldspace(RectTransform buttonRectTransform)
+    private Vector2 GetLeftCenterInCanvas(RectTransform buttonRectTransform)
     {
         var worldCorners = new Vector3[4];
         buttonRectTransform.GetWorldCorners(worldCorners);
@@ -62,9 +62,9 @@ public class SelectionUIMarker : MonoBehaviour
         // A null camera treats the canvas as Screen Space Overlay; a camera-space canvas would
         // place the marker wrongly.
         RectTransformUtility.ScreenPointToLocalPointInRectangle((RectTransform)_mainCanvasTransform,
-            RectTransformUtility.WorldToScreenPoint(null, leftCenterWorld), null, out var _pos);
+            RectTransformUtility.WorldToScreenPoint(null, leftCenterWorld), null, out var localPoint);
 
-        return _pos;
+        return localPoint;
     }
 
     private void LateUpdate()
@@ -76,7 +76,7 @@ public class SelectionUIMarker : MonoBehaviour
             // about half the gap per frame at 60 fps (30 × 0.0167 ≈ 0.5); frames slower than 1/30
             // s give t above 1, which Lerp clamps to an instant snap.
             Transform.localPosition = Vector2.Lerp(Transform.localPosition,
-                GetLeftCenterWorldspace(_targetRect), 30f * Time.unscaledDeltaTime);
+                GetLeftCenterInCanvas(_targetRect), 30f * Time.unscaledDeltaTime);
         }
     }
 
@@ -88,7 +88,7 @@ public class SelectionUIMarker : MonoBehaviour
         _targetRect = buttonRectTransform;
         particles.Stop(true, ParticleSystemStopBehavior.StopEmittingAndClear);
         changeFX.Stop(true, ParticleSystemStopBehavior.StopEmittingAndClear);
-        Transform.localPosition = GetLeftCenterWorldspace(_targetRect);
+        Transform.localPosition = GetLeftCenterInCanvas(_targetRect);
         particles.Play();
         changeFX.Play();
     }
