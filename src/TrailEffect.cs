@@ -43,7 +43,7 @@ public class TrailEffect : EffectBase
         Awake();
         if (_alphaTween) _alphaTween.Stop();
         _alphaTween = Tween.From(0f).To(1f).ForTime(duration).In(delay).WithCurve(curve);
-        TweenUtility.TweenColor(_mat, _alphaTween);
+        TweenUtility.TweenAlpha(_mat, _alphaTween);
     }
 
     protected override void OnStop()

@@ -446,10 +446,9 @@ namespace Zalvavia {
         }
         
         /// <summary>
-        /// Despite the name, only the alpha of the main colour changes; the tween value is an
-        /// alpha, not a colour.
+        /// Only the alpha of the main colour changes; the tween value is an alpha, not a colour.
         /// </summary>
-        public static void TweenColor(this Material m, Tween<float> tween) {
+        public static void TweenAlpha(this Material m, Tween<float> tween) {
             Material mm = m;
             tween.valueRef = v => {
                 Color c = mm.color;
