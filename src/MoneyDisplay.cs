@@ -36,13 +36,13 @@ public class MoneyDisplay : AnimatedGraphicDisplay
         Inventory.HasChanged += OnChange;
         EventCenter.AddListener<MenuInteractionSubmitEvent<Shopkeeper>>(OnShopkeeperInteracted);
         EventCenter.AddListener<MenuInteractionCancelEvent<Shopkeeper>>(OnShopkeeperStoppedInteraction);
-        EventCenter.AddListener<MenuInteractionSubmitEvent<TrialGroup>>(OnShopkeeperInteracted);
-        EventCenter.AddListener<MenuInteractionCancelEvent<TrialGroup>>(OnShopkeeperStoppedInteraction);
+        EventCenter.AddListener<MenuInteractionSubmitEvent<TrialGroup>>(OnTrialGroupInteracted);
+        EventCenter.AddListener<MenuInteractionCancelEvent<TrialGroup>>(OnTrialGroupStoppedInteraction);
         SetText(0, Inventory.Amount.ToString());
         Hide(0f, 0f);
         icon.Hide(0f, 0f);
     }
-    private void OnShopkeeperInteracted(MenuInteractionSubmitEvent<TrialGroup> e)
+    private void OnTrialGroupInteracted(MenuInteractionSubmitEvent<TrialGroup> e)
     {
         _shouldStayOpen = true;
         if (!Showing)
@@ -50,7 +50,7 @@ public class MoneyDisplay : AnimatedGraphicDisplay
             OnChange();
         }
     }
-    private void OnShopkeeperStoppedInteraction(MenuInteractionCancelEvent<TrialGroup> e)
+    private void OnTrialGroupStoppedInteraction(MenuInteractionCancelEvent<TrialGroup> e)
     {
         _shouldStayOpen = false;
     }
