@@ -86,13 +86,13 @@ public class MoneyDisplay : AnimatedGraphicDisplay
         _showingNewlyAdded = true;
         // Stopping the running slide first keeps two tweens from fighting over the field's y
         // position.
-        if ((bool)_newlyAddedPosTween)
+        if (_newlyAddedPosTween)
         {
             _newlyAddedPosTween.Stop();
         }
-        if ((bool)newlyAddedAmountField)
+        if (newlyAddedAmountField)
         {
-            _newlyAddedPosTween = Tween<float>.From(_newlyAddedStartingPos.y + (float)(newlyAddedFromBottom ? (-5) : 5)).To(_newlyAddedStartingPos.y).ForTime(0.2f)
+            _newlyAddedPosTween = Tween<float>.From(_newlyAddedStartingPos.y + (newlyAddedFromBottom ? (-5) : 5)).To(_newlyAddedStartingPos.y).ForTime(0.2f)
                 .WithType(TweenType.EaseOut)
                 .ForValue(delegate(float y)
                 {
@@ -113,13 +113,13 @@ public class MoneyDisplay : AnimatedGraphicDisplay
         }
         if (_showingNewlyAdded)
         {
-            if ((bool)_newlyAddedPosTween)
+            if (_newlyAddedPosTween)
             {
                 _newlyAddedPosTween.Stop();
             }
-            if ((bool)newlyAddedAmountField)
+            if (newlyAddedAmountField)
             {
-                _newlyAddedPosTween = Tween<float>.From(_newlyAddedStartingPos.y).To(_newlyAddedStartingPos.y + (float)(newlyAddedFromBottom ? 5 : (-5))).ForTime(0.2f)
+                _newlyAddedPosTween = Tween<float>.From(_newlyAddedStartingPos.y).To(_newlyAddedStartingPos.y + (newlyAddedFromBottom ? 5 : (-5))).ForTime(0.2f)
                     .WithType(TweenType.EaseOut)
                     .ForValue(delegate(float y)
                     {
@@ -135,8 +135,8 @@ public class MoneyDisplay : AnimatedGraphicDisplay
             SetText(0, Inventory.Amount.ToString());
             _showingNewlyAdded = false;
         }
-        // Hiding waits 5 seconds and is suppressed while a shop or trial menu is open.
-        if (!_shouldStayOpen && _timeLastChanged + 5f < Time.time)
+        // Hiding waits _showDuration seconds and is suppressed while a shop or trial menu is open.
+        if (!_shouldStayOpen && _timeLastChanged + _showDuration < Time.time)
         {
             Hide(1f, 0f);
             icon.Hide(1f, 0f);
