@@ -77,6 +77,20 @@ namespace Game.Tests
             Program.Run("wait 60");
             Assert.That(enemy.Health.CurrentValue, Is.LessThan(enemy.Health.MaxValue));
         }
+
+        [Test]
+        public void AfterSwappingTheSlotsSpellsSkill2CastsTheSpellThatWasOnSkill1()
+        {
+            StartLevel();
+            SkillTree.Learn("Firestorm");
+            PlayerProfile.Current.skillSlots[0] = "Heal";
+            PlayerProfile.Current.skillSlots[1] = "Firestorm";
+            EventCenter.Invoke(new SkillAssignmentModifiedEvent());
+
+            Program.Run("press l 3");
+            Assert.That(GameObject.Find("SpellBolt(Clone)"), Is.Not.Null);
+        }
+
         [Test]
         public void HealAtFullHealthAndBlinkWithNoEnemyInViewSpendNothing()
         {
