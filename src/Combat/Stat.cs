@@ -78,8 +78,8 @@ namespace Combat
             if(value <0)
                 return;
 			value = Mathf.Clamp(value, 0, MaxValue);
-			// Setting PreviousValue equal to the new value makes ProportionChanged report 0 and
-			// suppresses onBecomeFull.
+			// The CurrentValue setter below overwrites PreviousValue with the old value, so
+			// listeners such as the HP bar still see the change from it.
 			PreviousValue = value;
 			CurrentValue = value;
 		}
