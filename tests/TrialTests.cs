@@ -150,17 +150,28 @@ namespace Game.Tests
             Program.Run("press k 10");
             Program.Run("press enter 90");
             Assert.IsTrue(ArenaClosed());
-            Program.Run("press escape 5");
-            for (int i = 0; i < 4; i++)
+            void Abandon()
             {
-                Program.Run("press downArrow 3");
+                Program.Run("press escape 5");
+                for (int i = 0; i < 4; i++)
+                {
+                    Program.Run("press downArrow 3");
+                }
+                StringAssert.Contains("selected: Abandon trial", Program.Screen());
+                Program.Run("press enter 10");
+                StringAssert.Contains("Trial failed", Program.Screen());
+                Program.Run("wait 60");
             }
-            StringAssert.Contains("selected: Abandon trial", Program.Screen());
-            Program.Run("press enter 10");
-            StringAssert.Contains("Trial failed", Program.Screen());
-            Program.Run("wait 60");
+            Abandon();
             Assert.IsEmpty(ArenaEnemies());
             Assert.IsFalse(Object.FindObjectsOfType<EmergingWall>().Any(w => w.Active));
+
+            // Abandoned once the trial has begun but while the walls still rise: they sink all the same.
+            Program.Run("press k 10");
+            Program.Run("press enter 49");
+            Assert.IsFalse(Object.FindObjectsOfType<EmergingWall>().Any(w => w.Active), "still rising");
+            Abandon();
+            Assert.IsFalse(Object.FindObjectsOfType<EmergingWall>().Any(w => w.Active || w.transform.childCount > 1));
             Assert.AreEqual(money, PlayerProfile.Current.currency);
             Assert.IsEmpty(PlayerProfile.Current.combatTrialsCompleted);
         }
