@@ -239,9 +239,9 @@ public class ArtifactUIManager : UIMenu
         descriptionField.text = item.Description;
         cooldownField.gameObject.SetActive(item.Cooldown > 0f);
         // Highlights the cooldown in green while the cooldown-reduction rune is active.
-        var color1 = ArtifactReduceRuneCD.Active ? "<color=\"green\">" : string.Empty;
-        var color2 = ArtifactReduceRuneCD.Active ? "</color>" : string.Empty;
-        cooldownField.text = StringDictionary.Cooldown + ": " + color1 + item.Cooldown + StringDictionary.SecondsShort + "." + color2;
+        var colorOpen = ArtifactReduceRuneCD.Active ? "<color=\"green\">" : string.Empty;
+        var colorClose = ArtifactReduceRuneCD.Active ? "</color>" : string.Empty;
+        cooldownField.text = StringDictionary.Cooldown + ": " + colorOpen + item.Cooldown + StringDictionary.SecondsShort + "." + colorClose;
 
         if (item.tags.Contains(Artifact.DescriptionTags.Attack) || item.tags.Contains(Artifact.DescriptionTags.Skill))
         {

@@ -43,22 +43,22 @@ public abstract class Collectible : MonoBehaviour
             if (this is CollectibleMaxHP)
             {
                 // Three HP shards per upgrade: with 5 collected, (5+1) % 3 = 0, shown as 3 / 3.
-                int num = (PlayerProfile.Current.lifeShardsCollected + 1) % 3;
-                if (num == 0)
+                int lifeShards = (PlayerProfile.Current.lifeShardsCollected + 1) % 3;
+                if (lifeShards == 0)
                 {
-                    num = 3;
+                    lifeShards = 3;
                 }
-                collectHint.text2override += string.Format(" ({0} / {1})", num, 3);
+                collectHint.text2override += string.Format(" ({0} / {1})", lifeShards, 3);
             }
             else if (this is CollectibleMaxMana)
             {
                 // Two mana shards per upgrade: with 1 collected, (1+1) % 2 = 0, shown as 2 / 2.
-                int num2 = (PlayerProfile.Current.manaShardsCollected + 1) % 2;
-                if (num2 == 0)
+                int manaShards = (PlayerProfile.Current.manaShardsCollected + 1) % 2;
+                if (manaShards == 0)
                 {
-                    num2 = 2;
+                    manaShards = 2;
                 }
-                collectHint.text2override += string.Format(" ({0} / {1})", num2, 2);
+                collectHint.text2override += string.Format(" ({0} / {1})", manaShards, 2);
             }
             
             HintPresenter.ShowHint(collectHint);

@@ -57,10 +57,10 @@ public static class FloatingEnemyGraph
         var fall = fsm.AddState("Fall", "Dead");
         fall.AddAction(new CharacterRestoreGravity());
 
-        var self1 = new List<Combatant> { self };
+        var selfOnly = new List<Combatant> { self };
         foreach (var state in new[] { hover, aim, shoot, rest })
         {
-            fsm.AddTransition(state, fall, new CheckCombatantDead { combatants = self1 });
+            fsm.AddTransition(state, fall, new CheckCombatantDead { combatants = selfOnly });
         }
         fsm.AddTransition(hover, aim, EnemyPatrolGraph.SeesPlayer(eyes, SightRadius));
         fsm.AddTransition(aim, shoot, new CheckEvent { eventName = FireEvent });
