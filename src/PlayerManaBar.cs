@@ -99,26 +99,26 @@ public class PlayerManaBar : Singleton<PlayerManaBar>
         }
         _extraBarFillsList.Clear();
         _extraMidSectionsList.Clear();
-        Vector2 vector = midSection.anchoredPosition.PlusX(midSection.sizeDelta.x);
-        int num = PlayerProfile.Current.manaOrbsCollected;
+        Vector2 sectionPos = midSection.anchoredPosition.PlusX(midSection.sizeDelta.x);
+        int sectionCount = PlayerProfile.Current.manaOrbsCollected;
         if (ArtifactInventory.IsActive<ArtifactIncreaseMaxMana>())
         {
-            num += 6;
+            sectionCount += 6;
         }
-        float x = barFill.rectTransform.sizeDelta.x;
-        for (int i = 0; i < num; i++)
+        float baseFillWidth = barFill.rectTransform.sizeDelta.x;
+        for (int i = 0; i < sectionCount; i++)
         {
-            AddMidSection(vector);
-            vector.x += midSection.sizeDelta.x;
+            AddMidSection(sectionPos);
+            sectionPos.x += midSection.sizeDelta.x;
             // The gap goes after sections 0, 10, 20 and so on, matching the extra fill images.
             if (i % 10 == 0)
             {
-                vector.x += 3f;
+                sectionPos.x += 3f;
             }
         }
-        // Ceiling of num/10: 0 gives 0, 1 to 10 give 1, 11 gives 2.
-        int num2 = ((num == 0) ? 0 : (1 + (num - 1) / 10));
-        for (int j = 0; j < num2; j++)
+        // Ceiling of sectionCount/10: 0 gives 0, 1 to 10 give 1, 11 gives 2.
+        int extraFillCount = ((sectionCount == 0) ? 0 : (1 + (sectionCount - 1) / 10));
+        for (int j = 0; j < extraFillCount; j++)
         {
             Image image = Instantiate(barFill, barFill.transform.parent, worldPositionStays: false);
             // Sibling order j+1 places each copy directly after the first fill image, assuming
@@ -130,9 +130,9 @@ public class PlayerManaBar : Singleton<PlayerManaBar>
                 baseMaxManaSeparators[j].SetActive(value: true);
             }
         }
-        fillBackground.sizeDelta = fillBackground.sizeDelta.WithX(x + (float)_extraMidSectionsList.Count * midSection.sizeDelta.x + (float)num2 * 3f);
-        endSection.anchoredPosition = vector;
-        cooldownGroup.anchoredPosition = vector.PlusX(10f);
+        fillBackground.sizeDelta = fillBackground.sizeDelta.WithX(baseFillWidth + (float)_extraMidSectionsList.Count * midSection.sizeDelta.x + (float)extraFillCount * 3f);
+        endSection.anchoredPosition = sectionPos;
+        cooldownGroup.anchoredPosition = sectionPos.PlusX(10f);
         // Refill the new images straight away.
         OnStatChange(0f);
         void AddMidSection(Vector2 pos)
@@ -143,7 +143,7 @@ public class PlayerManaBar : Singleton<PlayerManaBar>
         }
     }
 
-    private void OnStatChange(float a)
+    private void OnStatChange(float proportionChange)
     {
         UpdateBarFills();
         if (Time.timeSinceLevelLoad < 0.2f || CanvasUtility.StatsDisabled)
@@ -157,16 +157,16 @@ public class PlayerManaBar : Singleton<PlayerManaBar>
     {
         // The whole proportion maps onto the bar, where each 10 sections add one full base-bar
         // width; e.g. 16 sections and 0.5 full gives 0.5 * 2.6 = 1.3.
-        float num = _mana.PercentageFull * (1f + (float)(PlayerProfile.Current.manaOrbsCollected + (ArtifactInventory.IsActive<ArtifactIncreaseMaxMana>() ? 6 : 0)) / 10f);
-        barGlow.sizeDelta = barGlow.sizeDelta.WithX(20f + num * 10f * midSection.sizeDelta.x);
+        float fillLeft = _mana.PercentageFull * (1f + (float)(PlayerProfile.Current.manaOrbsCollected + (ArtifactInventory.IsActive<ArtifactIncreaseMaxMana>() ? 6 : 0)) / 10f);
+        barGlow.sizeDelta = barGlow.sizeDelta.WithX(20f + fillLeft * 10f * midSection.sizeDelta.x);
         // Each fill takes up to one full image, floored to whole width units, and the rest flows
         // on to the next.
-        barFill.fillAmount = Mathf.FloorToInt(Mathf.Clamp01(num) * barFill.rectTransform.sizeDelta.x + 0.01f) / barFill.rectTransform.sizeDelta.x;
-        num -= barFill.fillAmount;
+        barFill.fillAmount = Mathf.FloorToInt(Mathf.Clamp01(fillLeft) * barFill.rectTransform.sizeDelta.x + 0.01f) / barFill.rectTransform.sizeDelta.x;
+        fillLeft -= barFill.fillAmount;
         foreach (Image extraBarFill in _extraBarFillsList)
         {
-            extraBarFill.fillAmount = Mathf.FloorToInt(Mathf.Clamp01(num) * barFill.rectTransform.sizeDelta.x + 0.01f) / barFill.rectTransform.sizeDelta.x;
-            num -= extraBarFill.fillAmount;
+            extraBarFill.fillAmount = Mathf.FloorToInt(Mathf.Clamp01(fillLeft) * barFill.rectTransform.sizeDelta.x + 0.01f) / barFill.rectTransform.sizeDelta.x;
+            fillLeft -= extraBarFill.fillAmount;
         }
         // Only gains above 12 mana flash the bar.
         if (!((float)(_mana.CurrentValue - _mana.PreviousValue) <= 12f))
@@ -221,10 +221,9 @@ public class PlayerManaBar : Singleton<PlayerManaBar>
         {
             manaFullParticles.Stop();
         }
-        GameObject[] array = activeWhenReady;
-        foreach (GameObject gameObject in array)
+        foreach (GameObject target in activeWhenReady)
         {
-            gameObject.SetActive(ready);
+            target.SetActive(ready);
         }
     }
 }
