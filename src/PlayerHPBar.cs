@@ -67,39 +67,39 @@ public class PlayerHPBar : Singleton<PlayerHPBar>
     {
         _healthPoints.Clear();
         _wardPoints.Clear();
-        foreach (Transform allDirectChild in transform.GetAllDirectChildren())
+        foreach (Transform child in transform.GetAllDirectChildren())
         {
-            Object.Destroy(allDirectChild.gameObject);
+            Object.Destroy(child.gameObject);
         }
         // Destroy is deferred to the end of the frame, so detaching removes the old pips from
         // childCount at once for the check in OnHPChange.
         transform.DetachChildren();
         for (int i = 0; i < _hp.MaxValue; i++)
         {
-            PlayerHealthPointUI playerHealthPointUI = Object.Instantiate(healthPointPrefab, transform);
-            _healthPoints.Add(playerHealthPointUI);
+            PlayerHealthPointUI healthPoint = Object.Instantiate(healthPointPrefab, transform);
+            _healthPoints.Add(healthPoint);
             // Pips below the current value start filled; e.g. 3 of 5 HP fills indices 0 to 2.
-            playerHealthPointUI.InitAsFull(_hp.CurrentValue > i);
+            healthPoint.InitAsFull(_hp.CurrentValue > i);
             if (_poisoned)
             {
-                playerHealthPointUI.SetAsPoisoned();
+                healthPoint.SetAsPoisoned();
             }
             else
             {
-                playerHealthPointUI.SetAsNormal();
+                healthPoint.SetAsNormal();
             }
         }
         for (int j = 0; j < _ward.MaxValue; j++)
         {
-            PlayerHealthPointUI playerHealthPointUI2 = Object.Instantiate(wardPointPrefab, transform);
-            _wardPoints.Add(playerHealthPointUI2);
+            PlayerHealthPointUI wardPoint = Object.Instantiate(wardPointPrefab, transform);
+            _wardPoints.Add(wardPoint);
             if (_ward.CurrentValue <= j)
             {
-                playerHealthPointUI2.InitAsFull(false);
+                wardPoint.InitAsFull(false);
             }
             else
             {
-                playerHealthPointUI2.InitAsFull(true);
+                wardPoint.InitAsFull(true);
             }
         }
         LayoutRebuilder.ForceRebuildLayoutImmediate(Instance.transform as RectTransform);
@@ -166,9 +166,9 @@ public class PlayerHPBar : Singleton<PlayerHPBar>
         {
             return;
         }
-        for (int num = _hp.MaxValue - 1; num >= _hp.CurrentValue; num--)
+        for (int i = _hp.MaxValue - 1; i >= _hp.CurrentValue; i--)
         {
-            _healthPoints[num].SetAsEmpty();
+            _healthPoints[i].SetAsEmpty();
         }
     }
 }
