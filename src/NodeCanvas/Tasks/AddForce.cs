@@ -91,8 +91,8 @@ namespace NodeCanvas.Tasks
 
 			if(type == ForceType.Manual){
 				// Mirrors X to the facing direction, e.g. forceX 20 while facing left gives -20.
-				float _a = relativeToFacedDirection ? forceX.value * _flippable.FacingDirection : forceX.value;
-				_force = new Vector2(_a, forceY.value);
+				float facingForceX = relativeToFacedDirection ? forceX.value * _flippable.FacingDirection : forceX.value;
+				_force = new Vector2(facingForceX, forceY.value);
 			}
 			else{
 				if(target.value == null && targetVector.isNone) return;

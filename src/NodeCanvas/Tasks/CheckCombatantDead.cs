@@ -22,13 +22,13 @@ namespace NodeCanvas.Tasks
 		{
 			// With sufficientCount 0 this is always true; an empty list with a count of 1 is
 			// false.
-			int _d = 0;
+			int deadCount = 0;
 			foreach(Combatant c in combatants.value){
 				if(c.IsDead){ 
-					_d++;
+					deadCount++;
 				}
 			}
-			return _d >= sufficientCount;
+			return deadCount >= sufficientCount;
 		}
 
 		protected override string info

@@ -72,30 +72,30 @@ namespace NodeCanvas.Tasks
 				}
 			}
 			
-			Vector2 _t = (_targetVector) - (Vector2)agent.transform.position;
+			Vector2 toTarget = (_targetVector) - (Vector2)agent.transform.position;
 			
-			float _y2 = Mathf.Clamp(_t.y, 0, 120);
+			float riseY = Mathf.Clamp(toTarget.y, 0, 120);
 			// Targets within 10 units horizontally get no sideways force. With dx 100, dy 0 and
 			// baseX 120, the force is 0.008*10000+120 = 200.
-			float _x2 = Mathf.Abs(_t.x) < 10 ? 0 : Mathf.Sign(_t.x) * ((_t.x*_t.x * 0.008f) + baseX + (_y2 / 2.6f));
+			float jumpX = Mathf.Abs(toTarget.x) < 10 ? 0 : Mathf.Sign(toTarget.x) * ((toTarget.x*toTarget.x * 0.008f) + baseX + (riseY / 2.6f));
 			
-			float _px = Mathf.Abs(_t.x);
+			float distanceX = Mathf.Abs(toTarget.x);
 			
 			// Upward force grows with the square of the horizontal distance. A dx of 100 gives
 			// 250+84 = 334, which is then clamped to 200*maxDistanceMulti.
-			float _y3 = (_px*_px * 0.025f) + 84;
-			Vector2 _force2 = new Vector2(_x2, _y3);
+			float jumpY = (distanceX*distanceX * 0.025f) + 84;
+			Vector2 jumpForce = new Vector2(jumpX, jumpY);
 			
-			_force2 = new Vector2(Mathf.Clamp(_force2.x, -440 * maxDistanceMulti, 440 * maxDistanceMulti), Mathf.Clamp(_force2.y, 110 * maxDistanceMulti, 200 * maxDistanceMulti));
+			jumpForce = new Vector2(Mathf.Clamp(jumpForce.x, -440 * maxDistanceMulti, 440 * maxDistanceMulti), Mathf.Clamp(jumpForce.y, 110 * maxDistanceMulti, 200 * maxDistanceMulti));
 			// The height bonus is added after clamping, so it can push Y above the clamp.
-			_force2.y += _y2 * 1.5f;
+			jumpForce.y += riseY * 1.5f;
 			
 			if(useFixedY){
-				_force2.y = fixedY;
+				jumpForce.y = fixedY;
 			}
 
 			agent.Drag = 0f;
-			agent.AddForce(_force2 * forceMulti);
+			agent.AddForce(jumpForce * forceMulti);
 		}
 
 		protected override void OnUpdate(){}

@@ -22,18 +22,18 @@ namespace NodeCanvas.Tasks.Actions
 		{
 			// At most maxCount colliders are gathered, and further overlaps are dropped. Unfilled
 			// slots stay null and are skipped below.
-			var array = new Collider2D[maxCount];
-			areaOfEffect.value.OverlapCollider(this.filter, array);
+			var overlaps = new Collider2D[maxCount];
+			areaOfEffect.value.OverlapCollider(this.filter, overlaps);
 			// The pusher's list is replaced on each run, not added to.
 			pusher.charMovements.Clear();
-			foreach (var collider2D in array)
+			foreach (var collider2D in overlaps)
 			{
 				if (collider2D)
 				{
-					CharacterMovement component = collider2D.GetComponent<CharacterMovement>();
-					if (component)
+					CharacterMovement movement = collider2D.GetComponent<CharacterMovement>();
+					if (movement)
 					{
-						pusher.charMovements.Add(component);
+						pusher.charMovements.Add(movement);
 					}
 				}
 			}
