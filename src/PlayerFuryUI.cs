@@ -120,7 +120,7 @@ public class PlayerFuryUI : Singleton<PlayerFuryUI>
         {
             if (_fury.PercentageFull <= 0f && canvasGroupFury.alpha > 0f)
             {
-                if ((bool)_furyAlphaTween)
+                if (_furyAlphaTween)
                 {
                     _furyAlphaTween.Stop();
                 }
@@ -132,7 +132,7 @@ public class PlayerFuryUI : Singleton<PlayerFuryUI>
             }
             else if (_fury.PercentageFull > 0f && canvasGroupFury.alpha <= 0f)
             {
-                if ((bool)_furyAlphaTween)
+                if (_furyAlphaTween)
                 {
                     _furyAlphaTween.Stop();
                 }
@@ -142,9 +142,9 @@ public class PlayerFuryUI : Singleton<PlayerFuryUI>
             }
             barFill.color = Color.Lerp(minFuryColor, maxFuryColor, _fury.PercentageFull);
         }
-        else if ((bool)_furyAlphaTween)
+        else if (_furyAlphaTween)
         {
-            if ((bool)_furyAlphaTween)
+            if (_furyAlphaTween)
             {
                 _furyAlphaTween.Stop();
             }
@@ -157,7 +157,7 @@ public class PlayerFuryUI : Singleton<PlayerFuryUI>
 
     private void OnFuryModeStarted(FuryModeStartedEvent e)
     {
-        if ((bool)_furyModeGlowAlphaTween)
+        if (_furyModeGlowAlphaTween)
         {
             _furyModeGlowAlphaTween.Stop();
         }
@@ -176,7 +176,7 @@ public class PlayerFuryUI : Singleton<PlayerFuryUI>
 
     private void OnFuryModeEnded(FuryModeEndedEvent e)
     {
-        if ((bool)_furyModeGlowAlphaTween)
+        if (_furyModeGlowAlphaTween)
         {
             _furyModeGlowAlphaTween.Stop();
         }
@@ -202,7 +202,7 @@ public class PlayerFuryUI : Singleton<PlayerFuryUI>
             return;
         }
         _showingCombo = true;
-        if ((bool)_comboAlphaTween)
+        if (_comboAlphaTween)
         {
             _comboAlphaTween.Stop();
         }
@@ -223,7 +223,7 @@ public class PlayerFuryUI : Singleton<PlayerFuryUI>
         // fades anything.
         yield return new WaitForSeconds(delay);
         _showingCombo = false;
-        if ((bool)_comboAlphaTween)
+        if (_comboAlphaTween)
         {
             _comboAlphaTween.Stop();
         }
@@ -246,7 +246,7 @@ public class PlayerFuryUI : Singleton<PlayerFuryUI>
 
     private void AnimateScale()
     {
-        if ((bool)_comboScaleTween)
+        if (_comboScaleTween)
         {
             _comboScaleTween.Stop();
         }

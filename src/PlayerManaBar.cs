@@ -171,7 +171,7 @@ public class PlayerManaBar : Singleton<PlayerManaBar>
         // Only gains above 12 mana flash the bar.
         if (!((float)(_mana.CurrentValue - _mana.PreviousValue) <= 12f))
         {
-            if ((bool)_flashTween)
+            if (_flashTween)
             {
                 _flashTween.Stop();
             }
@@ -189,7 +189,7 @@ public class PlayerManaBar : Singleton<PlayerManaBar>
             if (_mana.PreviousValue < 500)
             {
                 _originColor = barFill.color;
-                if ((bool)_colorTween)
+                if (_colorTween)
                 {
                     _colorTween.Stop();
                 }

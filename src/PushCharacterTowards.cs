@@ -56,7 +56,7 @@ public class PushCharacterTowards : MonoBehaviour
             return;
         }
 
-        if ((bool)_forceTimeMultiTween)
+        if (_forceTimeMultiTween)
         {
             _forceTimeMultiTween.Stop();
         }

@@ -67,7 +67,7 @@ namespace Audio
                 _playingCombatMusic = null;
             }
 
-            if ((bool)mainMusic)
+            if (mainMusic)
             {
                 PlayMusic(mainMusic);
                 _playingMainMusic = mainMusic;
@@ -99,7 +99,7 @@ namespace Audio
                 _ => throw new ArgumentOutOfRangeException()
             };
 
-            if (!(bool)music)
+            if (!music)
             {
                 return;
             }
@@ -130,7 +130,7 @@ namespace Audio
                 _ => throw new ArgumentOutOfRangeException()
             };
 
-            if (!(bool)music)
+            if (!music)
             {
                 return;
             }

@@ -80,7 +80,7 @@ namespace Combat
             hitDealer = c;
             // The faction follows the dealer so that the area never hits its own side; a null
             // dealer keeps the current faction.
-            if ((bool)c) Faction = c.Faction;
+            if (c) Faction = c.Faction;
         }
 
         public Faction Faction 
@@ -277,7 +277,7 @@ namespace Combat
                 overlapDetected?.Invoke(target);
                 if (dealAttachedHitAutomatically)
                 {
-                    if ((bool)hitDealer) 
+                    if (hitDealer) 
                         result = hitDealer.DealHit(Hit, target);
                     else
                         result = Hit.Source != null ? Hit.Apply(target) : Hit.Apply(transform, transform, target);
