@@ -47,7 +47,7 @@ public abstract class EffectBase : MonoBehaviour
     {
         // Direction takes the hit's X sign with a fixed upward component; strength grows with the
         // root of damage, so 16 damage gives 2.
-        Direction = new Vector2((float)hit.XDirection, 1);
+        Direction = new Vector2(hit.XDirection, 1);
         Multiplier = Mathf.Sqrt(hit.damage) / 2;
         _fromHit = true;
         Play();

@@ -130,7 +130,7 @@ public class PlayerManaBar : Singleton<PlayerManaBar>
                 baseMaxManaSeparators[j].SetActive(value: true);
             }
         }
-        fillBackground.sizeDelta = fillBackground.sizeDelta.WithX(baseFillWidth + (float)_extraMidSectionsList.Count * midSection.sizeDelta.x + (float)extraFillCount * 3f);
+        fillBackground.sizeDelta = fillBackground.sizeDelta.WithX(baseFillWidth + _extraMidSectionsList.Count * midSection.sizeDelta.x + extraFillCount * 3f);
         endSection.anchoredPosition = sectionPos;
         cooldownGroup.anchoredPosition = sectionPos.PlusX(10f);
         // Refill the new images straight away.
@@ -169,7 +169,7 @@ public class PlayerManaBar : Singleton<PlayerManaBar>
             fillLeft -= extraBarFill.fillAmount;
         }
         // Only gains above 12 mana flash the bar.
-        if (!((float)(_mana.CurrentValue - _mana.PreviousValue) <= 12f))
+        if (!(_mana.CurrentValue - _mana.PreviousValue <= 12f))
         {
             if (_flashTween)
             {
