@@ -79,6 +79,6 @@ namespace Combat
         }
 
         Collider2D[] _inside = new Collider2D[20];
-        LayerMask _targetLayers = (LayerMask) 0;
+        LayerMask _targetLayers = 0;
     }
 }
