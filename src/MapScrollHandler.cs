@@ -269,8 +269,7 @@ public class MapScrollHandler : Singleton<MapScrollHandler>
     private Vector2 ScreenCenterToAnchoredPositionOnMap()
     {
         Vector3 posAtMapCenter = content.InverseTransformPoint(new Vector2(Mathf.RoundToInt(transform.position.x) - 0.5f, Mathf.RoundToInt(transform.position.y) + 0.5f));
-        Vector2 finalPos = new Vector2(Mathf.RoundToInt(posAtMapCenter.x), Mathf.RoundToInt(posAtMapCenter.y));
-        return finalPos;
+        return new Vector2(Mathf.RoundToInt(posAtMapCenter.x), Mathf.RoundToInt(posAtMapCenter.y));
     }
 
     private void OnMarkerPressed(int type)

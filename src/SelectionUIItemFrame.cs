@@ -27,8 +27,7 @@ public class SelectionUIItemFrame : MonoBehaviour
 
     private Vector2 CalcFinalPosition(RectTransform buttonRectTransform)
     {
-        Vector2 pos = _mainCanvasTransform.InverseTransformPoint(buttonRectTransform.transform.position);
-        return pos;
+        return _mainCanvasTransform.InverseTransformPoint(buttonRectTransform.transform.position);
 
     }
     public void InitToPosition(RectTransform buttonRectTransform)

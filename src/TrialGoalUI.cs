@@ -133,9 +133,7 @@ public class TrialGoalUI : Singleton<TrialGoalUI>
         // One second is added so the display rounds up, e.g. 4.2 seconds left shows 0:05 and the
         // last visible value is 0:01 rather than 0:00.
         var t = TimeSpan.FromSeconds(_timeLeft + 1);
-        var str = $"{(int)t.TotalMinutes}:{t.Seconds:00}";
-
-        timeField.text = str;
+        timeField.text = $"{(int)t.TotalMinutes}:{t.Seconds:00}";
 
         if (_timeLeft > 0 && _timeLeft <= _nextPulseTime)
         {

@@ -189,8 +189,7 @@ namespace Zalvavia.Input
             // discarded.
             InputAction.GetBindingDisplayString(GetActiveBindingID(), out _, out var inputName);
             
-            var sprite = InputIcons.GetSprite(inputName);
-            return sprite;
+            return InputIcons.GetSprite(inputName);
         }
 
         // Call this to set all cyclical and modifying values to base. Useful for when the entire menu-system should ignore the axis for a frame.
