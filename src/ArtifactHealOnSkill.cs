@@ -10,13 +10,13 @@ public class ArtifactHealOnSkill : Artifact
         EventCenter.AddListener<PlayerUsedSkillEvent>(OnTrigger);
         // Base max health is five plus collected life orbs; with two orbs it becomes 5 + 2 - 3 =
         // 4, and current health is reset too.
-        LevelManager.Player.Health.SetMaxAndCurrentValue(5 + PlayerProfile.Current.lifeOrbsCollected - HPReduction);
+        LevelManager.Player.Health.SetMaxAndCurrentValue(Fjor.BASE_MAX_HP + PlayerProfile.Current.lifeOrbsCollected - HPReduction);
     }
 
     protected override void OnDeactivate()
     {
         EventCenter.RemoveListener<PlayerUsedSkillEvent>(OnTrigger);
-        LevelManager.Player.Health.SetMaxAndCurrentValue(5 + PlayerProfile.Current.lifeOrbsCollected);
+        LevelManager.Player.Health.SetMaxAndCurrentValue(Fjor.BASE_MAX_HP + PlayerProfile.Current.lifeOrbsCollected);
     }
 
     private void OnTrigger(PlayerUsedSkillEvent e)

@@ -113,8 +113,8 @@ public class Inventory : Singleton<Inventory>
         yield return new WaitForSeconds(1.5f);
         // Max HP is 5 plus life orbs, minus 3 while ArtifactHealOnSkill is active; current HP is
         // set to the same value.
-        LevelManager.Player.Health.SetMaxAndCurrentValue(5 + PlayerProfile.Current.lifeOrbsCollected
-            - (ArtifactInventory.IsActive<ArtifactHealOnSkill>() ? 3 : 0));
+        LevelManager.Player.Health.SetMaxAndCurrentValue(Fjor.BASE_MAX_HP + PlayerProfile.Current.lifeOrbsCollected
+            - (ArtifactInventory.IsActive<ArtifactHealOnSkill>() ? ArtifactHealOnSkill.HPReduction : 0));
         PlayerProfile.Current.currentHP = LevelManager.Player.Health.CurrentValue;
         PlayerProfile.Current.currentMana = LevelManager.Player.Rage.CurrentValue;
         SaveSystem.SavePlayerProfile();
@@ -149,10 +149,10 @@ public class Inventory : Singleton<Inventory>
     private void CheckAndApplyManaChanges()
     {
         // Example: 4 shards with the artifact active give 500 + (2 + 6) * 50 = 900.
-        int newManaValue = 500 +
+        int newManaValue = Fjor.BASE_MAX_MANA +
                            (PlayerProfile.Current.manaShardsCollected / 2 +
-                            (ArtifactInventory.IsActive<ArtifactIncreaseMaxMana>() ? 6 : 0)) *
-                           50;
+                            (ArtifactInventory.IsActive<ArtifactIncreaseMaxMana>() ? ArtifactIncreaseMaxMana.INCREASE : 0)) *
+                           Combat.Rage.ExtraMaxManaPerCollectible;
         // An unchanged max skips the refill and the event, so equipping repeatedly does not
         // restore mana.
         if (LevelManager.Player.Rage.MaxValue == newManaValue)

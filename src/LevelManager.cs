@@ -123,15 +123,15 @@ public class LevelManager : Singleton<LevelManager>
         {
             return;
         }
-        fjor.Health.SetMaxAndCurrentValue(5 + profile.lifeOrbsCollected
-            - (ArtifactInventory.IsActive<ArtifactHealOnSkill>() ? 3 : 0));
+        fjor.Health.SetMaxAndCurrentValue(Fjor.BASE_MAX_HP + profile.lifeOrbsCollected
+            - (ArtifactInventory.IsActive<ArtifactHealOnSkill>() ? ArtifactHealOnSkill.HPReduction : 0));
         // -1 is a profile that has not saved its stats yet: it starts full.
         if (profile.currentHP > 0)
         {
             fjor.Health.Set(profile.currentHP);
         }
-        fjor.Rage.MaxValue = 500 + (profile.manaShardsCollected / 2 +
-                                    (ArtifactInventory.IsActive<ArtifactIncreaseMaxMana>() ? 6 : 0)) * 50;
+        fjor.Rage.MaxValue = Fjor.BASE_MAX_MANA + (profile.manaShardsCollected / 2 +
+                                    (ArtifactInventory.IsActive<ArtifactIncreaseMaxMana>() ? ArtifactIncreaseMaxMana.INCREASE : 0)) * Rage.ExtraMaxManaPerCollectible;
         if (profile.currentMana >= 0)
         {
             fjor.Rage.Set(profile.currentMana);

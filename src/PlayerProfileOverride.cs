@@ -50,9 +50,9 @@ public class PlayerProfileOverride : MonoBehaviour
     // mana per pair. With the defaults (1 and 2) this gives 3 life shards, HP 6, 2 mana shards and
     // mana 550.
     PlayerProfile.Current.lifeShardsCollected = extraHp * 3;
-    PlayerProfile.Current.currentHP = 5 + extraHp;
+    PlayerProfile.Current.currentHP = Fjor.BASE_MAX_HP + extraHp;
     PlayerProfile.Current.manaShardsCollected = extraMana;
-    PlayerProfile.Current.currentMana = 500 + (extraMana / 2) * 50;
+    PlayerProfile.Current.currentMana = Fjor.BASE_MAX_MANA + (extraMana / 2) * Combat.Rage.ExtraMaxManaPerCollectible;
     PlayerProfile.Current.maxArtifactSlots = runeslots;
     PlayerProfile.Current.artifacts.Clear();
     for (int index = 0; index < runes.Count; index++)
