@@ -103,7 +103,7 @@ public class PlayerManaBar : Singleton<PlayerManaBar>
         int sectionCount = PlayerProfile.Current.manaOrbsCollected;
         if (ArtifactInventory.IsActive<ArtifactIncreaseMaxMana>())
         {
-            sectionCount += 6;
+            sectionCount += ArtifactIncreaseMaxMana.INCREASE;
         }
         float baseFillWidth = barFill.rectTransform.sizeDelta.x;
         for (int i = 0; i < sectionCount; i++)
@@ -111,13 +111,13 @@ public class PlayerManaBar : Singleton<PlayerManaBar>
             AddMidSection(sectionPos);
             sectionPos.x += midSection.sizeDelta.x;
             // The gap goes after sections 0, 10, 20 and so on, matching the extra fill images.
-            if (i % 10 == 0)
+            if (i % Combat.Rage.CollectiblesPerBaseMaxValue == 0)
             {
-                sectionPos.x += 3f;
+                sectionPos.x += SeparatorWidth;
             }
         }
         // Ceiling of sectionCount/10: 0 gives 0, 1 to 10 give 1, 11 gives 2.
-        int extraFillCount = ((sectionCount == 0) ? 0 : (1 + (sectionCount - 1) / 10));
+        int extraFillCount = ((sectionCount == 0) ? 0 : (1 + (sectionCount - 1) / Combat.Rage.CollectiblesPerBaseMaxValue));
         for (int j = 0; j < extraFillCount; j++)
         {
             Image image = Instantiate(barFill, barFill.transform.parent, worldPositionStays: false);
@@ -130,7 +130,7 @@ public class PlayerManaBar : Singleton<PlayerManaBar>
                 baseMaxManaSeparators[j].SetActive(value: true);
             }
         }
-        fillBackground.sizeDelta = fillBackground.sizeDelta.WithX(baseFillWidth + _extraMidSectionsList.Count * midSection.sizeDelta.x + extraFillCount * 3f);
+        fillBackground.sizeDelta = fillBackground.sizeDelta.WithX(baseFillWidth + _extraMidSectionsList.Count * midSection.sizeDelta.x + extraFillCount * SeparatorWidth);
         endSection.anchoredPosition = sectionPos;
         cooldownGroup.anchoredPosition = sectionPos.PlusX(10f);
         // Refill the new images straight away.
@@ -157,8 +157,8 @@ public class PlayerManaBar : Singleton<PlayerManaBar>
     {
         // The whole proportion maps onto the bar, where each 10 sections add one full base-bar
         // width; e.g. 16 sections and 0.5 full gives 0.5 * 2.6 = 1.3.
-        float fillLeft = _mana.PercentageFull * (1f + (float)(PlayerProfile.Current.manaOrbsCollected + (ArtifactInventory.IsActive<ArtifactIncreaseMaxMana>() ? 6 : 0)) / 10f);
-        barGlow.sizeDelta = barGlow.sizeDelta.WithX(20f + fillLeft * 10f * midSection.sizeDelta.x);
+        float fillLeft = _mana.PercentageFull * (1f + (float)(PlayerProfile.Current.manaOrbsCollected + (ArtifactInventory.IsActive<ArtifactIncreaseMaxMana>() ? ArtifactIncreaseMaxMana.INCREASE : 0)) / Combat.Rage.CollectiblesPerBaseMaxValue);
+        barGlow.sizeDelta = barGlow.sizeDelta.WithX(20f + fillLeft * Combat.Rage.CollectiblesPerBaseMaxValue * midSection.sizeDelta.x);
         // Each fill takes up to one full image, floored to whole width units, and the rest flows
         // on to the next.
         barFill.fillAmount = Mathf.FloorToInt(Mathf.Clamp01(fillLeft) * barFill.rectTransform.sizeDelta.x + 0.01f) / barFill.rectTransform.sizeDelta.x;
