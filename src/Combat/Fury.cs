@@ -99,13 +99,7 @@ namespace Combat
 
         private void EnterFury()
         {
-            if (!AnyFuryAssigned)
-                return;
-            if (_furyModeActive)
-                return;
-            if (_furyCoroutine != null)
-                StopCoroutine(_furyCoroutine);
-            _furyCoroutine = StartCoroutine(FuryMode(FURY_BASE_DURATION));
+            EnterFury(FURY_BASE_DURATION);
         }
         private void EnterFury(float duration)
         {
