@@ -44,8 +44,6 @@ public class ArtifactDamageWave : Artifact
     {
         yield return new WaitForSeconds(delay);
         pending = null;
-        if (!Equipped)
-            yield break;
         var spawned = Instantiate(aoe, origin.position, Quaternion.identity);
         // Flipping X by facing direction mirrors the area to the side the player faces when it
         // spawns, not when the attack began.
