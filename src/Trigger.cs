@@ -172,21 +172,16 @@ public class Trigger : TriggerBase
 	{
 		// Removing an object that was never added is harmless, but the exit counters and events
 		// still run.
-		int remaining = 0;
-		if (!ReferenceEquals(obj, null) && _colliderCounts.TryGetValue(obj, out remaining))
+		if (!ReferenceEquals(obj, null) && _colliderCounts.TryGetValue(obj, out int count) && count > 1)
 		{
-			remaining--;
-			if (remaining > 0)
-			{
-				_colliderCounts[obj] = remaining;
-			}
-			else
+			_colliderCounts[obj] = count - 1;
+		}
+		else
+		{
+			if (!ReferenceEquals(obj, null))
 			{
 				_colliderCounts.Remove(obj);
 			}
-		}
-		if (remaining <= 0)
-		{
 			_objectsInside.Remove(obj);
 		}
 		if (_exitedTimes == 0)
