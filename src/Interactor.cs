@@ -78,8 +78,8 @@ public class Interactor : MonoBehaviour
     }
 
     /// <summary>
-    /// Faces the target and subscribes before calling Interact, so a use that ends at once still
-    /// clears CurrentlyInteractingWith.
+    /// Faces the target, subscribes and sets CurrentlyInteractingWith before calling Interact, so a
+    /// use that ends at once still clears it.
     /// </summary>
     private void Interact()
     {
@@ -87,9 +87,9 @@ public class Interactor : MonoBehaviour
 
         LevelManager.Player.Flippable.Face(InteractableInRange);
         InteractableInRange.onInteractionEnded.DynamicCalls += ResetCurInteractible;
+        CurrentlyInteractingWith = InteractableInRange;
         InteractableInRange.Interact();
         AudioManager.PlaySubmit();
-        CurrentlyInteractingWith = InteractableInRange;
     }
 
     private void ResetCurInteractible()
