@@ -425,10 +425,8 @@ namespace Zalvavia {
         public static void TweenColorPropertyAlpha(this Material m, Tween<float> tween, int property) {
             Material mm = m;
             tween.valueRef = v => {
-                // The colour is read before the material is checked, so the check does not cover
-                // this read.
-                Color c = mm.GetColor(property);
                 if(mm) {
+                    Color c = mm.GetColor(property);
                     mm.SetColor(property, c.WithA(v));
                 }
             };
@@ -451,8 +449,8 @@ namespace Zalvavia {
         public static void TweenAlpha(this Material m, Tween<float> tween) {
             Material mm = m;
             tween.valueRef = v => {
-                Color c = mm.color;
                 if(mm) {
+                    Color c = mm.color;
                     mm.color = c.WithA(v);
                 }
             };
