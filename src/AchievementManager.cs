@@ -176,10 +176,33 @@ public class AchievementManager : Singleton<AchievementManager>
         prf.Save();
         
     }
-    private void OnDisable()
+    private void OnDestroy()
     {
-        // Returns early while quitting and otherwise does nothing either.
+        // Returns early while quitting; otherwise the listeners go, so a reloaded scene's manager
+        // is not heard twice.
         if (LifeCycleEvents.Quitting) return;
+        EventCenter.RemoveListener<EnemyDiedEvent>(EnemyDiedEvent);
+        EventCenter.RemoveListener<EnemyStunnedEvent>(EnemyStunnedEvent);
+        EventCenter.RemoveListener<FuryModeStartedEvent>(FuryModeStartedEvent);
+        EventCenter.RemoveListener<ComboCounterAddedEvent>(ComboCounterAddedEvent);
+        EventCenter.RemoveListener<MoneyPileBrokenEvent>(MoneyPileBrokenEvent);
+        EventCenter.RemoveListener<ManaShardCollectedEvent>(ManaShardCollectedEvent);
+        EventCenter.RemoveListener<LifeShardCollectedEvent>(LifeShardCollectedEvent);
+        EventCenter.RemoveListener<SkillAllocatedEvent>(SkillAllocatedEvent);
+        EventCenter.RemoveListener<SkillLearnedThroughUltEvent>(SkillLearnedThroughUltEvent);
+        EventCenter.RemoveListener<MasteryAllocatedEvent>(MasteryAllocatedEvent);
+        EventCenter.RemoveListener<CurrencyCollectedEvent>(CurrencyCollectedEvent);
+        EventCenter.RemoveListener<RuneSlotCollectedEvent>(RuneSlotCollectedEvent);
+        EventCenter.RemoveListener<RuneCollectedEvent>(RuneCollectedEvent);
+        EventCenter.RemoveListener<RuneSetEquippedEvent>(RuneSetEquippedEvent);
+        EventCenter.RemoveListener<PlayerPerfectBlockedEvent>(PlayerPerfectBlockedEvent);
+        EventCenter.RemoveListener<TrialStartEvent>(TrialStartEvent);
+        EventCenter.RemoveListener<TrialEndEvent>(TrialEndEvent);
+        EventCenter.RemoveListener<BossAppearEvent>(BossAppearEvent);
+        EventCenter.RemoveListener<BossDiedEvent>(BossDiedEvent);
+        EventCenter.RemoveListener<PlayerTakenDamageEvent>(PlayerTakenDamageEvent);
+        EventCenter.RemoveListener<MenuInteractionSubmitEvent<Checkpoint>>(MenuInteractionSubmitEventCP);
+        EventCenter.RemoveListener<FlagAddedEvent>(FlagAddedEvent);
     }
 
     private void FlagAddedEvent(FlagAddedEvent e)
