@@ -64,13 +64,13 @@ namespace NodeCanvas.Tasks
 					agent.color = _originalCol;
 					// A revert always forces alpha to 1, whatever the original alpha was.
 					agent.color = agent.color.WithA(1);
+				}
 
-					if(doFlash && _rFlashTween != null) {
-						_rFlashTween.Stop();
-						_gFlashTween.Stop();
-						_bFlashTween.Stop();
-						_aFlashTween.Stop();
-					}
+				if(doFlash && _rFlashTween != null) {
+					_rFlashTween.Stop();
+					_gFlashTween.Stop();
+					_bFlashTween.Stop();
+					_aFlashTween.Stop();
 				}
 			}
 		}
