@@ -35,6 +35,12 @@ namespace Zalvavia.UI
 			gameObject.SetActive(false);
 		}
 
+		private void OnDestroy()
+		{
+			EventCenter.RemoveListener<MenuInteractionSubmitEvent<T>>(OnInteractionSubmitted);
+			EventCenter.RemoveListener<InteractionStoppedEvent<T>>(OnInteractionCancelled);
+		}
+
 		private void OnInteractionSubmitted(MenuInteractionSubmitEvent<T> e)
 		{
 			_interactable = e.interactable;
